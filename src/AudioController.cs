@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+
+public class AudioController : MonoBehaviour
+{
+
+}

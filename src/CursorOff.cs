@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class CursorOff : MonoBehaviour
+{
+    public AudioMixerGroup mixer;
+
+    void Awake()
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+namespace GarneZo.Logic
+{
+
+public class WaitNode : SimpleMechanism
+{
+    /// <summary>
+    /// Delay in seconds of scaled game time.
+    /// </summary>
+    public float waitTime = 1;
+    public bool interruptDelayOnChange;
+
+    IEnumerator DelaySignal()
+    {
+        yield return new WaitForSeconds(waitTime);
+        Evaluate();
+    }
+}
+
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+using UnityEngine;
+
+namespace GarneZo.Logic
+{
+
+public abstract class CircuitNode : MonoBehaviour
+{
+    [SerializeField]
+    protected List<CircuitNode> _outputs = new List<CircuitNode>();
+    /// <summary>
+    /// Builds a fresh set on every call, so duplicate entries in _outputs are signalled only once.
+    /// </summary>
+    public HashSet<CircuitNode> outputs { get { return new HashSet<CircuitNode>(_outputs); } }
+
+    abstract public HashSet<CircuitNode> inputs { get; }
+
+    abstract public bool Evaluate();
+
+    virtual public bool state { get { return Evaluate(); } }
+
+    /// <summary>
+    /// Passes no value; each output reads its own state. Outputs must not loop back to this node,
+    /// or the recursion never ends.
+    /// </summary>
+    public void OutputSignal()
+    {
+        foreach (CircuitNode output in outputs)
+            output.OutputSignal();
+    }
+}
+
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class InputNameCommandPair
+{
+    public string commandName = "";
+    public string inputName = "";
+}

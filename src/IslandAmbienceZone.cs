@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Tracks which island ambience zone the player is in; curZones holds every zone entered and not
+/// yet left, in order of entry.
+/// </summary>
+public class IslandAmbienceZone : MonoBehaviour
+{
+    /// <summary>
+    /// The list is static and shared by all zones, so it persists across instances and is never
+    /// cleared here.
+    /// </summary>
+    public static List<GameObject> curZones = new List<GameObject>();
+
+    public enum IslandAmbience
+    {
+        Forest, ForestNight, Beach, BeachNight, Ocean
+    }
+    public IslandAmbience thisZone;
+    public static IslandAmbienceZone curZone;
+
+    GameManager gm;
+
+    void Start()
+    {
+        gm = Singleton<GameManager>.Instance;
+    }
+
+    void OnEnable()
+    {
+        TOD_Time.OnSunrise += TriggerDay;
+        TOD_Time.OnSunset += TriggerNight;
+    }
+
+    void OnDisable()
+    {
+        TOD_Time.OnSunrise -= TriggerDay;
+        TOD_Time.OnSunset -= TriggerNight;
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        if (other.tag == "PlayerAudio")
+        {
+            curZones.Add(gameObject);
+
+            // The newest entry is this zone itself, so with more than one entry the first part
+            // compares a zone with itself and is never true; in practice curZone only changes when
+            // the list holds one entry.
+            if ((curZones.Count > 1 && thisZone != curZones[curZones.Count-1].GetComponent<IslandAmbienceZone>().thisZone) || curZones.Count <= 1)
+            {
+                curZone = this;
+            }
+        }
+    }
+
+    void OnTriggerExit(Collider other)
+    {
+        // Entry checks the "PlayerAudio" tag but exit checks "Player", so removal only happens for
+        // a collider carrying the "Player" tag.
+        if (other.tag == "Player")
+        {
+            if (curZones.Contains(gameObject))
+            {
+                curZones.Remove(gameObject);
+            }
+            if (curZones.Count == 0)
+            {
+                curZone = null;
+            }
+        }
+    }
+
+    void TriggerNight()
+    {
+    }
+    void TriggerDay()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Stem;
+
+/// <summary>
+/// Holds no members.
+/// </summary>
+public class ProjectileAttack
+{
+
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Stem;
+using TMPro;
+
+/// <summary>
+/// Has no behaviour yet.
+/// </summary>
+public class PurchaseObject : MonoBehaviour
+{
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
