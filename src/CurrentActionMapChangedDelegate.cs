@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the current input action map changes.
+/// </summary>
+public delegate void CurrentActionMapChangedDelegate(string actionMapName);

@@ -1,0 +1,6 @@
+/// <summary>
+/// Glyph carved on a portkey.
+/// </summary>
+public enum GlyphType
+{
+}

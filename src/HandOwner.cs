@@ -1,0 +1,8 @@
+/// <summary>
+/// Whose blackjack hand.
+/// </summary>
+public enum HandOwner
+{
+    Player,
+    Dealer
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Strength a hurtbox promotes hits to.
+/// </summary>
+public enum HitStrength
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Snap point an item is held at.
+/// </summary>
+public enum HoldType
+{
+    SingleWield_OneHanded,
+    Arrow
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How an item is used up.
+/// </summary>
+public enum ItemUseType
+{
+    None,
+    Consumable
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Track loop override: Default keeps the player's loop setting.
+/// </summary>
+public enum LoopSetting
+{
+    Default,
+    LoopOn,
+    LoopOff
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Occlusion strategy shown on Occluder; the Occluder itself chooses by its aggregateCheck flag.
+/// </summary>
+public enum OcclusionMethod
+{
+    BoundsCheck,
+    Aggregates
+}

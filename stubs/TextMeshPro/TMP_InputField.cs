@@ -1,0 +1,46 @@
+// Stand-in for TextMeshPro (TMPro): TMP_InputField, an editable text field.
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    /// <summary>An editable text; focused once selected until disabled or another object is selected. The host or a test submits with onSubmit.Invoke(text).</summary>
+    public class TMP_InputField : Selectable
+    {
+        /// <summary>The submit event, carrying the text.</summary>
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        [SerializeField] private string m_Text = string.Empty;
+
+        public SubmitEvent onSubmit = new SubmitEvent();
+
+        public string text
+        {
+            get => m_Text;
+            set => m_Text = value ?? string.Empty;
+        }
+
+        private bool focused;
+
+        public bool isFocused => focused && isActiveAndEnabled
+            && (EventSystem.current == null || EventSystem.current.currentSelectedGameObject == gameObject);
+
+        public override void Select()
+        {
+            base.Select();
+            focused = true;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            focused = false;
+        }
+    }
+}

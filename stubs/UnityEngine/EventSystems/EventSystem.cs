@@ -1,0 +1,69 @@
+// Stand-in for the Unity engine (UnityEngine.EventSystems): EventSystem, the selection and the UI under the pointer.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>
+    /// Holds the selected UI object. Nothing is drawn, so the UI objects under the pointer are the
+    /// ones the host or a test puts in <see cref="objectsUnderPointer"/>.
+    /// </summary>
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem()
+        {
+            Engine.RegisterReset(() => current = null);
+        }
+
+        public static EventSystem current { get; set; }
+
+        /// <summary>Stand-in: the UI objects the pointer is over, nearest first.</summary>
+        public readonly List<GameObject> objectsUnderPointer = new List<GameObject>();
+
+        public GameObject currentSelectedGameObject { get; private set; }
+
+        protected override void OnEnable()
+        {
+            if (current == null)
+            {
+                current = this;
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            if (current == this)
+            {
+                current = null;
+            }
+        }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            currentSelectedGameObject = selected;
+        }
+
+        public bool IsPointerOverGameObject()
+        {
+            foreach (GameObject target in objectsUnderPointer)
+            {
+                if (target != null && target.activeInHierarchy)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (GameObject target in objectsUnderPointer)
+            {
+                if (target != null && target.activeInHierarchy)
+                {
+                    raycastResults.Add(new RaycastResult { gameObject = target, distance = raycastResults.Count, screenPosition = eventData.position });
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,137 @@
+// Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    /// <summary>A callback with no arguments.</summary>
+    public delegate void UnityAction();
+
+    /// <summary>A callback with one argument.</summary>
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>A callback with two arguments.</summary>
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    /// <summary>A callback with three arguments.</summary>
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    /// <summary>A callback with four arguments.</summary>
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    /// <summary>Holds the listeners of an event; the scene's listeners are added with AddListener.</summary>
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        private readonly List<Delegate> listeners = new List<Delegate>();
+
+        protected void Add(Delegate call)
+        {
+            listeners.Add(call);
+        }
+
+        protected void Remove(Delegate call)
+        {
+            int index = listeners.IndexOf(call);
+            if (index >= 0)
+            {
+                listeners.RemoveAt(index);
+            }
+        }
+
+        protected Delegate[] Calls()
+        {
+            return listeners.ToArray();
+        }
+
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+    }
+
+    /// <summary>An event with no arguments.</summary>
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => Add(call);
+
+        public void RemoveListener(UnityAction call) => Remove(call);
+
+        public void Invoke()
+        {
+            foreach (Delegate call in Calls())
+            {
+                ((UnityAction)call)();
+            }
+        }
+    }
+
+    /// <summary>An event with one argument.</summary>
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate call in Calls())
+            {
+                ((UnityAction<T0>)call)(arg0);
+            }
+        }
+    }
+
+    /// <summary>An event with two arguments.</summary>
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate call in Calls())
+            {
+                ((UnityAction<T0, T1>)call)(arg0, arg1);
+            }
+        }
+    }
+
+    /// <summary>An event with three arguments.</summary>
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (Delegate call in Calls())
+            {
+                ((UnityAction<T0, T1, T2>)call)(arg0, arg1, arg2);
+            }
+        }
+    }
+
+    /// <summary>An event with four arguments.</summary>
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
+
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+        {
+            foreach (Delegate call in Calls())
+            {
+                ((UnityAction<T0, T1, T2, T3>)call)(arg0, arg1, arg2, arg3);
+            }
+        }
+    }
+}

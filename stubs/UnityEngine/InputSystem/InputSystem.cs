@@ -1,0 +1,99 @@
+// Stand-in for the Unity Input System package (UnityEngine.InputSystem): InputSystem, the device list and the update.
+using System;
+using System.Collections.Generic;
+using UnityEngine.InputSystem.Utilities;
+
+namespace UnityEngine.InputSystem
+{
+    /// <summary>
+    /// The connected devices (a native mouse from the start, as on a desktop) and the input update:
+    /// the host calls <see cref="Update"/> once a frame before the game's Update, as Unity does.
+    /// </summary>
+    public static class InputSystem
+    {
+        private static readonly List<InputDevice> deviceList = new List<InputDevice>();
+
+        static InputSystem()
+        {
+            Engine.RegisterReset(ResetState);
+            ResetState();
+        }
+
+        public static event Action onAfterUpdate;
+
+        public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(deviceList.ToArray());
+
+        /// <summary>Adds a device of the named layout: any layout naming a mouse or a gamepad.</summary>
+        public static InputDevice AddDevice(string layout, string name = null)
+        {
+            InputDevice device;
+            if (layout.Contains("Mouse"))
+            {
+                device = new Mouse();
+            }
+            else if (layout.Contains("Gamepad"))
+            {
+                device = new Gamepad();
+            }
+            else
+            {
+                throw new ArgumentException($"Cannot find layout '{layout}'", nameof(layout));
+            }
+            device.name = name ?? layout;
+            AddDevice(device);
+            return device;
+        }
+
+        public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
+        {
+            TDevice device = new TDevice();
+            if (name != null)
+            {
+                device.name = name;
+            }
+            AddDevice(device);
+            return device;
+        }
+
+        public static void AddDevice(InputDevice device)
+        {
+            if (device.added)
+            {
+                return;
+            }
+            deviceList.Add(device);
+            device.added = true;
+            device.MakeCurrent();
+        }
+
+        public static void RemoveDevice(InputDevice device)
+        {
+            if (deviceList.Remove(device))
+            {
+                device.added = false;
+                device.OnRemoved();
+            }
+        }
+
+        /// <summary>One input update: raises onAfterUpdate.</summary>
+        public static void Update()
+        {
+            onAfterUpdate?.Invoke();
+        }
+
+        internal static void EnsureStarted()
+        {
+        }
+
+        private static void ResetState()
+        {
+            foreach (InputDevice device in deviceList.ToArray())
+            {
+                RemoveDevice(device);
+            }
+            onAfterUpdate = null;
+            Mouse mouse = new Mouse { native = true };
+            AddDevice(mouse);
+        }
+    }
+}
