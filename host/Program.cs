@@ -28,6 +28,7 @@ public static class Program
         Engine.RunRuntimeInitializeMethods(typeof(GameManager).Assembly, RuntimeInitializeLoadType.SubsystemRegistration);
         Engine.RunRuntimeInitializeMethods(typeof(GameManager).Assembly, RuntimeInitializeLoadType.BeforeSceneLoad);
         SceneManager.LoadScene(0);
+        Engine.Step(1f / 30f);
         Engine.RunRuntimeInitializeMethods(typeof(GameManager).Assembly, RuntimeInitializeLoadType.AfterSceneLoad);
         for (float t = 0f; t < seconds && !Engine.QuitRequested; t += 1f / 30f)
         {

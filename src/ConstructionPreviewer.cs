@@ -474,7 +474,7 @@ public class ConstructionPreviewer : MonoBehaviour
                 // pools.
                 if (collider == null) return;
                 // ALWAYS_ON colliders stay active whatever state is passed.
-                collider.gameObject.SetActive(collider.showType == CollidersShowType.ALWAYS_ON ? true : state);
+                collider.gameObject.SetActive(collider.showType == ConnectionShowType.ALWAYS_ON ? true : state);
             }
         }
     }

@@ -54,7 +54,7 @@ public class Decoration : PlaceableObject
 
     protected override void GetDependencies()
     {
-        PlaceableObject[] dependants = buildSettings.GetDependancies(transform);
+        List<PlaceableObject> dependants = buildSettings.GetDependancies(transform);
 
         foreach(PlaceableObject p in dependants)
         {

@@ -655,7 +655,7 @@ public static event StringHandler PromptActivated;
 
     public static event AddStatHandler AddStat;
 
-    public static void OnAddStat(string value, int amount, string prefix) => AddStat?.Invoke(value, amount, prefix);
+    public static void OnAddStat(string value, int amount, string prefix = null) => AddStat?.Invoke(value, amount, prefix);
 
     /// <summary>
     /// The value is an unsigned 64-bit count, so negative progress cannot be passed.

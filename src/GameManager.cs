@@ -522,8 +522,8 @@ public class GameManager : Singleton<GameManager>
 	private void StopAllAudio()
 	{
 		//Arbitrary until the audio manager is written
-		if (MusicPlayer.Current)
-			MusicPlayer.Current.SceneLoadOut();
+		if (GarneZo.Audio.MusicPlayer.Current)
+			GarneZo.Audio.MusicPlayer.Current.SceneLoadOut();
 
 		
 		if (AmbienceZone.currentMusic)

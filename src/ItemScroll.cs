@@ -1,5 +1,6 @@
 using AmazingAssets.TerrainToMesh;
 using UnityEngine;
+using Stem;
 
 /// <summary>
 /// Scroll showing an item; picks a random mesh and colours the band by item set.

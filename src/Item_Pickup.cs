@@ -172,7 +172,7 @@ public class Item_Pickup : MonoBehaviour
        // picked up.
        if(item.itemProfile != null)
             if(item.itemProfile.useType == ItemUseType.Consumable)
-        if(item.itemProfile.Item.activationSource != ActivationSource.None)
+        if(item.itemProfile.Item.activationSource != ActivationType.None)
         {
                 Player.Instance.EquipFood(item.itemProfile, itemQuantity,-1, false, true);
         }

@@ -77,9 +77,9 @@ public class JukeboxController : MonoBehaviour
         // already clamped it.
         playSettings.track = songs[selectedTrackIndex].clip;
 
-        if (MusicPlayer.Current)
+        if (GarneZo.Audio.MusicPlayer.Current)
         {
-            MusicPlayer.Current.PlayTrackOneShot(songs[selectedTrackIndex].clip);
+            GarneZo.Audio.MusicPlayer.Current.PlayTrackOneShot(songs[selectedTrackIndex].clip);
         }
 
         stopButton.interactable = true;
@@ -87,10 +87,10 @@ public class JukeboxController : MonoBehaviour
 
     public void Stop()
     {
-        if (MusicPlayer.Current)
+        if (GarneZo.Audio.MusicPlayer.Current)
         {
             // Hands playback back to the normal track list instead of just stopping the one-shot.
-            MusicPlayer.Current.ResumeTrackList(0);
+            GarneZo.Audio.MusicPlayer.Current.ResumeTrackList(0);
         }
 
         stopButton.interactable = false; 

@@ -61,7 +61,7 @@ public class LenState_Climbing : LenState_Base, ICharacterController
         ClimbState = ClimbingState.Climbing;
 
         PlayerInfo.ladderEnterExit = DetermineEnter();
-        _rotationBeforeClimbing = this.PlayerInfo.player.motor.TransientRotation;
+        _rotationBeforeClimbing = PlayerInfo.player.motor.TransientRotation;
 
         // Collisions and ground snapping are off so the character can be moved onto the ladder
         // line; Exit turns both back on.

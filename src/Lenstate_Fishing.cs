@@ -127,7 +127,7 @@ public class Lenstate_Fishing : LenState_Attack, ICharacterController
 
         // Waits for both the clip's length and the line to retract or hide before the state is
         // left.
-        yield return new WaitUntil(() =>Time.time > endTime && (FishingRod.ActiveRod.line.state == FishingLineBehaviour.LineState.Retracting || !FishingRod.ActiveRod.line.gameObject.activeSelf));
+        yield return new WaitUntil(() =>Time.time > endTime && (FishingRod.ActiveRod.line.state == FishingLineBehaviour.LineState.Reeling || !FishingRod.ActiveRod.line.gameObject.activeSelf));
         Player.Instance.ChangeState(States.Grounded);
         catchAnimTriggered = false;
     }

@@ -987,7 +987,7 @@ public class Occluder : MonoBehaviour
         {
             return false;
         }
-        return pO.building.PlayerAlmostAtFloor(pO.floorNum) || !(Building.playerFloorLevel < pO.floorNum);
+        return pO.building.PlayerAlmostAtFloor(pO.floorNum, Building.floorHeightMargin) || !(Building.playerFloorLevel < pO.floorNum);
     }
     private bool MatchesOcclusionColliders(GameObject g)
     {

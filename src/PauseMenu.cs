@@ -498,7 +498,7 @@ public class PauseMenu : MonoBehaviour
     {
         if (settingsActive)
         {
-            Settings.ApplySettings();
+            Settings.ApplySettings(SettingsMask.All);
         }
     }
 

@@ -57,7 +57,7 @@ public class PlaceableMesh : MonoBehaviour
         }
         if (occluder != null)
         {
-            occluder.SetUp(null);
+            occluder.SetUp();
         }
         // Passing true includes inactive children, so disabled parts are still gathered.
         renderers = GetComponentsInChildren<MeshRenderer>(true);

@@ -269,9 +269,9 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
             {
                 SaveManager.Save(
                     SaveLoadMask.PlayerPos | SaveLoadMask.PlayerEquipment,
-                    createAutoSave: true,
-                    createAutoCheckpoint: true,
-                    forceCreateSaveBase: false,
+                    writeToFile: true,
+                    allowAirborneSave: true,
+                    disableFurtherSaves: false,
                     "New Game Player Start"
                 );
             }
@@ -2602,7 +2602,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
     /// function that is called by the huntingbear or player scripts when the hotbar items need to be swapped into play easliy
     /// </summary>
     /// <param name="itemsToDraw"></param>
-    public void DrawWeapons(DrawHolsterType itemsToDraw)
+    public void DrawWeapons(DrawHolsterType itemsToDraw = DrawHolsterType.Both)
     {
         // The drawn flag is set even when nothing is shown, so the animator uses the held items'
         // poses as soon as they appear.
@@ -2624,7 +2624,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
     /// function that is called by the hunting bear when the hotbar items need to be swapped into storage easliy
     /// </summary>
     /// <param name="itemsToHolster"></param>
-    public void HolsterWeapons(DrawHolsterType itemsToHolster)
+    public void HolsterWeapons(DrawHolsterType itemsToHolster = DrawHolsterType.Both)
     {
         PlayerInfo.weaponsDrawn = false;
 

@@ -66,43 +66,43 @@ public class PlayerClothing : MonoBehaviour
         set => cosmeticSlots[6] = value;
     }
     
-    public (int, int) body
+    public (int style, int skin) body
     {
         get => equippedCosmetics[4];
         set => equippedCosmetics[4] = value;
     }
 
-    public (int, int) eyebrows
+    public (int style, int skin) eyebrows
     {
         get => equippedCosmetics[5];
         set => equippedCosmetics[5] = value;
     }
 
-    public (int, int) hair
+    public (int style, int skin) hair
     {
         get => equippedCosmetics[0];
         set => equippedCosmetics[0] = value;
     }
 
-    public (int, int) jacket
+    public (int style, int skin) jacket
     {
         get => equippedCosmetics[1];
         set => equippedCosmetics[1] = value;
     }
 
-    public (int, int) shirt
+    public (int style, int skin) shirt
     {
         get => equippedCosmetics[2];
         set => equippedCosmetics[2] = value;
     }
 
-    public (int, int) pants
+    public (int style, int skin) pants
     {
         get => equippedCosmetics[3];
         set => equippedCosmetics[3] = value;
     }
 
-    public (int, int) head
+    public (int style, int skin) head
     {
         get => equippedCosmetics[6];
         set => equippedCosmetics[6] = value;

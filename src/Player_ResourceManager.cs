@@ -89,7 +89,7 @@ public class Player_ResourceManager : MonoBehaviour
     /// </summary>
     private void GiveResources()
     {
-        DebugConsole.DEVMODE();
+        DebugConsole.DEVMODE.Invoke();
     }
 
     /// <summary>

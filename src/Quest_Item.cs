@@ -71,7 +71,7 @@ public class Quest_Item : MonoBehaviour
 
         // A quest that is not running yet cannot activate the item now. The item subscribes once
         // and waits for an activation event.
-        if (m_Quest.m_QuestState == Quest_Template.QuestState.Available || m_Quest.m_QuestState == Quest_Template.QuestState.Unavailable)
+        if (m_Quest.m_QuestState == Quest_Template.QuestState.Available || m_Quest.m_QuestState == Quest_Template.QuestState.None)
         {
             if(!subscribed)
             {

@@ -67,7 +67,7 @@ public class Quest_Location : MonoBehaviour
             return;
 
         // Quests that have not started subscribe once and wait for activation.
-        if (m_Quest.m_QuestState == Quest_Template.QuestState.Available || m_Quest.m_QuestState == Quest_Template.QuestState.Unavailable)
+        if (m_Quest.m_QuestState == Quest_Template.QuestState.Available || m_Quest.m_QuestState == Quest_Template.QuestState.None)
         {
             if(!subscribed)
             {

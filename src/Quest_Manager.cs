@@ -187,8 +187,8 @@ public class Quest_Manager : MonoBehaviour
 					quest.m_BoardSlot = questinfo.boardslot;
 					quest.m_CurrentStep = questinfo.currentstep;
 					quest.m_QuestState = (Quest_Template.QuestState)questinfo.queststate;
-					// An Unavailable quest restores only its slot, step and state.
-					if (quest.m_QuestState == Quest_Template.QuestState.Unavailable)
+					// A None quest restores only its slot, step and state.
+					if (quest.m_QuestState == Quest_Template.QuestState.None)
 						break;
 					// A completed quest has every task and step marked done.
 					if (quest.m_QuestState == Quest_Template.QuestState.Completed)
@@ -251,7 +251,7 @@ public class Quest_Manager : MonoBehaviour
 					quest.m_BoardSlot = questinfo.boardslot;
 					quest.m_CurrentStep = questinfo.currentstep;
 					quest.m_QuestState = (Quest_Template.QuestState)questinfo.queststate;
-					if (quest.m_QuestState == Quest_Template.QuestState.Unavailable)
+					if (quest.m_QuestState == Quest_Template.QuestState.None)
 						break;
 					if (quest.m_QuestState == Quest_Template.QuestState.Completed)
 					{
@@ -305,7 +305,7 @@ public class Quest_Manager : MonoBehaviour
 					quest.m_BoardSlot = questinfo.boardslot;
 					quest.m_CurrentStep = questinfo.currentstep;
 					quest.m_QuestState = (Quest_Template.QuestState)questinfo.queststate;
-					if (quest.m_QuestState == Quest_Template.QuestState.Unavailable)
+					if (quest.m_QuestState == Quest_Template.QuestState.None)
 						break;
 					if (quest.m_QuestState == Quest_Template.QuestState.Completed)
 					{

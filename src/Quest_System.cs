@@ -87,9 +87,9 @@ public static class Quest_System
                 break;
             }
 
-            // Only a Locked quest qualifies. Once it is set to Available, a later call will not
+            // Only a None quest qualifies. Once it is set to Available, a later call will not
             // place it a second time.
-            if (squencedquest.m_Immediate && squencedquest.m_Ready && squencedquest.m_QuestState == Quest_Template.QuestState.Locked)
+            if (squencedquest.m_Immediate && squencedquest.m_Ready && squencedquest.m_QuestState == Quest_Template.QuestState.None)
             {
                 //find all questboard spots without a reference quest
                 var validSlots = new System.Collections.Generic.List<int>();
@@ -157,7 +157,7 @@ public static class Quest_System
                     // A quest is skipped when a quest with the same m_Title is already on the
                     // board or active. The comparison uses titles rather than references, so two
                     // templates sharing a title block each other.
-                    if ((squencedquest.m_QuestType == Quest_Template.QuestType.Sequenced) && squencedquest.m_QuestState == Quest_Template.QuestState.Locked
+                    if ((squencedquest.m_QuestType == Quest_Template.QuestType.Sequenced) && squencedquest.m_QuestState == Quest_Template.QuestState.None
                         && squencedquest.m_Ready && !sequencedQuests.Any(gsq => gsq.m_Title.Equals(squencedquest.m_Title)) && TestRequirement(squencedquest))
                     {
                         // The state is set before a slot is chosen. If validSlots is empty, the
@@ -210,7 +210,7 @@ public static class Quest_System
 
                 //activate the one that's ready, check its requirement and find a valid spot on the quest board
                 if ((standalonequest.m_QuestType == Quest_Template.QuestType.Standalone)
-                    && standalonequest.m_QuestState == Quest_Template.QuestState.Locked && standalonequest.m_Ready && TestRequirement(standalonequest))
+                    && standalonequest.m_QuestState == Quest_Template.QuestState.None && standalonequest.m_Ready && TestRequirement(standalonequest))
                 {
                     standalonequest.m_QuestState = Quest_Template.QuestState.Available;
                     //find all questboard spots without a reference quest
@@ -477,7 +477,7 @@ public static class Quest_System
 
         // m_Weapon is checked for null before the database lookup, so a task with no weapon never
         // completes through this method.
-        if (task.m_WeaponState == Quest_Task.WeaponState.Weapon &&
+        if (task.m_WeaponState == Quest_Task.WeaponState.Unlocked &&
             task.m_Weapon != null && DataBase_Manager.WeaponDataBase[task.m_Weapon].unlocked)
         {
             task.m_TaskCompleted = true;
@@ -950,7 +950,7 @@ public static class Quest_System
         {
             if (req.m_Type == Quest_Requirement.RequirementType.Weapon)
             {
-                if (req.m_WeaponState == Quest_Task.WeaponState.Weapon
+                if (req.m_WeaponState == Quest_Task.WeaponState.Unlocked
                     && req.m_Weapon != null && !DataBase_Manager.WeaponDataBase[req.m_Weapon].unlocked)
                 {
                     return false;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum RadialMenuType { None, EditMenu, PaintMenu}
+public enum RadialMenuType { None, Edit, Paint, ItemPopup, UseOther, OneShot, ChangeCursor, Harvest, Plant}
 
 public abstract class RadialMenu_Base : MonoBehaviour
 {

@@ -19,8 +19,8 @@ public class RooftopFarm : FarmTerrain
         {
             parentOccluder = GetComponent<Occluder>();
             parentOccluder.pO = this;
-            // Passing null sets up this occluder with no parent occluder.
-            parentOccluder.SetUp(null);
+            // Passing no argument sets up this occluder with no parent occluder.
+            parentOccluder.SetUp();
         }
 
         if (GetComponentInChildren<PlaceableMesh>()) 

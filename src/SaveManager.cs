@@ -912,7 +912,7 @@ public static class SaveManager
 			Debug.LogFormat("SKIPPING FILE WRITE", new object[0]);
 			ErrorLogger.LogMessage("SKIPPING FILE WRITE");
 			Debug.LogFormat("---------- SAVE FAIL ----------", new object[0]);
-			ErrorLogger.LogMessage("---------- SAVE FAIL ----------", isEnding: true);
+			ErrorLogger.LogMessage("---------- SAVE FAIL ----------", lineAfter: true);
 			ErrorLogger.LogMessage(string.Format("File Update: {0} | {1}", saveSource, ex));
 			isSaving = false;
 			return;
@@ -948,7 +948,7 @@ public static class SaveManager
 
 		isSaving = false;
 		Debug.Log(("-------- SAVE END --------"));
-		ErrorLogger.LogMessage("---------- SAVE END ----------", false, isEnding: true);
+		ErrorLogger.LogMessage("---------- SAVE END ----------", false, lineAfter: true);
 	}
 
     private static void UpdateQuestData()

@@ -137,12 +137,12 @@ namespace Minigame.Fishing
         }
 
         /// <summary>
-        /// Marker index follows crit index. An OpenWindow crit turns green and any other type turns
+        /// Marker index follows crit index. A Good crit turns green and any other type turns
         /// red.
         /// </summary>
         private void SetKeyFrameColour()
         {
-            if(FishingController.CurrentCrit.Type == FishingAction.OpenWindow)
+            if(FishingController.CurrentCrit.Type == FishingPattern.FishingCritType.Good)
                 keyFrames[FishingController.CurrentPatternStep].image.color = GOOD_CRIT_COLOR;
             else
                 keyFrames[FishingController.CurrentPatternStep].image.color = BAD_CRIT_COLOR;

@@ -6,7 +6,6 @@ namespace UnityEngine.AI
     {
         public Vector3 position { get; set; }
         public bool hit { get; set; }
-        public float distance { get; set; }
     }
 
     /// <summary>A path: its corners.</summary>
@@ -25,7 +24,7 @@ namespace UnityEngine.AI
         /// <summary>Every point is on the navmesh: the answer is the point itself.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true, distance = 0f };
+            hit = new NavMeshHit { position = sourcePosition, hit = true };
             return true;
         }
 

@@ -9,8 +9,9 @@ namespace UnityEngine
 {
     /// <summary>
     /// Copies objects as Instantiate does: the whole hierarchy, each component's serialized fields (public or
-    /// [SerializeField]/[SerializeReference], incl. private ones of base classes; all fields of the stand-ins' own
-    /// components), collections copied into new ones, references into the original hierarchy remapped to the clone.
+    /// [SerializeField]/[SerializeReference], incl. private ones of base classes; all non-readonly fields of the
+    /// stand-ins' own types), collections and [Serializable] values copied into new ones, references into the
+    /// original hierarchy remapped to the clone. Delegates and readonly fields keep what the clone's constructor made.
     /// </summary>
     internal static class Cloner
     {
@@ -115,7 +116,6 @@ namespace UnityEngine
             clone.activeSelfValue = original.activeSelfValue;
             clone.tag = original.tag;
             clone.layer = original.layer;
-            clone.isStatic = original.isStatic;
             clone.hideFlags = original.hideFlags;
             Transform from = original.transformRef;
             Transform to = clone.transformRef;
@@ -256,13 +256,64 @@ namespace UnityEngine
                 }
                 return boxed;
             }
-            if (t.IsDefined(typeof(SerializableAttribute), false))
+            if (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == stubAssembly)
             {
                 object n = CreateRaw(t);
                 CopyFields(v, n, typeof(object), map, depth + 1);
                 return n;
             }
             return v;
+        }
+
+        /// <summary>Gives null serialized fields of a game object the values Unity's serializer would: empty strings, arrays and lists, new [Serializable] objects and UnityEvents.</summary>
+        internal static void FillSerializedDefaults(object obj, int depth = 0)
+        {
+            for (Type t = obj.GetType(); t != null && t.Assembly != stubAssembly && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(InstanceFlags))
+                {
+                    if (f.IsInitOnly || f.IsStatic || !IsSerialized(f) || f.IsDefined(typeof(SerializeReference), false) || f.GetValue(obj) != null)
+                    {
+                        continue;
+                    }
+                    object value = DefaultFor(f.FieldType, depth);
+                    if (value != null)
+                    {
+                        f.SetValue(obj, value);
+                    }
+                }
+            }
+        }
+
+        private static object DefaultFor(Type ft, int depth)
+        {
+            if (ft == typeof(string))
+            {
+                return "";
+            }
+            if (ft.IsArray)
+            {
+                return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
+            }
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(ft);
+            }
+            if (ft.IsValueType || ft.IsAbstract || ft.IsInterface || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft) || depth >= 7)
+            {
+                return null;
+            }
+            if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ft) && !ft.ContainsGenericParameters)
+            {
+                return Activator.CreateInstance(ft, true);
+            }
+            if (ft.Assembly == stubAssembly || (ft.Namespace != null && ft.Namespace.StartsWith("System")) || !ft.IsDefined(typeof(SerializableAttribute), false))
+            {
+                return null;
+            }
+            object n = CreateRaw(ft);
+            FillSerializedDefaults(n, depth + 1);
+            return n;
         }
 
         private static bool IsPlainStruct(Type t)

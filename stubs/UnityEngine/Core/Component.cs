@@ -25,6 +25,7 @@ namespace UnityEngine
             {
                 Component c = (Component)Activator.CreateInstance(type, true);
                 c.gameObjectRef = owner;
+                Cloner.FillSerializedDefaults(c);
                 return c;
             }
             finally

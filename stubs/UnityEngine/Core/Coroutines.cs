@@ -19,7 +19,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool finished;
         internal int waitKind;
-        internal float waitTime;
+        internal double waitTime;
         internal int waitFrame;
         internal AsyncOperation waitOperation;
         internal readonly List<Coroutine> waiters = new List<Coroutine>();

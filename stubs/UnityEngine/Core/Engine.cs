@@ -181,6 +181,7 @@ namespace UnityEngine
             {
                 ProcessSceneLoads();
                 Time.frameCount++;
+                UnityEngine.InputSystem.InputSystem.Update();
                 Time.unscaledDeltaTime = deltaTime;
                 Time.scaledDelta = deltaTime * Time.timeScale;
                 Time.timeValue += Time.scaledDelta;
@@ -385,7 +386,7 @@ namespace UnityEngine
             {
                 if (entry.Value <= Time.timeValue + 1E-6)
                 {
-                    pendingDestroy.Remove(entry);
+                    pendingDestroy.RemoveAll(p => ReferenceEquals(p.Key, entry.Key) && p.Value == entry.Value);
                     if (!entry.Key.destroyed)
                     {
                         DestroyNow(entry.Key);
@@ -422,11 +423,11 @@ namespace UnityEngine
                         }
                     }
                 }
-                go.transformRef.parentRef?.children.Remove(go.transformRef);
+                go.transformRef.parentRef?.children.RemoveAll(t => ReferenceEquals(t, go.transformRef));
                 foreach (GameObject g in tree)
                 {
                     g.destroyed = true;
-                    gameObjects.Remove(g);
+                    gameObjects.RemoveAll(x => ReferenceEquals(x, g));
                     foreach (Component c in g.components)
                     {
                         c.destroyed = true;
@@ -453,7 +454,7 @@ namespace UnityEngine
                     RemoveBehaviour(mb);
                 }
                 comp.destroyed = true;
-                comp.gameObjectRef?.components.Remove(comp);
+                comp.gameObjectRef?.components.RemoveAll(x => ReferenceEquals(x, comp));
             }
             else if (obj is ScriptableObject so)
             {
@@ -478,10 +479,10 @@ namespace UnityEngine
 
         private static void RemoveBehaviour(MonoBehaviour mb)
         {
-            behaviours.Remove(mb);
+            behaviours.RemoveAll(x => ReferenceEquals(x, mb));
             orderedBehaviours = null;
             StopCoroutines(mb, null);
-            invokes.RemoveAll(i => i.target == mb);
+            invokes.RemoveAll(i => ReferenceEquals(i.target, mb));
         }
 
         private static MonoBehaviour[] Ordered()
@@ -539,12 +540,12 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour target, string methodName)
         {
-            invokes.RemoveAll(i => i.target == target && (methodName == null || i.methodName == methodName));
+            invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (methodName == null || i.methodName == methodName));
         }
 
         internal static bool IsInvoking(MonoBehaviour target, string methodName)
         {
-            return invokes.Any(i => i.target == target && (methodName == null || i.methodName == methodName));
+            return invokes.Any(i => ReferenceEquals(i.target, target) && (methodName == null || i.methodName == methodName));
         }
 
         private static void RunInvokes()
@@ -588,7 +589,7 @@ namespace UnityEngine
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
-                if (co.owner == owner && (match == null || match(co)))
+                if (ReferenceEquals(co.owner, owner) && (match == null || match(co)))
                 {
                     co.finished = true;
                     coroutines.Remove(co);
@@ -647,7 +648,7 @@ namespace UnityEngine
                 if (current is WaitForSeconds seconds)
                 {
                     co.waitKind = WaitSeconds;
-                    co.waitTime = (float)Time.timeValue + seconds.seconds;
+                    co.waitTime = Time.timeValue + seconds.seconds;
                 }
                 else if (current is WaitForEndOfFrame)
                 {

@@ -55,7 +55,6 @@ namespace UnityEngine
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && !isAsset && activeSelfValue && (transformRef.parentRef == null || transformRef.parentRef.gameObjectRef.activeInHierarchy);
         internal bool activeChain => !destroyed && activeSelfValue && (transformRef.parentRef == null || transformRef.parentRef.gameObjectRef.activeChain);
-        public bool isStatic { get; set; }
         public int layer { get; set; }
 
         public string tag
@@ -531,28 +530,6 @@ namespace UnityEngine
                 }
             }
             return result.ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            GameObject go = new GameObject(type.ToString());
-            foreach (string typeName in new[] { "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" })
-            {
-                Type t = typeof(GameObject).Assembly.GetType(typeName);
-                if (t != null)
-                {
-                    go.AddComponent(t);
-                }
-            }
-            string collider = type == PrimitiveType.Sphere ? "UnityEngine.SphereCollider"
-                : type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? "UnityEngine.CapsuleCollider"
-                : type == PrimitiveType.Cube ? "UnityEngine.BoxCollider" : "UnityEngine.MeshCollider";
-            Type ct = typeof(GameObject).Assembly.GetType(collider);
-            if (ct != null)
-            {
-                go.AddComponent(ct);
-            }
-            return go;
         }
     }
 }

@@ -295,6 +295,7 @@ namespace UnityEngine
             }
             if (e.TryGetProperty("components", out comps))
             {
+                List<Component> claimed = new List<Component>();
                 foreach (JsonElement c in comps.EnumerateArray())
                 {
                     string typeName = c.GetProperty("type").GetString();
@@ -304,11 +305,14 @@ namespace UnityEngine
                         Debug.LogWarning("Resources: unknown component type " + typeName + ".");
                         continue;
                     }
-                    Component comp = typeof(Transform).IsAssignableFrom(type) ? go.transformRef : go.GetComponent(type) != null && type.IsDefined(typeof(DisallowMultipleComponent), true) ? go.GetComponent(type) : go.AddComponent(type);
+                    Component comp = typeof(Transform).IsAssignableFrom(type)
+                        ? go.transformRef
+                        : go.components.Find(x => x.GetType() == type && !claimed.Contains(x)) ?? go.AddComponent(type);
                     if (comp == null)
                     {
                         continue;
                     }
+                    claimed.Add(comp);
                     if (c.TryGetProperty("enabled", out JsonElement enabled) && comp is Behaviour b)
                     {
                         b.enabledValue = enabled.GetBoolean();
@@ -451,8 +455,9 @@ namespace UnityEngine
             if (v.ValueKind == JsonValueKind.Object)
             {
                 Type actual = v.TryGetProperty("$type", out JsonElement tn) ? FindType(tn.GetString()) ?? t : t;
-                object instance = actual.IsValueType ? Activator.CreateInstance(actual) : Cloner.CreateRaw(actual);
-                return SetFields(instance, v, prefabRoot);
+                object instance = SetFields(actual.IsValueType ? Activator.CreateInstance(actual) : Cloner.CreateRaw(actual), v, prefabRoot);
+                (instance as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+                return instance;
             }
             Debug.LogWarning("Resources: cannot read " + v.GetRawText() + " as " + t.Name + ".");
             return t.IsValueType ? Activator.CreateInstance(t) : null;

@@ -28,7 +28,9 @@ namespace UnityEngine
                 Debug.LogError("Instance of " + type.Name + " couldn't be created because it is abstract or not a ScriptableObject.");
                 return null;
             }
-            return (ScriptableObject)Activator.CreateInstance(type, true);
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(so);
+            return so;
         }
 
         internal static void SendCreated(ScriptableObject so)

@@ -37,7 +37,5 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get; set; }
 
         public float distance;
-
-        public Vector2 screenPosition;
     }
 }

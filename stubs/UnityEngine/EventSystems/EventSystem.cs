@@ -61,7 +61,7 @@ namespace UnityEngine.EventSystems
             {
                 if (target != null && target.activeInHierarchy)
                 {
-                    raycastResults.Add(new RaycastResult { gameObject = target, distance = raycastResults.Count, screenPosition = eventData.position });
+                    raycastResults.Add(new RaycastResult { gameObject = target, distance = raycastResults.Count });
                 }
             }
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity Input System package (UnityEngine.InputSystem): binding overrides, their JSON, and interactive rebinding.
 using System;
 using System.Collections.Generic;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using UnityEngine.InputSystem.Utilities;
 
@@ -56,7 +57,7 @@ namespace UnityEngine.InputSystem
                     }
                 }
             }
-            return JsonSerializer.Serialize(new OverridesJson { bindings = overrides });
+            return JsonSerializer.Serialize(new OverridesJson { bindings = overrides }, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
         /// <summary>Applies overrides saved by SaveBindingOverridesAsJson, matched by binding id.</summary>

@@ -28,15 +28,30 @@ namespace UnityEngine.InputSystem
     /// <summary>A control whose value is of type TValue.</summary>
     public class InputControl<TValue> : InputControl where TValue : struct
     {
-        internal TValue value;
+        private TValue current;
 
         internal InputControl(string name, InputDevice device) : base(name, device)
         {
         }
 
+        internal TValue value
+        {
+            get => current;
+            set
+            {
+                TValue old = current;
+                current = value;
+                Changed(old);
+            }
+        }
+
         public TValue ReadValue()
         {
-            return value;
+            return current;
+        }
+
+        internal virtual void Changed(TValue old)
+        {
         }
     }
 }

@@ -6,8 +6,8 @@ using UnityEngine.InputSystem.Utilities;
 namespace UnityEngine.InputSystem
 {
     /// <summary>
-    /// The connected devices (a native mouse from the start, as on a desktop) and the input update:
-    /// the host calls <see cref="Update"/> once a frame before the game's Update, as Unity does.
+    /// The connected devices (a native mouse from the start, as on a desktop) and the input update,
+    /// <see cref="Update"/>, run once a frame before the game's Update, as Unity does.
     /// </summary>
     public static class InputSystem
     {
@@ -20,6 +20,9 @@ namespace UnityEngine.InputSystem
         }
 
         public static event Action onAfterUpdate;
+
+        /// <summary>How many input updates have run.</summary>
+        internal static int updateCount { get; private set; }
 
         public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(deviceList.ToArray());
 
@@ -75,9 +78,10 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>One input update: raises onAfterUpdate.</summary>
+        /// <summary>One input update: the state changes since the last one now count as this frame's; raises onAfterUpdate.</summary>
         public static void Update()
         {
+            updateCount++;
             onAfterUpdate?.Invoke();
         }
 
@@ -92,6 +96,7 @@ namespace UnityEngine.InputSystem
                 RemoveDevice(device);
             }
             onAfterUpdate = null;
+            updateCount = 0;
             Mouse mouse = new Mouse { native = true };
             AddDevice(mouse);
         }

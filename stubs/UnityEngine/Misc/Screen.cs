@@ -10,8 +10,6 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
     /// <summary>The window: 1920x1080 by default; SetResolution and fullScreen keep their values.</summary>

@@ -385,11 +385,15 @@ namespace UnityEngine
             Dictionary<long, Collider[]> current = new Dictionary<long, Collider[]>();
             for (int i = 0; i < count; i++)
             {
-                for (int j = i + 1; j < count; j++)
+                if (!live[i].isTrigger)
+                {
+                    continue;
+                }
+                for (int j = 0; j < count; j++)
                 {
                     Collider a = live[i];
                     Collider b = live[j];
-                    if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject
+                    if (j == i || (b.isTrigger && j < i) || a.gameObject == b.gameObject
                         || (owners[i] != null && owners[i] == owners[j])
                         || !BoxesOverlap(mins[i], maxs[i], mins[j], maxs[j]))
                     {

@@ -27,17 +27,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Property values by id, shared by Material and MaterialPropertyBlock.</summary>
-    internal sealed class PropertyValues
+    /// <summary>Reads and copies of property values kept by id (a plain dictionary, so Instantiate copies it).</summary>
+    internal static class PropertyValues
     {
-        internal readonly Dictionary<int, object> values = new Dictionary<int, object>();
-
-        internal T Get<T>(int id, T fallback)
+        internal static T Get<T>(Dictionary<int, object> values, int id, T fallback)
         {
             return values.TryGetValue(id, out object v) && v is T t ? t : fallback;
         }
 
-        internal float GetFloat(int id)
+        internal static float GetFloat(Dictionary<int, object> values, int id)
         {
             if (!values.TryGetValue(id, out object v))
             {
@@ -46,12 +44,12 @@ namespace UnityEngine
             return v is int i ? i : v is float f ? f : 0f;
         }
 
-        internal void CopyFrom(PropertyValues other)
+        internal static void Copy(Dictionary<int, object> from, Dictionary<int, object> to)
         {
-            values.Clear();
-            foreach (KeyValuePair<int, object> pair in other.values)
+            to.Clear();
+            foreach (KeyValuePair<int, object> pair in from)
             {
-                values[pair.Key] = pair.Value;
+                to[pair.Key] = pair.Value;
             }
         }
     }
@@ -59,10 +57,14 @@ namespace UnityEngine
     /// <summary>Material stand-in: a shader and property values kept in a dictionary; nothing is drawn.</summary>
     public class Material : Object
     {
-        internal readonly PropertyValues props = new PropertyValues();
+        internal readonly Dictionary<int, object> props = new Dictionary<int, object>();
         internal Renderer owner;
 
         public Shader shader { get; set; }
+
+        private Material()
+        {
+        }
 
         public Material(Shader shader)
         {
@@ -74,7 +76,7 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            props.CopyFrom(source.props);
+            PropertyValues.Copy(source.props, props);
         }
 
         public Color color
@@ -83,20 +85,20 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public bool HasProperty(string name) => props.values.ContainsKey(Shader.PropertyToID(name));
+        public bool HasProperty(string name) => props.ContainsKey(Shader.PropertyToID(name));
 
-        public void SetFloat(string name, float value) => props.values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int id, float value) => props.values[id] = value;
-        public float GetFloat(string name) => props.GetFloat(Shader.PropertyToID(name));
+        public void SetFloat(string name, float value) => props[Shader.PropertyToID(name)] = value;
+        public void SetFloat(int id, float value) => props[id] = value;
+        public float GetFloat(string name) => PropertyValues.GetFloat(props, Shader.PropertyToID(name));
 
-        public int GetInt(string name) => (int)props.GetFloat(Shader.PropertyToID(name));
+        public int GetInt(string name) => (int)PropertyValues.GetFloat(props, Shader.PropertyToID(name));
 
-        public void SetColor(string name, Color value) => props.values[Shader.PropertyToID(name)] = value;
-        public Color GetColor(string name) => props.Get(Shader.PropertyToID(name), default(Color));
+        public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
+        public Color GetColor(string name) => PropertyValues.Get(props, Shader.PropertyToID(name), default(Color));
 
-        public void SetVector(string name, Vector4 value) => props.values[Shader.PropertyToID(name)] = value;
+        public void SetVector(string name, Vector4 value) => props[Shader.PropertyToID(name)] = value;
 
-        public void SetTexture(string name, Texture value) => props.values[Shader.PropertyToID(name)] = value;
+        public void SetTexture(string name, Texture value) => props[Shader.PropertyToID(name)] = value;
 
         public bool SetPass(int pass) => true;
     }
@@ -104,12 +106,11 @@ namespace UnityEngine
     /// <summary>Per-renderer property overrides, kept by value.</summary>
     public sealed class MaterialPropertyBlock
     {
-        internal readonly PropertyValues props = new PropertyValues();
+        internal readonly Dictionary<int, object> props = new Dictionary<int, object>();
 
-        public void SetFloat(string name, float value) => props.values[Shader.PropertyToID(name)] = value;
-        public float GetFloat(string name) => props.GetFloat(Shader.PropertyToID(name));
+        public void SetFloat(string name, float value) => props[Shader.PropertyToID(name)] = value;
+        public float GetFloat(string name) => PropertyValues.GetFloat(props, Shader.PropertyToID(name));
 
-        public void SetColor(string name, Color value) => props.values[Shader.PropertyToID(name)] = value;
-        public Color GetColor(string name) => props.Get(Shader.PropertyToID(name), default(Color));
+        public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
     }
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
 
         private bool enabledValue = true;
         private Material[] shared = new Material[0];
-        private readonly Dictionary<int, PropertyValues> blocks = new Dictionary<int, PropertyValues>();
+        private readonly Dictionary<int, Dictionary<int, object>> blocks = new Dictionary<int, Dictionary<int, object>>();
 
         public bool enabled
         {
@@ -33,7 +33,6 @@ namespace UnityEngine
 
         internal override void EngineActiveChanged(bool active)
         {
-            base.EngineActiveChanged(active);
             changed.Add(this);
         }
 
@@ -149,18 +148,18 @@ namespace UnityEngine
                 blocks.Remove(materialIndex);
                 return;
             }
-            PropertyValues kept = new PropertyValues();
-            kept.CopyFrom(properties.props);
+            Dictionary<int, object> kept = new Dictionary<int, object>();
+            PropertyValues.Copy(properties.props, kept);
             blocks[materialIndex] = kept;
         }
 
         /// <summary>Fills dest with the values last set for materialIndex (empty when none).</summary>
         public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex = -1)
         {
-            dest.props.values.Clear();
-            if (blocks.TryGetValue(materialIndex, out PropertyValues kept))
+            dest.props.Clear();
+            if (blocks.TryGetValue(materialIndex, out Dictionary<int, object> kept))
             {
-                dest.props.CopyFrom(kept);
+                PropertyValues.Copy(kept, dest.props);
             }
         }
     }

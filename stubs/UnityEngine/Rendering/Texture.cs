@@ -4,13 +4,17 @@ namespace UnityEngine
     /// <summary>Base texture: a size.</summary>
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; set; }
+        public int height { get; set; }
     }
 
     /// <summary>Texture2D stand-in.</summary>
     public class Texture2D : Texture
     {
+        private Texture2D()
+        {
+        }
+
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -36,6 +40,10 @@ namespace UnityEngine
     /// <summary>Render target stand-in: a size; temporaries are plain new objects.</summary>
     public class RenderTexture : Texture
     {
+        private RenderTexture()
+        {
+        }
+
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;

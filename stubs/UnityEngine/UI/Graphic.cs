@@ -43,13 +43,6 @@ namespace UnityEngine.UI
     /// <summary>A Graphic that a Mask can clip.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get => m_Maskable;
-            set => m_Maskable = value;
-        }
     }
 
     /// <summary>The vertices and triangles a Graphic builds in OnPopulateMesh.</summary>
@@ -61,8 +54,6 @@ namespace UnityEngine.UI
         private readonly List<int> indices = new List<int>();
 
         public int currentVertCount => positions.Count;
-
-        public int currentIndexCount => indices.Count;
 
         public void Clear()
         {

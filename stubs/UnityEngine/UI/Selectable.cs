@@ -50,6 +50,14 @@ namespace UnityEngine.UI
             set => m_TargetGraphic = value;
         }
 
+        protected override void Awake()
+        {
+            if (m_TargetGraphic == null)
+            {
+                m_TargetGraphic = GetComponent<Graphic>();
+            }
+        }
+
         public virtual void Select()
         {
             if (EventSystem.current != null)
