@@ -84,7 +84,7 @@ public class AmbientZone : MonoBehaviour
             coll.isTrigger = true;
         }
 
-        if (trackPlayer)
+        if (!trackPlayer)
         {
             trackPlayer = GetComponent<TrackPlayer>();
         }

@@ -32,7 +32,7 @@ public class BackpackVendor : MonoBehaviour
     /// <summary>
     /// Always one past the player's current backpack level.
     /// </summary>
-    public int nextLvL { get { return PlayerInfo.backPackLvl + 1; } set { nextLvL = value; } }
+    public int nextLvL { get { return PlayerInfo.backPackLvl + 1; } set { PlayerInfo.backPackLvl = value - 1; } }
 
     [SoundID]
     public ID purchaseSound;

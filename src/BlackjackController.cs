@@ -248,7 +248,10 @@ public class BlackjackController : MonoBehaviour
     }
     public void DealPlayerCard()
     {
-        DealCard(HandOwner.Player, PickRandomCard());
+        if (!gameEnded)
+        {
+            DealCard(HandOwner.Player, PickRandomCard());
+        }
     }
     public void DealDealersCard()
     {
@@ -368,11 +371,10 @@ public class BlackjackController : MonoBehaviour
                 return;
             }
 
-            // After the player stays the dealer keeps drawing until standing or ending the game;
-            // this can schedule a hit alongside the one requested above.
+            // After the player stays the dealer keeps drawing (the hit requested above) until
+            // standing or ending the game.
             if(playerStay && !gameEnded && !dealerStay)
             {
-                Hit(HandOwner.Dealer);
                 return;
             }
         }

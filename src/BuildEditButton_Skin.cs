@@ -71,7 +71,7 @@ public class BuildEditButton_Skin : MonoBehaviour, IPointerEnterHandler, IPointe
                     // The skin is assigned before UpdateSkin and before the resource is removed,
                     // so the cost refresh below sees it as current and marks this button active.
                     BuildingEdit.Instance.curObjectConstruct.currentSkin = thisSkin;
-                    BuildingEdit.Instance.UpdateSkin(thisSkin, true);
+                    BuildingEdit.Instance.UpdateSkin(thisSkin, false);
                     BuildingEdit.Instance.CloseEditMenus();
                     Player_ResourceManager.Instance.RemoveResource(thisSkin.cost.resource, thisSkin.cost.amount, false, true);
                     // Refreshing after payment turns this button into the active one; other

@@ -170,12 +170,12 @@ public class Building : MonoBehaviour
         // floorAdd of 1 on the snap point under the cursor means the new piece goes one floor
         // above the target piece t.
         bool placingAbove = Construct.closestConnectionPoint.floorAdd == 1;
-        // This is true when the floor above t would be past the last container, for example t on
+        // This is true when the floor above t would be past the last floor, for example t on
         // floor 3 of 4 with placingAbove set.
-        bool aboveFirstFloor = (placingAbove && t.floorNum + 1 >= floorContainers.Length) ? true : false;
+        bool aboveFirstFloor = (placingAbove && t.floorNum + 1 >= floorManagers.Length) ? true : false;
         // This flags placements that would land on the top floor; only roof-level pieces may go
         // there.
-        bool belowTopFloor = (!placingAbove && t.floorNum == floorContainers.Length - 1 || placingAbove && t.floorNum + 1 == floorContainers.Length - 1) ? true : false;
+        bool belowTopFloor = (!placingAbove && t.floorNum == floorManagers.Length - 1 || placingAbove && t.floorNum + 1 == floorManagers.Length - 1) ? true : false;
         int floorPlace = t.floorNum;
         if (c.buildSettings.placeOnRoofLevel)
         {

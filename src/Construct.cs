@@ -141,8 +141,8 @@ public abstract class Construct : PlaceableObject
     public override void HandleUnsubscriptions()
     {
         base.HandleUnsubscriptions();
-        // EnterBuilding is removed here although HandleSubscriptions does not add it; removing an
-        // absent handler is harmless for C# events.
+        // The base already removes EnterBuilding; removing an absent handler again is harmless for
+        // C# events.
         EventHandler.EnterBuilding -= OnEnterBuilding;
         EventHandler.ConstructOverlap -= AllowConstructOverlap;
         EventHandler.EndBuilding -= OnEndBuilding;

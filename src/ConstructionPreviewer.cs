@@ -101,7 +101,7 @@ public class ConstructionPreviewer : MonoBehaviour
 
         //if previewTarget exists, delete it
         if (previewTarget)
-            Destroy(previewTarget);
+            Destroy(previewTarget.gameObject);
 
         //store the scriptable object to spawn here
         previewTarget = Instantiate(p);
@@ -423,7 +423,9 @@ public class ConstructionPreviewer : MonoBehaviour
             target = null;
             decoration = null;
 
-            //make the target null
+            //destroy the target and make it null
+            if (previewTarget)
+                Destroy(previewTarget.gameObject);
             previewTarget = null;
             gameObject.SetActive(false);
 

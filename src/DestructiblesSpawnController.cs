@@ -12,10 +12,7 @@ public class DestructiblesSpawnController : MonoBehaviour
 
     private void Awake()
     {
-        // LoadSaveData also calls LoadItems, so LoadSpawns runs twice per item here.
         LoadSaveData();
-
-        LoadItems();
     }
 
     private void OnDestroy()

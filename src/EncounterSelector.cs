@@ -38,8 +38,8 @@ public class EncounterSelector : MonoBehaviour
             return;
         }
 
-        // Start prepares a randomly picked encounter, but BeginEncounter uses chosenEncounter, so
-        // the two may differ.
+        // The randomly picked encounter is the one BeginEncounter starts.
+        chosenEncounter = rand;
         foreach (EnemySpawner spawner in encounters[rand].spawners)
         {
             spawner.respawner.enabled = false;
@@ -95,6 +95,8 @@ public class EncounterSelector : MonoBehaviour
 
     public void ForceEndCounter()
     {
+        if (CurrentEncounter == this)
+            CurrentEncounter = null;
         OnEncounterEnded.Invoke();
     }
 
@@ -107,6 +109,8 @@ public class EncounterSelector : MonoBehaviour
         // encounter never ends here.
         if (counter && counter.state)
         {
+            if (CurrentEncounter == this)
+                CurrentEncounter = null;
             OnEncounterEnded.Invoke();
             // Music fades over 5 seconds and looping is turned off so it does not restart after
             // the fight.

@@ -126,7 +126,6 @@ public class EnemyManager : MonoBehaviour
     {
         if (!HasInstance()) { return; }
 
-        // Combat is only entered, never left here; another path must reset encounterState.
         bool notInCombat = !(instance.encounterState == EncounterState.InCombat);
         // With the default threshold 3, the third fighting enemy switches to combat.
         bool breakCombatThreshold = instance.enemiesInCombat.Count >= instance.combatBeginThreshold;
@@ -134,6 +133,10 @@ public class EnemyManager : MonoBehaviour
         if (notInCombat && (breakCombatThreshold || (bool)EncounterSelector.CurrentEncounter))
         {
             instance.encounterState = EncounterState.InCombat;
+        }
+        else if (!notInCombat && !breakCombatThreshold && !(bool)EncounterSelector.CurrentEncounter)
+        {
+            instance.encounterState = EncounterState.OutOfEncounter;
         }
     }
 

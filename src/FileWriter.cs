@@ -17,6 +17,6 @@ public class FileWriter : MonoBehaviour {
     }
 
     public void LogString(string s) {
-        System.IO.File.AppendAllText(desktopPath, testString + "\n");
+        System.IO.File.AppendAllText(desktopPath, s + "\n");
     }
 }

@@ -90,6 +90,10 @@ public class Foundation : Construct {
         FoundationCleanup += AddToCleanup;
     }
 
+    private void OnDestroy( ) {
+        FoundationCleanup -= AddToCleanup;
+    }
+
     public static void OnFoundationCleanup( ) {
         if (FoundationCleanup != null)
             FoundationCleanup(ref cleanupList);

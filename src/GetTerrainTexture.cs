@@ -77,12 +77,11 @@ public class GetTerrainTexture : MonoBehaviour
         {
             if (hit.collider.tag == "Terrain")
             {
+                // The terrain change is raised before sampling, so the active terrain is the one
+                // hit. The texture itself is read at the player's position, not at the hit point.
+                EventHandler.OnChangeTerrain(hit.collider);
                 if (ActiveTerrainChanger.activeTerrain)
                 {
-                    // The terrain change is raised before sampling, so the active terrain is
-                    // presumably updated first. The texture itself is read at the player's
-                    // position, not at the hit point.
-                    EventHandler.OnChangeTerrain(hit.collider);
                     surfaceIndex = GetMainTexture(transform.position);
                 }
             }

@@ -65,6 +65,10 @@ public class HitInformation
         this.dodge = info.dodge;
         this.dmgSource = info.dmgSource;
         this.cameraShake = info.cameraShake;
+        this.ignore = info.ignore;
+        this.forceRecoil = info.forceRecoil;
+        this.useCustomRatios = info.useCustomRatios;
+        this.resourceSpawnChance = info.resourceSpawnChance;
     }
 
     /// <summary>

@@ -66,11 +66,12 @@ public class Hurtbox : MonoBehaviour
         // Matches a hit on this hurtbox or directly on its Health object.
         if (ReferenceEquals(hitObj, thisGameObject) || ReferenceEquals(hitObj, healthGameObject))
         {
-            // Scales the shared HitInformation in place, so the modifier also reaches later
-            // listeners and later hits.
-            hitInfo.DMG *= dmgModifier;
-            hitInfo.victim = healthGameObject;
-            callBack(health, hitInfo);
+            // Scales a copy, so the shared HitInformation keeps its damage for later listeners and
+            // later hits.
+            HitInformation info = new HitInformation(hitInfo);
+            info.DMG *= dmgModifier;
+            info.victim = healthGameObject;
+            callBack(health, info);
         }
     }
 }

@@ -201,9 +201,7 @@ public class InteractableObject : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Ends this object's interaction whenever any interaction is active, even one belonging to
-        // another object.
-        if (InteractionManager.currentInteraction)
+        if (InteractionManager.currentInteraction == this)
         {
             EndInteraction();
         }

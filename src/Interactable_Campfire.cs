@@ -107,7 +107,6 @@ public class Interactable_Campfire : MonoBehaviour
 
     public void ToggleOn()
     {
-        // Lighting with no fuel returns early in LightFire, but lit has already been flipped on.
         lit = !lit;
         if(lit)
         {
@@ -122,7 +121,10 @@ public class Interactable_Campfire : MonoBehaviour
     public void LightFire()
     {
         if (fuel.amount == 0)
+        {
+            lit = false;
             return;
+        }
         lit = true;
         lightButtonText.text = "Extinguish";
         for (int i = 0; i < fireLight.Length; i++)

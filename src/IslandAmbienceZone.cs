@@ -45,10 +45,8 @@ public class IslandAmbienceZone : MonoBehaviour
         {
             curZones.Add(gameObject);
 
-            // The newest entry is this zone itself, so with more than one entry the first part
-            // compares a zone with itself and is never true; in practice curZone only changes when
-            // the list holds one entry.
-            if ((curZones.Count > 1 && thisZone != curZones[curZones.Count-1].GetComponent<IslandAmbienceZone>().thisZone) || curZones.Count <= 1)
+            // With more than one entry this zone is compared with the one entered before it.
+            if ((curZones.Count > 1 && thisZone != curZones[curZones.Count-2].GetComponent<IslandAmbienceZone>().thisZone) || curZones.Count <= 1)
             {
                 curZone = this;
             }
@@ -57,9 +55,7 @@ public class IslandAmbienceZone : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        // Entry checks the "PlayerAudio" tag but exit checks "Player", so removal only happens for
-        // a collider carrying the "Player" tag.
-        if (other.tag == "Player")
+        if (other.tag == "PlayerAudio")
         {
             if (curZones.Contains(gameObject))
             {

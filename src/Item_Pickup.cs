@@ -202,9 +202,9 @@ public class Item_Pickup : MonoBehaviour
                 resourceManager = Player_ResourceManager.Instance;
             }
 
-            // Munny is never blocked by the cap; other resources already at maxAmount only report
+            // Gold is never blocked by the cap; other resources already at maxAmount only report
             // full.
-            if (resourceManager.GetResourceAmount(item, true) == resourceManager.maxAmount && item.itemName != ResourceTypes.Munny)
+            if (resourceManager.GetResourceAmount(item, true) == resourceManager.maxAmount && item.itemName != ResourceTypes.GoldCoins)
             {
                 resourceManager.FullResource(item);
             }
@@ -212,7 +212,7 @@ public class Item_Pickup : MonoBehaviour
             {
                 if (!beenTriggered)
                 {
-                    if (item.itemName == ResourceTypes.Munny)
+                    if (item.itemName == ResourceTypes.GoldCoins)
                     {
                         beenTriggered = true;
                         SoundManager.Play3D(pickupSound, transform.position);

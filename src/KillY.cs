@@ -33,7 +33,12 @@ public class KillY : MonoBehaviour
     {
         if (other.gameObject.tag == "Player")
         {
-            StopCoroutine(PlayerInfo.player.RepositionStuckPlayer());
+            // A running stuck reposition is stopped, with the input it turned off given back.
+            if (PlayerInfo.playerResetting && PlayerInfo.repositionRoutine != null)
+            {
+                PlayerInfo.player.StopCoroutine(PlayerInfo.repositionRoutine);
+                PlayerInfo.player.playerInput.ActivateInput();
+            }
             PlayerInfo.ResetStuckVariables();
             
             // Listens for death so a respawn in progress is cancelled if the player dies during
@@ -45,8 +50,7 @@ public class KillY : MonoBehaviour
 
     private IEnumerator FallRespawnSequence()
     {
-        // Saving is blocked during the sequence; a death that stops the routine also skips the
-        // unlock at the end.
+        // Saving is blocked during the sequence; a death that stops the routine unlocks it.
         SaveManager.saveLock = true;
 
         SoundManager.Play(fadeStartSFX);
@@ -106,6 +110,7 @@ public class KillY : MonoBehaviour
         {
             if (respawnRoutine != null)
                 StopCoroutine(respawnRoutine);
+            SaveManager.saveLock = false;
             EventHandler.StateChange -= OnPlayerStateChange;
 
         }

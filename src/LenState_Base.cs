@@ -342,7 +342,7 @@ public class LenState_Base : ICharacterController
         // After maxStuckTime the player is repositioned; playerResetting keeps the coroutine from
         // starting again every frame.
         if (Time.time > PlayerInfo.stuckCheckStart + PlayerInfo.maxStuckTime && !PlayerInfo.playerResetting) {
-            PlayerInfo.player.StartCoroutine(PlayerInfo.player.RepositionStuckPlayer());
+            PlayerInfo.repositionRoutine = PlayerInfo.player.StartCoroutine(PlayerInfo.player.RepositionStuckPlayer());
             PlayerInfo.playerResetting = true;
         }
     }

@@ -16,14 +16,16 @@ public class LenState_Hit : LenState_Base
         // Hit stun is fixed at half a second, independent of the knockback.
         exitTime = Time.time + 0.5f;
 
-        _internalVelocityAdd = PlayerInfo.currentHit.KnockBack;
+        AddForce(PlayerInfo.currentHit.KnockBack, false);
         CheddarMapUIManager.SetActive(false);
     }
 
     public override void UpdateVelocity(ref Vector3 currentVelocity, float deltaTime)
     {
-        if (Singleton<Player>.Instance.isGrounded) { currentVelocity = Vector3.zero; return; }
-        ApplyGravityAndDrag(ref currentVelocity, deltaTime);
+        if (Singleton<Player>.Instance.isGrounded) { currentVelocity = Vector3.zero; }
+        else { ApplyGravityAndDrag(ref currentVelocity, deltaTime); }
+        // The base applies the knockback queued on Enter, ungrounding the player for its push.
+        base.UpdateVelocity(ref currentVelocity, deltaTime);
     }
 
     public override void HandleState()

@@ -125,9 +125,9 @@ public class Lenstate_Fishing : LenState_Attack, ICharacterController
 
         FishingRod.ActiveRod.line.Reel();
 
-        // Waits for both the clip's length and the line to retract or hide before the state is
-        // left.
-        yield return new WaitUntil(() =>Time.time > endTime && (FishingRod.ActiveRod.line.state == FishingLineBehaviour.LineState.Reeling || !FishingRod.ActiveRod.line.gameObject.activeSelf));
+        // Waits for both the clip's length and the line to retract (reeling in or back at rest) or
+        // hide before the state is left.
+        yield return new WaitUntil(() =>Time.time > endTime && (FishingRod.ActiveRod.line.state is FishingLineBehaviour.LineState.Reeling or FishingLineBehaviour.LineState.Ready || !FishingRod.ActiveRod.line.gameObject.activeSelf));
         Player.Instance.ChangeState(States.Grounded);
         catchAnimTriggered = false;
     }

@@ -75,7 +75,7 @@ public class NPC : MonoBehaviour
         // bought.
         if (!vendorScript ||vendorScript.PurchasedAllInGroup(VendorItemType.Weapon))
         {
-            if (npcProfile.endOfStockSentence != null) return npcProfile.endOfStockSentence;
+            if (!string.IsNullOrEmpty(npcProfile.endOfStockSentence)) return npcProfile.endOfStockSentence;
             else return "I'm sold out, not sure when I'll have any more items. Ask the devs.";
         }
         // Only the weapon group is checked here, whatever type WaitingForRestock is given.

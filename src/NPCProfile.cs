@@ -12,7 +12,7 @@ public class NPCProfile : ScriptableObject
     public string[] goodbyeSentences;
     public string[] purchaseSentences;
     /// <summary>
-    /// Shown when the shop is sold out; the built-in fallback is used only when this is null.
+    /// Shown when the shop is sold out; the built-in fallback is used when this is empty.
     /// </summary>
     public string endOfStockSentence;
 

@@ -15,7 +15,7 @@ public class NightToggle_Controller : MonoBehaviour
 
         // Night runs from after hour 19 until before hour 5. A scene started at night shows the
         // elements without waiting for nightStartEvent.
-        if (Singleton<GameManager>.Instance.timeDay > 19 || Singleton<GameManager>.Instance.timeDay < 5)
+        if (Singleton<GameManager>.Instance.timeHour > 19 || Singleton<GameManager>.Instance.timeHour < 5)
         {
             StartCoroutine(TurnOn(0));
         }

@@ -77,7 +77,7 @@ public class PantryController : MonoBehaviour, ISlotHandler
 
     void UpdateFoodList()
     {
-        for (int i = 0; i < foodList.Count; i++)
+        for (int i = foodList.Count - 1; i >= 0; i--)
         {
             // Assumes every slot holds a Food item; the cast yields null otherwise.
             var n = Player_ResourceManager.Instance.GetResourceAmount((foodList[i].item.item as Food).resource, true);
@@ -86,10 +86,7 @@ public class PantryController : MonoBehaviour, ISlotHandler
 
             if (n == 0)
             {
-                // Slot index is taken as the child index, which holds only while children and
-                // foodList stay in the same order. After Remove the loop does not step back, so
-                // the next slot shifts into index i and is skipped.
-                Destroy(foodListParent.GetChild(foodList.IndexOf(foodList[i])).gameObject);
+                Destroy(foodList[i].gameObject);
                 foodList.Remove(foodList[i]);
             }
         }

@@ -579,6 +579,7 @@ public abstract class PlaceableObject : MonoBehaviour
         EventHandler.BuildColliderRequest -= RequestBuildColliders;
         EventHandler.BeginBuilding -= OnBeginBuilding;
         EventHandler.EndBuilding -= EndPreview;
+        EventHandler.EnterBuilding -= OnEnterBuilding;
 
         if (meshObject)
             EventHandler.ContextualOverlap -= meshObject.contextualManager.OnContextualOverlap;
@@ -632,7 +633,7 @@ public abstract class PlaceableObject : MonoBehaviour
             }
 
         }
-       foreach (PlaceableObject pO in dependants)
+       foreach (PlaceableObject pO in dependants.ToArray())
         {
             if (pO == null)
                 continue;

@@ -265,7 +265,7 @@ public class Plant : MonoBehaviour
 
         foreach (ItemDrop drop in currentStage.drops)
         {
-            drop.SpawnDrops();
+            drop.SpawnDrops(transform.position);
         }
 
         // Returns the water burden added in PlantDown. A harvest without an earlier PlantDown

@@ -1363,7 +1363,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
         return string.Format("{0} = Started:{1} | Performed: {2} | Cancled: {3}", value.action.name, value.started, value.performed, value.canceled);
     }
 
-    private void ToggleDebugConsole(InputAction.CallbackContext value)
+    public void ToggleDebugConsole(InputAction.CallbackContext value)
     {
         if (!value.started) return;
         DebugConsole.ToggleConsole();

@@ -204,6 +204,10 @@ public static class PlayerInfo
     /// Is the player currently resetting?
     /// </summary>
     public static bool playerResetting = false;
+    /// <summary>
+    /// The running stuck-player reposition, so a fall respawn can stop it.
+    /// </summary>
+    public static Coroutine repositionRoutine;
 
     /// <summary>
     /// Is the animation currently playing a root movement section

@@ -45,6 +45,7 @@ public class Projectile_FanShot : Projectile
             Projectile currentArrow = Instantiate(arrowProjectile, transform.position, Quaternion.LookRotation(dir));
             currentArrow.damage = DMG;
             currentArrow.gameObject.SetActive(true);
+            currentArrow.Fire(ignorePlayer, sourceWeapon);
         }
     }
 

@@ -33,6 +33,7 @@ public class Projectile_RapidFire : Projectile
             Projectile currentArrow = Instantiate(arrowProjectile, transform.position, transform.rotation);
             currentArrow.damage = DMG;
             currentArrow.gameObject.SetActive(true);
+            currentArrow.Fire(ignorePlayer, sourceWeapon);
             yield return new WaitForSeconds(fireInterval);
         }
 

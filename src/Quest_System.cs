@@ -783,8 +783,8 @@ public static class Quest_System
 
         // This uses a substring match on names, so an interactable whose name is contained in the
         // current interaction's name also counts. For example, a task for "Lever" matches
-        // "Lever_2".
-        if (InteractionManager.currentInteraction.name.Contains(task.m_Interactable.name))
+        // "Lever_2". Nothing is current when the task is first checked at activation.
+        if (InteractionManager.currentInteraction && InteractionManager.currentInteraction.name.Contains(task.m_Interactable.name))
         {
             task.m_TaskCompleted = true;
         }
@@ -977,9 +977,9 @@ public static class Quest_System
 
             if (req.m_Type == Quest_Requirement.RequirementType.Time)
             {
-                //if the year, month or day is smaller than the required one
-                if (GameManager.Instance.timeYear < req.m_Year || GameManager.Instance.timeMonth < req.m_Month ||
-                    GameManager.Instance.timeDay < req.m_Day)
+                //if the date is earlier than the required one
+                if (new TimeData(GameManager.Instance.timeYear, GameManager.Instance.timeMonth, GameManager.Instance.timeDay) <
+                    new TimeData(req.m_Year, req.m_Month, req.m_Day))
                 {
                     return false;
                 }

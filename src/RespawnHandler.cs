@@ -70,8 +70,8 @@ public class RespawnHandler : MonoBehaviour
         // Checked only on half-hour ticks, so a respawn can come up to half an in-game hour late.
         if (TimeData.currentTime > timeToRespawn)
         {
-            // Once it fires the handler is not re-added; the next respawn needs StartRespawn
-            // again.
+            // Once it fires the handler is removed; the next respawn needs StartRespawn again.
+            StopRespawnChecks();
             OnRespawn.Invoke();
         }
         else

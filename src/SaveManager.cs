@@ -286,7 +286,7 @@ public static class SaveManager
 		{
 			foreach (DirectoryInfo directory in new DirectoryInfo(GetOriginalSaveFolder()).GetDirectories("Save*"))
 			{
-				MigrateFolder(directory, true);
+				MigrateFolder(directory, GetBaseSaveFolder() != GetOriginalSaveFolder());
 			}
 		}
 		catch (IOException ex)
@@ -696,7 +696,7 @@ public static class SaveManager
 			{
 				return null;
 			}
-			return ReadFile(fileInfo.FullName);
+			return ReadFile(fileInfo.FullName) ?? throw new IOException(fileInfo.Name + " unreadable");
 		}
 		catch (Exception ex)
 		{
@@ -821,6 +821,7 @@ public static class SaveManager
 		worldName = worldName.Trim();
 		currentFileIndex = saveFiles.Count;
 		saveFiles.Add(new SaveFile(number, version, worldName));
+		saveFolders.Add(new DirectoryInfo(GetSaveFileDirectoryName(worldName)));
 		EventHandler.OnCharacterCreationStart();
 	}
 
@@ -953,6 +954,8 @@ public static class SaveManager
 
     private static void UpdateQuestData()
     {
+		if (Quest_Manager._instance)
+			Quest_Manager._instance.SaveQuests();
     }
 
     private static void SaveGameStats()
@@ -980,6 +983,7 @@ public static class SaveManager
 			activeSave.time = TimeData.currentTime;
 			activeSave.workBenchLevel = WorkbenchController.level;
 			activeSave.playTime = playTime;
+			EventHandler.OnSaveTime();
 			PlayerPrefs.SetInt("TotalPlayTime", PlayerPrefs.GetInt("TotalPlayTime") + timeSinceLastSave);
 			timeSinceLastSave = 0;
 		}
@@ -1443,6 +1447,8 @@ public static class SaveManager
         try
         {
 			questData = activeSave.questdata;
+			if (Quest_Manager._instance)
+				Quest_Manager._instance.LoadQuests();
         } catch (Exception ex)
         {
 			Debug.LogErrorFormat("QUEST LOAD ERROR: {0}", ex);

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SceneObjectManager : MonoBehaviour
 {
     public GameObject shackInstance;
-    void Start() { shackInstance = Instantiate(Resources.Load<GameObject>("Resources/Shack")); }
+    void Start() { shackInstance = Instantiate(Resources.Load<GameObject>("Shack")); }
     /// <summary>
     /// Unloading frees the asset once nothing refers to it any more.
     /// </summary>

@@ -118,7 +118,10 @@ public static class Settings
 		settingsPresets = Resources.LoadAll("Settings", typeof(SettingPreset)).Cast<SettingPreset>().ToArray();
 
 		LoadSettings();
-		ApplySettings(SettingsMask.All, false, false);
+		if (PauseMenu.Instance != null)
+		{
+			ApplySettings(SettingsMask.All, false, false);
+		}
 
 		SceneManager.sceneLoaded += LoadOnLevelChange;
 	}

@@ -371,9 +371,7 @@ public class TrackPlayer : MonoBehaviour
     {
         fireCallBack = true;
         forceCallbackOff = false;
-        // Stops the source before fading in; whether the clip then plays again depends on
-        // FadeVolume.
-        PrimarySource.source.Stop();
+        // The faded-out source kept playing at volume 0, so fading it back in resumes it.
         yield return StartCoroutine(PrimarySource.FadeVolume(PrimarySource.trackDesiredVolume, fadeTime));
         PrimarySource.loop = forceLoop;
     }

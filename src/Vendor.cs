@@ -232,12 +232,11 @@ public class Vendor : MonoBehaviour
         foreach (var type in vendorItems.Keys)
         {
             ItemGroupWrapper itemGroup = vendorItems[type];
-            // currentGroups must already hold this type, which SetupItems adds.
-            var currentGroup = currentGroups[type];
+            // A type SetupItems has not added yet has no current group, so it has no next group either.
+            currentGroups.TryGetValue(type, out var currentGroup);
             var nextGroup = itemGroup.GetNextGroup(currentGroup);
-            // A type with no next group ends the whole loop, so types after it are not checked.
-            if (nextGroup == null) return; // if this happens then we are out of groups, so just return.
-                                           // user will have to restart game to reset all items
+            if (nextGroup == null) continue; // if this happens then we are out of groups for this type.
+                                             // user will have to restart game to reset all items
 
             bool isTimeGated = TimeData.currentTime < groupUnlockTimes[type];
             // The gate check keeps further purchases from pushing back a timer that is already

@@ -44,6 +44,10 @@ public class Vendor_Item : MonoBehaviour
 
     public void EquipItem()
     {
+        if (!thisItem.unlocked)
+        {
+            Player_ResourceManager.Instance.Purchase(thisItem.craftingCost);
+        }
         // Marks the item unlocked before the panel is destroyed, so later panels for the same item
         // offer Equip.
         thisItem.unlocked = true;

@@ -119,7 +119,7 @@ namespace WildLife
             int amount = UnityEngine.Random.Range(zones[zonenr].SpawnRates[typenr].m_MinMax.x, zones[zonenr].SpawnRates[typenr].m_MinMax.y + 1);
             int emergencyCounter = 0;
             // Stops once enough spawners are active, none are left, or more than 10 null entries
-            // have been hit.
+            // or empty spawns have been hit.
             while (amount > zones[zonenr].SpawnerTypes[typenr].ActiveSpawners.Count && zones[zonenr].SpawnerTypes[typenr].InactiveSpawners.Count > 0 && emergencyCounter <= 10)
             {
                 Spawner spawner = zones[zonenr].SpawnerTypes[typenr].InactiveSpawners[UnityEngine.Random.Range(0, zones[zonenr].SpawnerTypes[typenr].InactiveSpawners.Count)];
@@ -129,9 +129,11 @@ namespace WildLife
                     zones[zonenr].SpawnerTypes[typenr].InactiveSpawners.Remove(spawner);
                     zones[zonenr].SpawnerTypes[typenr].InactiveSpawners.TrimExcess();
                     spawner.Spawn();
-                    // A spawner that placed no creatures goes back to the inactive pool.
+                    // A spawner that placed no creatures goes back to the inactive pool and counts as
+                    // a failed try.
                     if (spawner.Creatures.Count == 0)
                     {
+                        emergencyCounter++;
                         zones[zonenr].SpawnerTypes[typenr].InactiveSpawners.Add(spawner);
                         zones[zonenr].SpawnerTypes[typenr].ActiveSpawners.Remove(spawner);
                         zones[zonenr].SpawnerTypes[typenr].InactiveSpawners.TrimExcess();

@@ -39,7 +39,7 @@ namespace WildLife
         public int Zone { get { return m_Zone; } }
         public Creature.Kind Kind { get { return m_Kind; } }
 
-        public List<Creature> Creatures { get; private set; }
+        public List<Creature> Creatures { get; private set; } = new List<Creature>();
 
         public void Spawn()
         {

@@ -30,14 +30,14 @@ public class TOD_Time : MonoBehaviour
     {
         Engine.RegisterReset(() =>
         {
-            OnMinute = null;
-            OnHalfHour = null;
-            OnHour = null;
-            OnDay = null;
-            OnMonth = null;
-            OnYear = null;
-            OnSunrise = null;
-            OnSunset = null;
+            OnMinute = Engine.Prune(OnMinute);
+            OnHalfHour = Engine.Prune(OnHalfHour);
+            OnHour = Engine.Prune(OnHour);
+            OnDay = Engine.Prune(OnDay);
+            OnMonth = Engine.Prune(OnMonth);
+            OnYear = Engine.Prune(OnYear);
+            OnSunrise = Engine.Prune(OnSunrise);
+            OnSunset = Engine.Prune(OnSunset);
         });
     }
 

@@ -14,10 +14,17 @@ public class WaitNode : SimpleMechanism
     public float waitTime = 1;
     public bool interruptDelayOnChange;
 
-    IEnumerator DelaySignal()
+    public override void SetSignal(bool targetState)
+    {
+        if (interruptDelayOnChange)
+            StopAllCoroutines();
+        StartCoroutine(DelaySignal(targetState));
+    }
+
+    IEnumerator DelaySignal(bool targetState)
     {
         yield return new WaitForSeconds(waitTime);
-        Evaluate();
+        base.SetSignal(targetState);
     }
 }
 

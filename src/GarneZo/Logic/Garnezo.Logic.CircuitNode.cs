@@ -21,13 +21,16 @@ public abstract class CircuitNode : MonoBehaviour
     virtual public bool state { get { return Evaluate(); } }
 
     /// <summary>
-    /// Passes no value; each output reads its own state. Outputs must not loop back to this node,
-    /// or the recursion never ends.
+    /// A signal source output takes this node's state; other outputs pass the change on. Outputs
+    /// must not loop back to this node, or the recursion never ends.
     /// </summary>
     public void OutputSignal()
     {
         foreach (CircuitNode output in outputs)
-            output.OutputSignal();
+            if (output is SignalSource source)
+                source.SetSignal(state);
+            else
+                output.OutputSignal();
     }
 }
 

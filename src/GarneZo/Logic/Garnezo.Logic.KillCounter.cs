@@ -22,12 +22,16 @@ public class KillCounter : SignalSource
     {
         // Removal goes by HP, while state goes by activeSelf.
         killables.RemoveWhere(x => x == null || x.HP <= 0);
-        SetSignal(state);
+        if (state)
+        {
+            SetSignal(false);
+            base.SetSignal(true);
+        }
     }
     
     /// <summary>
-    /// Skips base SetSignal, so no sounds or events play. Polling starts after one second and
-    /// repeats each second.
+    /// Starts or stops the polling; the base signal plays once every tracked enemy is gone.
+    /// Polling starts after one second and repeats each second.
     /// </summary>
     public override void SetSignal(bool targetState)
     {

@@ -95,8 +95,8 @@ namespace UnityEngine
         internal static void Clear()
         {
             persistentPath = null;
-            logMessageReceived = null;
-            focusChanged = null;
+            logMessageReceived = Engine.Prune(logMessageReceived);
+            focusChanged = Engine.Prune(focusChanged);
             isFocused = true;
             runInBackground = false;
             targetFrameRate = -1;

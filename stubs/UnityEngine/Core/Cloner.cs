@@ -265,15 +265,25 @@ namespace UnityEngine
             return v;
         }
 
-        /// <summary>Gives null serialized fields of a game object the values Unity's serializer would: empty strings, arrays and lists, new [Serializable] objects and UnityEvents.</summary>
+        /// <summary>Gives null serialized fields of a game object the values Unity's serializer would: empty strings, arrays and lists, new [Serializable] objects (and the same inside those already made), curves, gradients and UnityEvents.</summary>
         internal static void FillSerializedDefaults(object obj, int depth = 0)
         {
             for (Type t = obj.GetType(); t != null && t.Assembly != stubAssembly && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(InstanceFlags))
                 {
-                    if (f.IsInitOnly || f.IsStatic || !IsSerialized(f) || f.IsDefined(typeof(SerializeReference), false) || f.GetValue(obj) != null)
+                    if (f.IsInitOnly || f.IsStatic || !IsSerialized(f) || f.IsDefined(typeof(SerializeReference), false))
                     {
+                        continue;
+                    }
+                    object current = f.GetValue(obj);
+                    if (current != null)
+                    {
+                        Type ct = current.GetType();
+                        if (depth < 7 && ct.IsClass && !ct.IsArray && !(current is Object) && ct.Assembly != stubAssembly && ct.IsDefined(typeof(SerializableAttribute), false))
+                        {
+                            FillSerializedDefaults(current, depth + 1);
+                        }
                         continue;
                     }
                     object value = DefaultFor(f.FieldType, depth);
@@ -306,6 +316,10 @@ namespace UnityEngine
             if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ft) && !ft.ContainsGenericParameters)
             {
                 return Activator.CreateInstance(ft, true);
+            }
+            if (ft == typeof(AnimationCurve) || ft == typeof(Gradient))
+            {
+                return Activator.CreateInstance(ft);
             }
             if (ft.Assembly == stubAssembly || (ft.Namespace != null && ft.Namespace.StartsWith("System")) || !ft.IsDefined(typeof(SerializableAttribute), false))
             {

@@ -78,6 +78,23 @@ namespace UnityEngine
             sceneNames.AddRange(names);
         }
 
+        /// <summary>Drops the handlers of a static event that belong to scene objects (Reset destroys them); static and plain-object handlers stay, as they would in a running program.</summary>
+        public static T Prune<T>(T handlers) where T : Delegate
+        {
+            Delegate kept = null;
+            if (handlers != null)
+            {
+                foreach (Delegate d in handlers.GetInvocationList())
+                {
+                    if (!(d.Target is Object))
+                    {
+                        kept = Delegate.Combine(kept, d);
+                    }
+                }
+            }
+            return (T)kept;
+        }
+
         /// <summary>Lets a stand-in with static state clear it on Reset.</summary>
         public static void RegisterReset(Action action)
         {
@@ -237,6 +254,13 @@ namespace UnityEngine
         /// <summary>Clears every object and all engine state, then calls the registered reset actions.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in gameObjects.ToArray())
+            {
+                if (!go.destroyed && !go.isAsset && go.transformRef.parentRef == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             foreach (GameObject go in gameObjects)
             {
                 go.destroyed = true;

@@ -158,7 +158,14 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
 
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => new List<Object>(Engine.FindObjects(type, includeInactive)).ToArray();
+        /// <summary>The array has the element type asked for, as Unity's does (so `as T[]` works).</summary>
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
+            List<Object> found = new List<Object>(Engine.FindObjects(type, includeInactive));
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
+        }
     }
 
     /// <summary>Visibility and saving flags (kept only).</summary>

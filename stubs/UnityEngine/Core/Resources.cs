@@ -4,7 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -110,7 +112,7 @@ namespace UnityEngine
             {
                 return found;
             }
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly asm in Assemblies())
             {
                 found = asm.GetType(name);
                 if (found != null)
@@ -120,7 +122,7 @@ namespace UnityEngine
             }
             if (found == null)
             {
-                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (Assembly asm in Assemblies())
                 {
                     Type[] all;
                     try
@@ -150,6 +152,13 @@ namespace UnityEngine
                 types[name] = found;
             }
             return found;
+        }
+
+        /// <summary>The loaded assemblies, those of the stand-ins' own load context first, so a program loaded in a context of its own finds its own types.</summary>
+        private static IEnumerable<Assembly> Assemblies()
+        {
+            AssemblyLoadContext own = AssemblyLoadContext.GetLoadContext(typeof(Resources).Assembly);
+            return AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => AssemblyLoadContext.GetLoadContext(a) == own ? 0 : 1);
         }
 
         private static string Normalize(string path)

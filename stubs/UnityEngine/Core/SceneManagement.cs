@@ -180,9 +180,9 @@ namespace UnityEngine.SceneManagement
 
         internal static void ClearEvents()
         {
-            sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
+            sceneLoaded = Engine.Prune(sceneLoaded);
+            sceneUnloaded = Engine.Prune(sceneUnloaded);
+            activeSceneChanged = Engine.Prune(activeSceneChanged);
         }
     }
 

@@ -47,7 +47,7 @@ namespace NodeCanvas.Tasks.Actions
         protected override void OnUpdate()
         {
             timepassed += Time.deltaTime;
-            if(timepassed <= delay.value)
+            if(timepassed >= delay.value)
             {
                 if(target.value == null)
                 {

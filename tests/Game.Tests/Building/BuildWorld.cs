@@ -1,0 +1,131 @@
+using System.Reflection;
+using KinematicCharacterController;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+
+namespace Game.Tests.BuildingJobs
+{
+    /// <summary>The scene parts the building jobs read: player, databases, wallet, camera, cursor and ground.</summary>
+    public static class BuildWorld
+    {
+        /// <summary>BuildingManager loads its library once per run, so the tests take the prefab and its assets from it.</summary>
+        public static Foundation FoundationPrefab => (Foundation)BuildingManager.constructLibrary["Foundation"];
+
+        public static Scriptable_Resource Wood => FoundationPrefab.styleLibrary.styles[0].cost[0].resource;
+
+        public static Player Player => Player.Instance;
+
+        /// <summary>
+        /// Sets up the scene with the player holding the given wood. Engine.Reset sends no OnDisable, so the handlers
+        /// that the last test's pieces left on the static events are dropped first, as their OnDisable would have done,
+        /// and the static building state goes back to its start values.
+        /// </summary>
+        public static Player_ResourceManager Make(int wood)
+        {
+            foreach (System.Type type in new[] { typeof(EventHandler), typeof(Foundation) })
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                {
+                    if (typeof(System.Delegate).IsAssignableFrom(f.FieldType))
+                    {
+                        f.SetValue(null, null);
+                    }
+                }
+            }
+            BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
+            pack.resourceCapcity = 100;
+            ConstructDatabase constructs = ScriptableObject.CreateInstance<ConstructDatabase>();
+            constructs.constructs[FoundationPrefab.styleLibrary] = true;
+            Player_ResourceManager wallet = null;
+            Engine.Build(() =>
+            {
+                DataBase_Manager db = new GameObject("DataBase").AddComponent<DataBase_Manager>();
+                db.backPackLevels = new[] { pack };
+                db.constructDB = constructs;
+                db.enabled = false;
+                StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
+                SetField(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                stats.enabled = false;
+                new GameObject("EventSystem").AddComponent<EventSystem>();
+                GameObject player = new GameObject("Player");
+                player.AddComponent<KinematicCharacterMotor>().enabled = false;
+                player.AddComponent<UnderTerrainChecker>().enabled = false;
+                player.AddComponent<Player>().enabled = false;
+                wallet = new GameObject("Resources").AddComponent<Player_ResourceManager>();
+                wallet.resources = new[] { new Cost { resource = Wood, amount = wood } };
+                wallet.enabled = false;
+                GameObject ground = new GameObject("Ground") { layer = LayerMask.NameToLayer("Terrain") };
+                ground.transform.position = new Vector3(0, -0.5f, 0);
+                ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+                GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
+                cam.AddComponent<Camera>();
+                cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+            });
+            RadialMenu_Base.radialMenus.Clear();
+            PlayerInfo.currentBuilding = null;
+            Building.globalFadeLevel = 4;
+            Building.globalFadeInUse = false;
+            Cursor_Manager.Instance.enabled = false;
+            Cursor_Manager.Instance.realMouse = Cursor_Manager.Instance.virtualMouse = Mouse.current;
+            return wallet;
+        }
+
+        /// <summary>Puts the mouse over the ground point (x, z) and moves it, as the player would.</summary>
+        public static void PointAt(float x, float z)
+        {
+            Camera.main.transform.position = new Vector3(x, 20, z);
+            InputState.Change(Mouse.current, new MouseState { position = new Vector2(Screen.width / 2f, Screen.height / 2f), delta = Vector2.one });
+        }
+
+        /// <summary>A foundation placed on the given floor of the building, or in a new building when there is none.</summary>
+        public static Foundation Place(Vector3 position, Building building = null, int floor = 0)
+        {
+            Foundation f = Object.Instantiate(FoundationPrefab, position, Quaternion.identity);
+            f.name = "Foundation";
+            f.currentStyle = f.styleLibrary.styles[0];
+            if (building)
+            {
+                building.AddToFloor(floor, f);
+            }
+            else
+            {
+                BuildingManager.MakeNewBuilding(f);
+            }
+            return f;
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+        }
+
+        public static ConstructionPreviewer MakePreviewer()
+        {
+            ConstructionPreviewer previewer = null;
+            Engine.Build(() =>
+            {
+                GameObject ghost = new GameObject("Ghost");
+                PlaceablePreviewObject standard = ghost.AddComponent<PlaceablePreviewObject>();
+                standard.meshFilter = ghost.AddComponent<MeshFilter>();
+                standard.meshRenderer = ghost.AddComponent<MeshRenderer>();
+                GameObject fence = new GameObject("FenceGhost");
+                fence.SetActive(false);
+                previewer = new GameObject("Previewer").AddComponent<ConstructionPreviewer>();
+                previewer.standardpreviewGhost = standard;
+                previewer.fenceGhost = fence.AddComponent<PlaceablePreviewFence>();
+                previewer.buildMask = LayerMask.GetMask("Terrain", "Construct");
+            });
+            return previewer;
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Game.Tests.EconomyJobs
+{
+    /// <summary>Base of the economy tests: clears the game's static hubs and builds the player's backpack as a scene holds it.</summary>
+    public abstract class EconomyTest : EngineTest
+    {
+        protected Player player;
+        protected Player_ResourceManager inventory;
+        protected StatsDatabase stats;
+        protected DataBase_Manager db;
+
+        protected EconomyTest()
+        {
+            foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType) && f.GetValue(null) is Delegate d)
+                {
+                    // Handlers of objects from earlier tests go; static classes subscribe once per run and stay.
+                    Delegate kept = null;
+                    foreach (Delegate h in d.GetInvocationList())
+                    {
+                        if (h.Target == null)
+                        {
+                            kept = Delegate.Combine(kept, h);
+                        }
+                    }
+                    f.SetValue(null, kept);
+                }
+            }
+            RadialMenu_Base.radialMenus.Clear();
+            InteractionManager.possibleAutoInteractions.Clear();
+            InteractionManager.currentInteraction = null;
+            InteractionManager.lastInteraction = null;
+            InteractionManager.manuallySetInteractable = null;
+            GarbageManager.m_ListOfDestructibleObjs.Clear();
+            SaveManager.refineries.Clear();
+            IrrigationManager.activeFarms.Clear();
+            IrrigationManager.activeWells.Clear();
+            IrrigationManager.activeTowers.Clear();
+            IrrigationManager.activeWindmills.Clear();
+            SaveManager.restoredStrucures = new RestoredStructureData();
+        }
+
+        protected static Scriptable_Resource Res(ResourceTypes type)
+        {
+            Scriptable_Resource r = ScriptableObject.CreateInstance<Scriptable_Resource>();
+            r.itemName = type;
+            r.name = type.ToString();
+            return r;
+        }
+
+        /// <summary>A standing player (its Update off), the databases, stats and a backpack of the given capacity holding the given resources.</summary>
+        protected void MakeWorld(int capacity, params Cost[] held)
+        {
+            Engine.Build(() =>
+            {
+                db = Ui<DataBase_Manager>("Databases");
+                db.backPackLevels = new[] { Pack(capacity, 3) };
+                stats = ScriptableObject.CreateInstance<StatsDatabase>();
+                StatsManager statsManager = db.gameObject.AddComponent<StatsManager>();
+                Set(statsManager, "m_StatsDB", stats);
+                AchievementDatabase achievements = ScriptableObject.CreateInstance<AchievementDatabase>();
+                achievements.m_AchievementDatabase = new List<Achievement>();
+                Set(statsManager, "achievementDatabase", achievements);
+
+                GameObject p = new GameObject("Len");
+                p.tag = "Player";
+                p.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
+                p.AddComponent<Health>().maxHP = 100;
+                p.AddComponent<UnderTerrainChecker>();
+                p.AddComponent<UnityEngine.InputSystem.PlayerInput>();
+                p.AddComponent<CapsuleCollider>();
+                GameObject body = new GameObject("Body");
+                body.transform.SetParent(p.transform);
+                body.AddComponent<PlayerClothing>();
+                body.AddComponent<Animator>();
+                player = p.AddComponent<Player>();
+                player.backPackHolder = new GameObject("BackpackHolder").transform;
+                player.backPackHolder.SetParent(p.transform);
+
+                InventoryUI ui = Scenes.Wire(Ui<InventoryUI>("HUD"));
+                ui.notificationPrefab = Scenes.Wire(Ui<NotificationController>("Notice"));
+                ui.notificationPrefab.gameObject.SetActive(false);
+                ui.resources = new Cost[0];
+                ui.notifications = new NotificationController[0];
+                inventory = Ui<Player_ResourceManager>("Resources");
+                inventory.InventoryUI = ui;
+                inventory.notifications = new NotificationController[0];
+                inventory.resources = held;
+                player.playerRecources = inventory;
+            });
+            player.SetBackPack();
+            player.enabled = false;
+            player.motor.enabled = false;
+        }
+
+        /// <summary>Sets a serialized field as the scene file would.</summary>
+        protected static void Set(object target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new ArgumentException(field);
+        }
+
+        /// <summary>Loads a gameplay scene holding the tagged sky dome (a game day lasting the given real minutes) and the GameManager.</summary>
+        protected static TOD_Sky LoadIsland(float hour, float dayMinutes)
+        {
+            TOD_Sky sky = null;
+            Engine.SceneBuilder = scene =>
+            {
+                GameObject dome = new GameObject("Sky Dome");
+                dome.tag = "SkyDome";
+                sky = dome.AddComponent<TOD_Sky>();
+                sky.Cycle.Year = 1;
+                sky.Cycle.Month = 4;
+                sky.Cycle.Day = 10;
+                sky.Cycle.Hour = hour;
+                dome.AddComponent<TOD_Time>().DayLengthInMinutes = dayMinutes;
+                TOD_Components parts = dome.AddComponent<TOD_Components>();
+                parts.Light = new GameObject("Light");
+                parts.Light.AddComponent<NGSS_Directional>();
+                new GameObject("GameManager").AddComponent<GameManager>();
+            };
+            UnityEngine.SceneManagement.SceneManager.LoadScene("IslandScene");
+            Engine.Step(0f);
+            return sky;
+        }
+
+        protected static T Ui<T>(string name) where T : Component
+        {
+            return new GameObject(name).AddComponent<T>();
+        }
+
+        /// <summary>A cost slot with its icon, amount and hover label (under a hover panel).</summary>
+        protected static CostSlot Slot()
+        {
+            CostSlot slot = Ui<CostSlot>("CostSlot");
+            slot.icon = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
+            slot.amount = slot.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            GameObject hover = new GameObject("Hover");
+            hover.transform.SetParent(slot.transform);
+            slot.hoverText = new GameObject("HoverText").AddComponent<TMPro.TextMeshProUGUI>();
+            slot.hoverText.transform.SetParent(hover.transform);
+            return slot;
+        }
+
+        protected static BackpackProfile Pack(int capacity, int slots, params Cost[] cost)
+        {
+            BackpackProfile bp = ScriptableObject.CreateInstance<BackpackProfile>();
+            bp.resourceCapcity = capacity;
+            bp.hotbarSlots = slots;
+            bp.cost = cost;
+            bp.prefab = new GameObject("Backpack" + capacity);
+            bp.prefab.SetActive(false);
+            return bp;
+        }
+
+        protected static Cost C(Scriptable_Resource r, int amount)
+        {
+            return new Cost { resource = r, amount = amount };
+        }
+
+        protected int Amount(Scriptable_Resource r, bool withHotbar = true)
+        {
+            return inventory.GetResourceAmount(r, withHotbar);
+        }
+
+        /// <summary>The texts of the HUD's text notices now showing.</summary>
+        protected static List<string> Notices()
+        {
+            List<string> texts = new List<string>();
+            foreach (NotificationController n in InventoryUI.Instance.notificationParent.GetComponentsInChildren<NotificationController>())
+            {
+                texts.Add(n.textFull.text);
+            }
+            return texts;
+        }
+
+        protected static void NoExceptions()
+        {
+            Xunit.Assert.Equal("", string.Join("\n", Engine.Log.FindAll(l => l.Contains("Exception"))));
+        }
+    }
+}

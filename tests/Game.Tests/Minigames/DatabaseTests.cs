@@ -1,0 +1,117 @@
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.MinigamesJobs
+{
+    public class DatabaseTests : MinigameTest
+    {
+        private DataBase_Manager db;
+        private ItemProfile sword;
+        private StyleLibrary wall;
+        private Cosmetic hat;
+
+        /// <summary>The island scene's database holder: one weapon, one wall, one locked hat, one tutorial prompt.</summary>
+        private void Databases()
+        {
+            SceneManager.LoadScene(3);
+            Engine.Step(0.02f);
+            sword = ScriptableObject.CreateInstance<ItemProfile>();
+            sword.name = "Sword";
+            wall = ScriptableObject.CreateInstance<StyleLibrary>();
+            wall.name = "Wall";
+            hat = ScriptableObject.CreateInstance<Cosmetic>();
+            hat.defaultStyle = hat.unlocked = false;
+            hat.skins = new[] { new CosmeticSkin() };
+            db = MakeDatabases();
+            db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
+            db.weaponDB.weapons = new ItemEntry { { sword, new WeaponDBInfo(false, false) } };
+            db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
+            db.constructDB.constructs.Add(wall, false);
+            db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
+            db.cosmeticsDB.cosmetics[CosmeticType.Head].cosmetics = new[] { hat };
+            db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
+            db.tutorialDB.prompts.Add("Fishing", false);
+            Engine.Build(() =>
+            {
+                InventoryUI ui = new GameObject("Inventory UI").AddComponent<InventoryUI>();
+                ui.inventoryPanel = new GameObject("Panel");
+                ui.resourcePopUp = new GameObject("Popup");
+                ui.notificationPrefab = Notification();
+                ui.notificationParent = ui.transform;
+            });
+        }
+
+        /// <summary>A resource popup as the HUD holds it.</summary>
+        protected static NotificationController Notification()
+        {
+            GameObject go = new GameObject("Notification");
+            go.AddComponent<Animator>();
+            NotificationController n = go.AddComponent<NotificationController>();
+            n.textMain = Ui<TextMeshProUGUI>("main", go.transform);
+            n.textFull = Ui<TextMeshProUGUI>("full", go.transform);
+            n.icon = Ui<Image>("icon", go.transform);
+            return n;
+        }
+
+        [Fact]
+        public void ATutorialPromptShowsOnceAndPausesUntilClosed()
+        {
+            Databases();
+            GameObject prompt = new GameObject("Fishing prompt");
+            prompt.SetActive(false);
+            TutorialPromptManager manager = new GameObject("Prompts").AddComponent<TutorialPromptManager>();
+            manager.tutorialPrompts.Add("Fishing", prompt);
+            TutorialPromptActivator activator = new GameObject("Rod pickup").AddComponent<TutorialPromptActivator>();
+            activator.prompt = "Fishing";
+
+            activator.Activate();
+            Assert.True(prompt.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            manager.ClosePrompt();
+            prompt.SetActive(false);
+            Assert.Equal(1f, Time.timeScale);
+
+            activator.Activate();
+            Assert.False(prompt.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void UnlocksSurviveASaveAndLoadAndANewGameResetsThem()
+        {
+            Databases();
+            DataBase_Manager.UnlockWeapon(sword);
+            EventHandler.OnUnlockConstruct("Wall");
+            DataBase_Manager.UnlockCosmetic(CosmeticType.Head, 0);
+            db.tutorialDB.prompts["Fishing"] = true;
+            Assert.True(hat.unlocked && db.cosmeticsDB.CosmeticIsUnlocked(CosmeticType.Head, 0));
+            Assert.Equal("Cosmetic Unlocked!", InventoryUI.Instance.notificationParent.GetComponentInChildren<NotificationController>().textFull.text);
+
+            SaveManager.CreateNewSave(0, "Unlocks");
+            SaveManager.Save(SaveLoadMask.Databases, writeToFile: true);
+            // A new session: the assets hold their defaults and the saves are read from disk.
+            db.weaponDB.SetToStartingValues();
+            db.constructDB.SetToStartingValues();
+            db.cosmeticsDB.SetToStartingValues();
+            db.tutorialDB.Reset();
+            typeof(SaveManager).GetMethod("LoadAllFiles", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            Assert.False(db.weaponDB.weapons[sword].unlocked || db.constructDB.constructs[wall] || hat.unlocked);
+
+            SaveManager.loadMask = SaveLoadMask.All;
+            SaveManager.SetActiveSaveFile(SaveManager.saveFiles.FindIndex(f => f.worldName == "Unlocks"));
+            SaveManager.LoadSaveFile(SaveManager.currentFileIndex, SaveLoadMask.Databases);
+            Assert.True(db.weaponDB.weapons[sword].unlocked);
+            Assert.True(db.constructDB.constructs[wall]);
+            Assert.True(hat.unlocked && hat.skins[0].unlocked);
+            Assert.True(db.tutorialDB.prompts["Fishing"]);
+
+            SaveManager.loadMask = SaveLoadMask.NEW_GAME_LOAD;
+            EventHandler.OnLoadDataBase();
+            Assert.False(db.weaponDB.weapons[sword].unlocked || db.constructDB.constructs[wall] || hat.unlocked || db.tutorialDB.prompts["Fishing"]);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.PlayerJobs
+{
+    public class HungerTests : EngineTest
+    {
+        [Theory]
+        [InlineData(80f, 1, 52f)]
+        [InlineData(50f, 1, 50f)]
+        [InlineData(10f, -5, 48f)]
+        public void EachDrainTickLowersHungerAndHealsOrStarvesByItsRange(float hunger, int lowDrain, float hpAfter)
+        {
+            PlayerRig rig = new PlayerRig(p =>
+            {
+                p.hunger = hunger;
+                p.lowDain = lowDrain;
+                p.hpStarveLimit = 48;
+                p.GetComponent<Health>().HP = 50f;
+            });
+            PlayerRig.Run(0.1f);
+            Assert.Equal(hunger - 0.5f, rig.Player.hunger);
+            Assert.Equal(hpAfter, rig.Player.health.HP);
+
+            PlayerRig.Run(2f);
+            Assert.Equal(hunger - 1f, rig.Player.hunger);
+        }
+    }
+}

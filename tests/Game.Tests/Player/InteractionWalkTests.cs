@@ -1,0 +1,35 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.PlayerJobs
+{
+    public class InteractionWalkTests : EngineTest
+    {
+        [Fact]
+        public void ClickingAFarInteractableWalksToItThenBeginsTheInteraction()
+        {
+            PlayerRig rig = new PlayerRig();
+            GameObject target = new GameObject("Chest");
+            target.transform.position = new Vector3(0f, 0f, 6f);
+            BoxCollider box = target.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            target.AddComponent<MeshRenderer>();
+            InteractableObject chest = target.AddComponent<InteractableObject>();
+            chest.walkTo = true;
+            chest.interactionColliders.Add(box);
+            int begun = 0;
+            chest.beginEvents.AddListener(() => begun++);
+            PlayerRig.Run(0.2f);
+
+            EventHandler.OnManualInteractionCheck(box);
+            rig.Press("Attack");
+            Assert.True(PlayerInfo.autoWalking);
+            PlayerRig.Run(1.5f);
+
+            Assert.Equal(1, begun);
+            Assert.Same(chest, InteractionManager.currentInteraction);
+            Assert.False(PlayerInfo.autoWalking);
+            Assert.True(rig.Player.transform.position.z > 5f);
+        }
+    }
+}

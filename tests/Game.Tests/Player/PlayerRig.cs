@@ -1,0 +1,381 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using KinematicCharacterController;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+
+namespace Game.Tests.PlayerJobs
+{
+    /// <summary>The player as the game scene holds it: motor, PlayerInput wired to the Player's handlers, ground, camera, HUD.</summary>
+    internal sealed class PlayerRig
+    {
+        private const string Actions =
+            "Move:OnStandardMove Jump:OnJump Roll:OnRoll Attack:OnAttack Secondary:OnSecondary Skill0:OnSkill0 Skill1:OnSkill1 " +
+            "Skill2:OnSkill2 Item1:OnItem1 Item2:OnItem2 Item3:OnItem3 Scroll:OnScroll Interact:OnInteract Inventory:OnInventory " +
+            "Edit:OnEdit Draw:DrawOrHolsterWeapons Food:UseFirstFood";
+
+        public readonly Player Player;
+        public readonly InputActionAsset Asset;
+        public readonly GameObject Ground;
+
+        private static readonly Dictionary<FieldInfo, object> StartValues = new Dictionary<FieldInfo, object>();
+
+        static PlayerRig()
+        {
+            foreach (Type t in new[] { typeof(PlayerInfo), typeof(LenState_Base) })
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!f.IsInitOnly && !f.IsLiteral)
+                    {
+                        StartValues[f] = f.GetValue(null);
+                    }
+                }
+            }
+        }
+
+        public PlayerRig(Action<Player> setup = null, Vector3 position = default)
+        {
+            foreach (KeyValuePair<FieldInfo, object> start in StartValues)
+            {
+                start.Key.SetValue(null, start.Value);
+            }
+            typeof(PlayerInfo).GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            Settings.inputIndex = 0;
+            SaveManager.loadMask = 0;
+            foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.GetValue(null) is Delegate handlers)
+                {
+                    foreach (Delegate d in handlers.GetInvocationList())
+                    {
+                        if (d.Target is UnityEngine.Object o && o == null)
+                        {
+                            handlers = Delegate.Remove(handlers, d);
+                        }
+                    }
+                    f.SetValue(null, handlers);
+                }
+            }
+            Asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            InputActionMap standard = Asset.AddActionMap("Player_StandardControls");
+            InputActionMap click = Asset.AddActionMap("Player_PointClick");
+            Asset.AddActionMap("Edit_ScreenShot_Mode");
+            Player player = null;
+            GameObject ground = null;
+            Engine.Build(() =>
+            {
+                ground = new GameObject("Ground");
+                ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+                ground.transform.position = new Vector3(0f, -0.5f, 0f);
+                GameObject cam = new GameObject("Main Camera");
+                cam.tag = "MainCamera";
+                cam.AddComponent<Camera>();
+                new GameObject("EventSystem").AddComponent<EventSystem>();
+                DataBase_Manager db = new GameObject("DB").AddComponent<DataBase_Manager>();
+                BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
+                pack.prefab = new GameObject("Pack");
+                pack.hotbarSlots = 6;
+                db.backPackLevels = new[] { pack };
+                StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
+                Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
+                hud.inventoryPanel = new GameObject("Panel");
+                hud.resourcePopUp = new GameObject("PopUp");
+                hud.gameObject.AddComponent<Player_ResourceManager>().InventoryUI = hud;
+
+                GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
+                UI_HitDamageDisplay numbers = new GameObject("Numbers", typeof(RectTransform)).AddComponent<UI_HitDamageDisplay>();
+                numbers.transform.SetParent(canvas.transform);
+                numbers.numberPrefab = numbers.blockPrefab = Prefab<UI_DamageNumberDisplay>("Number", true).gameObject;
+                GameObject text = new GameObject("Text", typeof(RectTransform));
+                text.transform.SetParent(numbers.numberPrefab.transform);
+                text.AddComponent<TMPro.TextMeshProUGUI>();
+                GameObject bar = new GameObject("Hotbar");
+                bar.AddComponent<AudioSource>();
+                Hotbar hotbar = Wire(bar.AddComponent<Hotbar>(), typeof(AbilitySlot), typeof(ItemPopupMenu));
+                for (int i = 0; i < 6; i++)
+                {
+                    GameObject slot = new GameObject("Slot" + i);
+                    slot.transform.SetParent(hotbar.slotHolder.transform);
+                    Wire(slot.AddComponent<ItemSlot>());
+                }
+
+                GameObject go = new GameObject("Player");
+                go.layer = LayerMask.NameToLayer("Player");
+                go.tag = "Player";
+                go.transform.position = position;
+                go.AddComponent<KinematicCharacterMotor>();
+                PlayerInput input = go.AddComponent<PlayerInput>();
+                input.actions = Asset;
+                input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
+                input.defaultActionMap = standard.name;
+                Health health = go.AddComponent<Health>();
+                Set(health, "weaknesses", Enum.GetValues(typeof(DamageType)));
+                health.dmgColor = DamageColor.Normal;
+                health.maxHP = 100;
+                health.HP = 100;
+                go.AddComponent<UnderTerrainChecker>();
+                StatusEffectProcessor effects = go.AddComponent<StatusEffectProcessor>();
+                GameObject model = new GameObject("Model");
+                model.transform.SetParent(go.transform);
+                model.AddComponent<Animator>();
+                model.AddComponent<PlayerClothing>();
+                GameObject audio = new GameObject("Audio");
+                audio.transform.SetParent(go.transform);
+                player = go.AddComponent<Player>();
+                player.audioController = audio.AddComponent<Player_AudioController>();
+                player.audioController.raycastPos = audio.transform;
+                player.backPackHolder = audio.transform;
+                LenState_Ground groundState = State<LenState_Ground>(player);
+                groundState.normalizedSpeed = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+                groundState.speedInWater = AnimationCurve.Linear(0f, 1f, 1f, 0.5f);
+                LenState_Rolling roll = State<LenState_Rolling>(player);
+                roll.rollTime = roll.rollInterval = 0.5f;
+                roll.speedOverTime = roll.rotOverTime = AnimationCurve.Constant(0f, 1f, 1f);
+                roll.iFrames = Phases(Color.green, 0.5f, Color.white, 1f);
+                LenState_Landing landing = State<LenState_Landing>(player);
+                landing.landStrCurve = landing.landTimeCurve = landing.fallDamageCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+                landing.landMoveCurve = AnimationCurve.Constant(0f, 1f, 1f);
+                player.statusEffectProcessor = effects;
+                player.lenMesh = model;
+                player.waterParticles = model.AddComponent<ParticleSystem>();
+                player.inputActionMaps = new[] { standard.name, click.name };
+                List<ItemSnapPoint> snaps = new List<ItemSnapPoint>();
+                foreach (HoldType hold in Enum.GetValues(typeof(HoldType)))
+                {
+                    GameObject follower = new GameObject(hold.ToString());
+                    follower.transform.SetParent(go.transform);
+                    follower.transform.localPosition = Vector3.up;
+                    snaps.Add(new ItemSnapPoint { holdType = hold, follower = follower.transform });
+                }
+                Set(player, "snapPoints", snaps.ToArray());
+                player.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
+                setup?.Invoke(player);
+
+                var events = new List<PlayerInput.ActionEvent>();
+                foreach (InputActionMap map in new[] { standard, click })
+                {
+                    foreach (string pair in Actions.Split(' '))
+                    {
+                        string[] parts = pair.Split(':');
+                        bool value = parts[0] == "Move" || parts[0] == "Scroll";
+                        string method = map == click && parts[0] == "Move" ? "OnPointClickMove" : parts[1];
+                        events.Add(Bind(map.AddAction(parts[0], value ? InputActionType.Value : InputActionType.Button), player, method));
+                    }
+                }
+                input.actionEvents = events.ToArray();
+            });
+            Player = player;
+            Ground = ground;
+            Set(Cursor_Manager.Instance, "virtualCursorSprites", new Sprite[6]);
+        }
+
+        /// <summary>The action of the player's current map.</summary>
+        public InputAction this[string name] => Player.playerInput.currentActionMap.FindAction(name);
+
+        private static GameObject assets;
+
+        /// <summary>A new object standing for a prefab asset: kept under an inactive root, so only its clones run.</summary>
+        public static T Prefab<T>(string name, bool ui = false) where T : Component
+        {
+            if (assets == null)
+            {
+                assets = new GameObject("Assets");
+                assets.SetActive(false);
+            }
+            GameObject prefab = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            prefab.transform.SetParent(assets.transform);
+            return prefab.AddComponent<T>();
+        }
+
+        /// <summary>A HUD part as its prefab holds it: each empty serialized engine-UI reference (and of the given game types) gets a child of its own.</summary>
+        public static T Wire<T>(T part, params Type[] gameParts) where T : Component
+        {
+            for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                    bool engine = ft.Assembly == typeof(GameObject).Assembly && ft != typeof(Transform) && !ft.IsAbstract;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !(ft == typeof(GameObject)
+                        || (typeof(Component).IsAssignableFrom(ft) && (engine || Array.IndexOf(gameParts, ft) >= 0))))
+                    {
+                        continue;
+                    }
+                    Array items = f.GetValue(part) as Array ?? new object[] { f.GetValue(part) };
+                    for (int i = 0; i < items.Length; i++)
+                    {
+                        if (items.GetValue(i) as UnityEngine.Object == null)
+                        {
+                            GameObject child = new GameObject(f.Name + i);
+                            child.transform.SetParent(part.transform);
+                            object made = ft == typeof(GameObject) ? child : (object)child.AddComponent(ft);
+                            if (made is MonoBehaviour mb)
+                            {
+                                Wire(mb);
+                            }
+                            if (f.FieldType.IsArray)
+                            {
+                                items.SetValue(made, i);
+                            }
+                            else
+                            {
+                                f.SetValue(part, made);
+                            }
+                        }
+                    }
+                }
+            }
+            return part;
+        }
+
+        /// <summary>A fixed-mode gradient from (colour, end time) pairs, as attack phases and i-frames are drawn.</summary>
+        public static Gradient Phases(params object[] keys)
+        {
+            GradientColorKey[] colours = new GradientColorKey[keys.Length / 2];
+            for (int i = 0; i < colours.Length; i++)
+            {
+                colours[i] = new GradientColorKey((Color)keys[2 * i], (float)keys[2 * i + 1]);
+            }
+            Gradient g = new Gradient { mode = GradientMode.Fixed };
+            g.SetKeys(colours, new GradientAlphaKey[0]);
+            return g;
+        }
+
+        /// <summary>A one-second swing: inactive, active, crit window, queue window, end.</summary>
+        public static Attack Swing(float damage = 10f)
+        {
+            AttackAnimation anim = ScriptableObject.CreateInstance<AttackAnimation>();
+            anim.attackClip = new AnimationClip { name = "Swing", length = 1f };
+            anim.phases = Phases(Color.grey, 0.2f, Color.red, 0.5f, Color.blue, 0.6f, Color.green, 0.8f, Color.white, 1f);
+            anim.atkRotStr = AnimationCurve.Constant(0f, 1f, 1f);
+            anim.yAxisAdjust = anim.zFwdCurve = AnimationCurve.Constant(0f, 1f, 0f);
+            return new Attack { attkAnim = anim, hitInfo = new HitInformation { DMG = damage }, atkCost = new Cost[0] };
+        }
+
+        /// <summary>A sword with two basic swings and one special, whose hitbox child hits the given layers.</summary>
+        public static ItemProfile Sword(LayerMask hits = default)
+        {
+            return Profile<Weapon>("Sword", setup: w =>
+            {
+                w.basicAttacks = new[] { Swing(), Swing() };
+                w.specialAttacks = new[] { Swing(30f) };
+                w.specialAttacks[0].coolDown = 5f;
+                GameObject box = new GameObject("Hitbox");
+                box.transform.SetParent(w.transform);
+                box.transform.localPosition = new Vector3(0f, 1f, 1f);
+                box.SetActive(false);
+                box.AddComponent<BoxCollider>().isTrigger = true;
+                w.primaryHitBoxes = new[] { box.AddComponent<Hitbox>() };
+                w.primaryHitBoxes[0].hitMask = hits;
+                w.hitSpawn = box.transform;
+            });
+        }
+
+        /// <summary>An item profile whose prefab (inactive, as an asset) holds a T.</summary>
+        public static ItemProfile Profile<T>(string name, ActivationType activation = ActivationType.Primary, Handedness hands = Handedness.OneHanded, Action<T> setup = null)
+            where T : Equipable
+        {
+            T item = Prefab<T>(name);
+            item.activationSource = activation;
+            item.handedness = hands;
+            setup?.Invoke(item);
+            ItemProfile profile = ScriptableObject.CreateInstance<ItemProfile>();
+            profile.name = name;
+            profile.item = item;
+            profile.activationSource = activation;
+            profile.handedness = hands;
+            typeof(T).GetField("profile")?.SetValue(item, profile);
+            return profile;
+        }
+
+        /// <summary>Puts the profiles in the hotbar the player starts with.</summary>
+        public static void StartItems(Player player, params ItemProfile[] profiles)
+        {
+            foreach (ItemProfile profile in profiles)
+            {
+                player.items.Add(new EquippedItem(profile, null));
+            }
+        }
+
+        /// <summary>The world item in a hotbar slot.</summary>
+        public Equipable this[int slot] => Player.items[slot].worldItem;
+
+        /// <summary>Adds the GameManager the game scene holds (death reloads through it).</summary>
+        public static GameManager AddGameManager()
+        {
+            GameManager gm = null;
+            Engine.Build(() =>
+            {
+                GameObject sky = new GameObject("Sky Dome");
+                sky.tag = "SkyDome";
+                sky.AddComponent<TOD_Sky>();
+                sky.AddComponent<TOD_Time>();
+                sky.AddComponent<TOD_Components>().Light = new GameObject("Sun");
+                gm = new GameObject("GameManager").AddComponent<GameManager>();
+            });
+            return gm;
+        }
+
+        /// <summary>Runs frames of one fixed step each, so the motor moves before every Update.</summary>
+        public static void Run(float seconds) => Engine.Run(seconds, 0.02f);
+
+        /// <summary>Runs fixed-step frames until the condition holds (at most 4 s).</summary>
+        public static void StepUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 200 && !done(); i++)
+            {
+                Engine.Step(0.02f);
+            }
+        }
+
+        /// <summary>Presses and releases a button action, one frame apart.</summary>
+        public void Press(string name)
+        {
+            this[name].Raise(1f);
+            Engine.Step(0.02f);
+            this[name].Raise(0f);
+        }
+
+        /// <summary>One of the player's states (its serialized field).</summary>
+        public static T State<T>(Player player) where T : LenState_Base
+        {
+            foreach (FieldInfo f in typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (f.FieldType == typeof(T))
+                {
+                    return (T)f.GetValue(player);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Sets a private serialized field, as the scene file would.</summary>
+        public static void Set(object target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static PlayerInput.ActionEvent Bind(InputAction action, Player player, string method)
+        {
+            PlayerInput.ActionEvent e = new PlayerInput.ActionEvent(action);
+            MethodInfo m = typeof(Player).GetMethod(method);
+            e.AddListener((UnityAction<InputAction.CallbackContext>)Delegate.CreateDelegate(typeof(UnityAction<InputAction.CallbackContext>), player, m));
+            return e;
+        }
+    }
+}

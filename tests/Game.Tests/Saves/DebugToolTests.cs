@@ -1,0 +1,201 @@
+using System;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.SavesJobs
+{
+    /// <summary>J33-J36: debug console, debug overlay, garbage collection and pooling, screenshot mode.</summary>
+    public class DebugToolTests : EngineTest
+    {
+        private Player player;
+        private DebugConsole console;
+        private CustomDebugger overlay;
+
+        private void Open()
+        {
+            SavesKit.Fresh();
+            WarpPortal.portalsInScene.Clear();
+            SaveManager.CreateNewSave(0, "W");
+            SavesKit.Enter("IslandScene", () =>
+            {
+                SavesKit.Sky(10f);
+                player = SavesKit.Player(new Vector3(1f, 0f, 2f), "DebugConsole:ToggleDebugConsole");
+                console = SavesKit.Wired<DebugConsole>(c =>
+                {
+                    c.completionText = new GameObject("Completion").AddComponent<TextMeshProUGUI>();
+                    c.inputField.gameObject.SetActive(false);
+                });
+                GameObject canvas = new GameObject("Debugger");
+                canvas.AddComponent<Canvas>();
+                overlay = SavesKit.Wired<CustomDebugger>(d => d.debugText = new GameObject("Text").AddComponent<TextMeshProUGUI>(), canvas);
+                canvas.AddComponent<SaveFile_Displayer>();
+                SavesKit.Wired<WarpPortal>(w => w.landing.position = new Vector3(7f, 0f, 7f));
+            });
+        }
+
+        private void Type(string line)
+        {
+            SavesKit.Press(player, "DebugConsole");
+            Assert.True(console.inputField.isFocused);
+            Submit(line);
+        }
+
+        private void Submit(string line)
+        {
+            console.inputField.text = line;
+            console.inputField.onSubmit.Invoke(line);
+        }
+
+        [Fact]
+        public void ConsoleOpensFromInputRunsACommandAndRefusesBadInput()
+        {
+            Open();
+            Type("timescale 0.5");
+            Assert.Equal(0.5f, Time.timeScale);
+            Assert.False(console.inputField.gameObject.activeSelf);
+            Type("fly 2");
+            Assert.False(console.inputField.gameObject.activeSelf);
+            Assert.Throws<FormatException>(() => Type("timescale fast"));
+            Assert.True(console.inputField.gameObject.activeSelf);
+            Assert.Throws<IndexOutOfRangeException>(() => Submit("heal"));
+        }
+
+        [Fact]
+        public void ConsoleCommandsDoTheirWork()
+        {
+            Open();
+            GameManager gm = GameManager.Instance;
+            Type("settime 15");
+            Assert.Equal(15f, gm.skyDome.Cycle.Hour);
+            Type("setday 3");
+            Assert.Equal(3, gm.skyDome.Cycle.Day);
+            Type("daylength 12");
+            Assert.Equal(12f, gm.skyTime.DayLengthInMinutes);
+            Type("fastfwd true");
+            Assert.Equal(0.1f, gm.skyTime.DayLengthInMinutes);
+            player.health.HP = 50;
+            Type("hurt 30");
+            Type("heal 10");
+            Assert.Equal(30, player.health.HP);
+            Type("sethunger 50");
+            Type("feed 10");
+            Type("starve 5");
+            Assert.Equal(55f, player.hunger);
+            Type("god true");
+            Assert.True(DebugConsole.GodMode);
+            Type("hud 0");
+            Assert.False(PauseMenu.Instance.showHUD);
+            Type("warp 0");
+            Assert.Equal(7f, player.transform.position.x);
+            Type("respawn");
+            Assert.Equal(1f, player.transform.position.x);
+            Type("save");
+            Assert.True(File.Exists(Path.Combine(SavesKit.SaveFolder(), "Save_W", "W_MAIN.len")));
+            Type("load 4");
+            Engine.Run(1.1f, 0.02f);
+            Assert.Equal("LoadingScreen", SceneManager.GetActiveScene().name);
+            Assert.Equal("TownScene", LoadingScreen.targetLevelName);
+            DebugConsole.GodMode = false;
+        }
+
+        [Fact]
+        public void DebugOverlayTogglesAndListsTheSaves()
+        {
+            Open();
+            Canvas canvas = overlay.GetComponent<Canvas>();
+            Assert.False(canvas.enabled);
+            Type("debug");
+            Assert.True(canvas.enabled);
+            Engine.Step(0.02f);
+            Assert.Contains("--- Files ---\nW\n", overlay.debugText.text);
+            Type("debug");
+            Assert.False(overlay.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void GarbageIsCollectedOnlyWhenItsRulesAllowAndDestructiblesArePooled()
+        {
+            SavesKit.Fresh();
+            GameObject rock = null;
+            ForceGarbageCollector button = null;
+            SavesKit.Enter("IslandScene", () =>
+            {
+                SavesKit.Sky(10f);
+                SavesKit.Player(Vector3.zero);
+                new GameObject("GC").AddComponent<GarbageManager>();
+                button = new GameObject("GC Button").AddComponent<ForceGarbageCollector>();
+                rock = new GameObject("Rock");
+            });
+            Assert.Equal(UnityEngine.Scripting.GarbageCollector.Mode.Disabled, UnityEngine.Scripting.GarbageCollector.GCMode);
+            GarbageManager.lasttimecollected = 20f;
+            button.CollectGarbage();
+            Assert.True(GarbageManager.lasttimecollected >= 20f);
+            GarbageManager.lasttimecollected = 100f;
+            button.TryCollectGarbage();
+            Assert.True(GarbageManager.lasttimecollected >= 100f);
+            button.CollectGarbage();
+            Assert.True(GarbageManager.lasttimecollected < 1f);
+            GarbageManager.lasttimecollected = 400f;
+            GarbageManager.lasttimecalled = 29.99f;
+            Engine.Step(0.02f);
+            Assert.True(GarbageManager.lasttimecollected < 1f);
+            Assert.Equal(UnityEngine.Scripting.GarbageCollector.Mode.Disabled, UnityEngine.Scripting.GarbageCollector.GCMode);
+
+            GarbageManager.CacheDestructible(rock, null);
+            Assert.False(rock.activeSelf);
+            GameObject again = GarbageManager.InstantiateDestructible(rock, new Vector3(3f, 0f, 0f), Quaternion.identity);
+            Assert.Same(rock, again);
+            Assert.True(rock.activeSelf);
+            Assert.Equal(3f, rock.transform.position.x);
+            Assert.NotSame(rock, GarbageManager.InstantiateDestructible(rock, Vector3.zero, Quaternion.identity));
+        }
+
+        [Fact]
+        public void ScreenshotModeSwapsTheProfileHidesUiAndRestoresOnExit()
+        {
+            SavesKit.Fresh();
+            Player player = null;
+            ScreenshotMode shot = null;
+            UnityEngine.PostProcessing.PostProcessingBehaviour camera = null;
+            UnityEngine.PostProcessing.PostProcessingProfile profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+            SavesKit.Enter("IslandScene", () =>
+            {
+                SavesKit.Sky(10f);
+                player = SavesKit.Player(Vector3.zero, "ScreenShot:ToScreenShotMode", "Edit_ScreenShot_Mode/Pause:OnPause");
+                GameObject cam = new GameObject("Main Camera New");
+                camera = cam.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+                camera.profile = profile;
+                cam.AddComponent<NamedSingleton>();
+                GameObject cm = new GameObject("CM Camera");
+                cm.AddComponent<Cinemachine.CinemachineCameraOffset>();
+                cm.AddComponent<Cinemachine.CinemachineRecomposer>();
+                shot = SavesKit.Wired<ScreenshotMode>(m =>
+                {
+                    m.postProccess = profile;
+                    m.dofEffect = new GameObject("DOF").AddComponent<DepthOfFieldEffect>();
+                    m.ambOccToggleElement = SavesKit.Wired<Toggle_Elements>();
+                    m.colourToggleElement = SavesKit.Wired<Toggle_Elements>();
+                    m.vigToggleElement = SavesKit.Wired<Toggle_Elements>();
+                });
+            });
+            PauseMenu.Instance.screenshotScript = shot;
+            SavesKit.Press(player, "ScreenShot");
+            Assert.Equal(States.Screenshot, PlayerInfo.playerState);
+            Assert.True(shot.screenshotModeActive);
+            Assert.NotSame(profile, camera.profile);
+            Assert.True(shot.dofEffect.enabled);
+            shot.TakeScreenshot();
+            Assert.False(shot.screenshotUIGroup.activeSelf);
+            Engine.Run(0.6f, 0.02f);
+            Assert.True(shot.screenshotUIGroup.activeSelf);
+
+            SavesKit.Press(player, "Edit_ScreenShot_Mode/Pause");
+            Assert.False(shot.screenshotModeActive);
+            Assert.Same(profile, camera.profile);
+            Assert.False(shot.screenshotUIGroup.activeSelf);
+        }
+    }
+}

@@ -1,0 +1,274 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using KinematicCharacterController;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+
+namespace Game.Tests.SavesJobs
+{
+    /// <summary>Builds scene objects with their inspector references wired, and restores the static scene hooks a reset clears.</summary>
+    internal static class SavesKit
+    {
+        private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>A new object holding T, every unset engine-typed field given its own child object, set up before Awake.</summary>
+        public static T Wired<T>(Action<T> set = null, GameObject go = null) where T : Component
+        {
+            T c = null;
+            Engine.Build(() =>
+            {
+                c = (go ?? new GameObject(typeof(T).Name)).AddComponent<T>();
+                Fill(c);
+                set?.Invoke(c);
+            });
+            return c;
+        }
+
+        public static void Fill(Component c)
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(All | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
+                    {
+                        continue;
+                    }
+                    object v = f.GetValue(c);
+                    Type ft = f.FieldType;
+                    if (v is UnityEngine.Object o && o != null || v != null && !(v is UnityEngine.Object))
+                    {
+                        continue;
+                    }
+                    if (ft == typeof(GameObject))
+                    {
+                        f.SetValue(c, Child(c, f.Name));
+                    }
+                    else if (typeof(Component).IsAssignableFrom(ft) && ft.Namespace != null && !ft.IsAbstract)
+                    {
+                        GameObject child = Child(c, f.Name);
+                        f.SetValue(c, ft == typeof(Transform) ? child.transform : child.GetComponent(ft) ?? child.AddComponent(ft));
+                    }
+                    else if (ft.IsArray && v == null)
+                    {
+                        f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (typeof(IList).IsAssignableFrom(ft) && v == null && !ft.IsAbstract && !ft.IsInterface)
+                    {
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                    }
+                }
+            }
+        }
+
+        private static GameObject Child(Component c, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(c.transform);
+            return go;
+        }
+
+        /// <summary>The menu scene's PauseMenu (frame-cap options as the dropdown lists them) and MainMenu.</summary>
+        public static MainMenu Menu()
+        {
+            Pause();
+            return Wired<MainMenu>(m => m.loadSounds = new[] { new Stem.ID("a"), new Stem.ID("b") });
+        }
+
+        /// <summary>The PauseMenu every scene holds, its frame-cap dropdown listing its options.</summary>
+        public static PauseMenu Pause(Action<PauseMenu> set = null) => Wired<PauseMenu>(p =>
+        {
+            p.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "120", "Unlimited" });
+            p.atkAimDropdown.image = p.atkAimDropdown.gameObject.AddComponent<UnityEngine.UI.Image>();
+            p.mainVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
+            p.musicVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
+            set?.Invoke(p);
+        });
+
+        /// <summary>The save-slot list with its slot prefab (an inactive template, as a prefab asset is).</summary>
+        public static SaveFileUIManager Slots(MainMenu menu)
+        {
+            GameObject template = new GameObject("Slot");
+            template.SetActive(false);
+            SaveSlot prefab = Wired<SaveSlot>(null, template);
+            return Wired<SaveFileUIManager>(u =>
+            {
+                u.menu = menu;
+                u.slotPrefab = prefab;
+                u.levelSpriteBanners = new[] { Sprite.Create(null, default, default), null };
+            });
+        }
+
+        /// <summary>The folder the saves live in (the signed-in Steam account's).</summary>
+        public static string SaveFolder() => System.IO.Path.Combine(Application.persistentDataPath, "Steam", Steamworks.SteamUser.GetSteamID().ToString());
+
+        /// <summary>A fresh session: no stale event listeners, scene hooks in place, the menu entered once (it rescans the saves).</summary>
+        public static void Fresh()
+        {
+            foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+                {
+                    f.SetValue(null, null);
+                }
+            }
+            NamedSingleton.namedSingletons.Clear();
+            SaveManager.loadMask = SaveLoadMask.None;
+            Rehook();
+            SceneManager.LoadScene(1);
+            Engine.Step(0.1f);
+        }
+
+        /// <summary>Loads the named scene holding what build makes.</summary>
+        public static void Enter(string scene, Action build = null)
+        {
+            Engine.SceneBuilder = s =>
+            {
+                if (s.name == scene)
+                {
+                    Pause();
+                    build?.Invoke();
+                }
+            };
+            SceneManager.LoadScene(scene);
+            Engine.Step(0.1f);
+        }
+
+        /// <summary>Writes a save file as the game writes it.</summary>
+        public static SaveFile Write(string world, Action<SaveFile> set = null)
+        {
+            SaveFile f = new SaveFile(0, "1.1", world);
+            set?.Invoke(f);
+            SaveManager.WriteSaveToFile(f, world + "_MAIN");
+            return f;
+        }
+
+        /// <summary>The gameplay scene's sky dome (tagged, with its clock and sun light) and GameManager.</summary>
+        public static GameManager Sky(float hour)
+        {
+            GameObject dome = new GameObject("Sky Dome");
+            dome.tag = "SkyDome";
+            dome.AddComponent<TOD_Sky>().Cycle.Hour = hour;
+            dome.AddComponent<TOD_Time>().DayLengthInMinutes = 30f;
+            TOD_Components parts = dome.AddComponent<TOD_Components>();
+            parts.Light = new GameObject("Light");
+            parts.Light.AddComponent<NGSS_Directional>();
+            new GameObject("Terrain").AddComponent<Terrain>();
+            return new GameObject("GameManager").AddComponent<GameManager>();
+        }
+
+        /// <summary>
+        /// The player as a gameplay scene holds it (motor, health, model, HUD), its PlayerInput reaching the Player's
+        /// handlers through action events; actions are "[Map/]Name:Handler" pairs (default map "Player_StandardControls").
+        /// </summary>
+        public static Player Player(Vector3 position, params string[] actions) => Player(position, NewActions(), actions);
+
+        public static InputActionAsset NewActions()
+        {
+            InputActionAsset asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            asset.AddActionMap("Player_StandardControls");
+            asset.AddActionMap("UI");
+            asset.AddActionMap("Edit_ScreenShot_Mode");
+            return asset;
+        }
+
+        public static Player Player(Vector3 position, InputActionAsset asset, params string[] actions)
+        {
+            InputActionMap map = asset.FindActionMap("Player_StandardControls");
+            Player player = null;
+            Engine.Build(() =>
+            {
+                new GameObject("EventSystem").AddComponent<EventSystem>();
+                GameObject cam = new GameObject("Main Camera");
+                cam.tag = "MainCamera";
+                cam.AddComponent<Camera>();
+                BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
+                pack.prefab = new GameObject("Pack");
+                new GameObject("DataBase").AddComponent<DataBase_Manager>().backPackLevels = new[] { pack };
+                InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
+                hud.inventoryPanel = new GameObject("Panel");
+                hud.resourcePopUp = new GameObject("PopUp");
+                GameObject note = new GameObject("Note");
+                note.SetActive(false);
+                note.AddComponent<Animator>();
+                hud.notificationPrefab = Wired<NotificationController>(null, note);
+                hud.notificationParent = hud.transform;
+                Wired<UIDragDropManager>();
+                GameObject go = new GameObject("Player");
+                go.tag = "Player";
+                go.transform.position = position;
+                go.AddComponent<KinematicCharacterMotor>();
+                PlayerInput input = go.AddComponent<PlayerInput>();
+                input.actions = asset;
+                input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
+                input.defaultActionMap = map.name;
+                input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
+                Health health = go.AddComponent<Health>();
+                health.maxHP = health.HP = 100;
+                go.AddComponent<UnderTerrainChecker>();
+                GameObject model = new GameObject("Model");
+                model.transform.SetParent(go.transform);
+                model.AddComponent<Animator>();
+                model.AddComponent<PlayerClothing>();
+                player = Wired<Player>(p =>
+                {
+                    p.statusEffectProcessor = go.AddComponent<StatusEffectProcessor>();
+                    GameObject audio = new GameObject("Audio");
+                    audio.transform.SetParent(go.transform);
+                    p.audioController = audio.AddComponent<Player_AudioController>();
+                    p.audioController.raycastPos = audio.transform;
+                    p.inputActionMaps = new[] { map.name, map.name };
+                    p.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
+                }, go);
+                var events = new System.Collections.Generic.List<PlayerInput.ActionEvent>();
+                foreach (string pair in actions)
+                {
+                    string[] parts = pair.Split(':');
+                    string[] path = parts[0].Contains('/') ? parts[0].Split('/') : new[] { map.name, parts[0] };
+                    InputActionMap m = asset.FindActionMap(path[0]);
+                    PlayerInput.ActionEvent e = new PlayerInput.ActionEvent(m.FindAction(path[1]) ?? m.AddAction(path[1], InputActionType.Button));
+                    e.AddListener((UnityAction<InputAction.CallbackContext>)Delegate.CreateDelegate(
+                        typeof(UnityAction<InputAction.CallbackContext>), player, typeof(Player).GetMethod(parts[1])));
+                    events.Add(e);
+                }
+                input.actionEvents = events.ToArray();
+            });
+            return player;
+        }
+
+        /// <summary>Presses a button action as PlayerInput delivers it (started, performed), then releases it.</summary>
+        public static void Press(Player player, string action)
+        {
+            InputAction a = player.playerInput.actions.FindAction(action);
+            a.Raise(1f);
+            Engine.Step(0.02f);
+            a.Raise(0f);
+        }
+
+        /// <summary>Re-adds the sceneLoaded hooks the game's static constructors made once per run (Engine.Reset clears events).</summary>
+        public static void Rehook()
+        {
+            foreach (Type t in new[] { typeof(Settings), typeof(ErrorLogger), typeof(TimeData) })
+            {
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            }
+            Hook(typeof(Settings), "LoadOnLevelChange");
+            Hook(typeof(ErrorLogger), "LogSceneLoad");
+            Hook(typeof(TimeData), "RecordTimeOnLevelLoad");
+            Engine.RunRuntimeInitializeMethods(typeof(GameManager).Assembly, RuntimeInitializeLoadType.BeforeSceneLoad);
+        }
+
+        private static void Hook(Type t, string method)
+        {
+            var h = (Action<Scene, LoadSceneMode>)Delegate.CreateDelegate(
+                typeof(Action<Scene, LoadSceneMode>), t.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public));
+            SceneManager.sceneLoaded -= h;
+            SceneManager.sceneLoaded += h;
+        }
+    }
+}
