@@ -133,7 +133,7 @@ public static class Scenes
     }
 
     /// <summary>The pause and settings menu, with the frame cap choices its settings read.</summary>
-    private static PauseMenu Pause()
+    public static PauseMenu Pause()
     {
         PauseMenu pause = Wire(Add<PauseMenu>("PauseMenu"));
         OnClick(pause.SaveToMenuButton, pause.MainMenu);

@@ -268,11 +268,12 @@ public class GameManager : Singleton<GameManager>
 	{
 		if (!skyDome)
 			return;
-		// Restores the time captured in LoadScene before the previous scene was left.
+		// Restores the time captured in LoadScene before the previous scene was left. TimeData
+		// counts the date from zero, the sky from one.
 		skyDome.Cycle.Hour = TimeData.timeBeforeLevelLoad.hour;
-		skyDome.Cycle.Day = TimeData.timeBeforeLevelLoad.day;
-		skyDome.Cycle.Month = TimeData.timeBeforeLevelLoad.month;
-		skyDome.Cycle.Year = TimeData.timeBeforeLevelLoad.year;
+		skyDome.Cycle.Day = TimeData.timeBeforeLevelLoad.day + 1;
+		skyDome.Cycle.Month = TimeData.timeBeforeLevelLoad.month + 1;
+		skyDome.Cycle.Year = TimeData.timeBeforeLevelLoad.year + 1;
 	}
 
 	void Start()

@@ -491,7 +491,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
         if (Time.time > nextFade)
         {
             EventHandler.OnFade();
-            nextFade = Time.deltaTime + fadeDelay;
+            nextFade = Time.time + fadeDelay;
         }
     }
     #endregion

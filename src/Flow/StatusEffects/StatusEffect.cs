@@ -39,6 +39,9 @@ namespace Flow.StatusEffects
             // elapsed.
             get
             {
+                // An ended status (its list cleared by OnEnd) counts as fully elapsed.
+                if (this.effectInstances == null)
+                    return this.duration;
                 float max = 0;
                 foreach (var effect in this.effectInstances)
                     if (effect is TimedEffect timed)

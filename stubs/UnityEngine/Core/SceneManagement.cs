@@ -172,7 +172,21 @@ namespace UnityEngine.SceneManagement
             return -1;
         }
 
-        internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
+        /// <summary>Each handler runs on its own: one that throws is logged and the others still hear of the load.</summary>
+        internal static void RaiseLoaded(Scene scene, LoadSceneMode mode)
+        {
+            foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    handler(scene, mode);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
 
         internal static void RaiseUnloaded(Scene scene) => sceneUnloaded?.Invoke(scene);
 

@@ -3,15 +3,18 @@ using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 
+using static Game.Tests.ClockJobs.ClockTest;
+
 namespace Game.Tests.ClockJobs
 {
-    /// <summary>Builds a gameplay scene as the island scene holds it: the sky dome with its clock, and the GameManager.</summary>
+    /// <summary>Builds a gameplay scene as the island scene holds it: the sky dome with its clock, the GameManager and the pause menu.</summary>
     internal static class ClockWorld
     {
-        /// <summary>Loads IslandScene holding a tagged sky dome at the given date and hour, a GameManager and extra objects.</summary>
         public static TOD_Sky Load(float hour, int day = 10, Action<TOD_Sky> more = null)
         {
             TOD_Sky sky = null;
+            // The time the previous scene was left at, which the GameManager carries into the new one.
+            TimeData.timeBeforeLevelLoad = new TimeData(0, 3, day - 1, hour);
             Engine.SceneBuilder = scene =>
             {
                 GameObject dome = new GameObject("Sky Dome");
@@ -25,7 +28,11 @@ namespace Game.Tests.ClockJobs
                 TOD_Components parts = dome.AddComponent<TOD_Components>();
                 parts.Light = new GameObject("Light");
                 parts.Light.AddComponent<NGSS_Directional>();
-                new GameObject("GameManager").AddComponent<GameManager>();
+                New<GameManager>("GameManager");
+                PauseMenu pause = Scenes.Wire(New<PauseMenu>("PauseMenu"));
+                pause.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "90", "120", "Unlimited" });
+                pause.atkAimDropdown.image = pause.atkAimDropdown.gameObject.AddComponent<UnityEngine.UI.Image>();
+                pause.mainVolumeMixer = pause.musicVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
                 more?.Invoke(sky);
             };
             SceneManager.LoadScene("IslandScene");
@@ -33,7 +40,6 @@ namespace Game.Tests.ClockJobs
             return sky;
         }
 
-        /// <summary>The shared main camera with its post-processing profile, registered by name as the scene holds it.</summary>
         public static PostProcessingProfile MainCamera()
         {
             NamedSingleton.namedSingletons.Clear();

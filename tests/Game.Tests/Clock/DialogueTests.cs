@@ -14,13 +14,13 @@ namespace Game.Tests.ClockJobs
             NPC npc = null;
             ClockWorld.Load(9f, more: s =>
             {
-                npc = new GameObject("Mara").AddComponent<NPC>();
+                npc = New<NPC>("Mara");
                 npc.anim = npc.gameObject.AddComponent<Animator>();
                 npc.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
                 npc.npcProfile.m_NPCName = "Mara";
                 npc.npcProfile.greetingSentences = new[] { "Good [time], traveller." };
                 npc.npcProfile.purchaseSentences = new[] { "Enjoy the [item]!" };
-                npc.npcUI = Scenes.Wire(new GameObject("NPC UI").AddComponent<NPCUI>());
+                npc.npcUI = Scenes.Wire(New<NPCUI>("NPC UI"));
                 npc.npcUI.answerButtons = new[] { Answer(), Answer() };
             });
             int picked = -1;
@@ -54,13 +54,13 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void NotesSignsAndScrollsShowTheirText()
         {
-            NoteController note = Scenes.Wire(new GameObject("Note").AddComponent<NoteController>());
+            NoteController note = Scenes.Wire(New<NoteController>("Note"));
             note.noteTitle = "Diary";
             note.noteText = "Day one.";
             note.notePrefabs = new[] { new GameObject("Look A"), new GameObject("Look B"), new GameObject("Look C") };
-            Signpost sign = Scenes.Wire(new GameObject("Sign").AddComponent<Signpost>());
-            sign.textMesh = new[] { new GameObject("Front").AddComponent<TextMeshPro>(), new GameObject("Back").AddComponent<TextMeshPro>() };
-            ItemScroll scroll = Scenes.Wire(new GameObject("Scroll").AddComponent<ItemScroll>());
+            Signpost sign = Scenes.Wire(New<Signpost>("Sign"));
+            sign.textMesh = new[] { New<TextMeshPro>("Front"), New<TextMeshPro>("Back") };
+            ItemScroll scroll = Scenes.Wire(New<ItemScroll>("Scroll"));
             scroll.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
             scroll.scrollMeshes = new[] { new GameObject("Scroll A"), new GameObject("Scroll B") };
             scroll.setMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };

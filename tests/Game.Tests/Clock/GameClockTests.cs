@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests.ClockJobs
 {
     /// <summary>J23: the game clock over the sky's clock, day and night events, sleep, TimeData.</summary>
-    public class GameClockTests : EngineTest
+    public class GameClockTests : ClockTest
     {
         [Fact]
         public void SleepRunsTheNightFastRaisingNightAndMorningOnceThenRestoresTheDay()

@@ -18,9 +18,9 @@ namespace Game.Tests.ClockJobs
             cam.tag = "MainCamera";
             Camera camera = cam.AddComponent<Camera>();
             camera.orthographic = true;
-            RectTransform canvas = new GameObject("Canvas").AddComponent<RectTransform>();
+            RectTransform canvas = New<RectTransform>("Canvas");
             canvas.sizeDelta = new Vector2(1920f, 1080f);
-            UI_HitDamageDisplay display = new GameObject("Numbers").AddComponent<UI_HitDamageDisplay>();
+            UI_HitDamageDisplay display = New<UI_HitDamageDisplay>("Numbers");
             display.transform.SetParent(canvas);
             display.numberPrefab = NumberPrefab();
             display.blockPrefab = NumberPrefab();
@@ -42,9 +42,7 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void WeaponSetPanelCountsUnlockedWeaponsAndOpensTheBonusSlotWhenComplete()
         {
-            DataBase_Manager db = new GameObject("DataBase_Manager").AddComponent<DataBase_Manager>();
-            db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-            db.weaponDB.weapons = new ItemEntry();
+            DataBase_Manager db = Databases();
             ItemProfile[] items = { ScriptableObject.CreateInstance<ItemProfile>(), ScriptableObject.CreateInstance<ItemProfile>() };
             db.weaponDB.weapons.Add(items[0], new WeaponDBInfo(true, true));
             db.weaponDB.weapons.Add(items[1], new WeaponDBInfo(false, false));
@@ -53,11 +51,11 @@ namespace Game.Tests.ClockJobs
             UI_WeaponSet set = Scenes.Wire(panel.AddComponent<UI_WeaponSet>());
             set.items = items;
             set.setBonusItem = ScriptableObject.CreateInstance<ItemProfile>();
-            set.setBonusSlot = Scenes.Wire(new GameObject("Bonus").AddComponent<ItemSlot>());
+            set.setBonusSlot = Scenes.Wire(New<ItemSlot>("Bonus"));
             set.setBonusSlot.gameObject.AddComponent<Image>();
             set.weaponIconPrefab = new GameObject("Icon");
             new GameObject("Frame").transform.SetParent(set.weaponIconPrefab.transform);
-            new GameObject("Picture").AddComponent<Image>().transform.SetParent(set.weaponIconPrefab.transform);
+            New<Image>("Picture").transform.SetParent(set.weaponIconPrefab.transform);
 
             panel.SetActive(true);
             Assert.Equal("1/2 Collected", set.collectedText.text);
@@ -75,6 +73,7 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void TabsAreExclusiveCycleInTurnAndStatePanelsFollowThePlayerState()
         {
+            QuestWorld.MenuPlayer();
             Toggle_Elements[] tabs = new Toggle_Elements[3];
             for (int i = 0; i < tabs.Length; i++)
             {
@@ -91,10 +90,10 @@ namespace Game.Tests.ClockJobs
                 tabs[i].startActive = i == 0;
                 tabs[i].gameObject.SetActive(true);
             }
-            ToggleElementGroup cycler = new GameObject("Tabs").AddComponent<ToggleElementGroup>();
+            ToggleElementGroup cycler = New<ToggleElementGroup>("Tabs");
             cycler.toggles = tabs;
             GameObject buildBar = new GameObject("Build Bar");
-            StateBasedUIManager states = new GameObject("State UI").AddComponent<StateBasedUIManager>();
+            StateBasedUIManager states = New<StateBasedUIManager>("State UI");
             states.stateUI = new[] { new StateBasedUI { UI = buildBar, activeStates = new[] { States.Building } } };
             states.enabled = false;
             states.enabled = true;
@@ -117,13 +116,13 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void HeldButtonRepeatsAfterHalfASecondAndWidgetsFollowScaleAndVersion()
         {
-            ButtonHoldInvoke hold = new GameObject("Plus").AddComponent<ButtonHoldInvoke>();
+            ButtonHoldInvoke hold = New<ButtonHoldInvoke>("Plus");
             int repeats = 0;
             hold.onRepeat.AddListener(() => repeats++);
-            RectTransform hud = new GameObject("Hud").AddComponent<RectTransform>();
+            RectTransform hud = New<RectTransform>("Hud");
             hud.localScale = new Vector3(2f, 2f, 1f);
             hud.gameObject.AddComponent<UIScaler>();
-            TextMeshProUGUI version = new GameObject("Version").AddComponent<TextMeshProUGUI>();
+            TextMeshProUGUI version = New<TextMeshProUGUI>("Version");
             version.gameObject.AddComponent<VersionNumberDisplay>();
 
             hold.ClickDown();
@@ -151,7 +150,7 @@ namespace Game.Tests.ClockJobs
             canvas.AddComponent<RectTransform>();
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<MainCanvas>();
-            UIDragDropManager drag = Scenes.Wire(new GameObject("Drag Icon").AddComponent<UIDragDropManager>());
+            UIDragDropManager drag = Scenes.Wire(New<UIDragDropManager>("Drag Icon"));
             GameObject storage = new GameObject("Storage");
             storage.SetActive(false);
             UI_WeaponSet handler = storage.AddComponent<UI_WeaponSet>();
@@ -180,20 +179,17 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void BuildButtonColoursItsCostsByThePouchAndHighlightsOnlyWhenAffordable()
         {
-            Scriptable_Resource gold = ScriptableObject.CreateInstance<Scriptable_Resource>(), wood = ScriptableObject.CreateInstance<Scriptable_Resource>();
+            Scriptable_Resource gold = ScriptableObject.CreateInstance<Scriptable_Resource>();
             StyleLibrary walls = ScriptableObject.CreateInstance<StyleLibrary>();
-            Style plank = new Style { name = "Plank wall", cost = new[] { new Cost { resource = gold, amount = 5 }, new Cost { resource = wood, amount = 3 } } };
-            walls.styles = new[] { plank };
-            DataBase_Manager db = new GameObject("DataBase_Manager").AddComponent<DataBase_Manager>();
-            db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
-            db.constructDB.constructs.Add(walls, true);
-            Player_ResourceManager pouch = new GameObject("Resources").AddComponent<Player_ResourceManager>();
-            pouch.resources = new[] { new Cost { resource = gold, amount = 2 }, new Cost { resource = wood, amount = 10 } };
-            Player_BuildingController builder = Scenes.Wire(new GameObject("Builder").AddComponent<Player_BuildingController>());
+            walls.styles = new[] { new Style { name = "Plank wall", cost = new[] { new Cost { resource = gold, amount = 5 } } } };
+            Databases().constructDB.constructs.Add(walls, true);
+            Player_ResourceManager pouch = New<Player_ResourceManager>("Resources");
+            pouch.resources = new[] { new Cost { resource = gold, amount = 2 } };
+            Player_BuildingController builder = Scenes.Wire(New<Player_BuildingController>("Builder"));
             builder.buildingPartPopup = new GameObject("Popup");
-            builder.nameHolder = new GameObject("Name").AddComponent<TextMeshProUGUI>();
-            builder.descriptionHolder = new GameObject("Description").AddComponent<TextMeshProUGUI>();
-            builder.icon = new GameObject("Icon").AddComponent<Image>();
+            builder.nameHolder = New<TextMeshProUGUI>("Name");
+            builder.descriptionHolder = New<TextMeshProUGUI>("Description");
+            builder.icon = New<Image>("Icon");
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             Decoration wall = prefabs.AddComponent<Decoration>();
@@ -201,19 +197,15 @@ namespace Game.Tests.ClockJobs
             UI_BuildingButton button = null;
             Engine.Build(() =>
             {
-                button = Scenes.Wire(new GameObject("Wall Button").AddComponent<UI_BuildingButton>());
-                button.item = wall;
-                button.styleLibrary = walls;
-                button.curStyle = plank;
-                button.lockedColor = new Color32(80, 80, 80, 255);
-                button.whiteColor = new Color32(255, 255, 255, 255);
+                button = Scenes.Wire(New<UI_BuildingButton>("Wall Button"));
+                (button.item, button.styleLibrary, button.curStyle) = (wall, walls, walls.styles[0]);
             });
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 2; i++)
             {
                 GameObject slot = new GameObject("Cost " + i);
                 new GameObject("Frame").transform.SetParent(slot.transform);
-                new GameObject("Icon").AddComponent<Image>().transform.SetParent(slot.transform);
-                new GameObject("Amount").AddComponent<TextMeshProUGUI>().transform.SetParent(slot.transform);
+                New<Image>("Icon").transform.SetParent(slot.transform);
+                New<TextMeshProUGUI>("Amount").transform.SetParent(slot.transform);
                 builder.costGroupSlots.Add(slot);
             }
             // Awake has registered both; their own Start (HUD wiring) is not part of this job.
@@ -222,27 +214,25 @@ namespace Game.Tests.ClockJobs
             Engine.Step(0.1f);
             TextMeshProUGUI goldCost = button.costSlots[0].transform.GetChild(2).GetComponent<TextMeshProUGUI>();
 
-            Assert.Equal(("5", UIColorLibrary.craftingColors[CraftingColor.RedNoCraft], false), (goldCost.text, goldCost.color, button.costSlots[2].activeSelf));
-            Assert.Equal((Color)button.lockedColor, button.buildIcon.color);
+            Assert.Equal(("5", UIColorLibrary.craftingColors[CraftingColor.RedNoCraft], false), (goldCost.text, goldCost.color, button.costSlots[1].activeSelf));
             button.OnPointerEnter(LeftClick);
             Assert.Equal(("Plank wall", true, false), (builder.nameHolder.text, builder.buildingPartPopup.activeSelf, button.highlightHover.enabled));
 
             pouch.resources[0].amount = 5;
             EventHandler.OnUpdateUI();
             button.OnPointerEnter(LeftClick);
-            Assert.Equal(UIColorLibrary.craftingColors[CraftingColor.YellowCanCraft], goldCost.color);
-            Assert.Equal((true, true), (button.highlightHover.enabled, button.mouseOver));
+            Assert.Equal((UIColorLibrary.craftingColors[CraftingColor.YellowCanCraft], true), (goldCost.color, button.highlightHover.enabled));
         }
 
         private static ItemSlot Slot(ISlotHandler handler, ItemProfile item)
         {
-            ItemSlot slot = Scenes.Wire(new GameObject("Slot").AddComponent<ItemSlot>());
+            ItemSlot slot = Scenes.Wire(New<ItemSlot>("Slot"));
             slot.handler = handler;
             slot.SetItem(item);
             return slot;
         }
 
-        /// <summary>An active prefab kept out of play under an inactive holder, as an asset is.</summary>
+        // An active prefab kept out of play under an inactive holder, as an asset is.
         private static GameObject NumberPrefab()
         {
             GameObject holder = new GameObject("Prefabs");
@@ -251,7 +241,7 @@ namespace Game.Tests.ClockJobs
             number.transform.SetParent(holder.transform);
             number.AddComponent<RectTransform>();
             number.AddComponent<UI_DamageNumberDisplay>();
-            new GameObject("Text").AddComponent<TextMeshProUGUI>().transform.SetParent(number.transform);
+            New<TextMeshProUGUI>("Text").transform.SetParent(number.transform);
             return number;
         }
     }

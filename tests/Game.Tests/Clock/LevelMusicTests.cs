@@ -16,7 +16,7 @@ namespace Game.Tests.ClockJobs
             AmbientZone zone = null;
             TOD_Sky sky = ClockWorld.Load(17f, more: s =>
             {
-                TrackManager tracks = new GameObject("TrackManager").AddComponent<TrackManager>();
+                TrackManager tracks = New<TrackManager>("TrackManager");
                 tracks.music = Player(tracks.gameObject, null, null);
                 GameObject levelObject = new GameObject("Level Settings");
                 Player(levelObject, day, night);
@@ -36,14 +36,13 @@ namespace Game.Tests.ClockJobs
             Assert.Same(day, level.dayTracks.Find(t => t.name == "Tide").GetClip());
             Assert.Equal((0.8f, 0f), (ambience.controllers[0].source.volume, ambience.controllers[1].source.volume));
 
-            sky.GetComponent<TOD_Time>().DayLengthInMinutes = 0.1f;
+            sky.Cycle.Hour = 22.99f;
             Engine.Run(1.5f, 0.1f);
             Assert.Same(night, level.dayTracks.Find(t => t.name == "Tide").GetClip());
             Assert.Equal("Owls", TrackManager.MusicPlayer.DetermineTrackToUse()[0].name);
             Assert.Equal((0f, 0.4f), (ambience.controllers[0].source.volume, ambience.controllers[1].source.volume));
         }
 
-        /// <summary>A track player with two sources holding the given clips.</summary>
         private static TrackPlayer Player(GameObject go, AudioClip first, AudioClip second)
         {
             TrackPlayer player = go.AddComponent<TrackPlayer>();

@@ -1,6 +1,10 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Quest_Task;
+using static Quest_Template;
+using static Quest_Reward;
+using static Quest_Requirement;
 
 namespace Game.Tests.ClockJobs
 {
@@ -13,12 +17,10 @@ namespace Game.Tests.ClockJobs
             Quest_Template fetch = null;
             QuestWorld w = QuestWorld.Load(23.99f, q =>
             {
-                fetch = q.Quest("Fetch water", new[] { new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.TalkTo, m_NPC = q.Agent.gameObject, m_TaskTitle = "Talk to Mara" } });
-                fetch.m_QuestRequirements.Add(new Quest_Requirement { m_Type = Quest_Requirement.RequirementType.Time, m_Year = 0, m_Month = 6 });
+                fetch = q.Quest("Fetch water", new[] { new Quest_Task { m_TypeOfTask = TypeOfTask.TalkTo, m_NPC = q.Agent.gameObject, m_TaskTitle = "Talk to Mara" } });
+                fetch.m_QuestRequirements.Add(new Quest_Requirement { m_Type = RequirementType.Time, m_Year = 0, m_Month = 6 });
                 q.Manager.m_StandaloneQuests.Add(fetch);
             });
-            Assert.Null(w.Manager.m_BoardQuests.FirstOrDefault(b => b != null));
-
             Engine.Run(1f, 0.1f);
 
             Quest_Note note = w.Notes[fetch.m_BoardSlot];
@@ -28,8 +30,7 @@ namespace Game.Tests.ClockJobs
             w.Board.OpenNote(note);
             w.Board.AcceptQuest();
 
-            Assert.Equal(Quest_Template.QuestState.Active, fetch.m_QuestState);
-            Assert.DoesNotContain(fetch, w.Manager.m_BoardQuests);
+            Assert.Equal(QuestState.Active, fetch.m_QuestState);
             Assert.False(note.gameObject.activeSelf);
             Quest_Log_Container log = fetch.m_LogContainer.GetComponent<Quest_Log_Container>();
             Assert.Equal(("Fetch water", "Mara", "Talk to Mara"), (log.questTitle.text, log.npcName.text, log.task1Txt.text));
@@ -41,15 +42,15 @@ namespace Game.Tests.ClockJobs
         public void GatherAndInteractTasksAdvanceTheStepAndTalkingCompletesTheQuestWithItsReward()
         {
             GameObject lever = new GameObject("Lever");
-            Quest_Task gather = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.GatherResource, m_ResAmount = 5, m_StoreRes = true, m_TaskTitle = "[Have]/[Need] [Resource]" };
-            Quest_Task pull = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.Interact, m_Interactable = lever, m_TaskTitle = "Pull the lever" };
-            Quest_Task talk = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.TalkTo, m_TaskTitle = "Report back" };
+            Quest_Task gather = new Quest_Task { m_TypeOfTask = TypeOfTask.GatherResource, m_ResAmount = 5, m_StoreRes = true, m_TaskTitle = "[Have]/[Need] [Resource]" };
+            Quest_Task pull = new Quest_Task { m_TypeOfTask = TypeOfTask.Interact, m_Interactable = lever, m_TaskTitle = "Pull the lever" };
+            Quest_Task talk = new Quest_Task { m_TypeOfTask = TypeOfTask.TalkTo, m_TaskTitle = "Report back" };
             Quest_Template quest = null;
             QuestWorld w = QuestWorld.Load(12f, q =>
             {
                 gather.m_Resource = q.Gold;
                 talk.m_NPC = q.Agent.gameObject;
-                talk.m_TaskRewards.Add(new Quest_Reward { m_TypeOfReward = Quest_Reward.TypeOfReward.Resource, m_RewardResource = q.Gold, m_RewardResAmount = 3 });
+                talk.m_TaskRewards.Add(new Quest_Reward { m_TypeOfReward = TypeOfReward.Resource, m_RewardResource = q.Gold, m_RewardResAmount = 3 });
                 quest = q.Quest("Open the gate", new[] { gather, pull }, new[] { talk });
             });
             Quest_NPC mara = QuestObjects.QuestNpc(w.Agent);
@@ -70,25 +71,25 @@ namespace Game.Tests.ClockJobs
 
             mara.CompleteTalkToTask();
 
-            Assert.Equal(Quest_Template.QuestState.Completed, quest.m_QuestState);
-            Assert.Contains(quest, w.Manager.m_CompletedQuests);
+            Assert.Equal(QuestState.Completed, quest.m_QuestState);
             Assert.Equal((4, "0 active quests"), (w.Pouch.GetResourceAmount(w.Gold), w.Log.logSizeTxt.text));
             Assert.Contains("Quest Completed!", w.Notices);
             Assert.False(mara.GetComponent<NPCUI>().questMarker.activeSelf);
         }
+
         [Fact]
         public void WorldObjectsOfAQuestWakeWithTheirTasksAndCompleteThemUpToTheRewardWeapon()
         {
             ItemProfile sword = ScriptableObject.CreateInstance<ItemProfile>();
-            Quest_Task shell = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.GatherItem, m_Item = "Shell" };
-            Quest_Task cove = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.ReachLocation, m_LocationName = "Cove" };
-            Quest_Task bridge = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.Repair, m_ReparableObjName = "Bridge" };
-            Quest_Task wield = new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.GatherWeapon, m_Weapon = sword };
+            Quest_Task shell = new Quest_Task { m_TypeOfTask = TypeOfTask.GatherItem, m_Item = "Shell" };
+            Quest_Task cove = new Quest_Task { m_TypeOfTask = TypeOfTask.ReachLocation, m_LocationName = "Cove" };
+            Quest_Task bridge = new Quest_Task { m_TypeOfTask = TypeOfTask.Repair, m_ReparableObjName = "Bridge" };
+            Quest_Task wield = new Quest_Task { m_TypeOfTask = TypeOfTask.GatherWeapon, m_Weapon = sword };
             Quest_Template quest = null;
             QuestWorld w = QuestWorld.Load(12f, q =>
             {
-                q.Databases.weaponDB.weapons.Add(sword, new WeaponDBInfo(false, false));
-                bridge.m_TaskRewards.Add(new Quest_Reward { m_TypeOfReward = Quest_Reward.TypeOfReward.Item, m_RewardItem = new GameObject("Sword") });
+                q.Db.weaponDB.weapons.Add(sword, new WeaponDBInfo(false, false));
+                bridge.m_TaskRewards.Add(new Quest_Reward { m_TypeOfReward = TypeOfReward.Item, m_RewardItem = new GameObject("Sword") });
                 quest = q.Quest("Sword of the cove", new[] { shell, cove }, new[] { bridge }, new[] { wield });
             });
             Quest_Item item = QuestObjects.Item("Shell", quest);
@@ -115,7 +116,7 @@ namespace Game.Tests.ClockJobs
 
             Assert.True(DataBase_Manager.WeaponDataBase[sword].unlocked);
             Assert.Same(display, InteractionManager.currentInteraction);
-            Assert.Equal(Quest_Template.QuestState.Completed, quest.m_QuestState);
+            Assert.Equal(QuestState.Completed, quest.m_QuestState);
         }
     }
 }

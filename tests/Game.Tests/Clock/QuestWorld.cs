@@ -4,43 +4,64 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.InputSystem;
+
+using static Game.Tests.ClockJobs.ClockTest;
 
 namespace Game.Tests.ClockJobs
 {
-    /// <summary>
-    /// Base of this folder's tests: destroys what a test built before the engine resets, so the game's handlers on its
-    /// static events (unsubscribed in OnDestroy/OnDisable) do not outlive the test.
-    /// </summary>
-    public abstract class ClockTest : EngineTest, IDisposable
+    /// <summary>Base of this folder's tests, with the helpers they share.</summary>
+    public abstract class ClockTest : EngineTest
     {
-        void IDisposable.Dispose()
+        // The game's statics outlive a test as they outlive a scene: start each test with no save chosen or loading.
+        protected ClockTest()
         {
-            DestroyAll();
-            Dispose();
+            SaveManager.saveFiles.Clear();
+            SaveManager.currentFileIndex = -1;
+            SaveManager.loadMask = SaveLoadMask.None;
+            SaveManager.saveLock = false;
         }
 
-        /// <summary>Quits and starts the game again: nothing of the session is left but files and the game's statics.</summary>
         protected void Restart()
         {
-            DestroyAll();
             Engine.Reset();
             Engine.LogToConsole = false;
             Engine.PersistentDataPath = DataPath;
             Engine.SetScenes(Program.SceneList);
         }
 
-        private static void DestroyAll()
+        internal static T New<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+
+        internal static DataBase_Manager Databases()
         {
-            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>(true))
-            {
-                UnityEngine.Object.DestroyImmediate(go);
-            }
+            DataBase_Manager db = New<DataBase_Manager>("DataBase_Manager");
+            db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
+            db.weaponDB.weapons = new ItemEntry();
+            db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
+            db.backPackLevels = new[] { ScriptableObject.CreateInstance<BackpackProfile>() };
+            return db;
         }
 
-        /// <summary>Sets a serialized field, as the scene file does.</summary>
-        protected static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        // Points the component's unset references at its object's own components (as its prefab does), then sets the fields given.
+        internal static T Own<T>(T c, params (string Field, object Value)[] values) where T : Component
+        {
+            foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
+                {
+                    f.SetValue(c, c.GetComponent(f.FieldType));
+                }
+            }
+            foreach ((string field, object value) in values)
+            {
+                Set(c, field, value);
+            }
+            return c;
         }
     }
 
@@ -55,12 +76,11 @@ namespace Game.Tests.ClockJobs
         public Quest_Log Log;
         public InventoryUI Hud;
         public Player_ResourceManager Pouch;
-        public DataBase_Manager Databases;
+        public DataBase_Manager Db;
         public NPC Agent;
         public Scriptable_Resource Gold;
         public readonly List<Quest_Note> Notes = new List<Quest_Note>();
 
-        /// <summary>Loads the island scene at the hour with the quest objects; `quests` fills the manager's lists before Awake.</summary>
         public static QuestWorld Load(float hour, Action<QuestWorld> quests)
         {
             QuestWorld w = new QuestWorld();
@@ -69,7 +89,6 @@ namespace Game.Tests.ClockJobs
             return w;
         }
 
-        /// <summary>The player, woken in the menu and kept inactive (grounded, nothing of its frame work runs).</summary>
         public static Player MenuPlayer()
         {
             GameObject player = new GameObject("Player");
@@ -77,8 +96,12 @@ namespace Game.Tests.ClockJobs
             player.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
             player.AddComponent<Health>();
             player.AddComponent<UnderTerrainChecker>();
-            player.AddComponent<UnityEngine.InputSystem.PlayerInput>();
+            PlayerInput input = player.AddComponent<PlayerInput>();
+            input.defaultActionMap = "Player_StandardControls";
+            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
+            input.actions.AddActionMap("Player_StandardControls");
             Player p = Scenes.Wire(player.AddComponent<Player>());
+            p.inputActionMaps = new[] { "Player_StandardControls", "Player_StandardControls" };
             player.SetActive(false);
             return p;
         }
@@ -88,19 +111,16 @@ namespace Game.Tests.ClockJobs
             Gold = ScriptableObject.CreateInstance<Scriptable_Resource>();
             Gold.itemName = ResourceTypes.GoldCoins;
 
-            Databases = new GameObject("DataBase_Manager").AddComponent<DataBase_Manager>();
-            Databases.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-            Databases.weaponDB.weapons = new ItemEntry();
-            Databases.backPackLevels = new[] { ScriptableObject.CreateInstance<BackpackProfile>() };
+            Db = Databases();
 
-            Hud = Scenes.Wire(new GameObject("InventoryUI").AddComponent<InventoryUI>());
+            Hud = Scenes.Wire(New<InventoryUI>("InventoryUI"));
             Hud.resources = new Cost[0];
             Hud.notifications = new NotificationController[0];
             GameObject notice = new GameObject("Notice");
             notice.SetActive(false);
             Hud.notificationPrefab = Scenes.Wire(notice.AddComponent<NotificationController>());
 
-            Pouch = new GameObject("Resources").AddComponent<Player_ResourceManager>();
+            Pouch = New<Player_ResourceManager>("Resources");
             Pouch.InventoryUI = Hud;
             Pouch.resources = new[] { new Cost { resource = Gold, amount = 2 } };
 
@@ -108,25 +128,25 @@ namespace Game.Tests.ClockJobs
             stats.SetActive(false);
             StatsManager._instance = stats.AddComponent<StatsManager>();
 
-            Agent = new GameObject("Mara").AddComponent<NPC>();
+            Agent = New<NPC>("Mara");
             Agent.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
             Agent.npcProfile.m_NPCName = "Mara";
 
-            Log = Scenes.Wire(new GameObject("Quest_Log").AddComponent<Quest_Log>());
-            Board = Scenes.Wire(new GameObject("Quest_Board").AddComponent<Quest_Board>());
+            Log = Scenes.Wire(New<Quest_Log>("Quest_Log"));
+            Board = Scenes.Wire(New<Quest_Board>("Quest_Board"));
             for (int i = 0; i < 10; i++)
             {
-                Quest_Note note = new GameObject("Note " + i).AddComponent<Quest_Note>();
+                Quest_Note note = New<Quest_Note>("Note " + i);
                 note.m_NPCName = note.gameObject.AddComponent<TextMeshProUGUI>();
-                note.m_QuestDescription = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+                note.m_QuestDescription = New<TextMeshProUGUI>("Text");
                 note.m_NPCImage = note.gameObject.AddComponent<UnityEngine.UI.Image>();
                 Notes.Add(note);
             }
             Set(Board, "m_Notes", Notes);
-            Set(Board, "m_QuestTitle", new GameObject("Title").AddComponent<TextMeshProUGUI>());
-            Set(Board, "m_QuestDescription", new GameObject("Description").AddComponent<TextMeshProUGUI>());
+            Set(Board, "m_QuestTitle", New<TextMeshProUGUI>("Title"));
+            Set(Board, "m_QuestDescription", New<TextMeshProUGUI>("Description"));
 
-            Manager = new GameObject("Quest_Manager").AddComponent<Quest_Manager>();
+            Manager = New<Quest_Manager>("Quest_Manager");
             GameObject container = new GameObject("Log Container");
             container.SetActive(false);
             Scenes.Wire(container.AddComponent<Quest_Log_Container>());
@@ -136,10 +156,8 @@ namespace Game.Tests.ClockJobs
             quests?.Invoke(this);
         }
 
-        /// <summary>The texts of the notices the HUD shows now.</summary>
         public string[] Notices => Hud.notificationParent.GetComponentsInChildren<NotificationController>(true).Select(n => n.textFull.text).ToArray();
 
-        /// <summary>A quest given by the agent, its steps' tasks owned as the quest editor sets them.</summary>
         public Quest_Template Quest(string title, params Quest_Task[][] steps)
         {
             Quest_Template q = ScriptableObject.CreateInstance<Quest_Template>();
@@ -158,11 +176,6 @@ namespace Game.Tests.ClockJobs
                 q.m_QuestSteps.Add(step);
             }
             return q;
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
     }
 }

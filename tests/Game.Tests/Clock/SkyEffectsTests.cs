@@ -5,14 +5,14 @@ using Xunit;
 namespace Game.Tests.ClockJobs
 {
     /// <summary>J24: bloom, sky light, wind, fill light and the clock hand by the hour.</summary>
-    public class SkyEffectsTests : EngineTest
+    public class SkyEffectsTests : ClockTest
     {
         [Fact]
         public void BloomLightAndWindFollowTheHourFrames()
         {
             PostProcessingProfile profile = ClockWorld.MainCamera();
             DayCycle_EventsController cycle = null;
-            WindZone wind = new GameObject("Wind").AddComponent<WindZone>();
+            WindZone wind = New<WindZone>("Wind");
             TOD_Sky sky = ClockWorld.Load(6.5f, more: s =>
             {
                 cycle = s.gameObject.AddComponent<DayCycle_EventsController>();
@@ -49,7 +49,7 @@ namespace Game.Tests.ClockJobs
                 filler.lightLevel = AnimationCurve.Linear(0f, 0f, 1f, 2f);
                 filler.lightColor = new Gradient();
                 hand = new GameObject("Hand").transform;
-                new GameObject("Clock").AddComponent<GrandFatherClock>().clockhand = hand;
+                New<GrandFatherClock>("Clock").clockhand = hand;
             });
 
             Engine.Run(0.5f, 0.1f);

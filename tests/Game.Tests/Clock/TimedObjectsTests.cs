@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests.ClockJobs
 {
     /// <summary>J25: objects shown only at night or in a time band.</summary>
-    public class TimedObjectsTests : EngineTest
+    public class TimedObjectsTests : ClockTest
     {
         [Fact]
         public void NightElementsShowInASceneOpenedAfterMidnightAndHideAfterTheNextNight()
@@ -14,7 +14,7 @@ namespace Game.Tests.ClockJobs
             {
                 lamps = new GameObject("Lamps");
                 lamps.SetActive(false);
-                new GameObject("Night").AddComponent<NightToggle_Controller>().nightElements = lamps;
+                New<NightToggle_Controller>("Night").nightElements = lamps;
             });
 
             Engine.Step(0.1f);
@@ -34,11 +34,11 @@ namespace Game.Tests.ClockJobs
             GameObject[] bands = { new GameObject("Dusk"), new GameObject("Noon"), new GameObject("Dark") };
             TOD_Sky sky = ClockWorld.Load(17.85f, more: s =>
             {
-                TimeBasedObjectToggle night = new GameObject("Night Toggle").AddComponent<TimeBasedObjectToggle>();
+                TimeBasedObjectToggle night = New<TimeBasedObjectToggle>("Night Toggle");
                 night.objects = new[] { nightProp };
                 night.onAtNight = true;
-                new GameObject("Day Toggle").AddComponent<TimeBasedObjectToggle>().objects = new[] { dayProp };
-                new GameObject("Bands").AddComponent<TimeofDayObjectToggle>().objects = bands;
+                New<TimeBasedObjectToggle>("Day Toggle").objects = new[] { dayProp };
+                New<TimeofDayObjectToggle>("Bands").objects = bands;
             });
             Engine.Step(0.1f);
             Assert.Equal((false, true), (nightProp.activeSelf, dayProp.activeSelf));

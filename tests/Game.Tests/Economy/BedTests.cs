@@ -37,5 +37,24 @@ namespace Game.Tests.EconomyJobs
             Engine.Run(3.1f, 0.05f);
             Assert.False(Interactable_Bed.isSleeping);
         }
+    
+        [Fact]
+        public void JukeboxStepsThroughSongsWrappingAndPlaysTheShownOne()
+        {
+            AudioClip first = new AudioClip(), second = new AudioClip();
+            JukeboxController jukebox = Scenes.Wire(Ui<JukeboxController>("Jukebox"));
+            jukebox.songs = new[] { new SongClip { clip = first, name = "Sea Shanty" }, new SongClip { clip = second, name = "Lullaby" } };
+            jukebox.playSettings = new GarneZo.Audio.TrackSettings();
+
+            jukebox.OpenUI();
+            jukebox.PreviousTrack();
+            Assert.Equal("Sea Shanty", jukebox.trackText.text);
+            jukebox.NextTrack();
+            jukebox.Play();
+
+            Assert.Equal("Lullaby", jukebox.trackText.text);
+            Assert.Same(second, jukebox.playSettings.track);
+            Assert.True(jukebox.stopButton.interactable);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -15,34 +16,24 @@ namespace Game.Tests.EconomyJobs
 
         protected EconomyTest()
         {
+            // Handlers of objects from earlier tests go; static classes subscribe once per run and stay.
             foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
             {
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType) && f.GetValue(null) is Delegate d)
+                if (f.GetValue(null) is Delegate d)
                 {
-                    // Handlers of objects from earlier tests go; static classes subscribe once per run and stay.
-                    Delegate kept = null;
-                    foreach (Delegate h in d.GetInvocationList())
-                    {
-                        if (h.Target == null)
-                        {
-                            kept = Delegate.Combine(kept, h);
-                        }
-                    }
-                    f.SetValue(null, kept);
+                    f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => h.Target == null).ToArray()));
                 }
             }
             RadialMenu_Base.radialMenus.Clear();
             InteractionManager.possibleAutoInteractions.Clear();
-            InteractionManager.currentInteraction = null;
-            InteractionManager.lastInteraction = null;
-            InteractionManager.manuallySetInteractable = null;
+            InteractionManager.currentInteraction = InteractionManager.lastInteraction = InteractionManager.manuallySetInteractable = null;
             GarbageManager.m_ListOfDestructibleObjs.Clear();
             SaveManager.refineries.Clear();
+            SaveManager.restoredStrucures = new RestoredStructureData();
             IrrigationManager.activeFarms.Clear();
             IrrigationManager.activeWells.Clear();
             IrrigationManager.activeTowers.Clear();
             IrrigationManager.activeWindmills.Clear();
-            SaveManager.restoredStrucures = new RestoredStructureData();
         }
 
         protected static Scriptable_Resource Res(ResourceTypes type)
@@ -53,7 +44,7 @@ namespace Game.Tests.EconomyJobs
             return r;
         }
 
-        /// <summary>A standing player (its Update off), the databases, stats and a backpack of the given capacity holding the given resources.</summary>
+        /// <summary>A standing player (its Update and motor off), the databases, stats, HUD and a backpack of the given capacity holding the given resources.</summary>
         protected void MakeWorld(int capacity, params Cost[] held)
         {
             Engine.Build(() =>
@@ -63,9 +54,7 @@ namespace Game.Tests.EconomyJobs
                 stats = ScriptableObject.CreateInstance<StatsDatabase>();
                 StatsManager statsManager = db.gameObject.AddComponent<StatsManager>();
                 Set(statsManager, "m_StatsDB", stats);
-                AchievementDatabase achievements = ScriptableObject.CreateInstance<AchievementDatabase>();
-                achievements.m_AchievementDatabase = new List<Achievement>();
-                Set(statsManager, "achievementDatabase", achievements);
+                Set(statsManager, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
 
                 GameObject p = new GameObject("Len");
                 p.tag = "Player";
@@ -85,17 +74,13 @@ namespace Game.Tests.EconomyJobs
                 InventoryUI ui = Scenes.Wire(Ui<InventoryUI>("HUD"));
                 ui.notificationPrefab = Scenes.Wire(Ui<NotificationController>("Notice"));
                 ui.notificationPrefab.gameObject.SetActive(false);
-                ui.resources = new Cost[0];
-                ui.notifications = new NotificationController[0];
                 inventory = Ui<Player_ResourceManager>("Resources");
                 inventory.InventoryUI = ui;
-                inventory.notifications = new NotificationController[0];
                 inventory.resources = held;
                 player.playerRecources = inventory;
             });
             player.SetBackPack();
-            player.enabled = false;
-            player.motor.enabled = false;
+            player.enabled = player.motor.enabled = false;
         }
 
         /// <summary>Sets a serialized field as the scene file would.</summary>
@@ -122,14 +107,10 @@ namespace Game.Tests.EconomyJobs
                 GameObject dome = new GameObject("Sky Dome");
                 dome.tag = "SkyDome";
                 sky = dome.AddComponent<TOD_Sky>();
-                sky.Cycle.Year = 1;
-                sky.Cycle.Month = 4;
-                sky.Cycle.Day = 10;
-                sky.Cycle.Hour = hour;
+                sky.Cycle.DateTime = new DateTime(1, 4, 10).AddHours(hour);
                 dome.AddComponent<TOD_Time>().DayLengthInMinutes = dayMinutes;
-                TOD_Components parts = dome.AddComponent<TOD_Components>();
-                parts.Light = new GameObject("Light");
-                parts.Light.AddComponent<NGSS_Directional>();
+                dome.AddComponent<TOD_Components>().Light = new GameObject("Light");
+                dome.GetComponent<TOD_Components>().Light.AddComponent<NGSS_Directional>();
                 new GameObject("GameManager").AddComponent<GameManager>();
             };
             UnityEngine.SceneManagement.SceneManager.LoadScene("IslandScene");
@@ -137,21 +118,13 @@ namespace Game.Tests.EconomyJobs
             return sky;
         }
 
-        protected static T Ui<T>(string name) where T : Component
-        {
-            return new GameObject(name).AddComponent<T>();
-        }
+        protected static T Ui<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
 
-        /// <summary>A cost slot with its icon, amount and hover label (under a hover panel).</summary>
+        /// <summary>A cost slot whose hover label sits in its own hover panel.</summary>
         protected static CostSlot Slot()
         {
-            CostSlot slot = Ui<CostSlot>("CostSlot");
-            slot.icon = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
-            slot.amount = slot.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
-            GameObject hover = new GameObject("Hover");
-            hover.transform.SetParent(slot.transform);
-            slot.hoverText = new GameObject("HoverText").AddComponent<TMPro.TextMeshProUGUI>();
-            slot.hoverText.transform.SetParent(hover.transform);
+            CostSlot slot = Scenes.Wire(Ui<CostSlot>("CostSlot"));
+            slot.hoverText.transform.SetParent(new GameObject("Hover").transform);
             return slot;
         }
 
@@ -166,30 +139,14 @@ namespace Game.Tests.EconomyJobs
             return bp;
         }
 
-        protected static Cost C(Scriptable_Resource r, int amount)
-        {
-            return new Cost { resource = r, amount = amount };
-        }
+        protected static Cost C(Scriptable_Resource r, int amount) => new Cost { resource = r, amount = amount };
 
-        protected int Amount(Scriptable_Resource r, bool withHotbar = true)
-        {
-            return inventory.GetResourceAmount(r, withHotbar);
-        }
+        protected int Amount(Scriptable_Resource r, bool withHotbar = true) => inventory.GetResourceAmount(r, withHotbar);
 
         /// <summary>The texts of the HUD's text notices now showing.</summary>
-        protected static List<string> Notices()
-        {
-            List<string> texts = new List<string>();
-            foreach (NotificationController n in InventoryUI.Instance.notificationParent.GetComponentsInChildren<NotificationController>())
-            {
-                texts.Add(n.textFull.text);
-            }
-            return texts;
-        }
+        protected static List<string> Notices() =>
+            InventoryUI.Instance.notificationParent.GetComponentsInChildren<NotificationController>().Select(n => n.textFull.text).ToList();
 
-        protected static void NoExceptions()
-        {
-            Xunit.Assert.Equal("", string.Join("\n", Engine.Log.FindAll(l => l.Contains("Exception"))));
-        }
+        protected static void NoExceptions() => Xunit.Assert.Equal("", string.Join("\n", Engine.Log.FindAll(l => l.Contains("Exception"))));
     }
 }

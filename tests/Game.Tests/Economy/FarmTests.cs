@@ -55,7 +55,6 @@ namespace Game.Tests.EconomyJobs
         {
             RadialPlantingMenu menu = Ui<RadialPlantingMenu>(type + "Menu");
             Set(menu, "menuType", type);
-            menu.plantAllButtons = new GameObject[0];
             return menu;
         }
 

@@ -32,7 +32,6 @@ namespace Game.Tests.EconomyJobs
                 hotbar.gameObject.AddComponent<AudioSource>();
                 hotbar.colorOverHP = new Gradient();
                 hotbar.popupMenu = Ui<ItemPopupMenu>("Popup");
-                hotbar.abilitySlots = new AbilitySlot[0];
                 hotbar.roll = Ui<AbilitySlot>("Roll");
                 for (int i = 0; i < 3; i++)
                 {

@@ -29,10 +29,8 @@ namespace Game.Tests.EconomyJobs
                 refinery = Scenes.Wire(Ui<RefineryController>("Refinery"));
                 refinery.fuelType = PowerSource.Wind;
                 refinery.windFuel = new AutoFuel { burnSpeed = 1f };
-                refinery.fuels = new Fuel[0];
                 refinery.inputs = new[] { Slot(stone) };
                 refinery.outputs = new[] { new Output { icon = Ui<Image>("OutIcon"), text = Ui<TextMeshProUGUI>("OutText"), hoverEffect = new GameObject("Hover"), outline = Ui<Image>("Outline") } };
-                refinery.litObjects = new GameObject[0];
                 refinery.anims = new[] { refinery.gameObject.AddComponent<Animator>() };
             });
             Engine.Step(0.02f);

@@ -54,7 +54,6 @@ namespace Game.Tests.EconomyJobs
             EquipItem_Base offer = ScriptableObject.CreateInstance<EquipItem_Base>();
             offer.equipType = ItemEquipType.Buy;
             offer.craftingCost = new[] { C(gold, 30) };
-            offer.stats = new Stat[0];
             GameObject model = new GameObject("Lantern");
             model.SetActive(false);
             Equipable lantern = model.AddComponent<Equipable>();
@@ -76,8 +75,6 @@ namespace Game.Tests.EconomyJobs
                 Ui<Image>("Icon").transform.SetParent(cost.transform);
                 Ui<TextMeshProUGUI>("Amount").transform.SetParent(cost.transform);
                 panel.costSlots = new[] { cost };
-                panel.statSlots = new GameObject[0];
-                panel.coloredBits = new Image[0];
             });
             Engine.Step(0.02f);
 

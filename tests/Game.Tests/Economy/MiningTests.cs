@@ -49,5 +49,36 @@ namespace Game.Tests.EconomyJobs
             Assert.False(covered.GetComponent<Collider>().enabled);
             Assert.Equal(0, covered.HP);
         }
+    
+        [Fact]
+        public void SpawnerFillsUpAtStartAndRefillsAFreedPointOnItsNextTick()
+        {
+            LoadIsland(8.1f, 1f);
+            GameObject shell = new GameObject("Shell");
+            shell.SetActive(false);
+            MineableResourceSpawnRandomizer spawner = null;
+            Engine.Build(() =>
+            {
+                spawner = Ui<MineableResourceSpawnRandomizer>("Beach");
+                spawner.resourcePrefab = shell.AddComponent<RandomlySpawnedResource>();
+                spawner.spawnedObjectHolder = new GameObject("Spawned").transform;
+                spawner.spawnTransformHolder = new GameObject("Points").transform;
+                for (int i = 0; i < 3; i++)
+                {
+                    new GameObject("Point" + i).transform.SetParent(spawner.spawnTransformHolder);
+                }
+                spawner.behaviour = SpawnBehaviour.Replenish;
+                spawner.maxAmount = 2;
+                spawner.spawnPerTick = 1;
+                spawner.respawnTime = new TimeData(0, 0, 0, 1f);
+            });
+            Engine.Run(6f, 0.05f);
+            Assert.Equal(2, spawner.currentAmount);
+
+            spawner.spawnedObjectHolder.GetChild(0).GetComponent<RandomlySpawnedResource>().OnDeath();
+            Assert.Equal(1, spawner.currentAmount);
+            Engine.Run(3f, 0.05f);
+            Assert.Equal(2, spawner.currentAmount);
+        }
     }
 }

@@ -53,7 +53,6 @@ namespace Game.Tests.EconomyJobs
                 SpawnItem item = Ui<SpawnItem>("Shells");
                 item.spawnPositions = points;
                 item.spawningParent = spawned;
-                item.takenSpawnPoints = new List<Transform>();
                 item.pickupPrefab = new[] { shell };
                 DestructiblesSpawnController controller = Ui<DestructiblesSpawnController>("Spawner");
                 controller.spawnItems = new[] { item };

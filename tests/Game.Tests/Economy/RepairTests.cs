@@ -32,9 +32,6 @@ namespace Game.Tests.EconomyJobs
                 bridge.costSlots = new[] { Slot() };
                 bridge.upgradeButton.onClick.AddListener(bridge.UpgradeObject);
                 bridge.upgradedCols = new Collider[] { go.AddComponent<BoxCollider>() };
-                bridge.inactiveCols = new Collider[0];
-                bridge.upgradeObjects = new GameObject[0];
-                bridge.disableObjects = new GameObject[0];
                 interactable.beginEvents.AddListener(bridge.TurnOnUI);
             });
             EventHandler.UpgradeObject += (name, done) => upgraded.Add(name + done);
@@ -61,7 +58,6 @@ namespace Game.Tests.EconomyJobs
         {
             UnlockableDoor door = Ui<UnlockableDoor>("Door");
             door.anim = door.gameObject.AddComponent<Animator>();
-            door.unlockSounds = new Stem.ID[0];
             door.turnOffObjects = new[] { new GameObject("Bars") };
             door.turnOnObjects = new[] { new GameObject("Open") };
             door.turnOnObjects[0].SetActive(false);

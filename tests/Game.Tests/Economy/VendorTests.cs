@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,17 @@ namespace Game.Tests.EconomyJobs
             shown.SetActive(false);
             item.worldItem = shown.AddComponent<WorldItem>();
             return item;
+        }
+
+        /// <summary>An NPC with its remark UI, not in a conversation.</summary>
+        private static NPC Trader()
+        {
+            NPC npc = Ui<NPC>("Trader");
+            npc.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
+            npc.npcProfile.purchaseSentences = new[] { "Enjoy the [item]!" };
+            npc.npcUI = Scenes.Wire(Ui<NPCUI>("TraderUI"));
+            npc.npcUI.uiDialogueGroup.SetActive(false);
+            return npc;
         }
 
         [Fact]
@@ -38,12 +50,7 @@ namespace Game.Tests.EconomyJobs
                         new ItemVendorGroup { items = new[] { pick }, timeToUnlock = new TimeData(0, 0, 0, 1f) }
                     }
                 });
-                vendor.npcScript = Ui<NPC>("Trader");
-                vendor.npcScript.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
-                vendor.npcScript.npcProfile.purchaseSentences = new[] { "Enjoy the [item]!" };
-                vendor.npcScript.npcProfile.purchaseAnims = new AnimActionType[0];
-                vendor.npcScript.npcUI = Scenes.Wire(Ui<NPCUI>("TraderUI"));
-                vendor.npcScript.npcUI.uiDialogueGroup.SetActive(false);
+                vendor.npcScript = Trader();
             });
 
             DataBase_Manager.UnlockWeapon(elsewhere);
@@ -57,6 +64,38 @@ namespace Game.Tests.EconomyJobs
             Engine.Run(2f, 0.05f);
             Assert.Equal("PickDisplay(Clone)", spot.GetChild(0).name);
             Assert.Equal(1, spot.childCount);
+        }
+    
+        [Fact]
+        public void TradeBoatLaysOutAllItsScrollsAndWeaponsAndRemarksOnASale()
+        {
+            MakeWorld(50, C(Res(ResourceTypes.GoldCoins), 0));
+            ItemProfile map = Stock("Map"), chart = Stock("Chart"), spear = Stock("Spear"), net = Stock("Net");
+            db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
+            db.weaponDB.weapons.Add(spear, new WeaponDBInfo(false, false));
+            ItemScroll scroll = Scenes.Wire(Ui<ItemScroll>("Scroll"));
+            scroll.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
+            scroll.scrollMeshes = new[] { new GameObject("Rolled") };
+            scroll.setMaterials = new Material[System.Enum.GetValues(typeof(ItemSet)).Length];
+            scroll.gameObject.SetActive(false);
+            TradeBoat boat = null;
+            Engine.Build(() =>
+            {
+                boat = Ui<TradeBoat>("Boat");
+                boat.npcScript = Trader();
+                boat.scrollPrefab = scroll.gameObject;
+                boat.scrollList = new[] { map, chart };
+                boat.scrollPositions = new[] { new GameObject("S0").transform, new GameObject("S1").transform };
+                boat.weaponList = new[] { spear, net };
+                boat.weaponPositions = new[] { new GameObject("W0").transform, new GameObject("W1").transform };
+            });
+            Engine.Step(0.02f);
+
+            Assert.All(boat.scrollPositions, p => Assert.Equal(1, p.childCount));
+            Assert.Equal(new[] { "Chart", "Map" }, boat.scrollPositions.Select(p => p.GetComponentInChildren<ItemScroll>(true).thisItem.name).OrderBy(n => n));
+            Assert.All(boat.weaponPositions, p => Assert.Equal(1, p.childCount));
+            DataBase_Manager.UnlockWeapon(spear);
+            Assert.Equal("Enjoy the Spear!", boat.npcScript.npcUI.remarkSentence.text);
         }
     }
 }

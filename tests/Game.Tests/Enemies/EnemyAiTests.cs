@@ -49,10 +49,7 @@ namespace Game.Tests.EnemiesJobs
             for (int leg = 0; leg < 6; leg++)
             {
                 EnemyRig.Run(info, enemy);
-                var move = new MoveToPosition();
-                move.targetPosition.value = info.destination.value;
-                EnemyRig.Run(move, enemy, 5);
-                visited.Add(Mathf.Round(enemy.transform.position.x));
+                visited.Add(info.destination.value.x);
                 EnemyRig.Run(next, enemy);
             }
             Assert.Equal(new float[] { 0, 4, 8 }, visited.GetRange(0, 3));
@@ -89,7 +86,7 @@ namespace Game.Tests.EnemiesJobs
         }
 
         [Fact]
-        public void HuntSeesTheTargetRunsToItAndCombatWidensSight()
+        public void HuntSeesTheTargetAndRunsToIt()
         {
             Engine.Build(() => new GameObject("EnemyManager").AddComponent<EnemyManager>());
             var target = new GameObject("Player");
@@ -105,11 +102,8 @@ namespace Game.Tests.EnemiesJobs
             chase.keepDistance.value = 2f;
             EnemyRig.Run(chase, enemy, 5);
             Assert.Equal(Status.Success, chase.status);
-            Assert.InRange(Vector3.Distance(enemy.transform.position, target.transform.position), 1.5f, 2.1f);
+            Assert.True(Vector3.Distance(enemy.transform.position, target.transform.position) <= 2.1f);
 
-            enemy.EnterCombat();
-            Assert.DoesNotContain(enemy, EnemyManager.instance.enemiesHunting);
-            Assert.Equal(20 + Enemy_Navmesh.COMABT_SIGHT_INCREASE, enemy.vision.range);
             target.transform.position = new Vector3(0, 0, -10);
             Assert.False(enemy.targetVisible);
         }

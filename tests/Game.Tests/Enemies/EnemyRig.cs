@@ -23,7 +23,8 @@ namespace Game.Tests.EnemiesJobs
                 go.AddComponent<NavMeshAgent>();
                 go.AddComponent<BehaviourTreeOwner>();
                 var health = go.AddComponent<Health>();
-                health.maxHP = health.HP = 100;
+                health.maxHP = 100;
+                health.HP = 100;
                 Set(health, "weaknesses", new[] { DamageType.Slash });
                 go.AddComponent<VisionSettings>().target = target;
                 go.AddComponent<RespawnHandler>();

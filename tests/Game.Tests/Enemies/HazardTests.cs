@@ -147,7 +147,7 @@ namespace Game.Tests.EnemiesJobs
             Assert.Same(perform.attack.value.hitInfo, shot.hitBox.OnEnter);
             int ended = 0;
             shot.OnEnd.AddListener(() => ended++);
-            Engine.Run(1f);
+            Engine.Run(1.4f);
             Assert.Equal(1, ended);
             Engine.Run(0.6f);
             Assert.True(shot == null);

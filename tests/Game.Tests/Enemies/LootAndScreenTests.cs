@@ -12,8 +12,8 @@ namespace Game.Tests.EnemiesJobs
         public void DeathSpawnsTheDropsThatPassTheirChanceAroundTheBody()
         {
             var enemy = EnemyRig.Enemy(new Vector3(3, 0, 0));
-            var shell = new GameObject("Shell");
-            var claw = new GameObject("Claw");
+            var shell = EnemyRig.Prefab("Shell");
+            var claw = EnemyRig.Prefab("Claw");
             var point = new ResourceSpawnPoint { radius = 0.5f };
             point.spawnedResources = new[]
             {
@@ -24,13 +24,9 @@ namespace Game.Tests.EnemiesJobs
             Engine.Step(1f / 30f);
 
             enemy.Kill();
-            var shells = System.Array.FindAll(Object.FindObjectsOfType<Transform>(), t => t.name == "Shell(Clone)");
-            Assert.Equal(2, shells.Length);
-            foreach (Transform t in shells)
-            {
-                Assert.True(Vector3.Distance(t.position, new Vector3(3, 0.5f, 0)) <= 0.5f);
-            }
-            Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "Claw(Clone)");
+            Assert.Equal(2, EnemyRig.Count("Shell(Clone)"));
+            Assert.Equal(0, EnemyRig.Count("Claw(Clone)"));
+            Assert.All(Object.FindObjectsOfType<Transform>(), t => Assert.True(t.name != "Shell(Clone)" || Vector3.Distance(t.position, new Vector3(3, 0.5f, 0)) <= 0.5f));
         }
 
         [Fact]

@@ -14,10 +14,7 @@ namespace Game.Tests.EnemiesJobs
             Player_AudioController audio = null;
             Player_AudioManager manager = null;
             var listener = new GameObject("Listener").AddComponent<AudioListener>();
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            var splash = new GameObject("Splash");
-            splash.transform.SetParent(holder.transform, false);
+            var splash = EnemyRig.Prefab("Splash");
             Engine.Build(() =>
             {
                 var go = new GameObject("Audio");
@@ -63,9 +60,8 @@ namespace Game.Tests.EnemiesJobs
                 PlayerInfo.waterDepth = 0;
             }
             Assert.Equal(2, steps);
-            var splashes = System.Array.FindAll(Object.FindObjectsOfType<Transform>(), t => t.name == "Splash(Clone)");
-            Assert.Single(splashes);
-            Assert.Equal(new Vector3(10, 0.2f, 0), splashes[0].position);
+            Assert.Equal(1, EnemyRig.Count("Splash(Clone)"));
+            Assert.Equal(new Vector3(10, 0.2f, 0), GameObject.Find("Splash(Clone)").transform.position);
         }
     }
 }

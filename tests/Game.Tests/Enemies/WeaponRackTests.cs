@@ -7,15 +7,12 @@ namespace Game.Tests.EnemiesJobs
     /// <summary>Weapon rack display, its save and load, and the weapon database behind it (J34).</summary>
     public class WeaponRackTests : EngineTest
     {
-        private static ItemProfile Weapon(string name, ItemGroup group, Transform holder)
+        private static ItemProfile Weapon(string name, ItemGroup group)
         {
             var item = ScriptableObject.CreateInstance<ItemProfile>();
-            item.name = name;
-            ((Object)item).name = name;
+            item.name = ((Object)item).name = name;
             item.itemGroup = group;
-            var world = new GameObject(name + "World");
-            world.transform.SetParent(holder, false);
-            item.worldItem = world.AddComponent<WorldItem>();
+            item.worldItem = EnemyRig.Prefab(name).AddComponent<WorldItem>();
             item.worldItem.thisItem = item;
             return item;
         }
@@ -23,18 +20,15 @@ namespace Game.Tests.EnemiesJobs
         [Fact]
         public void RackListsUnlockedWeaponsPerPageDisplaysOneAndReloadsItFromTheSave()
         {
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            var axe = Weapon("Axe", ItemGroup.Axe, holder.transform);
-            var pick = Weapon("Pick", ItemGroup.Pickaxe, holder.transform);
-            var lockedAxe = Weapon("Great Axe", ItemGroup.Axe, holder.transform);
+            var axe = Weapon("Axe", ItemGroup.Axe);
+            var pick = Weapon("Pick", ItemGroup.Pickaxe);
+            var lockedAxe = Weapon("Great Axe", ItemGroup.Axe);
             var db = ScriptableObject.CreateInstance<WeaponDataBase>();
             db.weapons = new ItemEntry { { axe, new WeaponDBInfo(false, false) }, { pick, new WeaponDBInfo(false, false) }, { lockedAxe, new WeaponDBInfo(false, true) } };
             db.defaultItems = new ItemEntry { { axe, new WeaponDBInfo(true, true) }, { pick, new WeaponDBInfo(true, true) } };
             db.SetToStartingValues();
-            var slot = new GameObject("Slot");
-            slot.transform.SetParent(holder.transform, false);
-            slot.AddComponent<ItemSlot>().icon = slot.AddComponent<Image>();
+            var slot = EnemyRig.Prefab("Slot").AddComponent<ItemSlot>();
+            slot.icon = slot.gameObject.AddComponent<Image>();
             SaveManager.activeSave.levels[SaveManager.activeSceneName] = new LevelData();
 
             WeaponRackController rack = null;
@@ -48,7 +42,7 @@ namespace Game.Tests.EnemiesJobs
                 rack.canvasParentGroup = new GameObject("Canvas");
                 rack.popupMenu = new GameObject("Popup").AddComponent<ItemPopupMenu>();
                 rack.occluder = new GameObject("House").AddComponent<Occluder>();
-                rack.slotPrefab = slot.GetComponent<ItemSlot>();
+                rack.slotPrefab = slot;
                 rack.storagePages = new[] { ItemGroup.Axe, ItemGroup.Pickaxe };
                 rack.pageParents = new[] { new GameObject("AxePage").transform, new GameObject("PickPage").transform };
                 rack.displayPoints = new[] { new GameObject("Point0").transform, new GameObject("Point1").transform };

@@ -4,7 +4,7 @@ using UnityEngine.AI;
 using WildLife;
 using Xunit;
 
-namespace Game.Tests
+namespace Game.Tests.EnemiesJobs
 {
     /// <summary>Wildlife spawning, roaming, fleeing, hiding and respawning on the flat NavMesh (J35).</summary>
     public class WildlifeTests : EngineTest

@@ -1,56 +1,53 @@
 using System.Collections.Generic;
 using Febucci.UI;
+using GarneZo.Audio;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using TrackList = System.Collections.Generic.List<GarneZo.Audio.TrackSettings>;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>Level music, jingle playlist and ambience zones (J12-J15).</summary>
     public class AudioTests : MinigameTest
     {
-        private static AudioClip Clip(string name, float length = 60f)
-        {
-            return new AudioClip { name = name, length = length };
-        }
+        private static AudioClip Clip(string name, float length = 60f) => new AudioClip { name = name, length = length };
 
-        /// <summary>A two-source player as the editor's Reset sets it up.</summary>
-        private static TrackPlayer Player(string name)
+        /// <summary>"clip:volume" of a source ("-" once it has stopped).</summary>
+        private static string Now(AudioSourceController s) => (s.source.isPlaying ? s.track?.name : "-") + ":" + s.volume.ToString("0.##");
+
+        /// <summary>A two-source player as the editor's Reset sets it up, optionally with a day and a night clip.</summary>
+        private static TrackPlayer Sources(string name, AudioClip day = null, AudioClip night = null)
         {
             GameObject go = new GameObject(name);
             go.AddComponent<AudioSource>();
             go.AddComponent<AudioSource>();
             TrackPlayer p = go.AddComponent<TrackPlayer>();
             p.Reset();
+            p.PrimarySource.track = day;
+            p.SecondarySource.track = night;
             return p;
         }
 
-        private static void Titles()
+        private static void Titles() => Engine.Build(() =>
         {
-            Engine.Build(() =>
-            {
-                GameObject hud = new GameObject("Title");
-                hud.AddComponent<TextMeshProUGUI>();
-                hud.AddComponent<LocationTitleController>().textAnimator = hud.AddComponent<TextAnimatorPlayer>();
-            });
-        }
+            GameObject hud = new GameObject("Title");
+            hud.AddComponent<TextMeshProUGUI>();
+            hud.AddComponent<LocationTitleController>().textAnimator = hud.AddComponent<TextAnimatorPlayer>();
+        });
 
-        /// <summary>The persistent music manager over the given player, with a day playlist.</summary>
-        private static void Tracks(TrackPlayer music, params TrackTOD[] day)
+        private static void Tracks(TrackPlayer music, params TrackTOD[] day) => Engine.Build(() =>
         {
-            Engine.Build(() =>
-            {
-                TrackManager manager = new GameObject("Tracks").AddComponent<TrackManager>();
-                With(manager, "trackPlayers", new[] { music, Player("Ambience") });
-                manager.musicPlayer = new MusicPlayer { daytracks = new List<TrackTOD>(day), nightTracks = new List<TrackTOD>() };
-            });
-        }
+            TrackManager manager = new GameObject("Tracks").AddComponent<TrackManager>();
+            With(manager, "trackPlayers", new[] { music, Sources("Ambience") });
+            manager.musicPlayer = new global::MusicPlayer { daytracks = new List<TrackTOD>(day), nightTracks = new List<TrackTOD>() };
+        });
 
-        private static TrackTrigger Trigger(string track, FadeType fade, float time = 2f, float volume = 0.8f)
+        private static void Trigger(string track, FadeType fade, float time = 2f)
         {
-            TrackTrigger t = new GameObject(track + " trigger").AddComponent<TrackTrigger>();
-            t.musicTrackSettings = new TrackFadeSettings { trackName = track, track = TrackType.Music, fade = fade, fadeTime = time, volume = volume };
-            t.areaTitle = track;
-            return t;
+            TrackTrigger t = new GameObject(track).AddComponent<TrackTrigger>();
+            t.musicTrackSettings = new TrackFadeSettings { trackName = track, track = TrackType.Music, fade = fade, fadeTime = time, volume = 0.8f };
+            t.TriggerAudio();
         }
 
         [Fact]
@@ -58,115 +55,89 @@ namespace Game.Tests.MinigamesJobs
         {
             Titles();
             new GameObject("Enemies").AddComponent<EnemyManager>().encounterState = EncounterState.Passive;
-            LevelSettings level = Player("Level").gameObject.AddComponent<LevelSettings>();
+            LevelSettings level = Sources("Level").gameObject.AddComponent<LevelSettings>();
             level.timeBetweenTracks = 5f;
             level.fadetime = 1f;
-            AudioClip theme = Clip("Theme", 30f), battle = Clip("Battle", 30f), jingle = Clip("Jingle", 1f);
-            TrackPlayer music = Player("Music");
-            Tracks(music, new TrackTOD { name = "Theme", track = theme }, new TrackTOD { name = "Battle", track = battle, volume = 0.5f });
+            TrackPlayer music = Sources("Music");
+            Tracks(music, new TrackTOD { name = "Theme", track = Clip("Theme", 30f) }, new TrackTOD { name = "Battle", track = Clip("Battle", 30f), volume = 0.5f });
 
-            Trigger("Theme", FadeType.FadeOutTo).TriggerAudio();
+            Trigger("Theme", FadeType.FadeOutTo);
             Engine.Run(1.1f);
-            Assert.Same(theme, music.PrimarySource.track);
-            Assert.True(music.PrimarySource.source.isPlaying);
-            Assert.Equal(0.8f, music.PrimarySource.volume, 3);
-
-            Trigger("Battle", FadeType.Cross).TriggerAudio();
+            Assert.Equal("Theme:0.8", Now(music.PrimarySource));
+            Trigger("Battle", FadeType.Cross);
             Engine.Run(1f);
-            Assert.True(music.PrimarySource.volume > 0.2f && music.SecondarySource.volume > 0.2f);
+            Assert.Equal("Theme:0.4 Battle:0.4", Now(music.PrimarySource) + " " + Now(music.SecondarySource));
             Engine.Run(1.1f);
-            Assert.Same(battle, music.PrimarySource.track);
-            Assert.Equal(0.8f, music.PrimarySource.volume, 3);
-            Assert.Equal(0f, music.SecondarySource.volume, 3);
+            Assert.Equal("Battle:0.8 Theme:0", Now(music.PrimarySource) + " " + Now(music.SecondarySource));
 
-            TrackManager.OverlaySound(TrackType.Music, jingle, 1f, 0.25f);
+            TrackManager.OverlaySound(TrackType.Music, Clip("Jingle", 1f), 1f, 0.25f);
             Engine.Run(0.6f);
-            Assert.Equal(0.25f, music.PrimarySource.volume, 3);
-            Assert.Same(jingle, music.SecondarySource.track);
+            Assert.Equal("Battle:0.25 Jingle:1", Now(music.PrimarySource) + " " + Now(music.SecondarySource));
             Engine.Run(1.5f);
-            Assert.Equal(0.8f, music.PrimarySource.volume, 3);
+            Assert.Equal("Battle:0.8", Now(music.PrimarySource));
 
-            Trigger("Stop", FadeType.Stop, 1f).TriggerAudio();
+            Trigger("Stop", FadeType.Stop, 1f);
             Engine.Run(1.1f);
-            Assert.Equal(0f, music.PrimarySource.volume);
-            Trigger("Resume", FadeType.Resume, 1f).TriggerAudio();
+            Assert.Equal("Battle:0", Now(music.PrimarySource));
+            Trigger("Resume", FadeType.Resume, 1f);
             Engine.Run(1.1f);
-            Assert.True(music.PrimarySource.source.isPlaying);
-            Assert.Equal(0.8f, music.PrimarySource.volume, 3);
-
+            Assert.Equal("Battle:0.8", Now(music.PrimarySource));
             Engine.Run(30f, 0.1f);
-            Assert.True(music.PrimarySource.track == battle && music.PrimarySource.source.isPlaying, Errors);
-            Assert.Equal(0.5f, music.PrimarySource.volume, 3);
+            Assert.Equal("Battle:0.5", Now(music.PrimarySource));
         }
-    
+
         [Fact]
         public void TheLevelPlaylistWaitsForTheJinglePlaysInTurnAndTakesAJukeboxSong()
         {
-            Stem.SoundBank bank = ScriptableObject.CreateInstance<Stem.SoundBank>();
-            Stem.Sound fanfare = bank.AddSound(Clip("Fanfare", 4f));
-            AudioClip first = Clip("First", 20f), second = Clip("Second", 20f), record = Clip("Record", 5f);
+            Stem.Sound fanfare = ScriptableObject.CreateInstance<Stem.SoundBank>().AddSound(Clip("Fanfare", 4f));
             SaveManager.loadMask = SaveLoadMask.NEW_GAME_LOAD;
-            TrackPlayer tracks = null;
+            TrackPlayer tracks = Sources("Level Music");
             GarneZo.Audio.MusicPlayer player = null;
             Engine.Build(() =>
             {
-                tracks = Player("Level Music");
                 player = tracks.gameObject.AddComponent<GarneZo.Audio.MusicPlayer>();
                 With(player, "levelJingle", fanfare.ID);
-                With(player, "_tracks", new List<AudioClip> { first, second });
+                With(player, "_tracks", new List<AudioClip> { Clip("First", 20f), Clip("Second", 20f) });
             });
             Assert.Same(player, GarneZo.Audio.MusicPlayer.Current);
 
             Engine.Run(13.5f, 0.1f);
             Assert.False(tracks.PrimarySource.source.isPlaying);
             Engine.Run(1f, 0.1f);
-            AudioClip opening = tracks.PrimarySource.track;
-            Assert.True(opening == first || opening == second);
-            Assert.True(tracks.PrimarySource.source.isPlaying);
+            string opening = Now(tracks.PrimarySource);
             Engine.Run(23.5f, 0.1f);
-            Assert.NotSame(opening, tracks.PrimarySource.track);
-            Assert.True(tracks.PrimarySource.source.isPlaying);
+            Assert.Equal("First:1 Second:1", string.Join(" ", new SortedSet<string> { opening, Now(tracks.PrimarySource) }));
 
-            player.PlayTrackOneShot(record);
+            player.PlayTrackOneShot(Clip("Record", 5f));
             Engine.Run(1f, 0.1f);
-            Assert.Same(record, tracks.PrimarySource.track);
+            Assert.Equal("Record:1", Now(tracks.PrimarySource));
             Engine.Run(6f, 0.1f);
-            Assert.NotSame(record, tracks.PrimarySource.track);
+            Assert.NotEqual("Record", tracks.PrimarySource.track.name);
 
             player.SceneLoadOut();
             Assert.Null(GarneZo.Audio.MusicPlayer.Current);
             Engine.Run(3.5f, 0.1f);
             Assert.True(player == null);
         }
-    
-        private static GarneZo.Audio.TrackSettings Settings(AudioClip clip, float volume = 0.6f)
-        {
-            return new GarneZo.Audio.TrackSettings { track = clip, volume = volume, fadeTime = 1, fadeType = FadeType.FadeInTo };
-        }
 
-        private static GarneZo.Audio.AmbienceZone Ambience(string name, bool isDefault, AudioClip day, AudioClip night, params AudioClip[] songs)
+        private static AmbienceZone Zone(string name, bool isDefault, AudioClip day, AudioClip night, TrackList songs)
         {
-            GarneZo.Audio.AmbienceZone zone = null;
+            TrackSettings Settings(AudioClip clip, float volume = 0.6f) => new TrackSettings { track = clip, volume = volume, fadeTime = 1, fadeType = FadeType.FadeInTo };
+            AmbienceZone zone = null;
             Engine.Build(() =>
             {
-                zone = new GameObject(name).AddComponent<GarneZo.Audio.AmbienceZone>();
+                zone = new GameObject(name).AddComponent<AmbienceZone>();
                 zone.isDefault = isDefault;
-                zone.ambience = Player(name + " ambience");
+                zone.ambience = Sources(name + " ambience");
                 zone.dayAmbience = Settings(day);
-                zone.nightAmbience = night ? Settings(night) : new GarneZo.Audio.TrackSettings();
-                zone.dayTracks = new List<GarneZo.Audio.TrackSettings>();
-                foreach (AudioClip song in songs)
-                {
-                    zone.dayTracks.Add(Settings(song, 1f));
-                }
-                zone.nightTracks = new List<GarneZo.Audio.TrackSettings>();
-                zone.jingleTracks = new GarneZo.Audio.TrackSettings[0];
-                zone.battleTrack = new GarneZo.Audio.TrackSettings();
-                zone.tensionTrack = new GarneZo.Audio.TrackSettings();
+                zone.nightAmbience = Settings(night);
+                zone.dayTracks = songs;
+                zone.nightTracks = new TrackList();
+                zone.jingleTracks = new TrackSettings[0];
+                zone.battleTrack = zone.tensionTrack = new TrackSettings();
                 zone.initialDelay = 0;
-                GameObject volume = new GameObject(name + " volume");
-                volume.transform.SetParent(zone.transform);
-                volume.AddComponent<BoxCollider>().isTrigger = true;
+                new GameObject("Volume").transform.SetParent(zone.transform);
+                zone.transform.GetChild(0).gameObject.AddComponent<BoxCollider>().isTrigger = true;
             });
             return zone;
         }
@@ -174,52 +145,32 @@ namespace Game.Tests.MinigamesJobs
         [Fact]
         public void AmbienceFollowsTheZoneTheMusicCarriesOverAndTheZoneIsSavedAndRestored()
         {
-            GarneZo.Audio.AmbienceZone.defaultZone = GarneZo.Audio.AmbienceZone.currentAmbience = GarneZo.Audio.AmbienceZone.lastAmbience = null;
-            GarneZo.Audio.AmbienceZone.currentMusic = GarneZo.Audio.AmbienceZone.currentCombat = null;
-            GarneZo.Audio.CarryOverTrackPlayer.carryOverSettings = null;
+            AmbienceZone.defaultZone = AmbienceZone.currentAmbience = AmbienceZone.lastAmbience = AmbienceZone.currentMusic = null;
+            CarryOverTrackPlayer.carryOverSettings = null;
             Titles();
             new GameObject("Enemies").AddComponent<EnemyManager>().encounterState = EncounterState.OutOfEncounter;
-            TrackPlayer music = Player("Carried music");
-            GarneZo.Audio.AmbienceZone.carryOverMusicPlayer = music;
-            AudioClip birds = Clip("Birds"), crickets = Clip("Crickets"), drips = Clip("Drips"), song = Clip("Song", 200f);
-            GarneZo.Audio.AmbienceZone meadow = Ambience("Meadow", true, birds, crickets, song);
-            GarneZo.Audio.AmbienceZone cave = Ambience("Cave", false, drips, null);
+            TrackPlayer music = AmbienceZone.carryOverMusicPlayer = Sources("Carried music");
+            AmbienceZone meadow = Zone("Meadow", true, Clip("Birds"), Clip("Crickets"), new TrackList { new TrackSettings { track = Clip("Song", 200f), fadeType = FadeType.FadeInTo } });
+            AmbienceZone cave = Zone("Cave", false, Clip("Drips"), null, new TrackList());
             cave.title = cave.gameObject.AddComponent<LocationTitleZone>();
             cave.title.areaTitle = "Dripping Cave";
             Engine.Run(1.5f);
-            Assert.Same(crickets, meadow.ambience.PrimarySource.track);
-            Assert.Equal(0.6f, meadow.ambience.PrimarySource.volume, 3);
-            Assert.Same(song, music.PrimarySource.track);
+            Assert.Equal("Crickets:0.6 Song:1", Now(meadow.ambience.PrimarySource) + " " + Now(music.PrimarySource));
 
             cave.PlayTracks();
             cave.TrackActiveZones(1);
             Engine.Run(2.5f);
-            Assert.Same(drips, cave.ambience.PrimarySource.track);
-            Assert.Equal(0.6f, cave.ambience.PrimarySource.volume, 3);
-            Assert.Equal(0f, meadow.ambience.PrimarySource.volume, 3);
-            Assert.True(music.PrimarySource.source.isPlaying && music.PrimarySource.track == song);
+            Assert.Equal("Drips:0.6 Crickets:0 Song:1", Now(cave.ambience.PrimarySource) + " " + Now(meadow.ambience.PrimarySource) + " " + Now(music.PrimarySource));
             EventHandler.OnSaveMiscLevelInfo();
             Assert.Equal("Cave", SaveManager.activeSave.ambienceTrack);
 
             cave.TrackActiveZones(-1);
             Engine.Run(2.5f);
-            Assert.Same(meadow, GarneZo.Audio.AmbienceZone.currentAmbience);
-            Assert.Equal(0.6f, meadow.ambience.PrimarySource.volume, 3);
-            Assert.Equal(0f, cave.ambience.PrimarySource.volume, 3);
-
+            Assert.Equal("Drips:0 Crickets:0.6", Now(cave.ambience.PrimarySource) + " " + Now(meadow.ambience.PrimarySource));
             EventHandler.OnLoadMiscLevelInfo();
             Engine.Run(2.5f);
-            Assert.Same(cave, GarneZo.Audio.AmbienceZone.currentAmbience);
-            Assert.Equal(0.6f, cave.ambience.PrimarySource.volume, 3);
+            Assert.Equal("Drips:0.6 Crickets:0", Now(cave.ambience.PrimarySource) + " " + Now(meadow.ambience.PrimarySource));
             Assert.Equal("Dripping Cave", LocationTitleController.Instance.GetComponent<TextMeshProUGUI>().text);
-        }
-    
-        /// <summary>A legacy zone: day clip on the first source, night clip on the second.</summary>
-        private static TrackPlayer DayNight(TrackPlayer p, AudioClip day, AudioClip night)
-        {
-            p.PrimarySource.track = day;
-            p.SecondarySource.track = night;
-            return p;
         }
 
         [Fact]
@@ -228,48 +179,44 @@ namespace Game.Tests.MinigamesJobs
             AmbientZone.currentEnterZone = null;
             TOD_Sky sky = new GameObject("Sky").AddComponent<TOD_Sky>();
             Engine.Build(() => new GameObject("Game").AddComponent<GameManager>().skyDome = sky);
-            Tracks(Player("Music"));
-            AudioClip wind = Clip("Wind"), owls = Clip("Owls"), gulls = Clip("Gulls"), waves = Clip("Night waves");
-            LevelSettings level = null;
-            AmbientZone harbor = null;
+            Tracks(Sources("Music"));
+            TrackPlayer level = null, harbor = null;
             Engine.Build(() =>
             {
-                level = DayNight(Player("Level"), wind, owls).gameObject.AddComponent<LevelSettings>();
-                harbor = DayNight(Player("Harbor"), gulls, waves).gameObject.AddComponent<AmbientZone>();
-                harbor.zoneType = AmbientZoneType.EnterZone;
-                harbor.volume = 0.8f;
-                harbor.nightVolume = 0.3f;
-                harbor.ambfadeTime = 1f;
+                level = Sources("Level", Clip("Wind"), Clip("Owls"));
+                level.gameObject.AddComponent<LevelSettings>();
+                level.GetComponent<AmbientZone>().ambfadeTime = 1f;
+                harbor = Sources("Harbor", Clip("Gulls"), Clip("Waves"));
+                AmbientZone zone = harbor.gameObject.AddComponent<AmbientZone>();
+                zone.zoneType = AmbientZoneType.EnterZone;
+                zone.volume = 0.8f;
+                zone.nightVolume = 0.3f;
+                zone.ambfadeTime = 1f;
             });
-            level.defaultZone.ambfadeTime = 1f;
-            TrackPlayer levelSources = level.GetComponent<TrackPlayer>(), harborSources = harbor.GetComponent<TrackPlayer>();
+            AmbientZone port = harbor.GetComponent<AmbientZone>();
             Engine.Run(1.5f);
-            Assert.True(levelSources.PrimarySource.source.isPlaying, Errors);
-            Assert.Equal(1f, levelSources.PrimarySource.volume, 3);
+            Assert.Equal("Wind:1", Now(level.PrimarySource));
 
-            harbor.ChangeActiveZoneCount(1);
+            port.ChangeActiveZoneCount(1);
             Engine.Run(1.5f);
-            Assert.Same(harbor, AmbientZone.currentEnterZone);
-            Assert.Equal(0f, levelSources.PrimarySource.volume, 3);
-            Assert.Equal(0.8f, harborSources.PrimarySource.volume, 3);
-            harbor.ChangeActiveZoneCount(-1);
-            Assert.Same(harbor, AmbientZone.currentEnterZone);
+            port.ChangeActiveZoneCount(-1);
+            Assert.Same(port, AmbientZone.currentEnterZone);
+            Assert.Equal("Wind:0 Gulls:0.8", Now(level.PrimarySource) + " " + Now(harbor.PrimarySource));
 
             sky.Cycle.Hour = 22f;
-            harbor.PlayAmbience();
+            port.PlayAmbience();
             Engine.Run(1.5f);
-            Assert.Equal(0.3f, harborSources.SecondarySource.volume, 3);
-            Assert.Equal(0f, harborSources.PrimarySource.volume, 3);
+            Assert.Equal("Gulls:0 Waves:0.3", Now(harbor.PrimarySource) + " " + Now(harbor.SecondarySource));
 
             EventHandler.OnSaveMiscLevelInfo();
             Assert.Equal("Harbor", SaveManager.activeSave.ambienceTrack);
             AmbientZone.currentEnterZone = null;
-            harbor.StopAll();
+            port.StopAll();
             Engine.Run(1.5f);
             EventHandler.OnLoadMiscLevelInfo();
             Engine.Run(1.5f);
-            Assert.Same(harbor, AmbientZone.currentEnterZone);
-            Assert.Equal(0.3f, harborSources.SecondarySource.volume, 3);
+            Assert.Equal("Gulls:0 Waves:0.3", Now(harbor.PrimarySource) + " " + Now(harbor.SecondarySource));
+            Assert.Same(port, AmbientZone.currentEnterZone);
         }
     }
 }

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>A hand of blackjack at the table (J1).</summary>
     public class BlackjackTests : MinigameTest
     {
         private readonly List<PlayingCard> deck = new List<PlayingCard>();
@@ -15,31 +16,29 @@ namespace Game.Tests.MinigamesJobs
         private BlackjackController table;
         private GameObject canvas;
 
-        private BlackjackController Table(int goldAmount)
+        private void Table()
         {
             canvas = new GameObject("Canvas");
             gold = Res(ResourceTypes.GoldCoins);
             player = MakePlayer(Vector3.zero);
-            backpack = MakeBackpack(Stack(gold, goldAmount));
+            backpack = MakeBackpack(Stack(gold, 100));
             MakeCamera();
             GameObject card = new GameObject("Card");
             PlayingCardUI cardUi = card.AddComponent<PlayingCardUI>();
             cardUi.cardGraphics = new Sprite[1];
-            cardUi.cardImage = Ui<Image>("bg", card.transform);
-            cardUi.numberImage = Ui<Image>("n", card.transform);
-            cardUi.suitImage = Ui<Image>("s", card.transform);
+            cardUi.cardImage = cardUi.numberImage = cardUi.suitImage = Ui<Image>("Face", card.transform);
             Engine.Build(() =>
             {
                 table = new GameObject("Table").AddComponent<BlackjackController>();
                 table.interactDistance = 5;
-                Set("cardPrefab", card);
-                Set("canvasParent", canvas);
-                Set("cameraZone", new GameObject("CamZone"));
-                Set("currency", gold);
-                Set("pot", new Fuel { text = Ui<TextMeshProUGUI>(), icon = Ui<Image>() });
-                Set("winnings", new Output { text = Ui<TextMeshProUGUI>(), icon = Ui<Image>(), outline = Ui<Image>(), hoverEffect = new GameObject("Hover") });
-                Set("cardDeck", deck);
-                Set("numberSprites", new Sprite[13]);
+                With(table, "cardPrefab", card);
+                With(table, "canvasParent", canvas);
+                With(table, "cameraZone", new GameObject("CamZone"));
+                With(table, "currency", gold);
+                With(table, "pot", new Fuel { text = Ui<TextMeshProUGUI>(), icon = Ui<Image>() });
+                With(table, "winnings", new Output { text = Ui<TextMeshProUGUI>(), icon = Ui<Image>(), outline = Ui<Image>(), hoverEffect = new GameObject("Hover") });
+                With(table, "cardDeck", deck);
+                With(table, "numberSprites", new Sprite[13]);
                 table.suitSprites = new Sprite[4];
                 table.dealerList = new GameObject("Dealer").transform;
                 table.playerList = new GameObject("PlayerHand").transform;
@@ -48,8 +47,7 @@ namespace Game.Tests.MinigamesJobs
                 table.stayButton = Ui<Button>();
                 table.hitButton = Ui<Button>();
                 table.dealButton = Ui<Button>();
-                table.closeButton = Ui<Button>();
-                table.betMaxButton = Ui<Button>();
+                table.closeButton = table.betMaxButton = Ui<Button>();
                 table.jacksBlackjackSayings = table.jacksLoseSaying = table.jacksWinSayings = new[] { "Jack" };
                 table.textColor = new Color32[3];
                 table.enableOnPlay = new GameObject[0];
@@ -58,12 +56,6 @@ namespace Game.Tests.MinigamesJobs
             table.hitButton.onClick.AddListener(table.DealPlayerCard);
             table.stayButton.onClick.AddListener(table.PlayerStay);
             table.OpenUI();
-            return table;
-        }
-
-        private void Set(string field, object value)
-        {
-            typeof(BlackjackController).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(table, value);
         }
 
         private void Deck(int number)
@@ -89,7 +81,7 @@ namespace Game.Tests.MinigamesJobs
         [Fact]
         public void WinPaysDoubleAndDealerDrawsOneCardAStep()
         {
-            Table(100);
+            Table();
             Deal(2, 10, 10);
             Engine.Run(1f, 0.05f);
             Assert.Equal(90, Gold);
@@ -116,7 +108,7 @@ namespace Game.Tests.MinigamesJobs
         [Fact]
         public void NaturalPaysTwoAndAHalfAndWalkingAwayPaysOut()
         {
-            Table(100);
+            Table();
             Deal(2, 1, 10);
             Assert.Equal("Blackjack!", table.playerText.text);
             Assert.Equal(0, table.dealerList.childCount);
@@ -132,7 +124,7 @@ namespace Game.Tests.MinigamesJobs
         [Fact]
         public void PushKeepsTheStakeForARefundOnClose()
         {
-            Table(100);
+            Table();
             Deal(1, 10, 10);
             Engine.Run(1f, 0.05f);
             table.PlayerStay();
@@ -146,7 +138,7 @@ namespace Game.Tests.MinigamesJobs
         [Fact]
         public void BustLosesTheStakeAndHitAfterTheRoundDealsNothing()
         {
-            Table(100);
+            Table();
             Deal(4, 10, 10);
             Engine.Run(1f, 0.05f);
             table.hitButton.onClick.Invoke();

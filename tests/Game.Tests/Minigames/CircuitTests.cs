@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>Logic circuits: sources, gates, counter, wait node, kill counter (J22).</summary>
     public class CircuitTests : MinigameTest
     {
         private static T Node<T>(string name) where T : CircuitNode

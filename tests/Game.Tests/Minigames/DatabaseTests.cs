@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>Tutorial prompts and unlocks kept across save and load (J7, J8).</summary>
     public class DatabaseTests : MinigameTest
     {
         private DataBase_Manager db;
@@ -112,6 +113,8 @@ namespace Game.Tests.MinigamesJobs
             SaveManager.loadMask = SaveLoadMask.NEW_GAME_LOAD;
             EventHandler.OnLoadDataBase();
             Assert.False(db.weaponDB.weapons[sword].unlocked || db.constructDB.constructs[wall] || hat.unlocked || db.tutorialDB.prompts["Fishing"]);
+            SaveManager.saveFiles.Clear();
+            SaveManager.SetActiveSaveFile(-1);
         }
     }
 }

@@ -3,6 +3,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>Island ambience zones, cave light and footstep surfaces (J16-J18).</summary>
     public class EnvironmentTests : MinigameTest
     {
         private static T Zone<T>(string name, Vector3 at) where T : Component

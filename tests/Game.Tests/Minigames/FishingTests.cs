@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>Catching a fish with the rod and the fishing state (J2).</summary>
     public class FishingTests : MinigameTest
     {
         private Player player;
@@ -20,7 +21,7 @@ namespace Game.Tests.MinigamesJobs
         private InputAction reel, cancel;
 
         /// <summary>A rod in hand (line at rest), a zone of one fish, a pattern Good 0.5 s / Bad 1.5 s / Good 2.5 s.</summary>
-        private void Pond(int maxFailures = 3)
+        private void Pond()
         {
             InputActionAsset actions = ScriptableObject.CreateInstance<InputActionAsset>();
             actions.AddActionMap("Player").AddAction("Roll", InputActionType.Button);
@@ -70,7 +71,6 @@ namespace Game.Tests.MinigamesJobs
             With(pattern, "crits", new[] { Crit(0.5f, FishingPattern.FishingCritType.Good), Crit(1.5f, FishingPattern.FishingCritType.Bad), Crit(2.5f, FishingPattern.FishingCritType.Good) });
             FishingPatternRewardGroup group = new FishingPatternRewardGroup();
             With(group, "pattern", pattern);
-            With(group, "_maxFailures", maxFailures);
             group.Tiers[0].rewards[0] = fish;
             group.Tiers[1].rewards[0] = bigFish;
             Engine.Build(() =>

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>Lighting a beacon, resource popups and location titles (J9-J11).</summary>
     public class HudTests : MinigameTest
     {
         [Fact]

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
+    /// <summary>The world map: reveal, open/pan/zoom and markers (J3-J5).</summary>
     public class MapTests : MinigameTest
     {
         private Player player;
@@ -152,10 +153,10 @@ namespace Game.Tests.MinigamesJobs
             // The marker prefab's events, as wired in its asset.
             CheddarMapMarker m = placed.GetComponent<CheddarMapMarker>();
             CheddarMapMarkerToggle t = placed.GetComponent<CheddarMapMarkerToggle>();
-            With(m, "m_onToggleButtonType", new UnityEngine.Events.UnityEvent());
-            With(m, "m_onRemoveButton", new UnityEngine.Events.UnityEvent());
-            ((UnityEngine.Events.UnityEvent)typeof(CheddarMapMarker).GetField("m_onToggleButtonType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m)).AddListener(t.ToggleMarkerType);
-            ((UnityEngine.Events.UnityEvent)typeof(CheddarMapMarker).GetField("m_onRemoveButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m)).AddListener(() => t.DestroyMarker(placed));
+            UnityEngine.Events.UnityEvent toggle = new UnityEngine.Events.UnityEvent(), remove = new UnityEngine.Events.UnityEvent();
+            toggle.AddListener(t.ToggleMarkerType);
+            remove.AddListener(() => t.DestroyMarker(placed));
+            With(With(m, "m_onToggleButtonType", toggle), "m_onRemoveButton", remove);
             m.Button.onClick.AddListener(() => m.SelectPlacedMarker(placed));
             PointerEventData right = new PointerEventData(null) { button = PointerEventData.InputButton.Right };
 

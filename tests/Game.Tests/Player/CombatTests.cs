@@ -33,20 +33,34 @@ namespace Game.Tests.PlayerJobs
         }
     
         [Fact]
-        public void ASkillUsesItsSpecialAttackThenWaitsOutTheCooldown()
+        public void ASkillUsesItsSpecialAttackIfAffordableThenWaitsOutTheCooldown()
         {
-            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, PlayerRig.Sword()));
+            Scriptable_Resource ore = ScriptableObject.CreateInstance<Scriptable_Resource>();
+            PlayerRig rig = new PlayerRig(p =>
+            {
+                ItemProfile profile = PlayerRig.Sword();
+                ((Weapon)profile.item).specialAttacks[0].atkCost = new[] { new Cost { resource = ore, amount = 5 } };
+                PlayerRig.StartItems(p, profile);
+                p.playerRecources.resources = new[] { new Cost { resource = ore, amount = 4 } };
+            });
             (AttackType skill, float time) started = (AttackType.None, 0f);
             EventHandler.CoolDown += (skill, time) => started = (skill, time);
             PlayerRig.Run(0.1f);
             Weapon sword = (Weapon)rig[0];
             rig.Press("Skill0");
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+            Assert.Equal("Attack Requires Resources", InventoryUI.Instance.GetComponentInChildren<NotificationController>().textFull.text);
+
+            rig.Player.playerRecources.resources[0].amount = 7;
+            rig.Press("Skill0");
+            Assert.Equal(2, rig.Player.playerRecources.resources[0].amount);
             Assert.Equal(States.Attack, PlayerInfo.playerState);
             Assert.Same(sword.specialAttacks[0], sword.currentAttack);
             Assert.Equal((AttackType.Special0, 5f), started);
 
             PlayerRig.Run(1.2f);
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
+            rig.Player.playerRecources.resources[0].amount = 5;
             rig.Press("Skill0");
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
             PlayerRig.Run(4f);

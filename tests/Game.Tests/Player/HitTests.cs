@@ -64,5 +64,21 @@ namespace Game.Tests.PlayerJobs
             Assert.Equal(SaveLoadMask.DeathLogic, SaveManager.loadMask);
             Assert.Equal(SaveManager.activeSave.scene, LoadingScreen.targetLevel);
         }
+    
+        [Fact]
+        public void AnAttackIsInterruptedOnlyByAHitThatForcesRecoil()
+        {
+            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, PlayerRig.Sword()));
+            PlayerRig.Run(0.1f);
+            rig.Press("Attack");
+            rig.Player.health.TakeDamage(Blow(new Vector3(0f, 0f, 2f), 10f));
+            Assert.Equal(States.Attack, PlayerInfo.playerState);
+
+            HitInformation recoil = Blow(new Vector3(0f, 0f, 2f), 10f);
+            recoil.forceRecoil = true;
+            rig.Player.health.TakeDamage(recoil);
+            Assert.Equal(80f, rig.Player.health.HP);
+            Assert.Equal(States.Hit, PlayerInfo.playerState);
+        }
     }
 }

@@ -12,14 +12,10 @@ namespace Game.Tests.PlayerJobs
     /// <summary>The player as the game scene holds it: motor, PlayerInput wired to the Player's handlers, ground, camera, HUD.</summary>
     internal sealed class PlayerRig
     {
-        private const string Actions =
-            "Move:OnStandardMove Jump:OnJump Roll:OnRoll Attack:OnAttack Secondary:OnSecondary Skill0:OnSkill0 Skill1:OnSkill1 " +
-            "Skill2:OnSkill2 Item1:OnItem1 Item2:OnItem2 Item3:OnItem3 Scroll:OnScroll Interact:OnInteract Inventory:OnInventory " +
-            "Edit:OnEdit Draw:DrawOrHolsterWeapons Food:UseFirstFood";
+        private const string Actions = "Move:OnStandardMove Jump:OnJump Roll:OnRoll Attack:OnAttack Secondary:OnSecondary Skill0:OnSkill0 "
+            + "Item1:OnItem1 Item2:OnItem2 Item3:OnItem3 Scroll:OnScroll Draw:DrawOrHolsterWeapons";
 
         public readonly Player Player;
-        public readonly InputActionAsset Asset;
-        public readonly GameObject Ground;
 
         private static readonly Dictionary<FieldInfo, object> StartValues = new Dictionary<FieldInfo, object>();
 
@@ -46,29 +42,13 @@ namespace Game.Tests.PlayerJobs
             typeof(PlayerInfo).GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             Settings.inputIndex = 0;
             SaveManager.loadMask = 0;
-            foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (f.GetValue(null) is Delegate handlers)
-                {
-                    foreach (Delegate d in handlers.GetInvocationList())
-                    {
-                        if (d.Target is UnityEngine.Object o && o == null)
-                        {
-                            handlers = Delegate.Remove(handlers, d);
-                        }
-                    }
-                    f.SetValue(null, handlers);
-                }
-            }
-            Asset = ScriptableObject.CreateInstance<InputActionAsset>();
-            InputActionMap standard = Asset.AddActionMap("Player_StandardControls");
-            InputActionMap click = Asset.AddActionMap("Player_PointClick");
-            Asset.AddActionMap("Edit_ScreenShot_Mode");
+            InputActionAsset asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            InputActionMap standard = asset.AddActionMap("Player_StandardControls");
+            InputActionMap click = asset.AddActionMap("Player_PointClick");
             Player player = null;
-            GameObject ground = null;
             Engine.Build(() =>
             {
-                ground = new GameObject("Ground");
+                GameObject ground = new GameObject("Ground");
                 ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
                 ground.transform.position = new Vector3(0f, -0.5f, 0f);
                 GameObject cam = new GameObject("Main Camera");
@@ -80,13 +60,18 @@ namespace Game.Tests.PlayerJobs
                 pack.prefab = new GameObject("Pack");
                 pack.hotbarSlots = 6;
                 db.backPackLevels = new[] { pack };
+                db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
+                db.weaponDB.weapons = new ItemEntry();
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
                 Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
                 Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
                 InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");
-                hud.gameObject.AddComponent<Player_ResourceManager>().InventoryUI = hud;
+                hud.notificationParent = hud.transform;
+                hud.notificationPrefab = Wire(Prefab<NotificationController>("Notice", true));
+                Player_ResourceManager resources = hud.gameObject.AddComponent<Player_ResourceManager>();
+                resources.InventoryUI = hud;
 
                 GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
                 UI_HitDamageDisplay numbers = new GameObject("Numbers", typeof(RectTransform)).AddComponent<UI_HitDamageDisplay>();
@@ -111,7 +96,7 @@ namespace Game.Tests.PlayerJobs
                 go.transform.position = position;
                 go.AddComponent<KinematicCharacterMotor>();
                 PlayerInput input = go.AddComponent<PlayerInput>();
-                input.actions = Asset;
+                input.actions = asset;
                 input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
                 input.defaultActionMap = standard.name;
                 Health health = go.AddComponent<Health>();
@@ -128,6 +113,7 @@ namespace Game.Tests.PlayerJobs
                 GameObject audio = new GameObject("Audio");
                 audio.transform.SetParent(go.transform);
                 player = go.AddComponent<Player>();
+                player.playerRecources = resources;
                 player.audioController = audio.AddComponent<Player_AudioController>();
                 player.audioController.raycastPos = audio.transform;
                 player.backPackHolder = audio.transform;
@@ -171,11 +157,13 @@ namespace Game.Tests.PlayerJobs
                 input.actionEvents = events.ToArray();
             });
             Player = player;
-            Ground = ground;
+            foreach (EquippedItem item in player.items)
+            {
+                DataBase_Manager.WeaponDB.weapons[item.profile] = new WeaponDBInfo(true, true);
+            }
             Set(Cursor_Manager.Instance, "virtualCursorSprites", new Sprite[6]);
         }
 
-        /// <summary>The action of the player's current map.</summary>
         public InputAction this[string name] => Player.playerInput.currentActionMap.FindAction(name);
 
         private static GameObject assets;
@@ -201,7 +189,8 @@ namespace Game.Tests.PlayerJobs
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                    bool engine = ft.Assembly == typeof(GameObject).Assembly && ft != typeof(Transform) && !ft.IsAbstract;
+                    ft = ft == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : ft;
+                    bool engine = ft.Assembly == typeof(GameObject).Assembly && !ft.IsAbstract;
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !(ft == typeof(GameObject)
                         || (typeof(Component).IsAssignableFrom(ft) && (engine || Array.IndexOf(gameParts, ft) >= 0))))
                     {
@@ -214,10 +203,10 @@ namespace Game.Tests.PlayerJobs
                         {
                             GameObject child = new GameObject(f.Name + i);
                             child.transform.SetParent(part.transform);
-                            object made = ft == typeof(GameObject) ? child : (object)child.AddComponent(ft);
+                            object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
                             if (made is MonoBehaviour mb)
                             {
-                                Wire(mb);
+                                Wire(mb, gameParts);
                             }
                             if (f.FieldType.IsArray)
                             {
@@ -286,7 +275,7 @@ namespace Game.Tests.PlayerJobs
             item.handedness = hands;
             setup?.Invoke(item);
             ItemProfile profile = ScriptableObject.CreateInstance<ItemProfile>();
-            profile.name = name;
+            profile.name = ((UnityEngine.Object)profile).name = name;
             profile.item = item;
             profile.activationSource = activation;
             profile.handedness = hands;
@@ -303,7 +292,6 @@ namespace Game.Tests.PlayerJobs
             }
         }
 
-        /// <summary>The world item in a hotbar slot.</summary>
         public Equipable this[int slot] => Player.items[slot].worldItem;
 
         /// <summary>Adds the GameManager the game scene holds (death reloads through it).</summary>
@@ -314,18 +302,17 @@ namespace Game.Tests.PlayerJobs
             {
                 GameObject sky = new GameObject("Sky Dome");
                 sky.tag = "SkyDome";
-                sky.AddComponent<TOD_Sky>();
-                sky.AddComponent<TOD_Time>();
                 sky.AddComponent<TOD_Components>().Light = new GameObject("Sun");
                 gm = new GameObject("GameManager").AddComponent<GameManager>();
+                gm.skyDome = sky.AddComponent<TOD_Sky>();
+                gm.skyTime = sky.AddComponent<TOD_Time>();
             });
             return gm;
         }
 
-        /// <summary>Runs frames of one fixed step each, so the motor moves before every Update.</summary>
+        /// <summary>Frames of one fixed step each, so the motor moves before every Update.</summary>
         public static void Run(float seconds) => Engine.Run(seconds, 0.02f);
 
-        /// <summary>Runs fixed-step frames until the condition holds (at most 4 s).</summary>
         public static void StepUntil(Func<bool> done)
         {
             for (int i = 0; i < 200 && !done(); i++)
@@ -334,7 +321,6 @@ namespace Game.Tests.PlayerJobs
             }
         }
 
-        /// <summary>Presses and releases a button action, one frame apart.</summary>
         public void Press(string name)
         {
             this[name].Raise(1f);
@@ -342,32 +328,15 @@ namespace Game.Tests.PlayerJobs
             this[name].Raise(0f);
         }
 
-        /// <summary>One of the player's states (its serialized field).</summary>
         public static T State<T>(Player player) where T : LenState_Base
         {
-            foreach (FieldInfo f in typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-            {
-                if (f.FieldType == typeof(T))
-                {
-                    return (T)f.GetValue(player);
-                }
-            }
-            return null;
+            return (T)Array.Find(typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.NonPublic), f => f.FieldType == typeof(T)).GetValue(player);
         }
 
-        /// <summary>Sets a private serialized field, as the scene file would.</summary>
+        /// <summary>Sets a serialized field, as the scene file would.</summary>
         public static void Set(object target, string field, object value)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static PlayerInput.ActionEvent Bind(InputAction action, Player player, string method)

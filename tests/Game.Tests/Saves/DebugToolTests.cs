@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests.SavesJobs
 {
     /// <summary>J33-J36: debug console, debug overlay, garbage collection and pooling, screenshot mode.</summary>
-    public class DebugToolTests : EngineTest
+    public class DebugToolTests : SavesTest
     {
         private Player player;
         private DebugConsole console;
@@ -93,7 +93,7 @@ namespace Game.Tests.SavesJobs
             Type("respawn");
             Assert.Equal(1f, player.transform.position.x);
             Type("save");
-            Assert.True(File.Exists(Path.Combine(SavesKit.SaveFolder(), "Save_W", "W_MAIN.len")));
+            Assert.True(SavesKit.Saved("W_MAIN"));
             Type("load 4");
             Engine.Run(1.1f, 0.02f);
             Assert.Equal("LoadingScreen", SceneManager.GetActiveScene().name);
@@ -164,7 +164,7 @@ namespace Game.Tests.SavesJobs
             SavesKit.Enter("IslandScene", () =>
             {
                 SavesKit.Sky(10f);
-                player = SavesKit.Player(Vector3.zero, "ScreenShot:ToScreenShotMode", "Edit_ScreenShot_Mode/Pause:OnPause");
+                player = SavesKit.Player(Vector3.zero, "ScreenShot:ToScreenShotMode");
                 GameObject cam = new GameObject("Main Camera New");
                 camera = cam.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
                 camera.profile = profile;
@@ -192,10 +192,21 @@ namespace Game.Tests.SavesJobs
             Engine.Run(0.6f, 0.02f);
             Assert.True(shot.screenshotUIGroup.activeSelf);
 
-            SavesKit.Press(player, "Edit_ScreenShot_Mode/Pause");
+            PauseMenu.Instance.ExitScreenshotMode();
             Assert.False(shot.screenshotModeActive);
             Assert.Same(profile, camera.profile);
             Assert.False(shot.screenshotUIGroup.activeSelf);
+        }
+
+        [Fact]
+        public void SceneObjectManagerSpawnsTheShackPrefabAndRemovesIt()
+        {
+            SceneObjectManager manager = new GameObject("Objects").AddComponent<SceneObjectManager>();
+            Engine.Step(0.02f);
+            Assert.Equal("Shack(Clone)", manager.shackInstance.name);
+            manager.DestroyShack();
+            Engine.Step(0.02f);
+            Assert.True(manager.shackInstance == null);
         }
     }
 }

@@ -5,17 +5,13 @@ using Xunit;
 namespace Game.Tests.SavesJobs
 {
     /// <summary>J17-J21: settings menu, pause menu, rebinding, control schemes and prompts, the cursor.</summary>
-    public class MenuTests : EngineTest
+    public class MenuTests : SavesTest
     {
         [Fact]
         public void SettingsAreAppliedSavedOnCloseAndReloadedInTheNextScene()
         {
             SavesKit.Fresh();
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f);
-                SavesKit.Player(Vector3.zero);
-            });
+            SavesKit.Play("IslandScene", Vector3.zero);
             PauseMenu pause = PauseMenu.Instance;
             pause.ChangeMainVolume(7);
             Assert.NotEqual(7f, Settings.tempMainVolume);
@@ -57,11 +53,7 @@ namespace Game.Tests.SavesJobs
         {
             SavesKit.Fresh();
             Player player = null;
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f);
-                player = SavesKit.Player(Vector3.zero, "Pause:OnPause", "UI/Escape:OnEscape");
-            });
+            player = SavesKit.Play("IslandScene", Vector3.zero, "Pause:OnPause", "UI/Escape:OnEscape");
             PauseMenu pause = PauseMenu.Instance;
             pause.hudGroup = new[] { new GameObject("Hud").AddComponent<CanvasGroup>() };
             pause.pauseCloseButton.onClick.AddListener(pause.UnPauseGame);
@@ -116,11 +108,7 @@ namespace Game.Tests.SavesJobs
 
             SavesKit.Enter("MainMenu");
             jump.RemoveBindingOverride(0);
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f);
-                SavesKit.Player(Vector3.zero, actions, "Jump:OnJump", "Roll:OnRoll");
-            });
+            SavesKit.Play("IslandScene", Vector3.zero, actions, "Jump:OnJump", "Roll:OnRoll");
             Assert.Equal("<Keyboard>/j", jump.bindings[0].effectivePath);
         }
 
@@ -144,6 +132,27 @@ namespace Game.Tests.SavesJobs
             Assert.Contains("sprite=\"Xbox\" name=\"Button-East\"", text.text);
             player.playerInput.SwitchCurrentControlScheme(GameInputManager.KEYBOARD_SCHEME);
             Assert.Equal("LShift", text.text);
+        }
+
+        [Fact]
+        public void GamepadDrivesAPairedVirtualCursor()
+        {
+            SavesKit.Fresh();
+            Player player = null;
+            player = SavesKit.Play("IslandScene", Vector3.zero);
+            Cursor_Manager cursor = Cursor_Manager.Instance;
+            Assert.True(cursor.virtualMouse.added);
+            Assert.Contains(cursor.virtualMouse, player.playerInput.user.pairedDevices);
+            Gamepad pad = InputSystem.AddDevice<Gamepad>();
+            player.playerInput.SwitchCurrentControlScheme(GameInputManager.GAMEPAD_SCHEME, pad);
+            cursor.realMouse?.WarpCursorPosition(new Vector2(400f, 300f));
+            Engine.Step(0.02f);
+            Vector2 start = cursor.virtualMouse.position.ReadValue();
+            UnityEngine.InputSystem.LowLevel.InputState.Change(pad.rightStick, new Vector2(1f, 0f));
+            Engine.Run(0.1f, 0.02f);
+            Assert.InRange(cursor.virtualMouse.position.ReadValue().x - start.x, 60f, 100f);
+            Assert.True(cursor.virtualCursorImage.gameObject.activeSelf);
+            Assert.Same(cursor.virtualMouse, cursor.currentMouse);
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests.SavesJobs
 {
     /// <summary>J6-J10: scene portals, warps, the portkey, back to the menu, objects kept across scenes.</summary>
-    public class PortalTests : EngineTest
+    public class PortalTests : SavesTest
     {
         private static LevelPortal Portal(string id, string level, string destination, Vector3 at, Vector3 exit)
         {
@@ -18,8 +18,6 @@ namespace Game.Tests.SavesJobs
                 p.destinationLevel = level;
                 p.destinationPortal = destination;
                 p.exitPoint.position = exit;
-                typeof(LevelPortal).GetField("triggerVolume", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .SetValue(p, go.GetComponent<BoxCollider>());
                 go.GetComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
             }, go);
         }
@@ -59,7 +57,7 @@ namespace Game.Tests.SavesJobs
             Engine.Run(0.7f, 0.02f);
             Assert.Equal("TownScene", SceneManager.GetActiveScene().name);
             Assert.Equal(new Vector2(20f, 0f), new Vector2(player.transform.position.x, player.transform.position.z));
-            Assert.True(File.Exists(Path.Combine(SavesKit.SaveFolder(), "Save_W", "W_MAIN.len")));
+            Assert.True(SavesKit.Saved("W_MAIN"));
         }
 
         [Fact]
@@ -114,14 +112,10 @@ namespace Game.Tests.SavesJobs
         {
             SavesKit.Fresh();
             SaveManager.CreateNewSave(0, "W");
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f);
-                SavesKit.Player(Vector3.zero);
-            });
+            SavesKit.Play("IslandScene", Vector3.zero);
             PauseMenu.Instance.MainMenu();
             Assert.True(SaveManager.saveLock);
-            Assert.True(File.Exists(Path.Combine(SavesKit.SaveFolder(), "Save_W", "W_MAIN.len")));
+            Assert.True(SavesKit.Saved("W_MAIN"));
             Engine.Run(1.1f, 0.02f);
             Assert.Equal("MainMenu", LoadingScreen.targetLevelName);
             SceneManager.LoadScene(LoadingScreen.targetLevelName);
@@ -136,13 +130,9 @@ namespace Game.Tests.SavesJobs
         {
             SavesKit.Fresh();
             SaveManager.CreateNewSave(0, "W");
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f);
-                SavesKit.Player(Vector3.zero);
-            });
+            SavesKit.Play("IslandScene", Vector3.zero);
             PauseMenu.Instance.QuitGame();
-            Assert.True(File.Exists(Path.Combine(SavesKit.SaveFolder(), "Save_W", "W_MAIN.len")));
+            Assert.True(SavesKit.Saved("W_MAIN"));
             Engine.Run(1.4f, 0.02f);
             Assert.False(Engine.QuitRequested);
             Engine.Run(0.2f, 0.02f);

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests.SavesJobs
 {
     /// <summary>J11-J16: saving, loading, finding old saves, per-object state, the session log, play time.</summary>
-    public class SaveFlowTests : EngineTest
+    public class SaveFlowTests : SavesTest
     {
         private static string MainFile(string world) => Path.Combine(SavesKit.SaveFolder(), "Save_" + world, world + "_MAIN.len");
 
@@ -24,7 +24,7 @@ namespace Game.Tests.SavesJobs
 
             SaveManager.Save(SaveLoadMask.Global);
             Assert.True(File.Exists(MainFile("W")));
-            Assert.True(File.Exists(Path.Combine(SavesKit.SaveFolder(), "Save_W", "W_BACKUP.len")));
+            Assert.True(SavesKit.Saved("W_BACKUP"));
             Assert.Equal(30, PlayerPrefs.GetInt("TotalPlayTime"));
             Assert.Equal(0, SaveManager.timeSinceLastSave);
             Assert.Empty(SaveManager.activeLevelData.boolSaveStateObjects);

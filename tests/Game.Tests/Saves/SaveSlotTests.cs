@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests.SavesJobs
 {
     /// <summary>J3: the save-slot list of the main menu.</summary>
-    public class SaveSlotTests : EngineTest
+    public class SaveSlotTests : SavesTest
     {
         private SaveFileUIManager ui;
 

@@ -49,6 +49,10 @@ namespace Game.Tests.SavesJobs
                     {
                         f.SetValue(c, Child(c, f.Name));
                     }
+                    else if (typeof(Component).IsAssignableFrom(ft) && c.GetComponent(ft) != null && ft != typeof(Transform))
+                    {
+                        f.SetValue(c, c.GetComponent(ft));
+                    }
                     else if (typeof(Component).IsAssignableFrom(ft) && ft.Namespace != null && !ft.IsAbstract)
                     {
                         GameObject child = Child(c, f.Name);
@@ -107,14 +111,14 @@ namespace Game.Tests.SavesJobs
         /// <summary>The folder the saves live in (the signed-in Steam account's).</summary>
         public static string SaveFolder() => System.IO.Path.Combine(Application.persistentDataPath, "Steam", Steamworks.SteamUser.GetSteamID().ToString());
 
-        /// <summary>A fresh session: no stale event listeners, scene hooks in place, the menu entered once (it rescans the saves).</summary>
+        /// <summary>A fresh session: no listeners left by destroyed objects, scene hooks in place, the menu entered once (it rescans the saves).</summary>
         public static void Fresh()
         {
             foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (typeof(Delegate).IsAssignableFrom(f.FieldType))
                 {
-                    f.SetValue(null, null);
+                    f.SetValue(null, Engine.Prune((Delegate)f.GetValue(null)));
                 }
             }
             NamedSingleton.namedSingletons.Clear();
@@ -162,8 +166,25 @@ namespace Game.Tests.SavesJobs
             return new GameObject("GameManager").AddComponent<GameManager>();
         }
 
+        /// <summary>Enters the gameplay scene holding its sky, GameManager and player.</summary>
+        public static Player Play(string scene, Vector3 position, params string[] actions) => Play(scene, position, NewActions(), actions);
+
+        public static Player Play(string scene, Vector3 position, InputActionAsset asset, params string[] actions)
+        {
+            Player player = null;
+            Enter(scene, () =>
+            {
+                Sky(10f);
+                player = Player(position, asset, actions);
+            });
+            return player;
+        }
+
+        /// <summary>Whether the file of world W was written.</summary>
+        public static bool Saved(string file) => System.IO.File.Exists(System.IO.Path.Combine(SaveFolder(), "Save_W", file + ".len"));
+
         /// <summary>
-        /// The player as a gameplay scene holds it (motor, health, model, HUD), its PlayerInput reaching the Player's
+        /// The player as a gameplay scene holds it (ground, camera, motor, health, model, HUD), its PlayerInput reaching the Player's
         /// handlers through action events; actions are "[Map/]Name:Handler" pairs (default map "Player_StandardControls").
         /// </summary>
         public static Player Player(Vector3 position, params string[] actions) => Player(position, NewActions(), actions);
@@ -184,6 +205,9 @@ namespace Game.Tests.SavesJobs
             Engine.Build(() =>
             {
                 new GameObject("EventSystem").AddComponent<EventSystem>();
+                GameObject ground = new GameObject("Ground");
+                ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+                ground.transform.position = new Vector3(0f, -0.5f, 0f);
                 GameObject cam = new GameObject("Main Camera");
                 cam.tag = "MainCamera";
                 cam.AddComponent<Camera>();
@@ -208,8 +232,7 @@ namespace Game.Tests.SavesJobs
                 input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
                 input.defaultActionMap = map.name;
                 input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
-                Health health = go.AddComponent<Health>();
-                health.maxHP = health.HP = 100;
+                go.AddComponent<Health>().maxHP = 100;
                 go.AddComponent<UnderTerrainChecker>();
                 GameObject model = new GameObject("Model");
                 model.transform.SetParent(go.transform);
@@ -250,25 +273,54 @@ namespace Game.Tests.SavesJobs
             a.Raise(0f);
         }
 
-        /// <summary>Re-adds the sceneLoaded hooks the game's static constructors made once per run (Engine.Reset clears events).</summary>
+        /// <summary>Makes sure the sceneLoaded hooks of the game's BeforeSceneLoad method and static constructors are in place, once each, in the start's order.</summary>
         public static void Rehook()
         {
-            foreach (Type t in new[] { typeof(Settings), typeof(ErrorLogger), typeof(TimeData) })
+            foreach (Type t in new[] { typeof(ErrorLogger), typeof(Settings), typeof(TimeData) })
             {
                 RuntimeHelpers.RunClassConstructor(t.TypeHandle);
             }
-            Hook(typeof(Settings), "LoadOnLevelChange");
-            Hook(typeof(ErrorLogger), "LogSceneLoad");
-            Hook(typeof(TimeData), "RecordTimeOnLevelLoad");
-            Engine.RunRuntimeInitializeMethods(typeof(GameManager).Assembly, RuntimeInitializeLoadType.BeforeSceneLoad);
+            Delegate hooks = (Delegate)typeof(SceneManager).GetField("sceneLoaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            AddedGameManagerHook = hooks == null || Array.IndexOf(hooks.GetInvocationList(), GameManagerHook) < 0;
+            Hook(GameManagerHook);
+            Hook(Handler(typeof(ErrorLogger), "LogSceneLoad"));
+            Hook(Handler(typeof(Settings), "LoadOnLevelChange"));
+            Hook(Handler(typeof(TimeData), "RecordTimeOnLevelLoad"));
         }
 
-        private static void Hook(Type t, string method)
+        /// <summary>Whether Rehook added GameManager's hook (the host's start adds it; tests of other parts run without it).</summary>
+        public static bool AddedGameManagerHook;
+
+        public static Action<Scene, LoadSceneMode> GameManagerHook => Handler(typeof(GameManager), "SceneManager_sceneLoaded");
+
+        private static Action<Scene, LoadSceneMode> Handler(Type t, string method) => (Action<Scene, LoadSceneMode>)Delegate.CreateDelegate(
+            typeof(Action<Scene, LoadSceneMode>), t.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public));
+
+        private static void Hook(Action<Scene, LoadSceneMode> h)
         {
-            var h = (Action<Scene, LoadSceneMode>)Delegate.CreateDelegate(
-                typeof(Action<Scene, LoadSceneMode>), t.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public));
             SceneManager.sceneLoaded -= h;
             SceneManager.sceneLoaded += h;
+        }
+    }
+
+    /// <summary>Base of these tests: leaves the game's static save and scene-change state as a new run has it.</summary>
+    public abstract class SavesTest : EngineTest, IDisposable
+    {
+        public new void Dispose()
+        {
+            SaveManager.loadMask = SaveLoadMask.None;
+            SaveManager.currentFileIndex = -1;
+            SaveManager.saveFiles.Clear();
+            SaveManager.saveFolders.Clear();
+            SaveManager.saveLock = false;
+            TimeData.timeBeforeLevelLoad = new TimeData(0, 0, 0, 7.4f);
+            LevelPortal.DestinationPortal = "";
+            if (SavesKit.AddedGameManagerHook)
+            {
+                SceneManager.sceneLoaded -= SavesKit.GameManagerHook;
+                SavesKit.AddedGameManagerHook = false;
+            }
+            base.Dispose();
         }
     }
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.PlayerJobs
 {
-    public class HungerTests : EngineTest
+    public class PlayerTimerTests : EngineTest
     {
         [Theory]
         [InlineData(80f, 1, 52f)]
@@ -24,6 +24,16 @@ namespace Game.Tests.PlayerJobs
 
             PlayerRig.Run(2f);
             Assert.Equal(hunger - 1f, rig.Player.hunger);
+        }
+    
+        [Fact]
+        public void BuildingFadeChecksRunOncePerFadeDelay()
+        {
+            PlayerRig rig = new PlayerRig(p => PlayerRig.Set(p, "fadeDelay", 0.1f));
+            int fades = 0;
+            EventHandler.Fade += () => fades++;
+            PlayerRig.Run(1f);
+            Assert.InRange(fades, 9, 11);
         }
     }
 }
