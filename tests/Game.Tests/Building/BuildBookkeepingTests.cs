@@ -10,6 +10,7 @@ namespace Game.Tests.BuildingJobs
         [Fact]
         public void SavedNeighbourFoundationsLoadBackMergedIntoOneBuildingAfterAPreview()
         {
+            Engine.SceneBuilder = scene => Scenes.Pause();
             SceneManager.LoadScene("IslandScene");
             Engine.Step(0.05f);
             BuildWorld.Make(20);

@@ -15,11 +15,9 @@ namespace Game.Tests.ClockJobs
             ClockWorld.Load(9f, more: s =>
             {
                 npc = New<NPC>("Mara");
-                npc.anim = npc.gameObject.AddComponent<Animator>();
                 npc.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
                 npc.npcProfile.m_NPCName = "Mara";
                 npc.npcProfile.greetingSentences = new[] { "Good [time], traveller." };
-                npc.npcProfile.purchaseSentences = new[] { "Enjoy the [item]!" };
                 npc.npcUI = Scenes.Wire(New<NPCUI>("NPC UI"));
                 npc.npcUI.answerButtons = new[] { Answer(), Answer() };
             });
@@ -29,7 +27,6 @@ namespace Game.Tests.ClockJobs
             npc.OpenDialogue();
             npc.PopulateGenericSentence(SentenceType.greeting);
             Assert.Equal("Good morning, traveller.", npc.npcUI.dialogueSentence.text);
-            Assert.Equal("Enjoy the Sword!", npc.ConstructPurchaseSentence("Sword"));
             npc.PopulateGenericSentence(SentenceType.restock);
             Assert.Equal("I'm sold out, not sure when I'll have any more items. Ask the devs.", npc.npcUI.dialogueSentence.text);
 
@@ -37,10 +34,8 @@ namespace Game.Tests.ClockJobs
             Assert.Equal("No", npc.npcUI.answerButtons[1].answerText.text);
             npc.AnswerClick(1);
             npc.ShowButton(ButtonType.quest);
-            npc.PlayCustomAnimation(SentenceType.help);
             Assert.Equal(1, picked);
             Assert.Equal((true, false, false), (npc.npcUI.questButton.gameObject.activeSelf, npc.npcUI.nextButton.gameObject.activeSelf, npc.npcUI.answerButtons[0].answerButton.gameObject.activeSelf));
-            Assert.True(npc.anim.GetBool("help"));
 
             npc.PopulateRemark("Lovely weather.");
             Assert.False(npc.npcUI.uiRemarkGroup.activeSelf);

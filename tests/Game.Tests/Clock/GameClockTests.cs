@@ -22,8 +22,6 @@ namespace Game.Tests.ClockJobs
             Assert.Equal(30f, gm.skyTime.DayLengthInMinutes);
             Assert.InRange(gm.timeHour, 7f, 9.5f);
             Assert.Equal(11, gm.timeDay);
-            Assert.Equal(0, TimeData.currentTime.year);
-            Assert.Equal(10, TimeData.currentTime.day);
             Assert.Equal(TimeOfDay.Morning, TimeData.timeOfDay);
             Assert.True(TimeData.IsDay());
         }

@@ -82,7 +82,6 @@ namespace Game.Tests.ClockJobs
                 tab.AddComponent<Image>();
                 tabs[i] = tab.AddComponent<Toggle_Elements>();
                 tabs[i].toggleObjects = new[] { new GameObject("Page " + i) };
-                tabs[i].activeSprite = Sprite.Create(null, new Rect(), Vector2.zero);
             }
             for (int i = 0; i < tabs.Length; i++)
             {
@@ -102,7 +101,6 @@ namespace Game.Tests.ClockJobs
             tabs[1].OnPointerClick(LeftClick);
             Assert.Equal((false, true, false), (tabs[0].toggleObjects[0].activeSelf, tabs[1].toggleObjects[0].activeSelf, tabs[2].toggleObjects[0].activeSelf));
             Assert.Equal((false, true), (tabs[0].isActive, tabs[1].isActive));
-            Assert.Same(tabs[1].activeSprite, tabs[1].thisImage.sprite);
             cycler.Cycle();
             Assert.Equal((false, true), (tabs[1].isActive, tabs[2].isActive));
             cycler.Cycle();

@@ -26,6 +26,9 @@ namespace Game.Tests.EconomyJobs
             }
             RadialMenu_Base.radialMenus.Clear();
             InteractionManager.possibleAutoInteractions.Clear();
+            // InteractionManager subscribes once per run in its static constructor; other suites may have cleared the events since.
+            Resubscribe("HighLight", "HightLightInteraction");
+            Resubscribe("AutoInteractionCheck", "AutomaticEndInteraction");
             InteractionManager.currentInteraction = InteractionManager.lastInteraction = InteractionManager.manuallySetInteractable = null;
             GarbageManager.m_ListOfDestructibleObjs.Clear();
             SaveManager.refineries.Clear();
@@ -34,6 +37,13 @@ namespace Game.Tests.EconomyJobs
             IrrigationManager.activeWells.Clear();
             IrrigationManager.activeTowers.Clear();
             IrrigationManager.activeWindmills.Clear();
+        }
+
+        private static void Resubscribe(string evt, string handler)
+        {
+            FieldInfo f = typeof(EventHandler).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+            Delegate h = Delegate.CreateDelegate(f.FieldType, typeof(InteractionManager).GetMethod(handler, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public));
+            f.SetValue(null, Delegate.Combine(Delegate.Remove((Delegate)f.GetValue(null), h), h));
         }
 
         protected static Scriptable_Resource Res(ResourceTypes type)
@@ -107,7 +117,6 @@ namespace Game.Tests.EconomyJobs
                 GameObject dome = new GameObject("Sky Dome");
                 dome.tag = "SkyDome";
                 sky = dome.AddComponent<TOD_Sky>();
-                sky.Cycle.DateTime = new DateTime(1, 4, 10).AddHours(hour);
                 dome.AddComponent<TOD_Time>().DayLengthInMinutes = dayMinutes;
                 dome.AddComponent<TOD_Components>().Light = new GameObject("Light");
                 dome.GetComponent<TOD_Components>().Light.AddComponent<NGSS_Directional>();
@@ -115,6 +124,8 @@ namespace Game.Tests.EconomyJobs
             };
             UnityEngine.SceneManagement.SceneManager.LoadScene("IslandScene");
             Engine.Step(0f);
+            // Loading restores the clock the last level left; the test's time is set once the scene is in.
+            sky.Cycle.DateTime = new DateTime(1, 4, 10).AddHours(hour);
             return sky;
         }
 

@@ -54,6 +54,7 @@ namespace Game.Tests.EconomyJobs
             });
 
             DataBase_Manager.UnlockWeapon(elsewhere);
+            SaveManager.activeSave.CreateLevelDataForScene("IslandScene");
             EventHandler.OnLoadMiscLevelInfo();
             Assert.Equal("AxeDisplay(Clone)", spot.GetChild(0).name);
 

@@ -14,10 +14,6 @@ namespace Game.Tests.EnemiesJobs
 
         private void BuildZones(params string[] coverTags)
         {
-            foreach (string list in new[] { "AllCreatures", "AllCrabs", "AllFoxes", "AllRabbits" })
-            {
-                typeof(Creature).GetProperty(list).SetValue(null, null);
-            }
             EnemyRig.FakePlayer(new Vector3(100, 0, 0));
             var prefab = EnemyRig.Prefab("Rabbit");
             var rabbit = prefab.AddComponent<Rabbit>();

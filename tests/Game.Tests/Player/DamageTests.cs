@@ -51,9 +51,7 @@ namespace Game.Tests.PlayerJobs
         public void AStayingHitboxDamagesEachTickWithoutCompounding()
         {
             Health dummy = Dummy(Vector3.zero, 2f);
-            GameObject fire = new GameObject("Fire");
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            Hitbox hitbox = fire.AddComponent<Hitbox>();
+            Hitbox hitbox = PlayerRig.Box("Fire", Vector3.zero, Vector3.one).gameObject.AddComponent<Hitbox>();
             hitbox.hitMask = 1 << 11;
             hitbox.OnStay.DMG = 5f;
             hitbox.OnStay.ratios = new DamageRatios { slash = 1f };

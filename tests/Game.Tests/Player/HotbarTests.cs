@@ -60,5 +60,33 @@ namespace Game.Tests.PlayerJobs
             Assert.True(PlayerInfo.weaponsDrawn);
             Assert.True(rig[0].gameObject.activeSelf);
         }
+    
+        [Fact]
+        public void FoodDraggedFromThePantryTakesAStackFromStorageAndEatingItFeedsThePlayer()
+        {
+            Scriptable_Resource berry = ScriptableObject.CreateInstance<Scriptable_Resource>();
+            berry.slotStackAmount = 5;
+            PantryController pantry = null;
+            PlayerRig rig = new PlayerRig(p =>
+            {
+                berry.itemProfile = PlayerRig.Profile<Food>("Berries", ActivationType.UseOnSelect, setup: f => { f.resource = berry; f.hungerFill = 20f; });
+                berry.itemProfile.itemGroup = ItemGroup.Food;
+                p.playerRecources.resources = new[] { new Cost { resource = berry, amount = 8 } };
+                pantry = PlayerRig.Wire(new GameObject("Pantry").AddComponent<PantryController>());
+                pantry.slotPrefab = PlayerRig.Wire(PlayerRig.Prefab<ItemSlot>("Slot"));
+                pantry.foodItems.Add(berry);
+            });
+            PlayerRig.Run(0.1f);
+            ItemSlot hotbarSlot = Hotbar.instance.itemSlots[2];
+            EventHandler.OnDrop(pantry.foodList[0], hotbarSlot);
+            Assert.Same(berry.itemProfile, hotbarSlot.item);
+            Assert.Equal(5, rig[2].curStack);
+            Assert.Equal(3, rig.Player.playerRecources.resources[0].amount);
+
+            rig.Press("Item3");
+            Assert.Equal(20f, rig.Player.hunger, 0);
+            Assert.Equal(4, rig[2].curStack);
+            Assert.Equal("4", hotbarSlot.stackCountText.text);
+        }
     }
 }

@@ -9,12 +9,9 @@ namespace Game.Tests.PlayerJobs
         public void ClickingAFarInteractableWalksToItThenBeginsTheInteraction()
         {
             PlayerRig rig = new PlayerRig();
-            GameObject target = new GameObject("Chest");
-            target.transform.position = new Vector3(0f, 0f, 6f);
-            BoxCollider box = target.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            target.AddComponent<MeshRenderer>();
-            InteractableObject chest = target.AddComponent<InteractableObject>();
+            BoxCollider box = PlayerRig.Box("Chest", new Vector3(0f, 0f, 6f), Vector3.one);
+            box.gameObject.AddComponent<MeshRenderer>();
+            InteractableObject chest = box.gameObject.AddComponent<InteractableObject>();
             chest.walkTo = true;
             chest.interactionColliders.Add(box);
             int begun = 0;

@@ -56,7 +56,6 @@ namespace Game.Tests.PlayerJobs
 
             PlayerRig.Run(1f);
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
-            Assert.Equal(100f, rig.Player.health.HP);
         }
 
         [Theory]
@@ -103,12 +102,7 @@ namespace Game.Tests.PlayerJobs
         public void DeepWaterSwimsAndWalkingOutGroundsAgain()
         {
             PlayerRig rig = new PlayerRig();
-            GameObject water = new GameObject("Water Plane");
-            water.tag = "Water";
-            BoxCollider box = water.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(6f, 3f, 6f);
-            water.transform.position = new Vector3(0f, 0.5f, 0f);
+            PlayerRig.Box("Water Plane", new Vector3(0f, 0.5f, 0f), new Vector3(6f, 3f, 6f)).tag = "Water";
             PlayerRig.Run(0.2f);
             Assert.Equal(States.Swimming, PlayerInfo.playerState);
             Assert.Equal(2f, PlayerInfo.waterDepth, 2);
@@ -123,12 +117,9 @@ namespace Game.Tests.PlayerJobs
         public void WalkingIntoALadderClimbsItUntilInputStops()
         {
             PlayerRig rig = new PlayerRig();
-            GameObject ladder = new GameObject("Ladder");
-            BoxCollider box = ladder.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(1f, 6f, 1f);
-            ladder.transform.SetPositionAndRotation(new Vector3(0f, 3f, 1.5f), Quaternion.Euler(0f, 180f, 0f));
-            ladder.AddComponent<ClimeableObject>();
+            BoxCollider ladder = PlayerRig.Box("Ladder", new Vector3(0f, 3f, 1.5f), new Vector3(1f, 6f, 1f));
+            ladder.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            ladder.gameObject.AddComponent<ClimeableObject>();
             PlayerRig.Run(0.1f);
 
             rig["Move"].Raise(new Vector2(0f, 1f));

@@ -48,9 +48,7 @@ namespace Game.Tests.PlayerJobs
             Player player = null;
             Engine.Build(() =>
             {
-                GameObject ground = new GameObject("Ground");
-                ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-                ground.transform.position = new Vector3(0f, -0.5f, 0f);
+                Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f), false);
                 GameObject cam = new GameObject("Main Camera");
                 cam.tag = "MainCamera";
                 cam.AddComponent<Camera>();
@@ -168,7 +166,7 @@ namespace Game.Tests.PlayerJobs
 
         private static GameObject assets;
 
-        /// <summary>A new object standing for a prefab asset: kept under an inactive root, so only its clones run.</summary>
+        /// <summary>A prefab asset: kept under an inactive root, so only its clones run.</summary>
         public static T Prefab<T>(string name, bool ui = false) where T : Component
         {
             if (assets == null)
@@ -181,7 +179,7 @@ namespace Game.Tests.PlayerJobs
             return prefab.AddComponent<T>();
         }
 
-        /// <summary>A HUD part as its prefab holds it: each empty serialized engine-UI reference (and of the given game types) gets a child of its own.</summary>
+        /// <summary>A HUD part as its prefab holds it: each empty serialized UI reference (or of the given game types) gets a child.</summary>
         public static T Wire<T>(T part, params Type[] gameParts) where T : Component
         {
             for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
@@ -223,7 +221,16 @@ namespace Game.Tests.PlayerJobs
             return part;
         }
 
-        /// <summary>A fixed-mode gradient from (colour, end time) pairs, as attack phases and i-frames are drawn.</summary>
+        public static BoxCollider Box(string name, Vector3 at, Vector3 size, bool trigger = true)
+        {
+            BoxCollider box = new GameObject(name).AddComponent<BoxCollider>();
+            box.transform.position = at;
+            box.size = size;
+            box.isTrigger = trigger;
+            return box;
+        }
+
+        /// <summary>A fixed-mode gradient from (colour, end time) pairs.</summary>
         public static Gradient Phases(params object[] keys)
         {
             GradientColorKey[] colours = new GradientColorKey[keys.Length / 2];
@@ -247,7 +254,7 @@ namespace Game.Tests.PlayerJobs
             return new Attack { attkAnim = anim, hitInfo = new HitInformation { DMG = damage }, atkCost = new Cost[0] };
         }
 
-        /// <summary>A sword with two basic swings and one special, whose hitbox child hits the given layers.</summary>
+        /// <summary>A sword: two basic swings, one special, a hitbox child hitting the given layers.</summary>
         public static ItemProfile Sword(LayerMask hits = default)
         {
             return Profile<Weapon>("Sword", setup: w =>
@@ -266,7 +273,6 @@ namespace Game.Tests.PlayerJobs
             });
         }
 
-        /// <summary>An item profile whose prefab (inactive, as an asset) holds a T.</summary>
         public static ItemProfile Profile<T>(string name, ActivationType activation = ActivationType.Primary, Handedness hands = Handedness.OneHanded, Action<T> setup = null)
             where T : Equipable
         {
@@ -279,11 +285,10 @@ namespace Game.Tests.PlayerJobs
             profile.item = item;
             profile.activationSource = activation;
             profile.handedness = hands;
-            typeof(T).GetField("profile")?.SetValue(item, profile);
+            (typeof(T).GetField("profile") ?? typeof(T).GetField("item"))?.SetValue(item, profile);
             return profile;
         }
 
-        /// <summary>Puts the profiles in the hotbar the player starts with.</summary>
         public static void StartItems(Player player, params ItemProfile[] profiles)
         {
             foreach (ItemProfile profile in profiles)
@@ -294,7 +299,6 @@ namespace Game.Tests.PlayerJobs
 
         public Equipable this[int slot] => Player.items[slot].worldItem;
 
-        /// <summary>Adds the GameManager the game scene holds (death reloads through it).</summary>
         public static GameManager AddGameManager()
         {
             GameManager gm = null;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests.PlayerJobs
@@ -27,9 +26,7 @@ namespace Game.Tests.PlayerJobs
         {
             PlayerRig rig = new PlayerRig(position: new Vector3(0f, -3f, 0f));
             new GameObject("Terrain").AddComponent<Terrain>();
-            GameObject cave = new GameObject("Cave");
-            cave.AddComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
-            cave.transform.position = new Vector3(0f, -3.5f, 0f);
+            PlayerRig.Box("Cave", new Vector3(0f, -3.5f, 0f), new Vector3(10f, 1f, 10f), false);
             PlayerRig.Run(0.5f);
             Assert.Equal(0f, rig.Player.transform.position.y, 2);
             Assert.Equal(States.Grounded, PlayerInfo.playerState);

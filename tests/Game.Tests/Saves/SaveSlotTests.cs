@@ -19,7 +19,7 @@ namespace Game.Tests.SavesJobs
             {
                 if (s.buildIndex == 1)
                 {
-                    ui = SavesKit.Slots(SavesKit.Menu());
+                    ui = SavesKit.Slots();
                 }
             };
             SceneManager.LoadScene(1);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -62,10 +61,6 @@ namespace Game.Tests.SavesJobs
                     {
                         f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     }
-                    else if (typeof(IList).IsAssignableFrom(ft) && v == null && !ft.IsAbstract && !ft.IsInterface)
-                    {
-                        f.SetValue(c, Activator.CreateInstance(ft));
-                    }
                 }
             }
         }
@@ -75,13 +70,6 @@ namespace Game.Tests.SavesJobs
             GameObject go = new GameObject(name);
             go.transform.SetParent(c.transform);
             return go;
-        }
-
-        /// <summary>The menu scene's PauseMenu (frame-cap options as the dropdown lists them) and MainMenu.</summary>
-        public static MainMenu Menu()
-        {
-            Pause();
-            return Wired<MainMenu>(m => m.loadSounds = new[] { new Stem.ID("a"), new Stem.ID("b") });
         }
 
         /// <summary>The PauseMenu every scene holds, its frame-cap dropdown listing its options.</summary>
@@ -94,9 +82,11 @@ namespace Game.Tests.SavesJobs
             set?.Invoke(p);
         });
 
-        /// <summary>The save-slot list with its slot prefab (an inactive template, as a prefab asset is).</summary>
-        public static SaveFileUIManager Slots(MainMenu menu)
+        /// <summary>The menu's MainMenu, PauseMenu and save-slot list with its slot prefab (an inactive template, as a prefab asset is).</summary>
+        public static SaveFileUIManager Slots()
         {
+            Pause();
+            MainMenu menu = Wired<MainMenu>(m => m.loadSounds = new[] { new Stem.ID("a"), new Stem.ID("b") });
             GameObject template = new GameObject("Slot");
             template.SetActive(false);
             SaveSlot prefab = Wired<SaveSlot>(null, template);
