@@ -160,9 +160,9 @@ public class CameraController : MonoBehaviour
 
     private void UpdateIdleCamera()
     {
-        // Idle means the player is almost still and in the Idle state; any movement or other state
+        // Idle means the player is almost still and in the Grounded state; any movement or other state
         // resets the timer at once.
-        if (controller.Velocity.magnitude < 0.05f && Singleton<Player>.Instance.currentState.state == States.Idle)
+        if (controller.Velocity.magnitude < 0.05f && Singleton<Player>.Instance.currentState.state == States.Grounded)
         {
             curIdleTime += Time.deltaTime;
             // The !idle check makes the speed change and the garbage-collection event happen once
@@ -333,7 +333,7 @@ public class CameraController : MonoBehaviour
 
 
         // The zoom is re-clamped only when no modifier is held and the pointer is not over UI.
-        if (!LenState_Base.modifier1 && !LenState_Base.modifier2 && 
+        if (!Singleton<Player>.Instance.modifier1 && !Singleton<Player>.Instance.modifier2 && 
             !EventSystem.current.IsPointerOverGameObject())
         {
             if (SceneUtils.IsCave())

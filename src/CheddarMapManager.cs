@@ -69,6 +69,8 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
         if (Instance != this) return;
 
         SceneManager.activeSceneChanged += SceneChange;
+        EventHandler.SaveMiscLevelInfo += SaveMap;
+        EventHandler.LoadMiscLevelInfo += LoadMap;
 
         SetUp();
 	}
@@ -109,6 +111,36 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
 		for (int i = 0; i < _vertsDataLength; i++)
 		{
 			_currentMapData.SetAlphaVal(i, _vertsData[i].alpha);
+		}
+	}
+
+	void SaveMap()
+	{
+		if (_currentMapData?.MapBuildIndex != _currentSceneIndex) return;
+
+		StoreMapAlphas();
+		SaveManager.activeLevelData.mapAlphas = (float[])_currentMapData.alphas.Clone();
+		SaveManager.activeLevelData.mapMarkers = _currentMapData.PlacedMapMarkers.ConvertAll(m => (m.anchoredPosition.x, m.anchoredPosition.y,
+			m.GetComponent<CheddarMapMarkerToggle>().MarkerTypes.FindIndex(t => t.activeSelf), CheddarMapUIManager.Instance.MapRawImage.sizeDelta.x));
+	}
+
+	void LoadMap()
+	{
+		LevelData level = SaveManager.activeLevelData;
+		if (_currentMapData?.MapBuildIndex != _currentSceneIndex || level.mapAlphas == null) return;
+
+		Dispose();
+		level.mapAlphas.CopyTo(_currentMapData.alphas, 0);
+		UpdateVariables(true);
+
+		foreach (RectTransform marker in _currentMapData.PlacedMapMarkers) Destroy(marker.gameObject);
+		_currentMapData.PlacedMapMarkers.Clear();
+		foreach (var saved in level.mapMarkers)
+		{
+			RectTransform marker = Instantiate(CheddarMapUIManager.Instance.MarkerPrefab, CheddarMapUIManager.Instance.MapRawImage);
+			marker.anchoredPosition = new Vector2(saved.x, saved.y);
+			marker.GetComponent<CheddarMapMarkerToggle>().Load(saved.type, saved.mapSize);
+			_currentMapData.AddNewMarker(marker);
 		}
 	}
 
@@ -287,6 +319,8 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
 	protected override void OnDestroy()
     {
         SceneManager.activeSceneChanged -= SceneChange;
+        EventHandler.SaveMiscLevelInfo -= SaveMap;
+        EventHandler.LoadMiscLevelInfo -= LoadMap;
 
 		Dispose();
 

@@ -22,8 +22,9 @@ public class CheddarMapMarkerToggle : MonoBehaviour
 		_defaultMapZoomSize = !CheddarMapUIManager.Instance ? 0 : CheddarMapUIManager.Instance.MapRawImage.sizeDelta.x;
 	}
 
-	void Load(int type, float defaultMapZoomSize)
+	public void Load(int type, float defaultMapZoomSize)
 	{
+		_currentMarkerTypeIndex = type;
 		_defaultMapZoomSize = defaultMapZoomSize;
 		// For example, a marker placed at size 2048 and loaded at size 4096 gets a ratio of 2,
 		// which doubles its position.

@@ -10,6 +10,7 @@ public class CheddarMapUIManager : MonoBehaviour
 	[SerializeField] private RectTransform m_mapRectTransform;
 	public RectTransform MapRawImage => m_mapRectTransform;
 	[SerializeField] private RectTransform m_markerPrefab;
+	public RectTransform MarkerPrefab => m_markerPrefab;
 	[SerializeField] private float m_sensitivity = 250f;
 	[SerializeField] private float m_minsize = 2048;
 	[SerializeField] private float m_maxsize = 4096;

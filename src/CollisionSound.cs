@@ -22,6 +22,7 @@ public class CollisionSound : MonoBehaviour
 	{
 		delay = startDelay;
 		delayed = true;
+		curRepeatTime = soundRepeatTime;
 	}
 	void Update()
 	{

@@ -96,7 +96,7 @@ public class Cursor_Manager : MonoBehaviour
     private bool hasUpdated = false;
 
     public static bool overUI { get; private set; }
-    public static bool clickedOnUI { get; private set; }
+    public static bool clickedOnUI { get; set; }
     public static bool interactingWithUI => overUI || clickedOnUI;
 
 

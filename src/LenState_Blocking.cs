@@ -60,9 +60,9 @@ public class LenState_Blocking : LenState_Ground, ICharacterController
     {
         if (!ActionAllowed(StateActions.Secondary)) return;
         // The shield flag follows the button, so releasing it both lowers the shield and leaves
-        // the state.
+        // the state; a release within parryWindow of raising it parries.
         Singleton<Player>.Instance.activeShield = i.performed;
-        if (!i.performed) PlayerInfo.player.ChangeState(States.Grounded);
+        if (!i.performed) PlayerInfo.player.ChangeState(Time.time < enterTime + parryWindow ? States.Parry : States.Grounded);
     }
 
     #endregion

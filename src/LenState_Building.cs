@@ -73,7 +73,7 @@ public class LenState_Building : LenState_Base, ICharacterController
 
     public override void Pause(InputAction.CallbackContext i)
     {
-        if (!i.started) return;
+        if (!i.performed) return;
 
         PlayerInfo.player.ChangeState(States.Grounded);
         Cursor_Manager.Instance.EndDrag();

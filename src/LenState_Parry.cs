@@ -22,6 +22,7 @@ public class LenState_Parry : LenState_Base
         PlayerInfo.SetAttackSpeedMultiplier(Singleton<Player>.Instance.shield.parryAnimModifier);
         PlayerInfo.playerAnim.CrossFade(parryClip.name, 0.1f, PlayerInfo.playerAnim.GetLayerIndex("Override"));
         enterTime = Time.time;
+        PlayerInfo.parryExitTime = enterTime + parryClip.length / PlayerInfo.attackSpeedMultiplier;
     }
 
     public override void HandleState()

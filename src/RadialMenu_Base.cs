@@ -51,9 +51,8 @@ public abstract class RadialMenu_Base : MonoBehaviour
     /// </summary>
     public virtual void CloseMenu()
     {
-        // Flags the click as used by the UI so the mouse scheme does not also treat it as a world
-        // click.
-        MouseBasedScheme.clickedOnUI = true;
+        // Flags the click as used by the UI so it is not also treated as a world click.
+        Cursor_Manager.clickedOnUI = true;
         gameObject.SetActive(false);
     }
 

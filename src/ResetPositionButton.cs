@@ -68,7 +68,7 @@ public class ResetPositionButton : MonoBehaviour
 
         // Unpauses before starting the coroutine so it runs at normal time scale.
         PauseMenu.Instance.UnPauseGame();
-        PlayerInfo.player.StartCoroutine(PlayerInfo.player.RepositionStuckPlayer());
+        PlayerInfo.repositionRoutine = PlayerInfo.player.StartCoroutine(PlayerInfo.player.RepositionStuckPlayer());
         PlayerInfo.playerResetting = true;
     }
 

@@ -176,6 +176,10 @@ public class LevelData
 
     // waterDistance
     public Dictionary<SerializableVector3, int> waterTowers = new();
+
+    // Map reveal and placed markers (anchored position, marker type, map size it was placed at)
+    public float[] mapAlphas;
+    public List<(float x, float y, int type, float mapSize)> mapMarkers = new();
 }
 /// <summary>
 /// Calendar with one-based day, month and year, while TimeData is zero-based. The time property and

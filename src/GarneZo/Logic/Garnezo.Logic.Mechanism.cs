@@ -51,6 +51,8 @@ public abstract class Mechanism : MonoBehaviour, IInput, IOutput
 
     public void OutputSignal()
     {
+        foreach (Mechanism trailerOutput in trailerOutputs)
+            trailerOutput.ReadSignal(Signal);
     }
     
     public Transform GetTransform()

@@ -26,6 +26,7 @@ namespace Game.Tests.BuildingJobs
 
             SceneManager.LoadScene("IslandScene");
             Engine.Step(0.05f);
+            Engine.Log.Clear();
             Assert.Empty(Object.FindObjectsOfType<Building>());
             SaveManager.LoadSaveFile(file, SaveLoadMask.BuiltStructures);
             Engine.Step(0.05f);

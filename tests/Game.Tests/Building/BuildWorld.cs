@@ -52,7 +52,9 @@ namespace Game.Tests.BuildingJobs
                 GameObject player = new GameObject("Player");
                 player.AddComponent<KinematicCharacterMotor>().enabled = false;
                 player.AddComponent<UnderTerrainChecker>().enabled = false;
-                player.AddComponent<Player>().enabled = false;
+                Player body = player.AddComponent<Player>();
+                body.inputActionMaps = new[] { GameInputManager.MOUSE_ACTION_MAP, GameInputManager.WASD_ACTION_MAP };
+                body.enabled = false;
                 wallet = new GameObject("Resources").AddComponent<Player_ResourceManager>();
                 wallet.resources = new[] { new Cost { resource = Wood, amount = wood } };
                 wallet.enabled = false;

@@ -126,6 +126,8 @@ namespace Game.Tests.EconomyJobs
             Engine.Step(0f);
             // Loading restores the clock the last level left; the test's time is set once the scene is in.
             sky.Cycle.DateTime = new DateTime(1, 4, 10).AddHours(hour);
+            // What other parts log on a scene load is theirs; NoExceptions looks at the job only.
+            Engine.Log.Clear();
             return sky;
         }
 

@@ -9,7 +9,7 @@ namespace Game.Tests.MinigamesJobs
     public class GlueTests : MinigameTest
     {
         [Fact]
-        public void ASignalMakesTheSpawnerLaunchEachRockInTurn()
+        public void ASignalLaunchesEachRockInTurnAndReachesTheChainedSpawner()
         {
             GameObject rockPrefab = new GameObject("Rock");
             rockPrefab.transform.position = new Vector3(0, -50, 0);
@@ -24,9 +24,14 @@ namespace Game.Tests.MinigamesJobs
                 spawner.spawnedRigidBody = body;
                 spawner.spawnVel = 4;
                 spawner.spawns = new[] { With(new SpawnInfo(), "_spawnPos", near), With(With(new SpawnInfo(), "_spawnPos", far), "_delay", 1f) };
+                Spawner bell = new GameObject("Bell tower").AddComponent<Spawner>();
+                bell.spawnedObject = new GameObject("Bell");
+                bell.spawns = new[] { With(new SpawnInfo(), "_spawnPos", far) };
+                spawner.trailerOutputs = new Mechanism[] { bell };
             });
             spawner.ReadSignal(true);
             Engine.Step(0.02f);
+            Assert.NotNull(GameObject.Find("Bell(Clone)"));
             List<Rigidbody> rocks = new List<Rigidbody>(Object.FindObjectsOfType<Rigidbody>());
             rocks.Remove(body);
             Rigidbody first = Assert.Single(rocks);

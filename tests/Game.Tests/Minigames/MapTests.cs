@@ -121,10 +121,9 @@ namespace Game.Tests.MinigamesJobs
             Assert.False(CheddarMapUIManager.MapOpen);
         }
 
-        [Fact]
-        public void MarkersArePlacedCycledFollowedAndRemovedByHolding()
+        /// <summary>The marker prefab: a pin and a flag (hidden) with the toggle and the click handler.</summary>
+        private static RectTransform MarkerPrefab()
         {
-            CheddarMapManager manager = Map();
             GameObject prefab = new GameObject("Marker", typeof(RectTransform));
             new GameObject("Pin").transform.SetParent(prefab.transform);
             new GameObject("Flag").transform.SetParent(prefab.transform);
@@ -140,7 +139,14 @@ namespace Game.Tests.MinigamesJobs
                 With(marker, "m_button", prefab.AddComponent<Button>());
                 With(marker, "m_image", prefab.AddComponent<Image>());
             });
-            RectTransform image = MapUi((RectTransform)prefab.transform);
+            return (RectTransform)prefab.transform;
+        }
+
+        [Fact]
+        public void MarkersArePlacedCycledFollowedAndRemovedByHolding()
+        {
+            CheddarMapManager manager = Map();
+            RectTransform image = MapUi(MarkerPrefab());
             CheddarMapUIManager.ToggleMap();
             Engine.Run(0.1f);
 
@@ -178,6 +184,42 @@ namespace Game.Tests.MinigamesJobs
             Engine.Step(0.02f);
             Assert.Empty(manager._currentMapData.PlacedMapMarkers);
             Assert.True(placed == null, Errors);
+        }
+
+        [Fact]
+        public void RevealAndMarkersSurviveASaveAndLoad()
+        {
+            CheddarMapManager manager = Map();
+            MapUi(MarkerPrefab());
+            CheddarMapUIManager.ToggleMap();
+            Engine.Run(0.5f);
+            Mouse.current.WarpCursorPosition(new Vector2(100, 50));
+            CheddarMapUIManager.Instance.PlaceNewMarker();
+            RectTransform placed = manager._currentMapData.PlacedMapMarkers[0];
+            placed.GetComponent<CheddarMapMarkerToggle>().ToggleMarkerType();
+            CheddarMapUIManager.Instance.ScrollMap(1);
+            SaveManager.CreateNewSave(0, "Atlas");
+            SaveManager.Save(SaveLoadMask.LEVEL_INFO);
+
+            // After the save the player explores further and zooms out; then the file is read back from disk and loaded.
+            player.transform.position = new Vector3(250, 0, 0);
+            Engine.Run(0.5f);
+            CheddarMapUIManager.Instance.ScrollMap(-1);
+            player.transform.position = Vector3.zero;
+            typeof(SaveManager).GetMethod("LoadAllFiles", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+            SaveManager.SetActiveSaveFile(SaveManager.saveFiles.FindIndex(f => f.worldName == "Atlas"));
+            SaveManager.LoadSaveFile(SaveManager.currentFileIndex, SaveLoadMask.LEVEL_INFO);
+            Engine.Run(0.5f);
+
+            Assert.Equal((1f, 0f), (mesh.colors[0].a, mesh.colors[1].a));
+            RectTransform loaded = Assert.Single(manager._currentMapData.PlacedMapMarkers);
+            Assert.True(placed == null, Errors);
+            Assert.Equal(new Vector2(100, 50), loaded.anchoredPosition);
+            Assert.True(loaded.Find("Flag").gameObject.activeSelf && !loaded.Find("Pin").gameObject.activeSelf);
+            loaded.GetComponent<CheddarMapMarkerToggle>().ToggleMarkerType();
+            Assert.True(loaded.Find("Pin").gameObject.activeSelf && !loaded.Find("Flag").gameObject.activeSelf);
+            SaveManager.saveFiles.Clear();
+            SaveManager.SetActiveSaveFile(-1);
         }
     }
 }
