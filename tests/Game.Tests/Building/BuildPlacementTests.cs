@@ -71,6 +71,29 @@ namespace Game.Tests.BuildingJobs
         }
 
         [Fact]
+        public void AFarmPlotSnapsToAFoundationJoinsItsBuildingAndOpensItsDrySoil()
+        {
+            Player_ResourceManager wallet = BuildWorld.Make(10);
+            Foundation foundation = BuildWorld.Place(new Vector3(0, 0.7f, 0));
+            FarmTerrain farm = (FarmTerrain)BuildingManager.constructLibrary["Farm"];
+            ConstructionPreviewer previewer = BuildWorld.MakePreviewer();
+            Engine.Step(0.05f);
+            BuildWorld.PointAt(2.5f, 0.5f);
+            previewer.ActivatePreview(farm, farm.styleLibrary.styles[0]);
+            previewer.PlaceBuilding();
+            Engine.Step(0.05f);
+
+            FarmTerrain placed = Assert.IsType<FarmTerrain>(foundation.floor.constructs[1]);
+            Assert.True(Vector3.Distance(new Vector3(3, 0.7f, 0), placed.transform.position) < 1e-4f);
+            FarmPlot plot = placed.GetComponent<FarmPlot>();
+            Assert.Same(plot.unWatered, plot.soil.sharedMaterial);
+            Assert.True(placed.GetComponentInChildren<PlantZone>(true).gameObject.activeSelf);
+            Assert.False(ConstructionPreviewer.previewTarget.GetComponentInChildren<PlantZone>(true).gameObject.activeSelf);
+            Assert.Equal(7, wallet.resources[0].amount);
+            Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void AFreeFoundationTurnsInQuartersAndRisesInStepsWithinItsHeightLimits()
         {
             BuildWorld.Make(10);

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using Cinemachine;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.PostProcessing;
 using UnityEngine.InputSystem;
 using Xunit;
 
@@ -72,6 +75,51 @@ namespace Game.Tests.PlayerJobs
 
             Press(toggle);
             Assert.False(Building.globalFadeInUse);
+        }
+
+        [Fact]
+        public void ScreenshotModeHidesTheGameUiAndSwapsTheCameraProfileUntilToggledOff()
+        {
+            PlayerRig rig = new PlayerRig();
+            InputAction shoot = rig.Add("Player_StandardControls", "Screenshot", "ToggleScreenShotMode");
+            InputAction hide = rig.Add(Map, "ToggleUI", "ToggleUI");
+            InputAction leave = rig.Add(Map, "Screenshot", "ToggleScreenShotMode");
+            ScreenshotMode shots = null;
+            PostProcessingBehaviour camera = null;
+            GameObject hud = new GameObject("HUD");
+            Engine.Build(() =>
+            {
+                camera = new GameObject("Main Camera New").AddComponent<PostProcessingBehaviour>();
+                camera.gameObject.AddComponent<NamedSingleton>();
+                new GameObject("CM Camera", typeof(CinemachineCameraOffset), typeof(CinemachineRecomposer));
+                shots = new GameObject("Screenshots").AddComponent<ScreenshotMode>();
+                shots.postProccess = ScriptableObject.CreateInstance<PostProcessingProfile>();
+                shots.turnOffUI = new[] { hud };
+                shots.hideScreenshotUI = new GameObject[0];
+                PlayerRig.Wire(shots, typeof(Toggle_Elements), typeof(DepthOfFieldEffect));
+                foreach (Toggle_Elements toggle in shots.GetComponentsInChildren<Toggle_Elements>())
+                {
+                    toggle.onDisable = new UnityEvent();
+                }
+                PauseMenu pause = new GameObject("Pause").AddComponent<PauseMenu>();
+                pause.hudGroup = new CanvasGroup[0];
+                pause.screenshotScript = shots;
+                PlayerRig.Wire(pause);
+            });
+            PostProcessingProfile own = camera.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
+            PlayerRig.Run(0.1f);
+            Press(shoot);
+            Assert.Equal(States.Screenshot, PlayerInfo.playerState);
+            Assert.False(hud.activeSelf);
+            Assert.Same(shots.postProccess, camera.profile);
+            Press(hide);
+            Assert.False(shots.frameRateHolder.activeSelf);
+
+            Press(leave);
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+            Assert.True(hud.activeSelf);
+            Assert.True(shots.frameRateHolder.activeSelf);
+            Assert.Same(own, camera.profile);
         }
     }
 }

@@ -16,14 +16,17 @@ namespace Game.Tests.PlayerJobs
                     s._phases = new CustomGradient();
                     s._phases.keys.Add(new CustomGradient.ColourKey { colour = Color.green, time = 0.5f });
                     s._phases.keys.Add(new CustomGradient.ColourKey { colour = Color.white, time = 1f });
-                    s.parryDamage = new HitInformation { DMG = 15f, ratios = new DamageRatios { slash = 1f } };
+                    s.parryDamage = new HitInformation { DMG = 15f, self = s.gameObject, ratios = new DamageRatios { slash = 1f } };
                 })));
             Health enemy = null;
             Engine.Build(() =>
             {
                 enemy = new GameObject("Enemy").AddComponent<Health>();
                 enemy.transform.position = new Vector3(0f, 0f, 2f);
-                enemy.maxHP = enemy.HP = 100;
+                enemy.maxHP = 100;
+                enemy.HP = 100;
+                enemy.dmgColor = DamageColor.Normal;
+                PlayerRig.Set(enemy, "weaknesses", new[] { DamageType.Slash });
                 enemy.gameObject.AddComponent<Hurtbox>().health = enemy;
             });
             PlayerRig.Run(0.1f);
