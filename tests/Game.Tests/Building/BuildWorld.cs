@@ -19,18 +19,19 @@ namespace Game.Tests.BuildingJobs
 
         /// <summary>
         /// Sets up the scene with the player holding the given wood. Engine.Reset sends no OnDisable, so the handlers
-        /// that the last test's pieces left on the static events are dropped first, as their OnDisable would have done,
-        /// and the static building state goes back to its start values.
+        /// that the last test's pieces left on the static events are dropped first, as their OnDisable would have done
+        /// (those of static code stay), and the static building state goes back to its start values.
         /// </summary>
         public static Player_ResourceManager Make(int wood)
         {
+            EngineTest.KeepStatics(typeof(PlayerInfo));
             foreach (System.Type type in new[] { typeof(EventHandler), typeof(Foundation) })
             {
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 {
-                    if (typeof(System.Delegate).IsAssignableFrom(f.FieldType))
+                    if (f.GetValue(null) is System.Delegate handlers)
                     {
-                        f.SetValue(null, null);
+                        f.SetValue(null, System.Delegate.Combine(System.Array.FindAll(handlers.GetInvocationList(), h => h.Target == null)));
                     }
                 }
             }

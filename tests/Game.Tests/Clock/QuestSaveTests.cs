@@ -28,8 +28,10 @@ namespace Game.Tests.ClockJobs
             {
                 SaveManager.saveFiles[SaveManager.currentFileIndex] = (SaveFile)new BinaryFormatter().Deserialize(read);
             }
-            SceneManager.sceneLoaded += (s, m) => SaveManager.LoadSaveFile(SaveManager.currentFileIndex, SaveLoadMask.Quests);
+            System.Action<Scene, LoadSceneMode> load = (s, m) => SaveManager.LoadSaveFile(SaveManager.currentFileIndex, SaveLoadMask.Quests);
+            SceneManager.sceneLoaded += load;
             w = QuestWorld.Load(12f, q => Quests(q, q.Manager));
+            SceneManager.sceneLoaded -= load;
 
             firewood = w.Manager.m_StandaloneQuests[0];
             Quest_Log_Container log = firewood.m_LogContainer.GetComponent<Quest_Log_Container>();

@@ -91,6 +91,7 @@ namespace Game.Tests.ClockJobs
 
         public static Player MenuPlayer()
         {
+            EngineTest.KeepStatics(typeof(PlayerInfo));
             GameObject player = new GameObject("Player");
             player.tag = "Player";
             player.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();

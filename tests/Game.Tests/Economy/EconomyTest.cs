@@ -57,6 +57,7 @@ namespace Game.Tests.EconomyJobs
         /// <summary>A standing player (its Update and motor off), the databases, stats, HUD and a backpack of the given capacity holding the given resources.</summary>
         protected void MakeWorld(int capacity, params Cost[] held)
         {
+            KeepStatics(typeof(PlayerInfo));
             Engine.Build(() =>
             {
                 db = Ui<DataBase_Manager>("Databases");

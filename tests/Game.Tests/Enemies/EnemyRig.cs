@@ -64,6 +64,7 @@ namespace Game.Tests.EnemiesJobs
         /// <summary>Registers the Player singleton as its Awake would, without the parts the code under test never reads.</summary>
         public static Player FakePlayer(Vector3 pos)
         {
+            EngineTest.KeepStatics(typeof(PlayerInfo));
             var go = new GameObject("Player");
             go.SetActive(false);
             go.transform.position = pos;

@@ -12,6 +12,7 @@ namespace Game.Tests.EnemiesJobs
     {
         private static Player LivePlayer(Vector3 position)
         {
+            KeepStatics(typeof(PlayerInfo));
             typeof(PlayerInfo).GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             SaveManager.saveLock = false;
             var asset = ScriptableObject.CreateInstance<InputActionAsset>();

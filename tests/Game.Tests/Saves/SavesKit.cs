@@ -190,6 +190,7 @@ namespace Game.Tests.SavesJobs
 
         public static Player Player(Vector3 position, InputActionAsset asset, params string[] actions)
         {
+            EngineTest.KeepStatics(typeof(PlayerInfo));
             InputActionMap map = asset.FindActionMap("Player_StandardControls");
             Player player = null;
             Engine.Build(() =>
