@@ -51,7 +51,7 @@ namespace Game.Tests.BuildingJobs
                 edit.curObjectConstruct = piece;
                 edit.enabled = false;
                 menu = new GameObject("EditMenu").AddComponent<Radial_EditMenu>();
-                BuildWorld.SetField(menu, "menuType", RadialMenuType.Edit);
+                EngineTest.Set(menu, "menuType", RadialMenuType.Edit);
                 BuildEditButton_Destroy destroy = Part<BuildEditButton_Destroy>(menu.gameObject, "Destroy");
                 destroy.anim = destroy.gameObject.AddComponent<Animator>();
                 destroy.hoverOutline = new GameObject("Outline");

@@ -74,9 +74,9 @@ namespace Game.Tests.BuildingJobs
         {
             BuildWorld.Make(0);
             CheddarHighlightEffect flash = new CheddarHighlightEffect();
-            BuildWorld.SetField(flash, "highlightType", CheddarHighlightType.Flash);
-            BuildWorld.SetField(flash, "highlightColor", Color.red);
-            BuildWorld.SetField(flash, "fadeSpeed", 0.5f);
+            EngineTest.Set(flash, "highlightType", CheddarHighlightType.Flash);
+            EngineTest.Set(flash, "highlightColor", Color.red);
+            EngineTest.Set(flash, "fadeSpeed", 0.5f);
             CheddarHighlightProfile profile = ScriptableObject.CreateInstance<CheddarHighlightProfile>();
             profile.HighlightEffects.Add(flash);
             Material mat = new Material(Shader.Find("Standard"));
@@ -87,7 +87,7 @@ namespace Game.Tests.BuildingJobs
             rend.sharedMaterial = mat;
             CheddarHighlight highlight = rock.AddComponent<CheddarHighlight>();
             highlight.renderersToTinge.Add(rend);
-            BuildWorld.SetField(highlight, "highlightProfiles", new System.Collections.Generic.List<CheddarHighlightProfile> { profile });
+            EngineTest.Set(highlight, "highlightProfiles", new System.Collections.Generic.List<CheddarHighlightProfile> { profile });
             InteractableObject iObj = rock.AddComponent<InteractableObject>();
             iObj.enabled = false;
             iObj.cheddarHighlight = highlight;

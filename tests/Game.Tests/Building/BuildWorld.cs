@@ -47,7 +47,7 @@ namespace Game.Tests.BuildingJobs
                 db.constructDB = constructs;
                 db.enabled = false;
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                SetField(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
                 stats.enabled = false;
                 new GameObject("EventSystem").AddComponent<EventSystem>();
                 GameObject player = new GameObject("Player");
@@ -99,18 +99,6 @@ namespace Game.Tests.BuildingJobs
             return f;
         }
 
-        public static void SetField(object target, string name, object value)
-        {
-            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-        }
 
         public static ConstructionPreviewer MakePreviewer()
         {

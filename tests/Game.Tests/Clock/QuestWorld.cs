@@ -42,10 +42,6 @@ namespace Game.Tests.ClockJobs
             return db;
         }
 
-        internal static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-        }
 
         // Points the component's unset references at its object's own components (as its prefab does), then sets the fields given.
         internal static T Own<T>(T c, params (string Field, object Value)[] values) where T : Component
@@ -143,9 +139,9 @@ namespace Game.Tests.ClockJobs
                 note.m_NPCImage = note.gameObject.AddComponent<UnityEngine.UI.Image>();
                 Notes.Add(note);
             }
-            Set(Board, "m_Notes", Notes);
-            Set(Board, "m_QuestTitle", New<TextMeshProUGUI>("Title"));
-            Set(Board, "m_QuestDescription", New<TextMeshProUGUI>("Description"));
+            EngineTest.Set(Board, "m_Notes", Notes);
+            EngineTest.Set(Board, "m_QuestTitle", New<TextMeshProUGUI>("Title"));
+            EngineTest.Set(Board, "m_QuestDescription", New<TextMeshProUGUI>("Description"));
 
             Manager = New<Quest_Manager>("Quest_Manager");
             GameObject container = new GameObject("Log Container");

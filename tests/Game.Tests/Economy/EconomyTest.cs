@@ -94,20 +94,6 @@ namespace Game.Tests.EconomyJobs
             player.enabled = player.motor.enabled = false;
         }
 
-        /// <summary>Sets a serialized field as the scene file would.</summary>
-        protected static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new ArgumentException(field);
-        }
 
         /// <summary>Loads a gameplay scene holding the tagged sky dome (a game day lasting the given real minutes) and the GameManager.</summary>
         protected static TOD_Sky LoadIsland(float hour, float dayMinutes)

@@ -122,7 +122,7 @@ namespace Game.Tests.EnemiesJobs
             });
             var rock = new GameObject("Rock");
             var respawner = rock.AddComponent<RespawnHandler>();
-            EnemyRig.Set(respawner, "respawnTime", new TimeData(0, 0, 0, 1f));
+            EngineTest.Set(respawner, "respawnTime", new TimeData(0, 0, 0, 1f));
             int respawns = 0;
             respawner.OnRespawn.AddListener(() =>
             {

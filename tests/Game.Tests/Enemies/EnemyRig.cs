@@ -25,7 +25,7 @@ namespace Game.Tests.EnemiesJobs
                 var health = go.AddComponent<Health>();
                 health.maxHP = 100;
                 health.HP = 100;
-                Set(health, "weaknesses", new[] { DamageType.Slash });
+                EngineTest.Set(health, "weaknesses", new[] { DamageType.Slash });
                 go.AddComponent<VisionSettings>().target = target;
                 go.AddComponent<RespawnHandler>();
                 var mesh = new GameObject("Mesh");
@@ -38,17 +38,6 @@ namespace Game.Tests.EnemiesJobs
             return enemy;
         }
 
-        /// <summary>Sets a (private) serialized field, as the scene file would.</summary>
-        public static void Set(object o, string name, object value)
-        {
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-            var t = o.GetType();
-            while (t.GetField(name, all) == null)
-            {
-                t = t.BaseType;
-            }
-            t.GetField(name, all).SetValue(o, value);
-        }
 
         /// <summary>Runs a task as its behaviour tree would: Execute, then one Update a frame.</summary>
         public static void Run(ActionTask task, Component agent, float seconds = 0)

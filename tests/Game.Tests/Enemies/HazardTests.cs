@@ -41,7 +41,7 @@ namespace Game.Tests.EnemiesJobs
                 var go = new GameObject("Camera");
                 cam = go.AddComponent<CameraController>();
                 cam.enabled = false;
-                EnemyRig.Set(cam, "camOffset", go.AddComponent<CinemachineCameraOffset>());
+                EngineTest.Set(cam, "camOffset", go.AddComponent<CinemachineCameraOffset>());
             });
             var zone = EnemyRig.Zone<CameraAngleZone>(Vector3.zero, new Vector3(4, 4, 4));
             zone.cameraOffset = new Vector3(0, 2, -3);
@@ -165,7 +165,7 @@ namespace Game.Tests.EnemiesJobs
             bolt.Source = new GameObject("Src");
             bolt.Destination = new GameObject("Dst");
             HitboxChild(prefab);
-            EnemyRig.Set(prefab.AddComponent<LightningAttack>(), "blockers", (LayerMask)1);
+            EngineTest.Set(prefab.AddComponent<LightningAttack>(), "blockers", (LayerMask)1);
             Shoot(enemy, prefab, new GradientColorKey(Color.grey, 0.5f), new GradientColorKey(Color.magenta, 1f));
 
             var strike = Object.FindObjectOfType<LightningAttack>();

@@ -22,9 +22,9 @@ namespace Game.Tests.EnemiesJobs
                 audio = go.AddComponent<Player_AudioController>();
                 audio.raycastPos = go.transform;
                 audio.rayLayer = ~0;
-                EnemyRig.Set(audio, "waterStepParticles", splash);
+                EngineTest.Set(audio, "waterStepParticles", splash);
                 manager = new GameObject("AudioManager").AddComponent<Player_AudioManager>();
-                EnemyRig.Set(manager, "player", player.transform);
+                EngineTest.Set(manager, "player", player.transform);
             });
             Assert.Equal(new Vector3(2, 1.5f, 0), listener.transform.position);
 

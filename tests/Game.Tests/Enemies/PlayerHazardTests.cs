@@ -30,8 +30,8 @@ namespace Game.Tests.EnemiesJobs
                 pack.hotbarSlots = 6;
                 new GameObject("DB").AddComponent<DataBase_Manager>().backPackLevels = new[] { pack };
                 var stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EnemyRig.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
-                EnemyRig.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
                 var hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");

@@ -34,8 +34,8 @@ namespace Game.Tests.EnemiesJobs
             Engine.Build(() =>
             {
                 var stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EnemyRig.Set(stats, "m_StatsDB", db);
-                EnemyRig.Set(stats, "achievementDatabase", achievements);
+                EngineTest.Set(stats, "m_StatsDB", db);
+                EngineTest.Set(stats, "achievementDatabase", achievements);
             });
             Engine.Step(1f / 30f);
 

@@ -17,25 +17,25 @@ namespace Game.Tests.EnemiesJobs
             EnemyRig.FakePlayer(new Vector3(100, 0, 0));
             var prefab = EnemyRig.Prefab("Rabbit");
             var rabbit = prefab.AddComponent<Rabbit>();
-            EnemyRig.Set(rabbit, "m_Agent", prefab.AddComponent<NavMeshAgent>());
-            EnemyRig.Set(rabbit, "m_Animator", prefab.AddComponent<Animator>());
-            EnemyRig.Set(rabbit, "m_CreatureRenderer", prefab.AddComponent<MeshRenderer>());
-            EnemyRig.Set(rabbit, "m_CreatureMaterials", new List<Material> { new Material((Shader)null) });
-            EnemyRig.Set(rabbit, "m_TargetsTags", new List<string>(coverTags));
-            EnemyRig.Set(rabbit, "m_TargetsLayer", (LayerMask)1);
+            EngineTest.Set(rabbit, "m_Agent", prefab.AddComponent<NavMeshAgent>());
+            EngineTest.Set(rabbit, "m_Animator", prefab.AddComponent<Animator>());
+            EngineTest.Set(rabbit, "m_CreatureRenderer", prefab.AddComponent<MeshRenderer>());
+            EngineTest.Set(rabbit, "m_CreatureMaterials", new List<Material> { new Material((Shader)null) });
+            EngineTest.Set(rabbit, "m_TargetsTags", new List<string>(coverTags));
+            EngineTest.Set(rabbit, "m_TargetsLayer", (LayerMask)1);
             EnemyRig.Body("Tree", new Vector3(10, 0, 0), "Tree");
             Engine.Build(() =>
             {
                 rabbits = new GameObject("RabbitSpawner").AddComponent<Spawner>();
-                EnemyRig.Set(rabbits, "m_Creatures", new List<GameObject> { prefab });
-                EnemyRig.Set(rabbits, "m_MinNrOfCreatures", 2);
-                EnemyRig.Set(rabbits, "m_MaxNrOfCreatures", 2);
-                EnemyRig.Set(rabbits, "m_SpawnAreaSize", 3f);
+                EngineTest.Set(rabbits, "m_Creatures", new List<GameObject> { prefab });
+                EngineTest.Set(rabbits, "m_MinNrOfCreatures", 2);
+                EngineTest.Set(rabbits, "m_MaxNrOfCreatures", 2);
+                EngineTest.Set(rabbits, "m_SpawnAreaSize", 3f);
                 empty = new GameObject("EmptySpawner").AddComponent<Spawner>();
-                EnemyRig.Set(empty, "m_Zone", 2);
+                EngineTest.Set(empty, "m_Zone", 2);
                 var manager = new GameObject("WildLife").AddComponent<Manager>();
-                EnemyRig.Set(manager, "zones", new List<Manager.Zone> { Zone(1, rabbits), Zone(2, empty) });
-                EnemyRig.Set(manager, "m_RespawnTime", new Vector2Int(2, 2));
+                EngineTest.Set(manager, "zones", new List<Manager.Zone> { Zone(1, rabbits), Zone(2, empty) });
+                EngineTest.Set(manager, "m_RespawnTime", new Vector2Int(2, 2));
             });
         }
 

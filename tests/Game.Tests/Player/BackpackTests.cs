@@ -15,8 +15,8 @@ namespace Game.Tests.PlayerJobs
             DroppedBackpackManager packs = new GameObject("Packs").AddComponent<DroppedBackpackManager>();
             DroppedBackpack prefab = PlayerRig.Prefab<DroppedBackpack>("Pack");
             prefab.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            PlayerRig.Set(packs, "droppedBackpackPrefabs", new[] { prefab });
-            PlayerRig.Set(packs, "groundLayerMask", (LayerMask)1);
+            EngineTest.Set(packs, "droppedBackpackPrefabs", new[] { prefab });
+            EngineTest.Set(packs, "groundLayerMask", (LayerMask)1);
             SaveManager.activeSave.playerData.resources["Wood"] = 10;
             try
             {

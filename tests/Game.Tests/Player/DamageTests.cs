@@ -14,7 +14,7 @@ namespace Game.Tests.PlayerJobs
             health.maxHP = 100f;
             health.HP = 100f;
             health.dmgColor = DamageColor.Normal;
-            PlayerRig.Set(health, "weaknesses", new[] { DamageType.Slash });
+            EngineTest.Set(health, "weaknesses", new[] { DamageType.Slash });
             GameObject hurt = new GameObject("Hurtbox");
             hurt.layer = 11;
             hurt.transform.SetParent(dummy.transform, false);

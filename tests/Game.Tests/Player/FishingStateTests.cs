@@ -20,12 +20,12 @@ namespace Game.Tests.PlayerJobs
                 FishingLineBehaviour line = lineGo.AddComponent<FishingLineBehaviour>();
                 LineRenderer lr = lineGo.AddComponent<LineRenderer>();
                 lr.positionCount = 2;
-                PlayerRig.Set(line, "line", lr);
+                EngineTest.Set(line, "line", lr);
                 foreach (string point in new[] { "start", "aim", "pointB", "pointC", "end" })
                 {
                     GameObject p = new GameObject(point);
                     p.transform.SetParent(rod.transform);
-                    PlayerRig.Set(line, point, p.transform);
+                    EngineTest.Set(line, point, p.transform);
                 }
                 Bobber bobber = rod.gameObject.AddComponent<Bobber>();
                 bobber.bobber = new GameObject("Bob").transform;
@@ -41,15 +41,15 @@ namespace Game.Tests.PlayerJobs
         private static FishingZone Pond(Vector3 at)
         {
             FishingPatternRewardGroup group = new FishingPatternRewardGroup();
-            PlayerRig.Set(group, "pattern", ScriptableObject.CreateInstance<FishingPattern>());
+            EngineTest.Set(group, "pattern", ScriptableObject.CreateInstance<FishingPattern>());
             FishingZone zone = null;
             Engine.Build(() =>
             {
                 BoxCollider water = PlayerRig.Box("Pond", at, new Vector3(4f, 1f, 4f));
                 water.gameObject.layer = 4;
                 zone = water.gameObject.AddComponent<FishingZone>();
-                PlayerRig.Set(zone, "fishParticles", new ParticleSystem[0]);
-                PlayerRig.Set(zone, "patternRewards", new List<FishingPatternRewardGroup> { group });
+                EngineTest.Set(zone, "fishParticles", new ParticleSystem[0]);
+                EngineTest.Set(zone, "patternRewards", new List<FishingPatternRewardGroup> { group });
                 zone.fishRange = new Vector2Int(1, 1);
                 new GameObject("Fishing").AddComponent<FishingController>();
             });

@@ -26,7 +26,7 @@ namespace Game.Tests.PlayerJobs
                 enemy.maxHP = 100;
                 enemy.HP = 100;
                 enemy.dmgColor = DamageColor.Normal;
-                PlayerRig.Set(enemy, "weaknesses", new[] { DamageType.Slash });
+                EngineTest.Set(enemy, "weaknesses", new[] { DamageType.Slash });
                 enemy.gameObject.AddComponent<Hurtbox>().health = enemy;
             });
             PlayerRig.Run(0.1f);

@@ -62,8 +62,8 @@ namespace Game.Tests.PlayerJobs
                 db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
                 db.weaponDB.weapons = new ItemEntry();
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
-                Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
                 InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");
@@ -99,7 +99,7 @@ namespace Game.Tests.PlayerJobs
                 input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
                 input.defaultActionMap = standard.name;
                 Health health = go.AddComponent<Health>();
-                Set(health, "weaknesses", Enum.GetValues(typeof(DamageType)));
+                EngineTest.Set(health, "weaknesses", Enum.GetValues(typeof(DamageType)));
                 health.dmgColor = DamageColor.Normal;
                 health.maxHP = 100;
                 health.HP = 100;
@@ -138,7 +138,7 @@ namespace Game.Tests.PlayerJobs
                     follower.transform.localPosition = Vector3.up;
                     snaps.Add(new ItemSnapPoint { holdType = hold, follower = follower.transform });
                 }
-                Set(player, "snapPoints", snaps.ToArray());
+                EngineTest.Set(player, "snapPoints", snaps.ToArray());
                 player.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
                 setup?.Invoke(player);
 
@@ -160,7 +160,7 @@ namespace Game.Tests.PlayerJobs
             {
                 DataBase_Manager.WeaponDB.weapons[item.profile] = new WeaponDBInfo(true, true);
             }
-            Set(Cursor_Manager.Instance, "virtualCursorSprites", new Sprite[6]);
+            EngineTest.Set(Cursor_Manager.Instance, "virtualCursorSprites", new Sprite[6]);
         }
 
         public InputAction this[string name] => Player.playerInput.currentActionMap.FindAction(name);
@@ -347,11 +347,6 @@ namespace Game.Tests.PlayerJobs
             return (T)Array.Find(typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.NonPublic), f => f.FieldType == typeof(T)).GetValue(player);
         }
 
-        /// <summary>Sets a serialized field, as the scene file would.</summary>
-        public static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-        }
 
         private static PlayerInput.ActionEvent Bind(InputAction action, Player player, string method)
         {

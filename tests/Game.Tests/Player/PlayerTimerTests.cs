@@ -29,7 +29,7 @@ namespace Game.Tests.PlayerJobs
         [Fact]
         public void BuildingFadeChecksRunOncePerFadeDelay()
         {
-            PlayerRig rig = new PlayerRig(p => PlayerRig.Set(p, "fadeDelay", 0.1f));
+            PlayerRig rig = new PlayerRig(p => EngineTest.Set(p, "fadeDelay", 0.1f));
             int fades = 0;
             EventHandler.Fade += () => fades++;
             PlayerRig.Run(1f);

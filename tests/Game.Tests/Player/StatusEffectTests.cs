@@ -14,8 +14,8 @@ namespace Game.Tests.PlayerJobs
             {
                 PlayerRig.StartItems(p, PlayerRig.Sword(), PlayerRig.Profile<Shield>("Buckler", ActivationType.Secondary, setup: s =>
                 {
-                    PlayerRig.Set(s, "statusEffectName", "Guard");
-                    PlayerRig.Set(s, "effects", new IEffectDescriptor[]
+                    EngineTest.Set(s, "statusEffectName", "Guard");
+                    EngineTest.Set(s, "effects", new IEffectDescriptor[]
                     {
                         new MovementSpeedEffectDescriptor { Modifier = -30, Duration = 1f },
                         new HealthOverTimeEffectDescriptor { HealthPointsPerStep = 5f, Step = 1f, Duration = 2f }
