@@ -18,23 +18,12 @@ namespace Game.Tests.BuildingJobs
         public static Player Player => Player.Instance;
 
         /// <summary>
-        /// Sets up the scene with the player holding the given wood. Engine.Reset sends no OnDisable, so the handlers
-        /// that the last test's pieces left on the static events are dropped first, as their OnDisable would have done
-        /// (those of static code stay), and the static building state goes back to its start values.
+        /// Sets up the scene with the player holding the given wood (the fixture has already dropped the handlers the last
+        /// test's pieces left on the static events), and the static building state goes back to its start values.
         /// </summary>
         public static Player_ResourceManager Make(int wood)
         {
             EngineTest.KeepStatics(typeof(PlayerInfo));
-            foreach (System.Type type in new[] { typeof(EventHandler), typeof(Foundation) })
-            {
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                {
-                    if (f.GetValue(null) is System.Delegate handlers)
-                    {
-                        f.SetValue(null, System.Delegate.Combine(System.Array.FindAll(handlers.GetInvocationList(), h => h.Target == null)));
-                    }
-                }
-            }
             BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
             pack.resourceCapcity = 100;
             ConstructDatabase constructs = ScriptableObject.CreateInstance<ConstructDatabase>();

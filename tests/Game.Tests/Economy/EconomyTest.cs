@@ -16,19 +16,8 @@ namespace Game.Tests.EconomyJobs
 
         protected EconomyTest()
         {
-            // Handlers of objects from earlier tests go; static classes subscribe once per run and stay.
-            foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-            {
-                if (f.GetValue(null) is Delegate d)
-                {
-                    f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => h.Target == null).ToArray()));
-                }
-            }
             RadialMenu_Base.radialMenus.Clear();
             InteractionManager.possibleAutoInteractions.Clear();
-            // InteractionManager subscribes once per run in its static constructor; other suites may have cleared the events since.
-            Resubscribe("HighLight", "HightLightInteraction");
-            Resubscribe("AutoInteractionCheck", "AutomaticEndInteraction");
             InteractionManager.currentInteraction = InteractionManager.lastInteraction = InteractionManager.manuallySetInteractable = null;
             GarbageManager.m_ListOfDestructibleObjs.Clear();
             SaveManager.refineries.Clear();
@@ -37,13 +26,6 @@ namespace Game.Tests.EconomyJobs
             IrrigationManager.activeWells.Clear();
             IrrigationManager.activeTowers.Clear();
             IrrigationManager.activeWindmills.Clear();
-        }
-
-        private static void Resubscribe(string evt, string handler)
-        {
-            FieldInfo f = typeof(EventHandler).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-            Delegate h = Delegate.CreateDelegate(f.FieldType, typeof(InteractionManager).GetMethod(handler, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public));
-            f.SetValue(null, Delegate.Combine(Delegate.Remove((Delegate)f.GetValue(null), h), h));
         }
 
         protected static Scriptable_Resource Res(ResourceTypes type)

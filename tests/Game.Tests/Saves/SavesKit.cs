@@ -101,16 +101,9 @@ namespace Game.Tests.SavesJobs
         /// <summary>The folder the saves live in (the signed-in Steam account's).</summary>
         public static string SaveFolder() => System.IO.Path.Combine(Application.persistentDataPath, "Steam", Steamworks.SteamUser.GetSteamID().ToString());
 
-        /// <summary>A fresh session: no listeners left by destroyed objects, scene hooks in place, the menu entered once (it rescans the saves).</summary>
+        /// <summary>A fresh session: scene hooks in place, the menu entered once (it rescans the saves).</summary>
         public static void Fresh()
         {
-            foreach (FieldInfo f in typeof(EventHandler).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType))
-                {
-                    f.SetValue(null, Engine.Prune((Delegate)f.GetValue(null)));
-                }
-            }
             NamedSingleton.namedSingletons.Clear();
             SaveManager.loadMask = SaveLoadMask.None;
             Rehook();
