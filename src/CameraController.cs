@@ -110,8 +110,6 @@ public class CameraController : MonoBehaviour
         camStartAngle = camAngle;
         camRecompose = GetComponent<CinemachineRecomposer>();
 
-        controller = Singleton<Player>.Instance.GetComponent<KinematicCharacterController.KinematicCharacterMotor>();
-
         rotationTarget = camOffset.transform.eulerAngles;
 
         OnLoadEffects();
@@ -138,6 +136,10 @@ public class CameraController : MonoBehaviour
 
     void Update()
     {
+        // The rig outlives scenes: it rests where no player is (the menu) and follows the motor of
+        // the running scene's player.
+        if (!PlayerInfo.player) return;
+        controller = PlayerInfo.motor;
         // Free orbit, pan and zoom only run in Screenshot, Building or Edit; outside those states
         // a camera zone stops the snap back to the fixed angle.
         if (PlayerInfo.playerState == States.Screenshot ||  

@@ -159,10 +159,6 @@ public class Health : MonoBehaviour
         //This overides type matching
         float weaknessRatio = strictWeakness ? bestWeakness : info.ratios.GetBestMatchingWeakness(weaknesses);
 
-        //If the item is near or completed the ending of the phase.
-
-        if (currentPhase != lastPhase) OnPhaseChange.Invoke();
-
         //Determine critical drops or bonus resources will spawn
         if (info.isCrit && critResources != null && weaknessRatio >= 0.7f) SpawnBonusResource(rawInfo.resourceSpawnChance);
 
@@ -188,7 +184,8 @@ public class Health : MonoBehaviour
 
         onHit.Invoke();
 
-        // Stored after damage so the next hit compares its phase against this one.
+        // Compared once HP is set, then stored so the next hit compares its phase against this one.
+        if (currentPhase != lastPhase) OnPhaseChange.Invoke();
         lastPhase = currentPhase;
 
     }

@@ -93,9 +93,10 @@ public class HealthFX : MonoBehaviour
 
     private void Update()
     {
+        float last = hpTarget;
         UpdateTarget();
-        // Effects are reapplied only while the smoothed value is still catching up.
-        if (hpTarget != hpFloat)
+        // Effects are reapplied whenever the smoothed value moved, the step that reaches it too.
+        if (hpTarget != last)
         {
             UpdateEffects();
         }

@@ -2762,9 +2762,10 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
         {
             if (info.parry && hitAngle < shield.blockAngle / 2)
             {
-                // A parry zeroes the damage, returns the parry to the attacker, and returns false
-                // so the hit is not applied.
+                // A parry zeroes the damage, returns the parry to the attacker as the player's own
+                // hit, and returns false so the hit is not applied.
                 info.DMG = 0;
+                PlayerInfo.activeShield.parryDamage.owner = gameObject;
                 EventHandler.OnValidateHit(info.owner,
                     PlayerInfo.activeShield.parryDamage,
                     PlayerInfo.activeShield.Parry);
@@ -3052,6 +3053,9 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
             {
                 UnEquipItem(i);
             }
+            // The saved backpack sizes the hotbar, so every saved slot has its place.
+            backPackLvl = SaveManager.playerData.backPackLvl;
+            SetBackPack();
 
             //Start Items Being added to slots
             for (int i = 0; i < items.Count; i++)
@@ -3075,7 +3079,6 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
                     {
                         // Saved stacks are restored without taking resources again, since they
                         // were counted when the stack was first made.
-                        EquipFood(FI, SaveManager.playerData.stacks[i], i, false, false);
                         items[i] = new EquippedItem(FI, items[i].worldItem);
                         SpawnAndPositionItem(FI, i);       //Spawns the correct item and positions it
                         items[i].worldItem.SetStack(i, SaveManager.playerData.stacks[i], true, true, true);
@@ -3087,7 +3090,6 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
             currentPrimary = SaveManager.playerData.primary;        //Sets the current primary and seconday stash items,
             secondaryStash = SaveManager.playerData.secondary;
             backPackIndex = SaveManager.playerData.backPackItem;
-            backPackLvl = SaveManager.playerData.backPackLvl;
             // Only one selection runs: the saved primary wins, and a saved secondary is picked
             // only when there was no primary.
             if (currentPrimary > -1)                                //Select primary then secondary

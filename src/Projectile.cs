@@ -102,11 +102,10 @@ public class Projectile : MonoBehaviour
        // the player.
        if(other.tag =="Player" && ignorePlayer) return;
 
-        var attackInfo = new AttackInfo(damage,knockBack,liftForce,sourceWeapon,critWhenFired);
-        attackInfo.CalculateKnockBackDirection(other.transform,transform);
-
-        DamageProfile result = new DamageProfile();
-        
+        // The hit goes through the hurtboxes as a Hitbox's does, so their modifiers and the
+        // target's Health rules apply; with no owner the arrow itself is the aggressor.
+        var hit = new HitInformation { self = gameObject, victim = other.gameObject, DMG = damage, isCrit = critWhenFired, hitForce = knockBack, ratios = DMGRatios, pointOfImpact = transform.position };
+        EventHandler.OnValidateHit(other.gameObject, hit, (health, info) => health.TakeDamage(info));
 
         var tag = other.tag;
         switch (tag)

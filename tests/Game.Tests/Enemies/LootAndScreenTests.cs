@@ -30,7 +30,7 @@ namespace Game.Tests.EnemiesJobs
         }
 
         [Fact]
-        public void LowHealthTintsTheScreenAtOnceOnLoadThenEasesWithDamage()
+        public void LowHealthTintsTheScreenAtOnceOnLoadThenEasesWithDamageAndClearsAtFullHealth()
         {
             NamedSingleton.namedSingletons.Clear();
             var player = EnemyRig.FakePlayer(Vector3.zero);
@@ -65,6 +65,11 @@ namespace Game.Tests.EnemiesJobs
             Assert.InRange(post.profile.chromaticAberration.settings.intensity, 1.6f, 1.8f);
             Engine.Run(0.3f);
             Assert.Equal(2f, post.profile.chromaticAberration.settings.intensity, 3);
+
+            player.health.HP = 100;
+            Engine.Run(1.1f);
+            Assert.Equal(0f, post.profile.chromaticAberration.settings.intensity);
+            Assert.Equal(0f, fx.redOverlayImage.color.r);
         }
     }
 }

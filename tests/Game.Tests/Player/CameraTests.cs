@@ -8,7 +8,7 @@ namespace Game.Tests.PlayerJobs
     public class CameraTests : EngineTest
     {
         /// <summary>The scene's camera rig, turned away from the fixed view angle.</summary>
-        private static CameraController Rig(float yaw = 45f)
+        internal static CameraController Rig(float yaw = 45f)
         {
             GameObject go = new GameObject("CM Camera");
             go.transform.rotation = Quaternion.Euler(35f, yaw, 0f);

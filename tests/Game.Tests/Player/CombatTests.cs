@@ -68,7 +68,7 @@ namespace Game.Tests.PlayerJobs
             Assert.Equal(States.Attack, PlayerInfo.playerState);
         }
 
-        private static Projectile Arrow<T>(System.Action<T> setup = null) where T : Projectile
+        internal static Projectile Arrow<T>(System.Action<T> setup = null) where T : Projectile
         {
             Rigidbody body = PlayerRig.Prefab<Rigidbody>(typeof(T).Name);
             body.useGravity = false;
@@ -81,23 +81,25 @@ namespace Game.Tests.PlayerJobs
             return arrow;
         }
 
+        /// <summary>A bow shooting the arrow, its special a fan of three of them.</summary>
+        internal static ItemProfile Bow(Projectile arrow) => PlayerRig.Profile<Weapon>("Bow", setup: bow =>
+        {
+            Attack shot = PlayerRig.Swing();
+            shot.attkAnim.phases = PlayerRig.Phases(Color.grey, 0.2f, new Color(0.5f, 0f, 0.5f, 1f), 0.3f, Color.magenta, 0.5f, Color.white, 1f);
+            shot.projectileSpawnLocation = ProjectileSpawnLocation.DefaultArrowLocation;
+            shot.projectilePrefab = arrow;
+            Attack fan = PlayerRig.Swing();
+            fan.attkAnim.phases = shot.attkAnim.phases;
+            fan.projectileSpawnLocation = ProjectileSpawnLocation.DefaultArrowLocation;
+            fan.projectilePrefab = Arrow<Projectile_FanShot>(f => f.arrowProjectile = arrow);
+            bow.basicAttacks = new[] { shot };
+            bow.specialAttacks = new[] { fan };
+        });
+
         [Fact]
         public void ABowShootsAnArrowAndItsFanSpecialShootsASpread()
         {
-            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, PlayerRig.Profile<Weapon>("Bow", setup: bow =>
-            {
-                Projectile arrow = Arrow<Projectile>();
-                Attack shot = PlayerRig.Swing();
-                shot.attkAnim.phases = PlayerRig.Phases(Color.grey, 0.2f, new Color(0.5f, 0f, 0.5f, 1f), 0.3f, Color.magenta, 0.5f, Color.white, 1f);
-                shot.projectileSpawnLocation = ProjectileSpawnLocation.DefaultArrowLocation;
-                shot.projectilePrefab = arrow;
-                Attack fan = PlayerRig.Swing();
-                fan.attkAnim.phases = shot.attkAnim.phases;
-                fan.projectileSpawnLocation = ProjectileSpawnLocation.DefaultArrowLocation;
-                fan.projectilePrefab = Arrow<Projectile_FanShot>(f => f.arrowProjectile = arrow);
-                bow.basicAttacks = new[] { shot };
-                bow.specialAttacks = new[] { fan };
-            })));
+            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, Bow(Arrow<Projectile>())));
             PlayerRig.Run(0.1f);
             rig.Press("Attack");
             PlayerRig.Run(0.6f);

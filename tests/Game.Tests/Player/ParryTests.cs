@@ -16,7 +16,7 @@ namespace Game.Tests.PlayerJobs
                     s._phases = new CustomGradient();
                     s._phases.keys.Add(new CustomGradient.ColourKey { colour = Color.green, time = 0.5f });
                     s._phases.keys.Add(new CustomGradient.ColourKey { colour = Color.white, time = 1f });
-                    s.parryDamage = new HitInformation { DMG = 15f, self = s.gameObject, ratios = new DamageRatios { slash = 1f } };
+                    s.parryDamage = new HitInformation { DMG = 15f, ratios = new DamageRatios { slash = 1f } };
                 })));
             Health enemy = null;
             Engine.Build(() =>
