@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.AI): a flat world where every point is on the navmesh and paths are straight.
+// Stand-in for the Unity engine (UnityEngine.AI): a navmesh on the tops of the solid colliders, with straight paths.
+using System.Collections.Generic;
+
 namespace UnityEngine.AI
 {
     /// <summary>Result of a navmesh query.</summary>
@@ -14,18 +16,29 @@ namespace UnityEngine.AI
         public Vector3[] corners { get; internal set; } = new Vector3[0];
     }
 
-    /// <summary>Navmesh queries over a flat, open world.</summary>
+    /// <summary>Navmesh queries over an open world whose walkable ground is the top of each solid collider.</summary>
     public static class NavMesh
     {
         public const int AllAreas = -1;
 
         private static readonly string[] areaNames = { "Walkable", "Not Walkable", "Jump" };
 
-        /// <summary>Every point is on the navmesh: the answer is the point itself.</summary>
+        /// <summary>The nearest ground straight below or above the point (the top of a solid collider), within maxDistance.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
-            return true;
+            hit = default;
+            List<RaycastHit> found = new List<RaycastHit>(Physics.RaycastAll(sourcePosition, Vector3.down, maxDistance, Physics.AllLayers, QueryTriggerInteraction.Ignore));
+            // A sweep of no size keeps the colliders the point is inside, as well as those above it.
+            found.AddRange(Physics.SphereCastAll(sourcePosition, 0f, Vector3.up, maxDistance, Physics.AllLayers, QueryTriggerInteraction.Ignore));
+            foreach (RaycastHit ground in found)
+            {
+                Vector3 top = new Vector3(sourcePosition.x, ground.collider.bounds.max.y, sourcePosition.z);
+                if (Vector3.Distance(top, sourcePosition) <= maxDistance && (!hit.hit || Vector3.Distance(top, sourcePosition) < Vector3.Distance(hit.position, sourcePosition)))
+                {
+                    hit = new NavMeshHit { position = top, hit = true };
+                }
+            }
+            return hit.hit;
         }
 
         /// <summary>A straight two-corner path.</summary>

@@ -190,13 +190,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs one frame: pending scene loads, Start, fixed steps, Update, Invokes, coroutines, LateUpdate, end of frame, deferred Destroy.</summary>
+        /// <summary>Runs one frame: pending scene loads (and what they destroyed), input, Start, fixed steps, Update, Invokes, coroutines, LateUpdate, end of frame, deferred Destroy.</summary>
         public static void Step(float deltaTime)
         {
             inStep = true;
             try
             {
-                ProcessSceneLoads();
+                if (ProcessSceneLoads())
+                {
+                    ProcessDestroys();
+                }
                 Time.frameCount++;
                 UnityEngine.InputSystem.InputSystem.Update();
                 Time.unscaledDeltaTime = deltaTime;
@@ -536,7 +539,7 @@ namespace UnityEngine
                 any = false;
                 foreach (MonoBehaviour mb in Ordered())
                 {
-                    if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledValue && mb.gameObjectRef.activeInHierarchy)
+                    if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledValue && mb.gameObjectRef.activeInHierarchy && !DestroyDue(mb))
                     {
                         mb.started = true;
                         any = true;
@@ -544,6 +547,19 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        /// <summary>Whether a Destroy of the script, its object or a parent is due this frame: Unity starts no such script.</summary>
+        private static bool DestroyDue(MonoBehaviour mb)
+        {
+            foreach (KeyValuePair<Object, double> entry in pendingDestroy)
+            {
+                if (entry.Value <= Time.timeValue + 1E-6 && (ReferenceEquals(entry.Key, mb) || (entry.Key is GameObject go && mb.transform.IsChildOf(go.transformRef))))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static void Dispatch(string message)
@@ -753,8 +769,9 @@ namespace UnityEngine
             pendingLoads.Add(new SceneLoad { buildIndex = buildIndex, mode = mode, operation = operation });
         }
 
-        private static void ProcessSceneLoads()
+        private static bool ProcessSceneLoads()
         {
+            bool loaded = false;
             foreach (SceneLoad load in pendingLoads.ToArray())
             {
                 if (load.operation != null)
@@ -772,7 +789,9 @@ namespace UnityEngine
                 pendingLoads.Remove(load);
                 LoadSceneNow(load.buildIndex, load.mode);
                 load.operation?.Complete();
+                loaded = true;
             }
+            return loaded;
         }
 
         internal static void LoadSceneNow(int buildIndex, LoadSceneMode mode)

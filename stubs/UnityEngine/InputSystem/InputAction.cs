@@ -132,7 +132,7 @@ namespace UnityEngine.InputSystem
         {
             phase = newPhase;
             CallbackContext context = new CallbackContext(this);
-            callbacks?.Invoke(context);
+            InputSystem.Notify(callbacks, context);
             actionMap?.OnActionTriggered(context);
         }
 

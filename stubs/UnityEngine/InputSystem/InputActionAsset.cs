@@ -80,7 +80,7 @@ namespace UnityEngine.InputSystem
 
         internal void OnActionTriggered(InputAction.CallbackContext context)
         {
-            actionTriggered?.Invoke(context);
+            InputSystem.Notify(actionTriggered, context);
         }
 
         internal static bool Matches(string name, Guid id, string nameOrId)

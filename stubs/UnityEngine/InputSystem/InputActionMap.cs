@@ -76,7 +76,7 @@ namespace UnityEngine.InputSystem
 
         internal void OnActionTriggered(InputAction.CallbackContext context)
         {
-            actionTriggered?.Invoke(context);
+            InputSystem.Notify(actionTriggered, context);
             asset?.OnActionTriggered(context);
         }
     }

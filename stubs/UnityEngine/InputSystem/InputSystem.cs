@@ -78,11 +78,37 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>One input update: the state changes since the last one now count as this frame's; raises onAfterUpdate.</summary>
+        /// <summary>One input update: the state changes since the last one now count as this frame's; raises onAfterUpdate (a handler that throws is logged, as in Unity).</summary>
         public static void Update()
         {
             updateCount++;
-            onAfterUpdate?.Invoke();
+            foreach (Action handler in onAfterUpdate?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    handler();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+
+        /// <summary>Calls each action callback in turn; one that throws is logged and the others still run, as in Unity.</summary>
+        internal static void Notify(Action<InputAction.CallbackContext> callbacks, InputAction.CallbackContext context)
+        {
+            foreach (Action<InputAction.CallbackContext> callback in callbacks?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    callback(context);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         internal static void EnsureStarted()

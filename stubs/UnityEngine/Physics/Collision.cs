@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Collision and ContactPoint (collision messages are not sent).
+// Stand-in for the Unity engine (UnityEngine): Collision and ContactPoint, what OnCollisionEnter receives.
 namespace UnityEngine
 {
     /// <summary>One contact of a collision.</summary>

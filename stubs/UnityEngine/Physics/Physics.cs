@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Queries over the colliders' world boxes; each fixed step it moves the bodies and sends trigger messages.</summary>
+    /// <summary>Queries over the colliders' world boxes; each fixed step it moves the bodies and sends trigger and collision messages.</summary>
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4;
@@ -15,6 +15,7 @@ namespace UnityEngine
         private static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         private static readonly HashSet<Rigidbody> bodySet = new HashSet<Rigidbody>(ReferenceEqualityComparer.Instance);
         private static readonly Dictionary<long, Collider[]> triggerPairs = new Dictionary<long, Collider[]>();
+        private static readonly HashSet<long> collisionPairs = new HashSet<long>();
         private static readonly HashSet<long> ignoredPairs = new HashSet<long>();
         private static readonly HashSet<long> ignoredLayers = new HashSet<long>();
         private static int nextId;
@@ -333,6 +334,7 @@ namespace UnityEngine
             bodies.Clear();
             bodySet.Clear();
             triggerPairs.Clear();
+            collisionPairs.Clear();
             ignoredPairs.Clear();
             ignoredLayers.Clear();
             nextId = 0;
@@ -428,6 +430,59 @@ namespace UnityEngine
             Send("OnTriggerExit", exits);
             Send("OnTriggerEnter", enters);
             Send("OnTriggerStay", stays);
+            UpdateCollisions(live, mins, maxs, owners);
+        }
+
+        /// <summary>
+        /// Finds the overlapping pairs of solid colliders where one belongs to a moving (non-kinematic) Rigidbody and sends
+        /// OnCollisionEnter for each pair that did not touch in the last step (the scripts use no Stay or Exit).
+        /// </summary>
+        private static void UpdateCollisions(List<Collider> live, Vector3[] mins, Vector3[] maxs, Rigidbody[] owners)
+        {
+            HashSet<long> current = new HashSet<long>();
+            List<Collider[]> enters = new List<Collider[]>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                if (live[i].isTrigger || owners[i] == null || owners[i].isKinematic)
+                {
+                    continue;
+                }
+                for (int j = 0; j < live.Count; j++)
+                {
+                    Collider a = live[i];
+                    Collider b = live[j];
+                    bool bMoving = owners[j] != null && !owners[j].isKinematic;
+                    if (j == i || b.isTrigger || (bMoving && j < i) || a.gameObject == b.gameObject || owners[i] == owners[j]
+                        || !BoxesOverlap(mins[i], maxs[i], mins[j], maxs[j]))
+                    {
+                        continue;
+                    }
+                    long key = PairKey(colliderIds[a], colliderIds[b]);
+                    if (!ignoredPairs.Contains(key) && !ignoredLayers.Contains(PairKey(a.gameObject.layer, b.gameObject.layer)))
+                    {
+                        current.Add(key);
+                        if (!collisionPairs.Contains(key))
+                        {
+                            enters.Add(new[] { a, b });
+                        }
+                    }
+                }
+            }
+            collisionPairs.Clear();
+            collisionPairs.UnionWith(current);
+            // Each side's relativeVelocity is the other's velocity less its own.
+            foreach (Collider[] pair in enters)
+            {
+                Vector3 relative = Velocity(pair[0]) - Velocity(pair[1]);
+                SendTo("OnCollisionEnter", pair[0], new Collision(pair[1], -relative));
+                SendTo("OnCollisionEnter", pair[1], new Collision(pair[0], relative));
+            }
+        }
+
+        private static Vector3 Velocity(Collider collider)
+        {
+            Rigidbody body = collider.attachedRigidbody;
+            return body != null ? body.velocity : Vector3.zero;
         }
 
         private static void Send(string message, List<Collider[]> pairs)
@@ -440,7 +495,7 @@ namespace UnityEngine
         }
 
         /// <summary>Sends to the collider's object and, if another, to the object of the Rigidbody it belongs to.</summary>
-        private static void SendTo(string message, Collider self, Collider other)
+        private static void SendTo(string message, Collider self, object value)
         {
             if (self == null)
             {
@@ -448,10 +503,10 @@ namespace UnityEngine
             }
             GameObject target = self.gameObject;
             Rigidbody body = self.attachedRigidbody;
-            target.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            target.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
             if (body != null && body.gameObject != target)
             {
-                body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                body.gameObject.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     /// <summary>Base of the visible UI elements: keeps the colour and whether it takes pointer hits.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;

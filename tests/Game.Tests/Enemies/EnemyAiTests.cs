@@ -14,6 +14,7 @@ namespace Game.Tests.EnemiesJobs
         [Fact]
         public void RoamPicksAPointInTheAreaAndWalksThere()
         {
+            PlayerJobs.PlayerRig.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), false);
             var enemy = EnemyRig.Enemy(new Vector3(10, 0, 0));
             enemy.roam.radius = 5;
             var pick = new GetRoamDestination();
@@ -21,6 +22,7 @@ namespace Game.Tests.EnemiesJobs
             EnemyRig.Run(pick, enemy);
             Vector3 dest = pick.destination.value;
             Assert.InRange(Vector3.Distance(dest, new Vector3(10, 0, 0)), 0.01f, 5f);
+            Assert.Equal(0f, dest.y);
 
             var move = new MoveToPosition();
             move.targetPosition.value = dest;

@@ -24,6 +24,7 @@ namespace Game.Tests.EnemiesJobs
             EngineTest.Set(rabbit, "m_TargetsTags", new List<string>(coverTags));
             EngineTest.Set(rabbit, "m_TargetsLayer", (LayerMask)1);
             EnemyRig.Body("Tree", new Vector3(10, 0, 0), "Tree");
+            PlayerJobs.PlayerRig.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), false);
             Engine.Build(() =>
             {
                 rabbits = new GameObject("RabbitSpawner").AddComponent<Spawner>();
