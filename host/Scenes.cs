@@ -96,12 +96,10 @@ public static class Scenes
         Add<Image>("Color", colorButton.transform);
         Wire(colorButton.AddComponent<ColorButton>());
         customizer.colorButtonPrefab = colorButton;
-        foreach (Transform circle in new[] { customizer.hairCircle, customizer.jacketCircle, customizer.shirtCircle, customizer.pantCircle })
-        {
-            circle.gameObject.AddComponent<Image>();
-            circle.gameObject.AddComponent<Toggle_Elements>();
-            Add<Image>("Color", circle);
-        }
+        customizer.hairCircle = Circle(customizer.hairCircle);
+        customizer.jacketCircle = Circle(customizer.jacketCircle);
+        customizer.shirtCircle = Circle(customizer.shirtCircle);
+        customizer.pantCircle = Circle(customizer.pantCircle);
 
         MainMenu menu = Wire(Add<MainMenu>("MainMenu"));
         menu.customizer = customizer;
@@ -167,6 +165,15 @@ public static class Scenes
             wrapper.cosmetics = new[] { cosmetic };
         }
         return db;
+    }
+
+    /// <summary>A colour circle of the customizer: its Image (which makes the transform a RectTransform), toggle and colour dot.</summary>
+    private static Transform Circle(Transform place)
+    {
+        Image ring = place.gameObject.AddComponent<Image>();
+        ring.gameObject.AddComponent<Toggle_Elements>();
+        Add<Image>("Color", ring.transform);
+        return ring.transform;
     }
 
     private static void BuildLoadingScreen()
