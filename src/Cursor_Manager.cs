@@ -96,7 +96,7 @@ public class Cursor_Manager : MonoBehaviour
     private bool hasUpdated = false;
 
     public static bool overUI { get; private set; }
-    public static bool clickedOnUI { get; set; }
+    public static bool clickedOnUI { get; private set; }
     public static bool interactingWithUI => overUI || clickedOnUI;
 
 
@@ -535,7 +535,7 @@ public class Cursor_Manager : MonoBehaviour
 
     private void UpdateVirtualCursor()
     {
-        if (virtualMouse == null)
+        if (virtualMouse == null || GameInputManager.playerInput == null)
             return;
 
         // The first placement waits until the real mouse reports a non-zero position, and falls

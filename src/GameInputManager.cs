@@ -51,6 +51,7 @@ public static class GameInputManager
                 // here. The new PlayerInput must already have a current action map.
                 _currentActionMap = _playerInput.currentActionMap.name;
                 _playerInput.controlsChangedEvent.AddListener(ControlSchemeChanged);
+                activeControlScheme = _playerInput.currentControlScheme;
                 // Saved overrides are applied every time a new PlayerInput is assigned.
                 LoadBindings();
             }

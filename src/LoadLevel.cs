@@ -9,7 +9,8 @@ public class LoadLevel : MonoBehaviour
 {
     private int thisLevel;
     /// <summary>
-    /// Static, -1 meaning no target; read by the LoadLevel in the next scene to place the player.
+    /// Static, -1 meaning no target; read by the LoadLevel in the next scene to place the player,
+    /// which clears it.
     /// </summary>
     public static int destinationLevel = -1;
     public int loadLevel;
@@ -54,6 +55,7 @@ public class LoadLevel : MonoBehaviour
         if(LoadLevel.destinationLevel == this.thisLevel && this.exitPoint)
         {
             PlayerInfo.motor.SetPositionAndRotation(this.exitPoint.position, this.exitPoint.rotation, true);
+            LoadLevel.destinationLevel = -1;
         }
     }
 

@@ -51,8 +51,9 @@ public abstract class RadialMenu_Base : MonoBehaviour
     /// </summary>
     public virtual void CloseMenu()
     {
-        // Flags the click as used by the UI so it is not also treated as a world click.
-        Cursor_Manager.clickedOnUI = true;
+        // Flags the click as used by the UI so the mouse scheme does not also treat it as a world
+        // click.
+        MouseBasedScheme.clickedOnUI = true;
         gameObject.SetActive(false);
     }
 

@@ -28,8 +28,8 @@ public enum SaveLoadMask
 
     /// <summary>Written from the main menu for a new file: the chosen look and the clock.</summary>
     NEW_GAME_SAVE = Global | PlayerClothes,
-    /// <summary>Entering the first scene of a new file: look, fresh databases, quests and packs.</summary>
-    NEW_GAME_LOAD = PlayerClothes | Databases | Quests | DroppedBackpacks,
+    /// <summary>Entering the first scene of a new file: look, fresh databases, the level (vendors, resource spawners), quests and packs.</summary>
+    NEW_GAME_LOAD = PlayerClothes | Databases | LEVEL_INFO | Quests | DroppedBackpacks,
     /// <summary>A saved scene that can't be loaded: everything but the position.</summary>
     INVALID_POS_LOAD = All & ~PlayerPos,
 

@@ -1003,7 +1003,7 @@ public static class SaveManager
 			EventHandler.OnSavePlayer();
 			if ((mask & SaveLoadMask.PlayerPos) != (SaveLoadMask)0)
 			{
-				if (!SceneIsValid(activeSave.scene))
+				if (!SceneIsValid(activeSceneIndex))
 				{
 					throw new Exception(string.Format("Scene: {1} - '{0}' is INVALID.", activeSceneName, activeSceneIndex));
 				}
@@ -1380,10 +1380,8 @@ public static class SaveManager
 			if (File.Exists(path))
 			{
 				BinaryFormatter binaryFormatter = new BinaryFormatter();
-				FileStream fileStream = File.Open(path, FileMode.Open);
-				SaveFile result = (SaveFile)binaryFormatter.Deserialize(fileStream);
-				fileStream.Close();
-				return result;
+				using FileStream fileStream = File.Open(path, FileMode.Open);
+				return (SaveFile)binaryFormatter.Deserialize(fileStream);
 			}
 		}
 		catch (Exception ex)
