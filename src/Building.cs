@@ -347,6 +347,11 @@ public class Building : MonoBehaviour
     }
     void CheckForAnyOccludedChild()
     {
+        // The player's building is faded by HandlePlayerOnFloors alone.
+        if (PlayerInfo.currentBuilding == this)
+        {
+            return;
+        }
         // While any child is occluded, floors above the current floor are hidden; otherwise a
         // start of 6 keeps every one of the four floors visible.
         if (occludedObjects > 0)
@@ -392,7 +397,7 @@ public class Building : MonoBehaviour
             if (i >= currentFloor) invistSource |= FadeSource.Below;
             invistSource |= (playerUnderRoof || PlayerInfo.playerState == States.Building) ? FadeSource.Default : FadeSource.None;
             invistSource |= ((i > currentFloor + mod) && playerUnderRoof && PlayerInfo.currentBuilding == this) ? FadeSource.None : FadeSource.ShowRoof;
-            invistSource |= (i > currentFloor && mod != 0) ? FadeSource.None : FadeSource.AboveOff;
+            invistSource |= (i > currentFloor && mod == 1) ? FadeSource.None : FadeSource.AboveOff;
             floorManagers[i].FadeFloor(value, opaqueSource, invistSource);
         }
     }

@@ -168,6 +168,7 @@ public class BuildingEdit : MonoBehaviour
         Cursor.SetCursor(Cursor_Manager.Instance.cursor[8], Vector2.zero, CursorMode.Auto);
         objectSelected = true;
         var rm = editUI.GetComponent<Radial_EditMenu>();
+        Radial_EditMenu.placeable = curObjectConstruct;
         rm.SetupStyleButtons();
         RadialMenu_Base.radialMenus[RadialMenuType.Edit].MoveTo(curBuildObject.transform.position);
         editUI.SetActive(true);

@@ -122,10 +122,10 @@ public class ButtonPrefab : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         }
 
         // Hovering an affordable style already applies it to the construct as a preview, before
-        // any click.
+        // any click; only the click pays.
         if (styleButton == true && buttonEnabled == true) {
             selectedConstruct.currentStyle = thisStyle;
-            buildingEditScript.UpdateStyle(thisStyle, true);
+            buildingEditScript.UpdateStyle(thisStyle, false);
         }
     }
 
@@ -156,6 +156,8 @@ public class ButtonPrefab : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     void OpenButtonUI() {
         if (styleButton == true) {
             SetupStyleCost();
+        } else if (skinButton == true) {
+            SetupSkinCost();
         }
 
         // grab the hover image sprite to swap out later

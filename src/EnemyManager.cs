@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
+using GarneZo.Audio;
 
 public class EnemyManager : MonoBehaviour
 {
@@ -133,20 +134,37 @@ public class EnemyManager : MonoBehaviour
         if (notInCombat && (breakCombatThreshold || (bool)EncounterSelector.CurrentEncounter))
         {
             instance.encounterState = EncounterState.InCombat;
+            PlayEncounterMusic();
         }
         else if (!notInCombat && !breakCombatThreshold && !(bool)EncounterSelector.CurrentEncounter)
         {
             instance.encounterState = EncounterState.OutOfEncounter;
+            PlayEncounterMusic();
         }
     }
 
+    /// <summary>
+    /// The zone holding the combat music plays it while in combat and ends it after.
+    /// </summary>
     public static void PlayEncounterMusic()
     {
-        if (!(bool)instance) { return; }
+        if (!(bool)instance || !AmbienceZone.currentCombat) { return; }
+        if (instance.encounterState == EncounterState.InCombat)
+        {
+            AmbienceZone.currentCombat.EnterCombat();
+        }
+        else
+        {
+            AmbienceZone.currentCombat.EndCombat();
+        }
     }
 
     public static void PlayTensionMusic()
     {
+        if (AmbienceZone.currentCombat)
+        {
+            AmbienceZone.currentCombat.EnterTension();
+        }
     }
     #endregion
 

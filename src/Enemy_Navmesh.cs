@@ -548,6 +548,7 @@ public class Enemy_Navmesh : MonoBehaviour, IKillable
         }
         
         EventHandler.OnAddStat("Enemies Killed", 1);
+        EventHandler.OnEnemyKilled(transform);
         
         EnemyManager.RemoveEnemyFromEncounter(this);
     }

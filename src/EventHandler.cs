@@ -635,6 +635,9 @@ public static event StringHandler PromptActivated;
     public static event ActivateQuestItemHandler ActivateQuestItem;
     public static void OnActivateQuestItem(Quest_Task task) => ActivateQuestItem?.Invoke(task);
 
+    public static event InteractionHandler EnemyKilled;
+    public static void OnEnemyKilled(Transform enemy) => EnemyKilled?.Invoke(enemy);
+
     public delegate void UpdateQuestBoardHandler(Quest_Template[] boardquests);
 
     public static event UpdateQuestBoardHandler UpdateQuestBoard;

@@ -85,7 +85,7 @@ public class GarbageManager : MonoBehaviour
             return;
         }
 
-        if (Singleton<Player>.Instance.currentState.state == States.Normal || 
+        if (Singleton<Player>.Instance.currentState.state == States.Grounded || 
             Singleton<Player>.Instance.currentState.state == States.Dead || 
             Singleton<Player>.Instance.currentState.state == States.Building ||
             Singleton<Player>.Instance.currentState.state == States.Edit || 

@@ -249,7 +249,7 @@ public class Health : MonoBehaviour
         }
 
         if (UI_HitDamageDisplay.Instance)
-            UI_HitDamageDisplay.Instance.ListenForDamageEvent(gameObject, gameObject, amount, Vector3.zero, (amount < 0) ? dmgColor : DamageColor.Heal);
+            UI_HitDamageDisplay.Instance.ListenForDamageEvent(gameObject, gameObject, Mathf.Abs(amount), Vector3.zero, (amount < 0) ? dmgColor : DamageColor.Heal);
     }
 
     public void TakeFallDamage(float fallDMG)

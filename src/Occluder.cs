@@ -437,6 +437,7 @@ public class Occluder : MonoBehaviour
             case (int)FadeSource.Placement:
                 return HalfFade;
             case (int)FadeSource.Temp:
+            case (int)FadeSource.AboveOff:
                 return Construct.invisibleValue;
             case (int)FadeSource.Collider:
                 return Construct.opaqueValue;

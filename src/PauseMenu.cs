@@ -185,8 +185,13 @@ public class PauseMenu : MonoBehaviour
     
     public void EnterScreenshotMode()
     {
+        // The state's Enter calls back here and enters screenshot mode; a second entry would keep
+        // the screenshot profile as the camera's own.
         Player.Instance.ChangeState(States.Screenshot);
-        screenshotScript.EnterScreenshotMode();
+        if (!screenshotScript.screenshotModeActive)
+        {
+            screenshotScript.EnterScreenshotMode();
+        }
         uiParent.SetActive(false);
         pauseMenuActive = false;
         pauseGroup.SetActive(false);

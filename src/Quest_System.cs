@@ -825,8 +825,39 @@ public static class Quest_System
         }
     }
 
-    public static void UpdateTaskKil(Quest_Task task)
+    //task where you should defeat an enemy, completed when the killed enemy matches the task's enemy by name
+    public static void UpdateTaskKil(Quest_Task task, Transform killed)
     {
+        Quest_Log_Container log = task.m_TaskQuestOwner.m_LogContainer.GetComponent<Quest_Log_Container>();
+        int currenttask = task.m_TaskQuestOwner.m_QuestSteps[task.m_TaskStepOwner].m_QuestStepTasks.IndexOf(task);
+
+        if (!task.m_TaskCompleted && killed && killed.name.Contains(task.m_Enemy.name))
+        {
+            task.m_TaskCompleted = true;
+
+            if (task.m_TaskRewards.Count > 0)
+            {
+                Reward(task);
+            }
+        }
+
+        Sprite icon = task.m_TaskCompleted ? Quest_Manager._instance.m_QuestLogTaskIcons.m_CompletedIcon : Quest_Manager._instance.m_QuestLogTaskIcons.m_KillIcon;
+        if (currenttask == 0)
+        {
+            log.task1Txt.text = task.m_TaskTitle;
+            log.task1Icon.sprite = icon;
+        }
+
+        if (currenttask == 1)
+        {
+            log.task2Txt.text = task.m_TaskTitle;
+            log.task2Icon.sprite = icon;
+        }
+
+        if (task.m_TaskCompleted)
+        {
+            TestTasks(task.m_TaskQuestOwner, task.m_TaskStepOwner);
+        }
     }
 
     //test if the tasks are completed and if so test if the steps are completed, and then move to the next step

@@ -362,7 +362,7 @@ public class Quest_Task
     /// <summary>
     /// Each event-driven type subscribes and then runs its handler once, so progress made before
     /// activation is counted straight away. GatherItem, ReachLocation and TalkTo get a single check
-    /// only, and Kill gets neither.
+    /// only.
     /// </summary>
     public void SubscribeToMatchingEvent()
     {
@@ -405,6 +405,12 @@ public class Quest_Task
             EventHandler.BeginInteraction += OnUpdateTaskInteract;
             OnUpdateTaskInteract(null);
         }
+
+        if (m_TypeOfTask == TypeOfTask.Kill)
+        {
+            EventHandler.EnemyKilled += OnUpdateTaskKill;
+            OnUpdateTaskKill(null);
+        }
     }
 
     /// <summary>
@@ -431,6 +437,11 @@ public class Quest_Task
         if (m_TypeOfTask == TypeOfTask.Interact)
         {
             EventHandler.BeginInteraction -= OnUpdateTaskInteract;
+        }
+
+        if (m_TypeOfTask == TypeOfTask.Kill)
+        {
+            EventHandler.EnemyKilled -= OnUpdateTaskKill;
         }
     }
 
@@ -504,7 +515,7 @@ public class Quest_Task
     
     void OnUpdateTaskKill(Transform interactable)
     {
-        Quest_System.UpdateTaskKil(this);
+        Quest_System.UpdateTaskKil(this, interactable);
     }
 
 }

@@ -15,6 +15,8 @@ public class Radial_EditMenu : RadialMenu_Base
     {
         // interactionTarget must be set before opening and must carry a PlaceableObject.
         placeable = interactionTarget.GetComponent<PlaceableObject>();
+        BuildingEdit.Instance.curObjectConstruct = placeable;
+        BuildingEdit.Instance.curObjectLibrary = placeable.styleLibrary;
         base.OpenMenu();
         SetupStyleButtons();
     }

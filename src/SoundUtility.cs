@@ -382,8 +382,8 @@ public class TrackPlayer : MonoBehaviour
 
     IEnumerator CrossFadeBetweenSequence(TrackPlayer from, TrackSettings settings, float fadeOutDelay = 0, float fadeInDelay = 0, FadeType fadeOverride = FadeType.None, bool interruptOverride = false)
     {
-        // Stops every coroutine on the other player, including its queue, before fading it out.
-        from.StopAllCoroutines();
+        // Stops every coroutine on the other player and clears its queue before fading it out.
+        from.InterruptQueue();
 
         yield return new WaitForSeconds(fadeInDelay);
 
@@ -412,7 +412,7 @@ public class TrackPlayer : MonoBehaviour
         fadeQueue.Enqueue(sequence);
         StartCoroutine(ProcessQueue());
     }
-    void InterruptQueue()
+    public void InterruptQueue()
     {
         fadeQueue.Clear();
         StopAllCoroutines();

@@ -202,25 +202,21 @@ public class WeaponRackController : MonoBehaviour, ISlotHandler
                 rackData.displays.Add(i, displayItems[i].thisItem.ToString());
             }
         }
-        
-        // An empty rack writes nothing, so an earlier entry for this position is left as it was.
-        if(rackData.displays.Count > 0)
-        {
-            if (SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks == null)
-            {
-                SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks = new Dictionary<SerializableVector3, DisplayRackData>();
-            }
 
-            if (SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks.ContainsKey(serializableVector3))
-            {
-                SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks[serializableVector3] = rackData;
-            }
-            else
-            {
-                SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks.Add(serializableVector3, rackData);
-            }
+        // An empty rack is written too, so an earlier entry for this position does not reload.
+        if (SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks == null)
+        {
+            SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks = new Dictionary<SerializableVector3, DisplayRackData>();
         }
-        
+
+        if (SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks.ContainsKey(serializableVector3))
+        {
+            SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks[serializableVector3] = rackData;
+        }
+        else
+        {
+            SaveManager.activeSave.levels[SaveManager.activeSceneName].displayRacks.Add(serializableVector3, rackData);
+        }
     }
 
     private void Load()

@@ -302,13 +302,13 @@ namespace GarneZo.Audio
                     currentAmbience.Unsubscribe(ZoneSubscription.Ambience);
                     // Coroutines on the old player are stopped before the crossfade so an earlier
                     // fade cannot fight the new one.
-                    currentAmbience.ambience.StopAllCoroutines();
+                    currentAmbience.ambience.InterruptQueue();
                     ambience.CrossFadeBetween(currentAmbience.ambience, ambienceTrack, ambienceTrack.fadeTime);
                     lastAmbience = currentAmbience;
                 }
                 else
                 {
-                    ambience.StopAllCoroutines();
+                    ambience.InterruptQueue();
                     ambience.Play(ambienceTrack, FadeType.None, true);
                 }
                 
