@@ -16,7 +16,7 @@ namespace Game.Tests.BuildingJobs
             return go.AddComponent<T>();
         }
 
-        private static BuildEditButton_Style StyleButton(GameObject menu)
+        internal static BuildEditButton_Style StyleButton(GameObject menu)
         {
             BuildEditButton_Style b = Part<BuildEditButton_Style>(menu, "Style");
             b.anim = b.gameObject.AddComponent<Animator>();
@@ -31,6 +31,19 @@ namespace Game.Tests.BuildingJobs
             Part<Image>(slot, "Resource");
             Part<TextMeshProUGUI>(slot, "Amount");
             b.costSlots = new[] { slot };
+            return b;
+        }
+
+        internal static BuildEditButton_Skin SkinButton(GameObject menu)
+        {
+            BuildEditButton_Skin b = Part<BuildEditButton_Skin>(menu, "Skin");
+            b.anim = b.gameObject.AddComponent<Animator>();
+            b.skinName = Part<TextMeshProUGUI>(b.gameObject, "Name");
+            b.skinIcon = Part<Image>(b.gameObject, "Icon");
+            b.skinColorFade = Part<Image>(b.gameObject, "Fade");
+            b.hoverOutline = Part<Image>(b.gameObject, "Outline");
+            b.hoverIcon = Part<Image>(b.gameObject, "Lock");
+            b.costSlot = Part<TextMeshProUGUI>(b.gameObject, "Cost");
             return b;
         }
 
@@ -58,14 +71,7 @@ namespace Game.Tests.BuildingJobs
                 destroy.hoverOutline.transform.SetParent(destroy.transform);
                 menu.destroyButton = destroy.gameObject;
                 menu.styleButtons = new[] { StyleButton(menu.gameObject), StyleButton(menu.gameObject) };
-                paint = Part<BuildEditButton_Skin>(new GameObject("PaintMenu"), "Skin");
-                paint.anim = paint.gameObject.AddComponent<Animator>();
-                paint.skinName = Part<TextMeshProUGUI>(paint.gameObject, "Name");
-                paint.skinIcon = Part<Image>(paint.gameObject, "Icon");
-                paint.skinColorFade = Part<Image>(paint.gameObject, "Fade");
-                paint.hoverOutline = Part<Image>(paint.gameObject, "Outline");
-                paint.hoverIcon = Part<Image>(paint.gameObject, "Lock");
-                paint.costSlot = Part<TextMeshProUGUI>(paint.gameObject, "Cost");
+                paint = SkinButton(new GameObject("PaintMenu"));
                 paint.thisSkin = piece.currentStyle.skins[1];
             });
             Engine.Step(0.05f);
