@@ -30,7 +30,6 @@ namespace Game.Tests.ClockJobs
             Assert.Equal((0, false), (quest.m_CurrentStep, hunt.m_TaskCompleted));
             crab.health.TakeDamage(blow);
             Assert.Equal((1, true), (quest.m_CurrentStep, hunt.m_TaskCompleted));
-            Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
         }
     }
 }

@@ -71,6 +71,12 @@ namespace Game.Tests.EnemiesJobs
             Assert.Equal(pick, rack.displayItems[1].thisItem);
             Assert.True(rack.displayItems[1].gameObject.activeInHierarchy);
             Assert.Null(rack.displayItems[0]);
+
+            Object.Destroy(rack.displayItems[1].gameObject);
+            Engine.Step(1f / 30f);
+            EventHandler.OnSaveDisplayRacks();
+            EventHandler.OnLoadDisplayRacks();
+            Assert.Null(rack.displayItems[1]);
         }
     }
 }

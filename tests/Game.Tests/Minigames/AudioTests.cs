@@ -11,13 +11,13 @@ namespace Game.Tests.MinigamesJobs
     /// <summary>Level music, jingle playlist and ambience zones (J12-J15).</summary>
     public class AudioTests : MinigameTest
     {
-        private static AudioClip Clip(string name, float length = 60f) => new AudioClip { name = name, length = length };
+        internal static AudioClip Clip(string name, float length = 60f) => new AudioClip { name = name, length = length };
 
         /// <summary>"clip:volume" of a source ("-" once it has stopped).</summary>
-        private static string Now(AudioSourceController s) => (s.source.isPlaying ? s.track?.name : "-") + ":" + s.volume.ToString("0.##");
+        internal static string Now(AudioSourceController s) => (s.source.isPlaying ? s.track?.name : "-") + ":" + s.volume.ToString("0.##");
 
         /// <summary>A two-source player as the editor's Reset sets it up, optionally with a day and a night clip.</summary>
-        private static TrackPlayer Sources(string name, AudioClip day = null, AudioClip night = null)
+        internal static TrackPlayer Sources(string name, AudioClip day = null, AudioClip night = null)
         {
             GameObject go = new GameObject(name);
             go.AddComponent<AudioSource>();
@@ -120,7 +120,7 @@ namespace Game.Tests.MinigamesJobs
             Assert.True(player == null);
         }
 
-        private static AmbienceZone Zone(string name, bool isDefault, AudioClip day, AudioClip night, TrackList songs)
+        internal static AmbienceZone Zone(string name, bool isDefault, AudioClip day, AudioClip night, TrackList songs)
         {
             TrackSettings Settings(AudioClip clip, float volume = 0.6f) => new TrackSettings { track = clip, volume = volume, fadeTime = 1, fadeType = FadeType.FadeInTo };
             AmbienceZone zone = null;

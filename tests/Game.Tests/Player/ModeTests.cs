@@ -120,6 +120,13 @@ namespace Game.Tests.PlayerJobs
             Assert.True(hud.activeSelf);
             Assert.True(shots.frameRateHolder.activeSelf);
             Assert.Same(own, camera.profile);
+
+            UnityEngine.UI.Button fromPause = new GameObject("Screenshot Mode").AddComponent<UnityEngine.UI.Button>();
+            fromPause.onClick.AddListener(PauseMenu.Instance.EnterScreenshotMode);
+            fromPause.onClick.Invoke();
+            Assert.Same(shots.postProccess, camera.profile);
+            Press(leave);
+            Assert.Same(own, camera.profile);
         }
     }
 }

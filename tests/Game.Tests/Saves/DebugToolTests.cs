@@ -123,7 +123,7 @@ namespace Game.Tests.SavesJobs
             ForceGarbageCollector button = null;
             SavesKit.Enter("IslandScene", () =>
             {
-                SavesKit.Sky(10f);
+                SavesKit.Sky(10f).gameObject.AddComponent<EnemyManager>();
                 SavesKit.Player(Vector3.zero);
                 new GameObject("GC").AddComponent<GarbageManager>();
                 button = new GameObject("GC Button").AddComponent<ForceGarbageCollector>();
@@ -139,6 +139,10 @@ namespace Game.Tests.SavesJobs
             button.CollectGarbage();
             Assert.True(GarbageManager.lasttimecollected < 1f);
             GarbageManager.lasttimecollected = 400f;
+            GarbageManager.lasttimecalled = 29.99f;
+            Engine.Step(0.02f);
+            Assert.True(GarbageManager.lasttimecollected < 1f);
+            GarbageManager.lasttimecollected = 100f;
             GarbageManager.lasttimecalled = 29.99f;
             Engine.Step(0.02f);
             Assert.True(GarbageManager.lasttimecollected < 1f);
