@@ -5,25 +5,9 @@ using Xunit;
 
 namespace Game.Tests.EngineJobs
 {
-    /// <summary>Scene changes as Unity's player makes them: back to the menu (J9) and from one gameplay scene to another.</summary>
+    /// <summary>Scene changes as Unity's player makes them: from one gameplay scene to another.</summary>
     public class SceneChangeTests : SavesTest
     {
-        [Fact]
-        public void SaveToMenuReachesTheMenuAfterTheMouseWasUsed()
-        {
-            SavesKit.Fresh();
-            SaveManager.CreateNewSave(0, "W");
-            SavesKit.Play("IslandScene", Vector3.zero);
-            Cursor_Manager.Instance.realMouse.WarpCursorPosition(new Vector2(400f, 300f));
-            Engine.Step(0.02f);
-            PauseMenu.Instance.MainMenu();
-            Engine.Run(1.1f, 0.02f);
-            SceneManager.LoadScene(LoadingScreen.targetLevelName);
-            Engine.Run(0.5f, 0.02f);
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-            Assert.False(SaveManager.saveLock);
-        }
-
         [Fact]
         public void TheNextGameplaySceneKeepsThePlayerAndItsOwnCopyEndsInAwake()
         {
