@@ -27,16 +27,12 @@ namespace Game.Tests.EngineJobs
         {
             PlayerRig rig = new PlayerRig();
             GameObject.Find("Ground").transform.position = new Vector3(0f, -0.5f, -97f);
-            BoxCollider box = PlayerRig.Box("Chest", new Vector3(0f, 0f, 8f), Vector3.one);
-            box.gameObject.AddComponent<MeshRenderer>();
-            InteractableObject chest = box.gameObject.AddComponent<InteractableObject>();
-            chest.walkTo = true;
-            chest.interactionColliders.Add(box);
+            InteractableObject chest = InteractionWalkTests.Chest(8f);
             int begun = 0;
             chest.beginEvents.AddListener(() => begun++);
             PlayerRig.Run(0.2f);
 
-            EventHandler.OnManualInteractionCheck(box);
+            EventHandler.OnManualInteractionCheck(chest.interactionColliders[0]);
             rig.Press("Attack");
             PlayerRig.Run(1.5f);
             Assert.False(PlayerInfo.autoWalking);
