@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -53,7 +55,12 @@ public static class Program
             return 1;
         }
         Report("Entered");
-        Run(5f);
+        Walk(2f);
+        Report("Walked");
+        Press("Jump");
+        Run(0.3f);
+        Console.WriteLine("Jumped to height " + Player.Instance.transform.position.y.ToString("0.00"));
+        Run(3f);
         Report("Playing");
         Quit();
         Console.WriteLine("Saved " + SaveManager.activeSave.worldName + ": " + SaveManager.activeSave.time + ", player at "
@@ -108,10 +115,43 @@ public static class Program
         return SceneManager.GetActiveScene().buildIndex >= 3;
     }
 
-    /// <summary>Opens the pause menu (as Escape does) and clicks its Quit, which saves; runs until the game quits.</summary>
+    /// <summary>The player's action of that name in its current control map, which a key or button raises.</summary>
+    public static InputAction Action(string name)
+    {
+        return Player.Instance.playerInput.currentActionMap.FindAction(name);
+    }
+
+    /// <summary>A press and release of the action's key.</summary>
+    public static void Press(string action)
+    {
+        Action(action).Raise(1f);
+        Engine.Step(Frame);
+        Action(action).Raise(0f);
+    }
+
+    /// <summary>
+    /// Holds the mouse ahead of the player and the Move button down for the given time (point-and-click, the default
+    /// controls), then lets go.
+    /// </summary>
+    public static void Walk(float seconds)
+    {
+        foreach (InputDevice device in InputSystem.devices)
+        {
+            if (device.native && device is Mouse)
+            {
+                InputState.Change(device, new MouseState { position = new Vector2(Screen.width / 2f, Screen.height * 0.9f) });
+            }
+        }
+        Engine.Step(Frame);
+        Action("Move").Raise(Vector2.up);
+        Run(seconds);
+        Action("Move").Raise(Vector2.zero);
+    }
+
+    /// <summary>Opens the pause menu with the Pause action (Escape) and clicks its Quit, which saves; runs until the game quits.</summary>
     public static void Quit()
     {
-        PauseMenu.Instance.OnPause();
+        Press("Pause");
         Click(PauseMenu.Instance.SaveAndExitButton);
         for (int i = 0; i < 300 && !Engine.QuitRequested; i++)
         {

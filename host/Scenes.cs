@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -72,6 +75,11 @@ public static class Scenes
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
+    private static object Get(object target, string field)
+    {
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+
     private static T Add<T>(string name, Transform parent = null) where T : Component
     {
         GameObject go = new GameObject(name);
@@ -138,6 +146,9 @@ public static class Scenes
         PauseMenu pause = Wire(Add<PauseMenu>("PauseMenu"));
         OnClick(pause.SaveToMenuButton, pause.MainMenu);
         OnClick(pause.SaveAndExitButton, pause.QuitGame);
+        pause.pauseCloseButton.onClick.AddListener(pause.UnPauseGame);
+        pause.settingsCloseButton.onClick.AddListener(pause.SettingsClose);
+        pause.atkAimDropdown.image = pause.atkAimDropdown.gameObject.AddComponent<Image>();
         pause.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "90", "120", "Unlimited" });
         return pause;
     }
@@ -176,6 +187,9 @@ public static class Scenes
         new GameObject("Tip").transform.SetParent(loading.tipGroupParent.transform, false);
     }
 
+    /// <summary>Where the island's player stands when a world starts, which the main camera looks at from its fixed angle.</summary>
+    private static readonly Vector3 PlayerStart = new Vector3(12f, 0.1f, 30f);
+
     private static void BuildGameplay()
     {
         GameObject ground = new GameObject("Ground");
@@ -190,11 +204,13 @@ public static class Scenes
         components.Light = new GameObject("Light");
         components.Light.transform.SetParent(sky.transform, false);
         components.Light.AddComponent<NGSS_Directional>();
+        components.BillboardTransform = new GameObject("Billboards").transform;
+        components.BillboardTransform.SetParent(sky.transform, false);
+        sky.AddComponent<TOD_Animation>();
 
-        GameObject cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-
+        Cameras();
+        Camera.main.transform.rotation = Quaternion.Euler(35f, 45f, 0f);
+        Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
         Databases(true);
         Wire(Add<GameManager>("GameManager"));
         StatsManager stats = Add<StatsManager>("StatsManager");
@@ -202,42 +218,223 @@ public static class Scenes
         Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
         Pause();
         InventoryUI inventory = BuildHud();
-        Player_ResourceManager resources = Add<Player_ResourceManager>("Player_ResourceManager");
-        resources.InventoryUI = inventory;
-        BuildPlayer().playerRecources = resources;
+        BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
         Wire(Add<Quest_Manager>("Quest_Manager"));
         Wire(Add<Quest_Log>("Quest_Log"));
+        Add<DroppedBackpackManager>("DroppedBackpackManager");
+
+        TrackPlayer tracks = Add<TrackPlayer>("Level Music");
+        tracks.gameObject.AddComponent<AudioSource>();
+        tracks.gameObject.AddComponent<AudioSource>();
+        tracks.Reset();
+        GarneZo.Audio.MusicPlayer music = tracks.gameObject.AddComponent<GarneZo.Audio.MusicPlayer>();
+        Set(music, "_tracks", new List<AudioClip> { new AudioClip { name = "Level Track", length = 120f } });
     }
 
-    private static Player BuildPlayer()
+    /// <summary>The main camera, the EventSystem the cursor reads, and the main canvas.</summary>
+    private static void Cameras()
+    {
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        GameObject canvas = new GameObject("MainCanvas", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<MainCanvas>();
+    }
+
+    /// <summary>
+    /// The player's actions asset: per line the map, the action, the Player handler its PlayerInput event calls ("-" for
+    /// none), B(utton) or V(alue), the keyboard and mouse binding ("WASD" for the 2D composite of those keys, "Click" for
+    /// the left button giving up, the way the point-and-click walk reads it) and the gamepad binding.
+    /// </summary>
+    private static readonly string[] ActionTable =
+    {
+        "Player_Special Move OnPointClickMove V Click <Gamepad>/leftStick",
+        "Player_Special Attack OnAttack B <Keyboard>/leftCtrl <Gamepad>/rightTrigger",
+        "Player_StandardControls Move OnStandardMove V WASD <Gamepad>/leftStick",
+        "Player_StandardControls Attack OnAttack B <Mouse>/leftButton <Gamepad>/rightTrigger",
+        "* Jump OnJump B <Keyboard>/space <Gamepad>/buttonSouth",
+        "* Roll OnRoll B <Keyboard>/leftShift <Gamepad>/buttonEast",
+        "* Secondary OnSecondary B <Mouse>/rightButton <Gamepad>/leftTrigger",
+        "* Skill0 OnSkill0 B <Keyboard>/q <Gamepad>/buttonWest",
+        "* Skill1 OnSkill1 B <Keyboard>/r <Gamepad>/buttonNorth",
+        "* Skill2 OnSkill2 B <Keyboard>/t <Gamepad>/rightShoulder",
+        "* Item1 OnItem1 B <Keyboard>/1 -",
+        "* Item2 OnItem2 B <Keyboard>/2 -",
+        "* Item3 OnItem3 B <Keyboard>/3 -",
+        "* Item4 OnItem4 B <Keyboard>/4 -",
+        "* Item5 OnItem5 B <Keyboard>/5 -",
+        "* Item6 OnItem6 B <Keyboard>/6 -",
+        "* Scroll OnScroll V <Mouse>/scroll/y -",
+        "* HotbarSelector OnMoveHotbarSelector V - <Gamepad>/dpad/x",
+        "* UseSelection OnUseHotbarSelection B - <Gamepad>/dpad/up",
+        "* Food UseFirstFood B <Keyboard>/f <Gamepad>/dpad/down",
+        "* Interact OnInteract B <Keyboard>/e <Gamepad>/leftShoulder",
+        "* Inventory OnInventory B <Keyboard>/tab <Gamepad>/select",
+        "* Map OnMap B <Keyboard>/m <Gamepad>/leftStickPress",
+        "* Edit OnEdit B <Keyboard>/b <Gamepad>/rightStickPress",
+        "* Draw DrawOrHolsterWeapons B <Keyboard>/x -",
+        "* ScreenShot ToScreenShotMode B <Keyboard>/p -",
+        "* DebugConsole ToggleDebugConsole B <Keyboard>/backquote -",
+        "* Pause OnPause B <Keyboard>/escape <Gamepad>/start",
+        "Edit_ScreenShot_Mode Pan OnPan V WASD <Gamepad>/leftStick",
+        "Edit_ScreenShot_Mode Orbit OnOrbit V <Mouse>/delta <Gamepad>/rightStick",
+        "Edit_ScreenShot_Mode Zoom OnZoom V <Mouse>/scroll/y <Gamepad>/dpad/y",
+        "Edit_ScreenShot_Mode Modifier1 Modifier1 B <Mouse>/middleButton <Gamepad>/leftShoulder",
+        "Edit_ScreenShot_Mode Modifier2 Modifier2 B <Keyboard>/leftCtrl -",
+        "Edit_ScreenShot_Mode Speed ModifyCameraSpeeds B <Keyboard>/leftShift <Gamepad>/leftStickPress",
+        "Edit_ScreenShot_Mode Select SelectBuilding B <Mouse>/leftButton <Gamepad>/buttonSouth",
+        "Edit_ScreenShot_Mode Place PlaceBuilding B <Mouse>/leftButton <Gamepad>/buttonSouth",
+        "Edit_ScreenShot_Mode Rotate RotateBuilding V <Keyboard>/r <Gamepad>/rightShoulder",
+        "Edit_ScreenShot_Mode Height ChangeBuildingHeight V <Mouse>/scroll/y <Gamepad>/dpad/y",
+        "Edit_ScreenShot_Mode Fade ChangeFadeLevel V <Keyboard>/pageUp <Gamepad>/dpad/x",
+        "Edit_ScreenShot_Mode Ground SetFadeLevelToGround B <Keyboard>/1 -",
+        "Edit_ScreenShot_Mode Floor1 SetFadeLevelToFloor_1 B <Keyboard>/2 -",
+        "Edit_ScreenShot_Mode Floor2 SetFadeLevelToFloor_2 B <Keyboard>/3 -",
+        "Edit_ScreenShot_Mode Floor3 SetFadeLevelToFloor_3 B <Keyboard>/4 -",
+        "Edit_ScreenShot_Mode Roof SetFadeLevelToRoof B <Keyboard>/5 -",
+        "Edit_ScreenShot_Mode Back BackOutOfCameraModes B <Mouse>/rightButton <Gamepad>/buttonEast",
+        "Edit_ScreenShot_Mode Edit ToggleEditMode B <Keyboard>/b <Gamepad>/rightStickPress",
+        "Edit_ScreenShot_Mode ScreenShot ToggleScreenShotMode B <Keyboard>/p -",
+        "Edit_ScreenShot_Mode ToggleUI ToggleUI B <Keyboard>/h <Gamepad>/buttonNorth",
+        "Edit_ScreenShot_Mode Pause OnPause B <Keyboard>/escape <Gamepad>/start",
+        "Fishing_Mode Reel ReelLine B <Mouse>/leftButton <Gamepad>/buttonSouth",
+        "Fishing_Mode Roll OnRoll B <Keyboard>/leftShift <Gamepad>/buttonEast",
+        "Fishing_Mode Cancel CancelFishing B <Mouse>/rightButton <Gamepad>/buttonWest",
+        "Fishing_Mode Pause OnPause B <Keyboard>/escape <Gamepad>/start",
+        "UI Navigate - V WASD <Gamepad>/leftStick",
+        "UI Submit - B <Keyboard>/enter <Gamepad>/buttonSouth",
+        "UI Escape OnEscape B <Keyboard>/escape <Gamepad>/start",
+        "UI Point - V <Mouse>/position -",
+        "UI Click - B <Mouse>/leftButton -",
+    };
+
+    /// <summary>The player's two control maps, by Settings.inputIndex: 0 point-and-click, 1 WASD.</summary>
+    private static readonly string[] PlayerMaps = { GameInputManager.MOUSE_ACTION_MAP, GameInputManager.WASD_ACTION_MAP };
+
+    /// <summary>The player's actions asset, each action with its keyboard/mouse and gamepad bindings.</summary>
+    public static InputActionAsset PlayerActions()
+    {
+        InputActionAsset asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        asset.name = "PlayerControls";
+        foreach (string line in ActionTable)
+        {
+            string[] a = line.Split(' ');
+            foreach (string mapName in a[0] == "*" ? PlayerMaps : new[] { a[0] })
+            {
+                InputActionMap map = asset.FindActionMap(mapName) ?? asset.AddActionMap(mapName);
+                InputAction action = map.AddAction(a[1], a[3] == "V" ? InputActionType.Value : InputActionType.Button);
+                if (a[4] == "WASD")
+                {
+                    action.AddCompositeBinding("2DVector").With("Up", "<Keyboard>/w", GameInputManager.KEYBOARD_SCHEME).With("Down", "<Keyboard>/s", GameInputManager.KEYBOARD_SCHEME)
+                        .With("Left", "<Keyboard>/a", GameInputManager.KEYBOARD_SCHEME).With("Right", "<Keyboard>/d", GameInputManager.KEYBOARD_SCHEME);
+                }
+                else if (a[4] == "Click")
+                {
+                    action.AddCompositeBinding("2DVector").With("Up", "<Mouse>/leftButton", GameInputManager.KEYBOARD_SCHEME);
+                }
+                else if (a[4] != "-")
+                {
+                    action.AddBinding(a[4], groups: GameInputManager.KEYBOARD_SCHEME);
+                }
+                if (a[5] != "-")
+                {
+                    action.AddBinding(a[5], groups: GameInputManager.GAMEPAD_SCHEME);
+                }
+            }
+        }
+        return asset;
+    }
+
+    /// <summary>The PlayerInput event of the action, calling the Player's handler, as the scene's PlayerInput events do.</summary>
+    public static PlayerInput.ActionEvent Join(InputAction action, Player player, string handler)
+    {
+        PlayerInput.ActionEvent e = new PlayerInput.ActionEvent(action);
+        e.AddListener((UnityAction<InputAction.CallbackContext>)Delegate.CreateDelegate(typeof(UnityAction<InputAction.CallbackContext>), player, typeof(Player).GetMethod(handler)));
+        return e;
+    }
+
+    /// <summary>
+    /// The player as its prefab holds it, at the given spot: motor, health, input with its actions joined to the Player's
+    /// handlers, the model with its clothing as first child, audio, hand snap points, backpack holder, the resource manager
+    /// that lives and dies with it, and the states' tuning. The caller sets the resource manager's HUD, as the scene does.
+    /// </summary>
+    public static Player BuildPlayer(Vector3 position)
     {
         GameObject go = new GameObject("Player");
         go.tag = "Player";
-        go.transform.position = new Vector3(12f, 0.1f, 30f);
-        go.AddComponent<CapsuleCollider>();
+        go.layer = LayerMask.NameToLayer("Player");
+        go.transform.position = position;
         go.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
         Health health = go.AddComponent<Health>();
         health.maxHP = 100f;
         health.HP = 100f;
+        health.dmgColor = DamageColor.Normal;
+        Set(health, "weaknesses", Enum.GetValues(typeof(DamageType)));
         go.AddComponent<UnderTerrainChecker>();
-        UnityEngine.InputSystem.PlayerInput input = go.AddComponent<UnityEngine.InputSystem.PlayerInput>();
-        input.actions = ScriptableObject.CreateInstance<UnityEngine.InputSystem.InputActionAsset>();
-        foreach (string map in new[] { GameInputManager.MOUSE_ACTION_MAP, GameInputManager.WASD_ACTION_MAP, "UI", GameInputManager.EDIT_MODE_ACTION_MAP, GameInputManager.FISHING_ACTION_MAP })
-        {
-            UnityEngine.InputSystem.InputActionSetupExtensions.AddActionMap(input.actions, map);
-        }
-        input.defaultActionMap = GameInputManager.MOUSE_ACTION_MAP;
-        input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
-        GameObject model = new GameObject("Model");
-        model.transform.SetParent(go.transform, false);
-        model.AddComponent<Animator>();
-        Clothing(go.transform).transform.SetParent(model.transform, false);
         StatusEffectProcessor effects = go.AddComponent<StatusEffectProcessor>();
-        Player_AudioController audio = Wire(model.AddComponent<Player_AudioController>());
-        Player player = Wire(go.AddComponent<Player>());
+        PlayerInput input = go.AddComponent<PlayerInput>();
+        input.actions = PlayerActions();
+        input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
+        input.defaultActionMap = PlayerMaps[0];
+        input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
+        Player_ResourceManager resources = go.AddComponent<Player_ResourceManager>();
+
+        PlayerClothing model = Clothing(go.transform);
+        model.gameObject.AddComponent<Animator>();
+        Player_AudioController audio = Add<Player_AudioController>("Audio", go.transform);
+        audio.raycastPos = audio.transform;
+        Transform backpack = new GameObject("BackpackHolder").transform;
+        backpack.SetParent(go.transform, false);
+        ParticleSystem water = Add<ParticleSystem>("WaterParticles", go.transform);
+
+        Player player = go.AddComponent<Player>();
+        player.playerRecources = resources;
         player.audioController = audio;
         player.statusEffectProcessor = effects;
-        player.inputActionMaps = new[] { GameInputManager.MOUSE_ACTION_MAP, GameInputManager.WASD_ACTION_MAP };
+        player.lenMesh = model.gameObject;
+        player.waterParticles = water;
+        player.backPackHolder = backpack;
+        player.inputActionMaps = PlayerMaps;
+        player.hunger = player.maxHunger;
+        player.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
+        ItemSnapPoint[] snaps = new ItemSnapPoint[Enum.GetValues(typeof(HoldType)).Length];
+        for (int i = 0; i < snaps.Length; i++)
+        {
+            Transform hand = new GameObject(((HoldType)i).ToString()).transform;
+            hand.SetParent(model.transform, false);
+            hand.localPosition = Vector3.up;
+            snaps[i] = new ItemSnapPoint { holdType = (HoldType)i, follower = hand };
+        }
+        Set(player, "snapPoints", snaps);
+        for (int i = 0; i < ScriptableObject.CreateInstance<BackpackProfile>().hotbarSlots; i++)
+        {
+            player.items.Add(new EquippedItem(null, null));
+        }
+        LenState_Ground ground = (LenState_Ground)Get(player, "groundState");
+        ground.normalizedSpeed = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        ground.speedInWater = AnimationCurve.Linear(0f, 1f, 1f, 0.5f);
+        LenState_Rolling roll = (LenState_Rolling)Get(player, "rollState");
+        roll.rollTime = roll.rollInterval = 0.5f;
+        roll.speedOverTime = roll.rotOverTime = AnimationCurve.Constant(0f, 1f, 1f);
+        roll.iFrames = new Gradient { mode = GradientMode.Fixed };
+        roll.iFrames.SetKeys(new[] { new GradientColorKey(Color.green, 0.5f), new GradientColorKey(Color.white, 1f) }, new GradientAlphaKey[0]);
+        LenState_Landing landing = (LenState_Landing)Get(player, "landingState");
+        landing.landStrCurve = landing.landTimeCurve = landing.fallDamageCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        landing.landMoveCurve = AnimationCurve.Constant(0f, 1f, 1f);
+
+        List<PlayerInput.ActionEvent> events = new List<PlayerInput.ActionEvent>();
+        foreach (string line in ActionTable)
+        {
+            string[] a = line.Split(' ');
+            foreach (string mapName in a[0] == "*" ? PlayerMaps : new[] { a[0] })
+            {
+                InputAction action = input.actions.FindActionMap(mapName).FindAction(a[1]);
+                events.Add(a[2] == "-" ? new PlayerInput.ActionEvent(action) : Join(action, player, a[2]));
+            }
+        }
+        input.actionEvents = events.ToArray();
         return player;
     }
 
@@ -255,10 +452,26 @@ public static class Scenes
     private static InventoryUI BuildHud()
     {
         GameObject cm = new GameObject("CM Camera");
-        cm.AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        CameraController camera = cm.AddComponent<CameraController>();
+        camera.virtualCam = cm.AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        cm.AddComponent<Cinemachine.CinemachineCameraOffset>();
         cm.AddComponent<Cinemachine.CinemachineRecomposer>();
+        ScreenshotMode shots = Wire(Add<ScreenshotMode>("ScreenshotMode"));
+        shots.postProccess = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+        shots.dofEffect = shots.gameObject.AddComponent<DepthOfFieldEffect>();
+        shots.turnOffUI = shots.hideScreenshotUI = new GameObject[0];
+        shots.ambOccToggleElement = Toggle("AmbientOcclusion", shots.transform);
+        shots.colourToggleElement = Toggle("Grading", shots.transform);
+        shots.vigToggleElement = Toggle("Vignette", shots.transform);
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
+
+        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", null);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
+        Ui<TMPro.TextMeshProUGUI>("Text", number.transform);
+        numbers.numberPrefab = numbers.blockPrefab = number;
 
         Wire(Add<RectTransform>("UIDragDropManager").gameObject.AddComponent<UIDragDropManager>());
         InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI"));
@@ -275,7 +488,34 @@ public static class Scenes
         {
             hotbar.abilitySlots[i] = Wire(Add<AbilitySlot>("Ability " + i, hotbar.transform));
         }
+        hotbar.slotHolder = new GameObject("Slots");
+        hotbar.slotHolder.transform.SetParent(hotbar.transform, false);
+        for (int i = 0; i < 6; i++)
+        {
+            ItemSlot slot = Wire(Ui<ItemSlot>("Slot " + i, hotbar.slotHolder.transform));
+            slot.boarder = Ui<Image>("Border", slot.transform);
+        }
+        hotbar.selector = Ui<Image>("Selector", hotbar.transform);
         Wire(hotbar);
         return inventory;
+    }
+
+    private static Toggle_Elements Toggle(string name, Transform parent)
+    {
+        Toggle_Elements toggle = Ui<Toggle_Elements>(name, parent);
+        toggle.gameObject.AddComponent<Image>();
+        toggle.toggleGroup = new Toggle_Elements[0];
+        toggle.toggleObjects = toggle.hoverObjects = new GameObject[0];
+        toggle.onActivate = new UnityEvent();
+        toggle.onDisable = new UnityEvent();
+        return toggle;
+    }
+
+    /// <summary>A UI element: an object with a RectTransform holding the component.</summary>
+    private static T Ui<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
     }
 }
