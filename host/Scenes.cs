@@ -92,7 +92,8 @@ public static class Scenes
 
     private static void BuildMainMenu()
     {
-        PauseMenu pause = Pause();
+        Cameras();
+        Pause();
 
         Databases(false);
         CharacterCustomizer customizer = Wire(Add<CharacterCustomizer>("CharacterCustomizer"));
@@ -121,7 +122,9 @@ public static class Scenes
         OnClick(menu.playButton, menu.OpenSaves);
         OnClick(Add<RectTransform>("Start", menu.customizerGroup.transform).gameObject, () => menu.StartGame(true));
 
-        SaveFileUIManager saves = Add<SaveFileUIManager>("SaveFileUIManager");
+        // The list sits on the save-slot group, inactive until the menu shows it, so it is built after the menu's rescan.
+        menu.saveSlotGroup.SetActive(false);
+        SaveFileUIManager saves = menu.saveSlotGroup.AddComponent<SaveFileUIManager>();
         saves.menu = menu;
         saves.slotParent = menu.saveSlotGroup.transform;
         for (int i = 0; i < SaveManager.maxSaves; i++)
@@ -182,6 +185,7 @@ public static class Scenes
 
     private static void BuildLoadingScreen()
     {
+        Cameras();
         LoadingScreen loading = Wire(Add<LoadingScreen>("LoadingScreen"));
         loading.backgrounds = new Sprite[3];
         new GameObject("Tip").transform.SetParent(loading.tipGroupParent.transform, false);
@@ -231,7 +235,7 @@ public static class Scenes
         Set(music, "_tracks", new List<AudioClip> { new AudioClip { name = "Level Track", length = 120f } });
     }
 
-    /// <summary>The main camera, the EventSystem the cursor reads, and the main canvas.</summary>
+    /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>
     private static void Cameras()
     {
         GameObject cam = new GameObject("Main Camera");
