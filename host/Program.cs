@@ -148,6 +148,23 @@ public static class Program
         Action("Move").Raise(Vector2.zero);
     }
 
+    /// <summary>
+    /// Opens the pause menu with the Pause action and clicks its save-to-menu button; runs until the main menu is in, clicks
+    /// its play button and returns the save slots it then shows.
+    /// </summary>
+    public static SaveFileUIManager ToMenu()
+    {
+        Press("Pause");
+        Click(PauseMenu.Instance.SaveToMenuButton);
+        for (int i = 0; i < 300 && SceneManager.GetActiveScene().buildIndex != 1; i++)
+        {
+            Engine.Step(Frame);
+        }
+        Click(UnityEngine.Object.FindObjectOfType<MainMenu>().playButton);
+        Run(3f);
+        return UnityEngine.Object.FindObjectOfType<SaveFileUIManager>();
+    }
+
     /// <summary>Opens the pause menu with the Pause action (Escape) and clicks its Quit, which saves; runs until the game quits.</summary>
     public static void Quit()
     {

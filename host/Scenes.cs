@@ -384,6 +384,7 @@ public static class Scenes
         input.defaultActionMap = PlayerMaps[0];
         input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
         Player_ResourceManager resources = go.AddComponent<Player_ResourceManager>();
+        resources.resources = new[] { new Cost { resource = Resources.Load<Scriptable_Resource>("BuildParts/Wood") } };
 
         PlayerClothing model = Clothing(go.transform);
         model.gameObject.AddComponent<Animator>();

@@ -1,0 +1,95 @@
+using Game.Tests.SavesJobs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.StartJobs
+{
+    /// <summary>What every scene of the host holds, driven as a player would from the start.</summary>
+    public class SceneTests : SavesTest
+    {
+        /// <summary>
+        /// The exceptions the frames logged, with their traces; the camera rig's in the menu, which has no player to follow
+        /// (issue 20), left out.
+        /// </summary>
+        private string errors = "";
+
+        public SceneTests()
+        {
+            Application.logMessageReceived += (text, trace, type) =>
+            {
+                if (type == LogType.Exception && !trace.Contains("CameraController.Update"))
+                {
+                    errors += text + "\n" + trace + "\n";
+                }
+            };
+        }
+
+        /// <summary>The start up to the menu's save slots, with the game's scene hooks in place.</summary>
+        private static SaveFileUIManager Start()
+        {
+            Program.Start();
+            SavesKit.Rehook();
+            return Program.OpenSaves();
+        }
+
+        /// <summary>Drops a wood pickup at the player's feet and runs until it is picked up.</summary>
+        private static void PickUpWood()
+        {
+            Object.Instantiate(Resources.Load<GameObject>("Pickups/WoodPickup"), Player.Instance.transform.position, Quaternion.identity);
+            Program.Run(2f);
+        }
+
+        /// <summary>The wood in the pouch that pickups fill.</summary>
+        private static int Wood => Player_ResourceManager.Instance.resources[0].amount;
+
+        [Fact]
+        public void ANewWorldAfterTheMenuStartsFreshAndTheSlotsActOnTheWorldTheyShow()
+        {
+            Assert.True(Program.Play(Start(), "Alpha"));
+            PickUpWood();
+            Assert.Equal(10, Wood);
+            Assert.True(Program.Play(Program.ToMenu(), "Beta"));
+            Assert.Equal(0, Wood);
+            Program.Run(1f);
+            Assert.True(Program.Play(Program.ToMenu(), "Alpha"));
+            Assert.Equal("Alpha", SaveManager.activeSave.worldName);
+            Assert.Equal(10, Wood);
+            Assert.Same(Player_ResourceManager.Instance, Player.Instance.playerRecources);
+            PickUpWood();
+
+            SaveFileUIManager saves = Program.ToMenu();
+            Assert.Equal(20, SaveManager.saveFiles.Find(f => f.worldName == "Alpha").playerData.resources["Wood"]);
+            Program.Click(saves.slots.Find(s => s.file?.worldName == "Beta").deleteButton.gameObject);
+            Assert.Equal(new[] { "Alpha" }, SaveManager.saveFiles.ConvertAll(f => f.worldName));
+            Assert.Equal("", errors);
+        }
+    
+        [Fact]
+        public void ThePlayerWalksJumpsAndPausesThroughItsActionsAndTheWayToTheMenuPrintsNoException()
+        {
+            Assert.True(Program.Play(Start(), "Alpha"));
+            Vector3 start = Player.Instance.transform.position;
+            Program.Walk(1f);
+            Assert.True(Vector3.Distance(start, Player.Instance.transform.position) > 3f);
+            Program.Press("Jump");
+            Program.Run(0.3f);
+            Assert.True(Player.Instance.transform.position.y > 1f);
+            Program.Run(2f);
+
+            Program.Press("Pause");
+            Assert.True(PauseMenu.Instance.pauseMenuActive);
+            Assert.Equal(0f, Time.timeScale);
+            UnityEngine.InputSystem.InputAction escape = Player.Instance.playerInput.actions.FindAction("UI/Escape");
+            escape.Raise(1f);
+            escape.Raise(0f);
+            Assert.False(PauseMenu.Instance.pauseMenuActive);
+            Program.Press("Pause");
+            Program.Click(PauseMenu.Instance.SaveToMenuButton);
+            for (int i = 0; i < 300 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex != 1; i++)
+            {
+                Engine.Step(1f / 30f);
+            }
+            Assert.Equal("", errors);
+        }
+    }
+}
