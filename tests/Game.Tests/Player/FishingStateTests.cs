@@ -60,9 +60,8 @@ namespace Game.Tests.PlayerJobs
         public void AttackingWithTheRodCastsIntoTheWaterAheadAndRollingEndsTheRound()
         {
             PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, Rod()));
-            rig["Roll"].AddBinding("<Keyboard>/c", groups: "Keyboard&Mouse");
-            InputAction roll = rig.Add("Fishing_Mode", "Roll", "OnRoll");
-            roll.AddBinding("<Keyboard>/space", groups: "Keyboard&Mouse");
+            rig["Roll"].ApplyBindingOverride(0, "<Keyboard>/c");
+            InputAction roll = rig.Player.playerInput.actions.FindAction("Fishing_Mode/Roll");
             Pond(new Vector3(0f, 0.5f, 3f));
             PlayerRig.Run(0.1f);
             rig["Attack"].Raise(1f);

@@ -72,6 +72,7 @@ namespace Game.Tests.PlayerJobs
                 berry.itemProfile = PlayerRig.Profile<Food>("Berries", ActivationType.UseOnSelect, setup: f => { f.resource = berry; f.hungerFill = 20f; });
                 berry.itemProfile.itemGroup = ItemGroup.Food;
                 p.playerRecources.resources = new[] { new Cost { resource = berry, amount = 8 } };
+                p.hunger = 0f;
                 pantry = PlayerRig.Wire(new GameObject("Pantry").AddComponent<PantryController>());
                 pantry.slotPrefab = PlayerRig.Wire(PlayerRig.Prefab<ItemSlot>("Slot"));
                 pantry.foodItems.Add(berry);

@@ -10,7 +10,7 @@ namespace Game.Tests.PlayerJobs
         public void StartUpGroundsThePlayerGatesActionsAndAppliesTheSchemeOnTheNextState()
         {
             PlayerRig rig = new PlayerRig(p => PlayerRig.State<LenState_Ground>(p).stateActions &= ~StateActions.Jump);
-            Settings.inputIndex = 1;
+            Settings.inputIndex = 0;
             List<States> changes = new List<States>();
             EventHandler.StateChange += (from, to) => changes.Add(to);
             PlayerRig.Run(0.2f);
@@ -26,7 +26,7 @@ namespace Game.Tests.PlayerJobs
 
             rig.Press("Roll");
             Assert.Equal(new[] { States.Rolling }, changes);
-            Assert.Equal("Player_PointClick", rig.Player.playerInput.currentActionMap.name);
+            Assert.Equal("Player_Special", rig.Player.playerInput.currentActionMap.name);
         }
 
         [Fact]

@@ -9,12 +9,12 @@ using UnityEngine.InputSystem;
 
 namespace Game.Tests.PlayerJobs
 {
-    /// <summary>The player as the game scene holds it: motor, PlayerInput wired to the Player's handlers, ground, camera, HUD.</summary>
+    /// <summary>
+    /// The player as the game scene holds it (the host's, its controls set to WASD and no start items) with ground, camera and
+    /// HUD.
+    /// </summary>
     internal sealed class PlayerRig
     {
-        private const string Actions = "Move:OnStandardMove Jump:OnJump Roll:OnRoll Attack:OnAttack Secondary:OnSecondary Skill0:OnSkill0 "
-            + "Item1:OnItem1 Item2:OnItem2 Item3:OnItem3 Scroll:OnScroll Draw:DrawOrHolsterWeapons";
-
         public readonly Player Player;
 
         private static readonly Dictionary<FieldInfo, object> StartValues = new Dictionary<FieldInfo, object>();
@@ -41,11 +41,10 @@ namespace Game.Tests.PlayerJobs
                 start.Key.SetValue(null, start.Value);
             }
             typeof(PlayerInfo).GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            Settings.inputIndex = 0;
+            Settings.inputIndex = 1;
             SaveManager.loadMask = 0;
-            InputActionAsset asset = ScriptableObject.CreateInstance<InputActionAsset>();
-            InputActionMap standard = asset.AddActionMap("Player_StandardControls");
-            InputActionMap click = asset.AddActionMap("Player_PointClick");
+            // The cursor manager the menu leaves behind, there before the player hands over its input.
+            _ = Cursor_Manager.Instance;
             Player player = null;
             Engine.Build(() =>
             {
@@ -69,8 +68,6 @@ namespace Game.Tests.PlayerJobs
                 hud.resourcePopUp = new GameObject("PopUp");
                 hud.notificationParent = hud.transform;
                 hud.notificationPrefab = Wire(Prefab<NotificationController>("Notice", true));
-                Player_ResourceManager resources = hud.gameObject.AddComponent<Player_ResourceManager>();
-                resources.InventoryUI = hud;
 
                 GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
                 UI_HitDamageDisplay numbers = new GameObject("Numbers", typeof(RectTransform)).AddComponent<UI_HitDamageDisplay>();
@@ -89,78 +86,17 @@ namespace Game.Tests.PlayerJobs
                     Wire(slot.AddComponent<ItemSlot>());
                 }
 
-                GameObject go = new GameObject("Player");
-                go.layer = LayerMask.NameToLayer("Player");
-                go.tag = "Player";
-                go.transform.position = position;
-                go.AddComponent<KinematicCharacterMotor>();
-                PlayerInput input = go.AddComponent<PlayerInput>();
-                input.actions = asset;
-                input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
-                input.defaultActionMap = standard.name;
-                Health health = go.AddComponent<Health>();
-                EngineTest.Set(health, "weaknesses", Enum.GetValues(typeof(DamageType)));
-                health.dmgColor = DamageColor.Normal;
-                health.maxHP = 100;
-                health.HP = 100;
-                go.AddComponent<UnderTerrainChecker>();
-                StatusEffectProcessor effects = go.AddComponent<StatusEffectProcessor>();
-                GameObject model = new GameObject("Model");
-                model.transform.SetParent(go.transform);
-                model.AddComponent<Animator>();
-                model.AddComponent<PlayerClothing>();
-                GameObject audio = new GameObject("Audio");
-                audio.transform.SetParent(go.transform);
-                player = go.AddComponent<Player>();
-                player.playerRecources = resources;
-                player.audioController = audio.AddComponent<Player_AudioController>();
-                player.audioController.raycastPos = audio.transform;
-                player.backPackHolder = audio.transform;
-                LenState_Ground groundState = State<LenState_Ground>(player);
-                groundState.normalizedSpeed = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-                groundState.speedInWater = AnimationCurve.Linear(0f, 1f, 1f, 0.5f);
-                LenState_Rolling roll = State<LenState_Rolling>(player);
-                roll.rollTime = roll.rollInterval = 0.5f;
-                roll.speedOverTime = roll.rotOverTime = AnimationCurve.Constant(0f, 1f, 1f);
-                roll.iFrames = Phases(Color.green, 0.5f, Color.white, 1f);
-                LenState_Landing landing = State<LenState_Landing>(player);
-                landing.landStrCurve = landing.landTimeCurve = landing.fallDamageCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-                landing.landMoveCurve = AnimationCurve.Constant(0f, 1f, 1f);
-                player.statusEffectProcessor = effects;
-                player.lenMesh = model;
-                player.waterParticles = model.AddComponent<ParticleSystem>();
-                player.inputActionMaps = new[] { standard.name, click.name };
-                List<ItemSnapPoint> snaps = new List<ItemSnapPoint>();
-                foreach (HoldType hold in Enum.GetValues(typeof(HoldType)))
-                {
-                    GameObject follower = new GameObject(hold.ToString());
-                    follower.transform.SetParent(go.transform);
-                    follower.transform.localPosition = Vector3.up;
-                    snaps.Add(new ItemSnapPoint { holdType = hold, follower = follower.transform });
-                }
-                EngineTest.Set(player, "snapPoints", snaps.ToArray());
-                player.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
+                player = Scenes.BuildPlayer(position);
+                player.playerRecources.InventoryUI = hud;
+                player.GetComponent<PlayerInput>().defaultActionMap = GameInputManager.WASD_ACTION_MAP;
+                player.items.Clear();
                 setup?.Invoke(player);
-
-                var events = new List<PlayerInput.ActionEvent>();
-                foreach (InputActionMap map in new[] { standard, click })
-                {
-                    foreach (string pair in Actions.Split(' '))
-                    {
-                        string[] parts = pair.Split(':');
-                        bool value = parts[0] == "Move" || parts[0] == "Scroll";
-                        string method = map == click && parts[0] == "Move" ? "OnPointClickMove" : parts[1];
-                        events.Add(Bind(map.AddAction(parts[0], value ? InputActionType.Value : InputActionType.Button), player, method));
-                    }
-                }
-                input.actionEvents = events.ToArray();
             });
             Player = player;
             foreach (EquippedItem item in player.items)
             {
                 DataBase_Manager.WeaponDB.weapons[item.profile] = new WeaponDBInfo(true, true);
             }
-            EngineTest.Set(Cursor_Manager.Instance, "virtualCursorSprites", new Sprite[6]);
         }
 
         public InputAction this[string name] => Player.playerInput.currentActionMap.FindAction(name);
@@ -170,7 +106,7 @@ namespace Game.Tests.PlayerJobs
         {
             InputActionAsset asset = Player.playerInput.actions;
             InputAction added = (asset.FindActionMap(map) ?? asset.AddActionMap(map)).AddAction(action, type);
-            Player.playerInput.actionEvents = new List<PlayerInput.ActionEvent>(Player.playerInput.actionEvents) { Bind(added, Player, method) }.ToArray();
+            Player.playerInput.actionEvents = new List<PlayerInput.ActionEvent>(Player.playerInput.actionEvents) { Scenes.Join(added, Player, method) }.ToArray();
             return added;
         }
 
@@ -345,15 +281,6 @@ namespace Game.Tests.PlayerJobs
         public static T State<T>(Player player) where T : LenState_Base
         {
             return (T)Array.Find(typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.NonPublic), f => f.FieldType == typeof(T)).GetValue(player);
-        }
-
-
-        private static PlayerInput.ActionEvent Bind(InputAction action, Player player, string method)
-        {
-            PlayerInput.ActionEvent e = new PlayerInput.ActionEvent(action);
-            MethodInfo m = typeof(Player).GetMethod(method);
-            e.AddListener((UnityAction<InputAction.CallbackContext>)Delegate.CreateDelegate(typeof(UnityAction<InputAction.CallbackContext>), player, m));
-            return e;
         }
     }
 }
