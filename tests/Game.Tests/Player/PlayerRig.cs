@@ -36,6 +36,7 @@ namespace Game.Tests.PlayerJobs
         public PlayerRig(Action<Player> setup = null, Vector3 position = default)
         {
             EngineTest.KeepStatics(typeof(PlayerInfo));
+            EngineTest.KeepStatics(typeof(Settings));
             foreach (KeyValuePair<FieldInfo, object> start in StartValues)
             {
                 start.Key.SetValue(null, start.Value);

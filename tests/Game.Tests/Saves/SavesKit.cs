@@ -167,8 +167,9 @@ namespace Game.Tests.SavesJobs
         public static bool Saved(string file) => System.IO.File.Exists(System.IO.Path.Combine(SaveFolder(), "Save_W", file + ".len"));
 
         /// <summary>
-        /// The player as a gameplay scene holds it (ground, camera, motor, health, model, HUD), its PlayerInput reaching the Player's
-        /// handlers through action events; actions are "[Map/]Name:Handler" pairs (default map "Player_StandardControls").
+        /// The host's player as a gameplay scene holds it (with ground, camera and HUD), its PlayerInput holding the given asset and
+        /// reaching the Player's handlers through action events; actions are "[Map/]Name:Handler" pairs (default map
+        /// "Player_StandardControls").
         /// </summary>
         public static Player Player(Vector3 position, params string[] actions) => Player(position, NewActions(), actions);
 
@@ -207,41 +208,19 @@ namespace Game.Tests.SavesJobs
                 hud.notificationPrefab = Wired<NotificationController>(null, note);
                 hud.notificationParent = hud.transform;
                 Wired<UIDragDropManager>();
-                GameObject go = new GameObject("Player");
-                go.tag = "Player";
-                go.transform.position = position;
-                go.AddComponent<KinematicCharacterMotor>();
-                PlayerInput input = go.AddComponent<PlayerInput>();
+                player = Scenes.BuildPlayer(position);
+                player.playerRecources.InventoryUI = hud;
+                PlayerInput input = player.GetComponent<PlayerInput>();
                 input.actions = asset;
-                input.notificationBehavior = PlayerNotifications.InvokeUnityEvents;
                 input.defaultActionMap = map.name;
-                input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
-                go.AddComponent<Health>().maxHP = 100;
-                go.AddComponent<UnderTerrainChecker>();
-                GameObject model = new GameObject("Model");
-                model.transform.SetParent(go.transform);
-                model.AddComponent<Animator>();
-                model.AddComponent<PlayerClothing>();
-                player = Wired<Player>(p =>
-                {
-                    p.statusEffectProcessor = go.AddComponent<StatusEffectProcessor>();
-                    GameObject audio = new GameObject("Audio");
-                    audio.transform.SetParent(go.transform);
-                    p.audioController = audio.AddComponent<Player_AudioController>();
-                    p.audioController.raycastPos = audio.transform;
-                    p.inputActionMaps = new[] { map.name, map.name };
-                    p.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
-                }, go);
+                player.inputActionMaps = new[] { map.name, map.name };
                 var events = new System.Collections.Generic.List<PlayerInput.ActionEvent>();
                 foreach (string pair in actions)
                 {
                     string[] parts = pair.Split(':');
                     string[] path = parts[0].Contains('/') ? parts[0].Split('/') : new[] { map.name, parts[0] };
                     InputActionMap m = asset.FindActionMap(path[0]);
-                    PlayerInput.ActionEvent e = new PlayerInput.ActionEvent(m.FindAction(path[1]) ?? m.AddAction(path[1], InputActionType.Button));
-                    e.AddListener((UnityAction<InputAction.CallbackContext>)Delegate.CreateDelegate(
-                        typeof(UnityAction<InputAction.CallbackContext>), player, typeof(Player).GetMethod(parts[1])));
-                    events.Add(e);
+                    events.Add(Scenes.Join(m.FindAction(path[1]) ?? m.AddAction(path[1], InputActionType.Button), player, parts[1]));
                 }
                 input.actionEvents = events.ToArray();
             });
