@@ -7,7 +7,7 @@ using UnityEngine.InputSystem.LowLevel;
 
 namespace Game.Tests.BuildingJobs
 {
-    /// <summary>The scene parts the building jobs read: player, databases, wallet, camera, cursor and ground.</summary>
+    /// <summary>The scene parts the building jobs read: the host's player and its wallet, databases, camera, cursor and ground.</summary>
     public static class BuildWorld
     {
         /// <summary>BuildingManager loads its library once per run, so the tests take the prefab and its assets from it.</summary>
@@ -39,13 +39,11 @@ namespace Game.Tests.BuildingJobs
                 EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
                 stats.enabled = false;
                 new GameObject("EventSystem").AddComponent<EventSystem>();
-                GameObject player = new GameObject("Player");
-                player.AddComponent<KinematicCharacterMotor>().enabled = false;
-                player.AddComponent<UnderTerrainChecker>().enabled = false;
-                Player body = player.AddComponent<Player>();
-                body.inputActionMaps = new[] { GameInputManager.MOUSE_ACTION_MAP, GameInputManager.WASD_ACTION_MAP };
+                Player body = Scenes.BuildPlayer(Vector3.zero);
+                body.GetComponent<KinematicCharacterMotor>().enabled = false;
+                body.GetComponent<UnderTerrainChecker>().enabled = false;
                 body.enabled = false;
-                wallet = new GameObject("Resources").AddComponent<Player_ResourceManager>();
+                wallet = body.playerRecources;
                 wallet.resources = new[] { new Cost { resource = Wood, amount = wood } };
                 wallet.enabled = false;
                 GameObject ground = new GameObject("Ground") { layer = LayerMask.NameToLayer("Terrain") };

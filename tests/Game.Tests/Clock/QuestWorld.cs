@@ -62,8 +62,8 @@ namespace Game.Tests.ClockJobs
     }
 
     /// <summary>
-    /// The quest scene: manager, board, log, HUD notifications, the player's pouch and a quest agent. The player comes from
-    /// the menu (Awake run, kept across the load) and stays inactive, so only its state and backpack are read.
+    /// The quest scene: manager, board, log, HUD notifications, the player's pouch and a quest agent. The player (the host's)
+    /// comes from the menu (Awake run, kept across the load) and stays inactive, so only its state and its pouch are read.
     /// </summary>
     internal sealed class QuestWorld
     {
@@ -88,18 +88,9 @@ namespace Game.Tests.ClockJobs
         public static Player MenuPlayer()
         {
             EngineTest.KeepStatics(typeof(PlayerInfo));
-            GameObject player = new GameObject("Player");
-            player.tag = "Player";
-            player.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
-            player.AddComponent<Health>();
-            player.AddComponent<UnderTerrainChecker>();
-            PlayerInput input = player.AddComponent<PlayerInput>();
-            input.defaultActionMap = "Player_StandardControls";
-            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
-            input.actions.AddActionMap("Player_StandardControls");
-            Player p = Scenes.Wire(player.AddComponent<Player>());
-            p.inputActionMaps = new[] { "Player_StandardControls", "Player_StandardControls" };
-            player.SetActive(false);
+            Player p = null;
+            Engine.Build(() => p = Scenes.BuildPlayer(Vector3.zero));
+            p.gameObject.SetActive(false);
             return p;
         }
 
@@ -117,7 +108,7 @@ namespace Game.Tests.ClockJobs
             notice.SetActive(false);
             Hud.notificationPrefab = Scenes.Wire(notice.AddComponent<NotificationController>());
 
-            Pouch = New<Player_ResourceManager>("Resources");
+            Pouch = Player.Instance.playerRecources;
             Pouch.InventoryUI = Hud;
             Pouch.resources = new[] { new Cost { resource = Gold, amount = 2 } };
 

@@ -36,7 +36,10 @@ namespace Game.Tests.EconomyJobs
             return r;
         }
 
-        /// <summary>A standing player (its Update and motor off), the databases, stats, HUD and a backpack of the given capacity holding the given resources.</summary>
+        /// <summary>
+        /// A standing player (the host's, its Update and motor off), the databases, stats, HUD and a backpack of the given
+        /// capacity, the player's pouch holding the given resources.
+        /// </summary>
         protected void MakeWorld(int capacity, params Cost[] held)
         {
             KeepStatics(typeof(PlayerInfo));
@@ -49,28 +52,14 @@ namespace Game.Tests.EconomyJobs
                 Set(statsManager, "m_StatsDB", stats);
                 Set(statsManager, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
 
-                GameObject p = new GameObject("Len");
-                p.tag = "Player";
-                p.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
-                p.AddComponent<Health>().maxHP = 100;
-                p.AddComponent<UnderTerrainChecker>();
-                p.AddComponent<UnityEngine.InputSystem.PlayerInput>();
-                p.AddComponent<CapsuleCollider>();
-                GameObject body = new GameObject("Body");
-                body.transform.SetParent(p.transform);
-                body.AddComponent<PlayerClothing>();
-                body.AddComponent<Animator>();
-                player = p.AddComponent<Player>();
-                player.backPackHolder = new GameObject("BackpackHolder").transform;
-                player.backPackHolder.SetParent(p.transform);
+                player = Scenes.BuildPlayer(Vector3.zero);
 
                 InventoryUI ui = Scenes.Wire(Ui<InventoryUI>("HUD"));
                 ui.notificationPrefab = Scenes.Wire(Ui<NotificationController>("Notice"));
                 ui.notificationPrefab.gameObject.SetActive(false);
-                inventory = Ui<Player_ResourceManager>("Resources");
+                inventory = player.playerRecources;
                 inventory.InventoryUI = ui;
                 inventory.resources = held;
-                player.playerRecources = inventory;
             });
             player.SetBackPack();
             player.enabled = player.motor.enabled = false;

@@ -25,6 +25,7 @@ namespace Game.Tests.EconomyJobs
             Transform hand = new GameObject("Hand").transform;
             Set(player, "snapPoints", new[] { new ItemSnapPoint { holdType = food.holder, follower = hand } });
             player.health.HP = 50;
+            player.hunger = 0;
             Hotbar hotbar = null;
             Engine.Build(() =>
             {

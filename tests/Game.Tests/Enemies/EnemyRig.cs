@@ -50,14 +50,16 @@ namespace Game.Tests.EnemiesJobs
             }
         }
 
-        /// <summary>Registers the Player singleton as its Awake would, without the parts the code under test never reads.</summary>
+        /// <summary>The host's player, inactive, registered as the Player singleton as its Awake would, with none of its parts running.</summary>
         public static Player FakePlayer(Vector3 pos)
         {
             EngineTest.KeepStatics(typeof(PlayerInfo));
-            var go = new GameObject("Player");
-            go.SetActive(false);
-            go.transform.position = pos;
-            var player = go.AddComponent<Player>();
+            Player player = null;
+            Engine.Build(() =>
+            {
+                player = Scenes.BuildPlayer(pos);
+                player.gameObject.SetActive(false);
+            });
             typeof(Singleton<Player>).GetProperty("Instance").SetValue(null, player);
             return player;
         }
