@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
-using UnityEngine.InputSystem;
 
 using static Game.Tests.ClockJobs.ClockTest;
 

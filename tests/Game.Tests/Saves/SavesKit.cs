@@ -2,8 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using KinematicCharacterController;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;

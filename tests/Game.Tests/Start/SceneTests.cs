@@ -91,5 +91,16 @@ namespace Game.Tests.StartJobs
             }
             Assert.Equal("", errors);
         }
+    
+        [Fact]
+        public void TheClothingShopOfALevelDressesTheIslandsPlayer()
+        {
+            Engine.SceneBuilder = Scenes.Build;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("IslandScene");
+            Engine.Step(1f / 30f);
+            CharacterCustomizer shop = null;
+            Engine.Build(() => shop = Scenes.Wire(new GameObject("Clothing Shop").AddComponent<CharacterCustomizer>()));
+            Assert.Same(Player.Instance.clothing, shop.clothing);
+        }
     }
 }
