@@ -440,6 +440,7 @@ public static class Scenes
             }
         }
         input.actionEvents = events.ToArray();
+        input.controlsChangedEvent.AddListener(player.OnControlsChanged);
         return player;
     }
 

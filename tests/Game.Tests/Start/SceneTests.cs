@@ -92,15 +92,53 @@ namespace Game.Tests.StartJobs
             Assert.Equal("", errors);
         }
     
-        [Fact]
-        public void TheClothingShopOfALevelDressesTheIslandsPlayer()
+        /// <summary>The island as the host holds it, loaded on its own.</summary>
+        private static void Island()
         {
             Engine.SceneBuilder = Scenes.Build;
             UnityEngine.SceneManagement.SceneManager.LoadScene("IslandScene");
             Engine.Step(1f / 30f);
+        }
+
+        [Fact]
+        public void TheClothingShopOfALevelDressesTheIslandsPlayer()
+        {
+            Island();
             CharacterCustomizer shop = null;
             Engine.Build(() => shop = Scenes.Wire(new GameObject("Clothing Shop").AddComponent<CharacterCustomizer>()));
             Assert.Same(Player.Instance.clothing, shop.clothing);
+        }
+    
+        [Fact]
+        public void ChoosingWasdInTheSettingsSwitchesTheControlsAndTheLevelMusicAndSkyPlayOn()
+        {
+            KeepStatics(typeof(Settings));
+            Island();
+            PauseMenu pause = PauseMenu.Instance;
+            Program.Press("Pause");
+            pause.SettingsOpen();
+            pause.ChangeInput(1);
+            pause.ApplyControlsSettings();
+            Program.Click(pause.settingsCloseButton.gameObject);
+            Program.Click(pause.pauseCloseButton.gameObject);
+            Assert.Equal(GameInputManager.WASD_ACTION_MAP, Player.Instance.playerInput.currentActionMap.name);
+
+            Transform clouds = Object.FindObjectOfType<TOD_Components>().BillboardTransform;
+            Program.Run(12f);
+            Assert.Equal("Level Track", GarneZo.Audio.MusicPlayer.Current.Player.PrimarySource.track.name);
+            Assert.NotEqual(Quaternion.identity, clouds.localRotation);
+            Assert.Equal("", errors);
+        }
+    
+        [Fact]
+        public void AGamepadShowsTheHotbarSelectorOnTheFirstSlot()
+        {
+            Island();
+            Player.Instance.playerInput.SwitchCurrentControlScheme(GameInputManager.GAMEPAD_SCHEME, UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Gamepad>());
+            Assert.True(Hotbar.instance.selector.gameObject.activeSelf);
+            Assert.Equal(Hotbar.instance.itemSlots[0].boarder.rectTransform.position, Hotbar.instance.selector.rectTransform.position);
+            Program.Run(1f);
+            Assert.Equal("", errors);
         }
     }
 }
