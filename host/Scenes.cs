@@ -38,7 +38,8 @@ public static class Scenes
     /// <summary>
     /// Gives every unset serialized reference of the component whose type is an engine or package type (GameObject,
     /// Transform, UI widgets, texts, cameras, mixers...) a new object, a child of the component's object for scene
-    /// objects, as the scene's wiring would. References to the game's own types are set by the caller.
+    /// objects, as the scene's wiring would. References to the game's own types are set by the caller. Not for the Player,
+    /// which finds its own parts: BuildPlayer sets what its prefab holds.
     /// </summary>
     public static T Wire<T>(T component) where T : Component
     {
@@ -413,7 +414,8 @@ public static class Scenes
             snaps[i] = new ItemSnapPoint { holdType = (HoldType)i, follower = hand };
         }
         Set(player, "snapPoints", snaps);
-        for (int i = 0; i < ScriptableObject.CreateInstance<BackpackProfile>().hotbarSlots; i++)
+        // One hotbar slot for each slot of the first backpack (3, the profiles' default, in the host's databases).
+        for (int i = 0; i < 3; i++)
         {
             player.items.Add(new EquippedItem(null, null));
         }
