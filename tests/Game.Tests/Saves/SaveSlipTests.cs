@@ -42,15 +42,6 @@ namespace Game.Tests.SavesJobs
             Assert.Equal(1, spot.childCount);
         }
 
-        /// <summary>Gives the player the (empty) pouch its save reads.</summary>
-        private static Player Pouched(Player player)
-        {
-            player.playerRecources = player.gameObject.AddComponent<Player_ResourceManager>();
-            player.playerRecources.enabled = false;
-            player.playerRecources.resources = new Cost[0];
-            return player;
-        }
-
         /// <summary>A LoadLevel trigger at the position, leading to the level, with its exit point; the camera holds the screen fade.</summary>
         private static void Trip(Vector3 at, int level, Vector3 exit)
         {
@@ -81,7 +72,7 @@ namespace Game.Tests.SavesJobs
                 {
                     SavesKit.Pause();
                     SavesKit.Sky(10f);
-                    player = Pouched(SavesKit.Player(Vector3.zero));
+                    player = SavesKit.Player(Vector3.zero);
                     Trip(new Vector3(0f, 0f, 10f), 4, Vector3.zero);
                 }
                 else if (s.name == "TownScene")
@@ -122,7 +113,7 @@ namespace Game.Tests.SavesJobs
             SaveManager.SetActiveSaveFile(0);
             // The menu's continue of a save at a scene it can't load.
             SaveManager.loadMask = SaveLoadMask.INVALID_POS_LOAD;
-            Pouched(SavesKit.Play("IslandScene", new Vector3(20f, 0f, -30f)));
+            SavesKit.Play("IslandScene", new Vector3(20f, 0f, -30f));
             Engine.Run(0.1f, 0.02f);
             PauseMenu.Instance.MainMenu();
 
