@@ -6,20 +6,28 @@ namespace Game.Tests.BuildingJobs
 {
     public class BuildFadeTests : EngineTest
     {
-        [Fact]
-        public void UnderARoofTheFloorsAboveThePlayerFadeOut()
+        /// <summary>A building of two floors with a ceiling at the height, and the player standing on the given floor inside it.</summary>
+        private static (Foundation, Foundation, GameObject, Player) Roofed(float ceilingHeight, int floor)
         {
             BuildWorld.Make(0);
             Foundation ground = BuildWorld.Place(Vector3.zero);
-            Building building = ground.building;
-            Foundation upstairs = BuildWorld.Place(new Vector3(0, 2.5f, 0), building, 1);
+            Foundation upstairs = BuildWorld.Place(new Vector3(0, 2.5f, 0), ground.building, 1);
             GameObject ceiling = new GameObject("Ceiling") { layer = LayerMask.NameToLayer("Construct") };
             ceiling.AddComponent<BoxCollider>().size = new Vector3(3, 0.2f, 3);
-            ceiling.transform.position = new Vector3(0, 5, 0);
+            ceiling.transform.position = new Vector3(0, ceilingHeight, 0);
+            Foundation under = floor == 0 ? ground : upstairs;
             Player player = BuildWorld.Player;
-            player.transform.position = new Vector3(0, 2.6f, 0);
-            player.motor.GroundingStatus = player.motor.LastGroundingStatus = new CharacterGroundingReport { IsStableOnGround = true, GroundCollider = upstairs.meshObject.GetComponent<Collider>() };
-            PlayerInfo.currentBuilding = building;
+            player.transform.position = new Vector3(0, floor == 0 ? 0.5f : 2.6f, 0);
+            player.motor.GroundingStatus = player.motor.LastGroundingStatus = new CharacterGroundingReport { IsStableOnGround = true, GroundCollider = under.meshObject.GetComponent<Collider>() };
+            PlayerInfo.currentBuilding = ground.building;
+            return (ground, upstairs, ceiling, player);
+        }
+
+        [Fact]
+        public void UnderARoofTheFloorsAboveThePlayerFadeOut()
+        {
+            (Foundation ground, Foundation upstairs, GameObject ceiling, Player player) = Roofed(5f, 1);
+            Building building = ground.building;
             Engine.Step(0.05f);
 
             player.currentState.PostGroundingUpdate(0.02f);
@@ -33,6 +41,29 @@ namespace Game.Tests.BuildingJobs
             player.currentState.PostGroundingUpdate(0.02f);
             Assert.False(Building.playerUnderRoof);
             Assert.Equal(0f, building.floorManagers[2].targetFade);
+            Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
+        public void UnderARoofThePiecesAboveThePlayerFadeOutAndComeBackWithoutIt()
+        {
+            (Foundation ground, Foundation upstairs, GameObject ceiling, Player player) = Roofed(2.4f, 0);
+            void Frames()
+            {
+                for (int i = 0; i < 12; i++)
+                {
+                    player.currentState.PostGroundingUpdate(0.02f);
+                    EventHandler.OnOcclude(90f);
+                    EventHandler.OnFade();
+                    Engine.Step(0.05f);
+                }
+            }
+
+            Frames();
+            Assert.Equal((0f, 1f), (ground.occluder.alpha, upstairs.occluder.alpha));
+            ceiling.transform.position = new Vector3(10, 2.4f, 0);
+            Frames();
+            Assert.Equal((0f, 0f, 0f), (ground.occluder.alpha, upstairs.occluder.alpha, ground.building.floorManagers[1].targetFade));
             Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
         }
 
