@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 
 /// <summary>Fills each scene with the objects its scene file would hold, as far as the game's start chain reaches.</summary>
-public static class Scenes
+public static partial class Scenes
 {
     /// <summary>Length of the intro clip in seconds.</summary>
     public const float IntroLength = 3f;

@@ -5,30 +5,8 @@ using Xunit;
 namespace Game.Tests.StartJobs
 {
     /// <summary>What every scene of the host holds, driven as a player would from the start.</summary>
-    public class SceneTests : SavesTest
+    public class SceneTests : IslandTest
     {
-        /// <summary>The exceptions the frames logged, with their traces.</summary>
-        private string errors = "";
-
-        public SceneTests()
-        {
-            Application.logMessageReceived += (text, trace, type) =>
-            {
-                if (type == LogType.Exception)
-                {
-                    errors += text + "\n" + trace + "\n";
-                }
-            };
-        }
-
-        /// <summary>The start up to the menu's save slots, with the game's scene hooks in place.</summary>
-        private static SaveFileUIManager Start()
-        {
-            Program.Start();
-            SavesKit.Rehook();
-            return Program.OpenSaves();
-        }
-
         /// <summary>Drops a wood pickup at the player's feet and runs until it is picked up.</summary>
         private static void PickUpWood()
         {
@@ -90,14 +68,6 @@ namespace Game.Tests.StartJobs
             Assert.Equal("", errors);
         }
     
-        /// <summary>The island as the host holds it, loaded on its own.</summary>
-        private static void Island()
-        {
-            Engine.SceneBuilder = Scenes.Build;
-            UnityEngine.SceneManagement.SceneManager.LoadScene("IslandScene");
-            Engine.Step(1f / 30f);
-        }
-
         [Fact]
         public void TheClothingShopOfALevelDressesTheIslandsPlayer()
         {
