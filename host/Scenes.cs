@@ -164,7 +164,7 @@ public static partial class Scenes
         db.weaponDB.weapons = new ItemEntry();
         db.consumableDB = ScriptableObject.CreateInstance<ConsumablesDataBase>();
         db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
-        db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
+        db.tutorialDB = Tutorials();
         db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
         GameObject pack = new GameObject("Backpack");
         pack.SetActive(false);
@@ -512,6 +512,7 @@ public static partial class Scenes
         }
         hotbar.selector = Ui<Image>("Selector", hotbar.transform);
         Wire(hotbar);
+        BuildHudParts(hotbar);
         return inventory;
     }
 
