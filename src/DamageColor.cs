@@ -1,5 +1,5 @@
 /// <summary>
-/// Colour of a floating damage number; None shows no number colour.
+/// Colour of a floating damage number; None has no entry in UIColorLibrary.damageColor, so a number shown with it throws.
 /// </summary>
 public enum DamageColor
 {
