@@ -34,9 +34,14 @@ namespace UnityEngine.AI
 
         public float remainingDistance => hasPath ? Vector3.Distance(transform.position, target) : 0f;
 
+        /// <summary>Heads for the nearest ground point to target (NavMesh.SamplePosition); false where there is none.</summary>
         public bool SetDestination(Vector3 target)
         {
-            this.target = target;
+            if (!NavMesh.SamplePosition(target, out NavMeshHit hit, float.PositiveInfinity, areaMask))
+            {
+                return false;
+            }
+            this.target = hit.position;
             hasPath = true;
             return true;
         }

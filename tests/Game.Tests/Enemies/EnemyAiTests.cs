@@ -66,6 +66,7 @@ namespace Game.Tests.EnemiesJobs
         [Fact]
         public void ChaseSeekFollowsAMovingTargetWhenFramesAreLongerThanTheDelay()
         {
+            PlayerJobs.PlayerRig.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), false);
             var target = new GameObject("Player");
             target.transform.position = new Vector3(0, 0, 6);
             var enemy = EnemyRig.Enemy(Vector3.zero, target.transform);
@@ -90,6 +91,7 @@ namespace Game.Tests.EnemiesJobs
         [Fact]
         public void HuntSeesTheTargetAndRunsToIt()
         {
+            PlayerJobs.PlayerRig.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), false);
             Engine.Build(() => new GameObject("EnemyManager").AddComponent<EnemyManager>());
             var target = new GameObject("Player");
             target.transform.position = new Vector3(0, 0, 10);
