@@ -233,6 +233,7 @@ public class InteractableObject : MonoBehaviour
         EventHandler.AutoInteractionCheck -= OnAutoInteractionCheck;
         EventHandler.ManualInteractionCheck -= OnManualInteractionCheck;
         EventHandler.StateChange -= SetInteractibility;
+        InteractionManager.possibleAutoInteractions.Remove(this);
 
         EnableInterationColliders(false);
 

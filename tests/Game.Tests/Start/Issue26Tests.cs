@@ -41,5 +41,41 @@ namespace Game.Tests.StartJobs
             Assert.Equal(Vector3.zero, off.destination.value);
             Assert.Equal("", errors);
         }
+
+        /// <summary>An interactable post this far ahead of the player, within reach, counting its begins.</summary>
+        private static InteractableObject Post(float ahead, int[] begun, int index)
+        {
+            Transform player = Player.Instance.transform;
+            var go = new GameObject("Post " + index);
+            go.transform.position = player.position + player.forward * ahead;
+            go.AddComponent<MeshRenderer>();
+            var post = go.AddComponent<InteractableObject>();
+            EngineTest.Set(post, "_interactDistance", 5);
+            post.beginEvents.AddListener(() => begun[index]++);
+            return post;
+        }
+
+        [Fact]
+        public void AfterTheBestInteractableIsDestroyedOrHiddenTheNextOneBeginsOnInteract()
+        {
+            Island();
+            int[] begun = new int[3];
+            // The nearest joins the choice last, so its stale score would still win after it is gone.
+            InteractableObject[] posts = { Post(3f, begun, 0), Post(2f, begun, 1), Post(1f, begun, 2) };
+            Program.Run(0.5f);
+            Assert.Same(posts[2], InteractionManager.nextInteraction);
+
+            Object.Destroy(posts[2].gameObject);
+            Program.Run(0.5f);
+            Program.Press("Interact");
+            Assert.Equal(new[] { 0, 1, 0 }, begun);
+
+            posts[1].gameObject.SetActive(false);
+            Program.Run(0.5f);
+            Program.Press("Interact");
+            Assert.Equal(new[] { 1, 1, 0 }, begun);
+            Assert.Same(posts[0], InteractionManager.currentInteraction);
+            Assert.Equal("", errors);
+        }
     }
 }
