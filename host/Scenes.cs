@@ -224,14 +224,14 @@ public static partial class Scenes
         Camera.main.transform.rotation = Quaternion.Euler(35f, 45f, 0f);
         Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
         Databases(true);
-        Wire(Add<GameManager>("GameManager"));
+        Managers(Wire(Add<GameManager>("GameManager")));
         StatsManager stats = Add<StatsManager>("StatsManager");
         Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
         Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
-        Wire(Add<Quest_Manager>("Quest_Manager"));
+        Quests();
         Wire(Add<Quest_Log>("Quest_Log"));
         Add<DroppedBackpackManager>("DroppedBackpackManager");
 

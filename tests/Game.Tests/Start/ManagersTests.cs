@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using GarneZo.Audio;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.StartJobs
+{
+    /// <summary>The island's managers, as the jobs from `play`'s island read them.</summary>
+    public class ManagersTests : IslandTest
+    {
+        [Fact]
+        public void AnAmbienceZoneOfTheLevelStartsItsSongOnTheCarriedMusicPlayerOutOfCombat()
+        {
+            Play();
+            Engine.Build(() =>
+            {
+                AmbienceZone meadow = new GameObject("Meadow").AddComponent<AmbienceZone>();
+                meadow.isDefault = true;
+                meadow.initialDelay = 1;
+                meadow.dayTracks = new List<TrackSettings> { new TrackSettings { track = new AudioClip { name = "Meadow Song", length = 60f }, fadeType = FadeType.FadeInTo } };
+                meadow.nightTracks = new List<TrackSettings>();
+                meadow.jingleTracks = new TrackSettings[0];
+                meadow.battleTrack = meadow.tensionTrack = new TrackSettings();
+            });
+            Program.Run(2f);
+
+            Assert.Same(GameManager.Instance.GetComponent<EnemyManager>(), EnemyManager.instance);
+            Assert.Equal("Meadow Song", AmbienceZone.carryOverMusicPlayer.PrimarySource.track.name);
+            Assert.True(AmbienceZone.carryOverMusicPlayer.PrimarySource.source.isPlaying);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ThePlayersCallForGarbageCollectionIsHeardOnTheIsland()
+        {
+            Play();
+            GarbageManager.lasttimecollected = 400f;
+            GarbageManager.lasttimecalled = 29.9f;
+            Program.Run(0.5f);
+
+            Assert.True(GarbageManager.lasttimecollected < 1f);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AcceptingAQuestFromABoardOpensItsEntryInTheQuestLog()
+        {
+            Play();
+            Quest_Template quest = ScriptableObject.CreateInstance<Quest_Template>();
+            quest.m_Title = "Fetch water";
+            Quest_Board board = null;
+            Quest_Note note = null;
+            Engine.Build(() =>
+            {
+                NPC giver = new GameObject("Mara").AddComponent<NPC>();
+                giver.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
+                giver.npcProfile.m_NPCName = "Mara";
+                quest.m_QuestAgent = giver.gameObject;
+                quest.m_QuestSteps.Add(new Quest_Step { m_StepQuestOwner = quest });
+                quest.m_QuestSteps[0].m_QuestStepTasks.Add(new Quest_Task { m_TypeOfTask = Quest_Task.TypeOfTask.TalkTo, m_NPC = giver.gameObject, m_TaskQuestOwner = quest, m_TaskTitle = "Talk to Mara" });
+                board = Scenes.Wire(new GameObject("Quest_Board").AddComponent<Quest_Board>());
+                note = new GameObject("Note").AddComponent<Quest_Note>();
+                note.m_Quest = quest;
+                EngineTest.Set(board, "m_QuestTitle", board.gameObject.AddComponent<TextMeshProUGUI>());
+                EngineTest.Set(board, "m_QuestDescription", new GameObject("Description").AddComponent<TextMeshProUGUI>());
+            });
+
+            board.OpenNote(note);
+            board.AcceptQuest();
+
+            Quest_Log_Container entry = quest.m_LogContainer.GetComponent<Quest_Log_Container>();
+            Assert.Same(Quest_Log._instance.containersParent.transform, entry.transform.parent);
+            Assert.Equal(("Fetch water", "Mara", "Talk to Mara"), (entry.questTitle.text, entry.npcName.text, entry.task1Txt.text));
+            Assert.Equal("1 active quests", Quest_Log._instance.logSizeTxt.text);
+            Program.Run(1f);
+            Assert.Equal("", errors);
+        }
+    }
+}
