@@ -1,6 +1,7 @@
+using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The island's managers, as the gameplay scenes hold them.</summary>
+/// <summary>The island's managers, its sky's effects and its level music, as the gameplay scenes hold them.</summary>
 public static partial class Scenes
 {
     /// <summary>
@@ -23,5 +24,62 @@ public static partial class Scenes
         Quest_Manager quests = Add<Quest_Manager>("Quest_Manager");
         quests.m_QuestLogContainer = Wire(entry.AddComponent<Quest_Log_Container>()).gameObject;
         Wire(quests);
+    }
+
+    /// <summary>
+    /// The sky dome's day cycle: light brightening through the morning and dimming through the afternoon, bloom, the wind
+    /// zone it blows the clouds with, and the fill light beside the sun.
+    /// </summary>
+    private static void SkyEffects(TOD_Sky sky)
+    {
+        DayCycle_EventsController cycle = sky.gameObject.AddComponent<DayCycle_EventsController>();
+        cycle.skyDome = sky;
+        cycle.windZone = Add<WindZone>("Wind", sky.transform);
+        cycle.morningLightIntensity = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        cycle.afternoonLightIntensity = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+        cycle.morningBloomIntensity = cycle.afternoonBloomIntensity = cycle.nightBloomIntensity = cycle.currentBloomCurve = AnimationCurve.Constant(0f, 1f, 1f);
+        Sky_FillLight fill = Add<Light>("Fill Light", sky.transform).gameObject.AddComponent<Sky_FillLight>();
+        fill.lightColor = new Gradient();
+        fill.lightLevel = AnimationCurve.Constant(0f, 1f, 0.5f);
+    }
+
+    /// <summary>
+    /// The level music's jingle, which a new or loaded world plays before the songs; the TrackManager with its music and
+    /// ambience players; the LevelSettings that hand it the level's song, with the default ambient zone; the scene's fog
+    /// and bloom.
+    /// </summary>
+    private static void LevelMusic(GarneZo.Audio.MusicPlayer music, AudioClip song)
+    {
+        Set(music, "levelJingle", ScriptableObject.CreateInstance<Stem.SoundBank>().AddSound(new AudioClip { name = "Level Jingle", length = 4f }).ID);
+
+        TrackManager tracks = Add<TrackManager>("TrackManager");
+        TrackPlayer trackMusic = Add<TrackPlayer>("Music", tracks.transform);
+        TrackPlayer trackAmbience = Add<TrackPlayer>("Ambience", tracks.transform);
+        trackMusic.Reset();
+        trackAmbience.Reset();
+        Set(tracks, "trackPlayers", new[] { trackMusic, trackAmbience });
+        tracks.musicPlayer = new MusicPlayer { daytracks = new List<TrackTOD>(), nightTracks = new List<TrackTOD>() };
+
+        TrackPlayer ambience = Add<TrackPlayer>("Level Settings");
+        ambience.Reset();
+        ambience.gameObject.AddComponent<AmbientZone>().trackPlayer = ambience;
+        LevelSettings level = ambience.gameObject.AddComponent<LevelSettings>();
+        level.dayTracks = new List<TrackTOD> { new TrackTOD { name = song.name, track = song } };
+        level.nightTracks = new List<TrackTOD>();
+
+        SceneEffectsManager effects = Add<SceneEffectsManager>("SceneEffectsManager");
+        effects.fogAmount = 0.01f;
+        effects.bloomAmount = 1f;
+    }
+
+    /// <summary>
+    /// The main camera's post-processing, which the sky's bloom and the scene's effects find by the camera's name as a
+    /// NamedSingleton, kept across the gameplay scenes.
+    /// </summary>
+    private static void CameraEffects(GameObject cam)
+    {
+        cam.name = "Main Camera New";
+        cam.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+        cam.AddComponent<NamedSingleton>();
     }
 }

@@ -219,10 +219,12 @@ public static partial class Scenes
         components.BillboardTransform = new GameObject("Billboards").transform;
         components.BillboardTransform.SetParent(sky.transform, false);
         sky.AddComponent<TOD_Animation>();
+        SkyEffects(sky.GetComponent<TOD_Sky>());
 
         Cameras();
         Camera.main.transform.rotation = Quaternion.Euler(35f, 45f, 0f);
         Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
+        CameraEffects(Camera.main.gameObject);
         Databases(true);
         Managers(Wire(Add<GameManager>("GameManager")));
         StatsManager stats = Add<StatsManager>("StatsManager");
@@ -241,6 +243,7 @@ public static partial class Scenes
         tracks.Reset();
         GarneZo.Audio.MusicPlayer music = tracks.gameObject.AddComponent<GarneZo.Audio.MusicPlayer>();
         Set(music, "_tracks", new List<AudioClip> { new AudioClip { name = "Level Track", length = 120f } });
+        LevelMusic(music, music.Tracks[0]);
     }
 
     /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>

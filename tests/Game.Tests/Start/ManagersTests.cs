@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>The island's managers, as the jobs from `play`'s island read them.</summary>
+    /// <summary>The island's managers, sky and music, as the jobs from `play`'s island read them.</summary>
     public class ManagersTests : IslandTest
     {
         [Fact]
@@ -74,6 +74,35 @@ namespace Game.Tests.StartJobs
             Assert.Equal(("Fetch water", "Mara", "Talk to Mara"), (entry.questTitle.text, entry.npcName.text, entry.task1Txt.text));
             Assert.Equal("1 active quests", Quest_Log._instance.logSizeTxt.text);
             Program.Run(1f);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void TheSkyBrightensThroughTheMorningWithItsFillLightAndBloom()
+        {
+            Island();
+            TOD_Sky sky = Object.FindObjectOfType<TOD_Sky>();
+            sky.Cycle.Hour = 6.5f;
+            Program.Run(1f);
+
+            Assert.Equal(0.5f, sky.Day.LightIntensity, 1);
+            Assert.Equal(0.5f, sky.GetComponentInChildren<Light>().intensity);
+            Assert.Equal(1f, NamedSingleton.namedSingletons["Main Camera New"].Item1.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile.bloom.settings.bloom.intensity);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ANewWorldPlaysTheJingleBeforeTheLevelsSongAndItsSaveNamesTheSong()
+        {
+            Play();
+            Assert.Equal(0.01f, RenderSettings.fogDensity);
+            Program.Run(12f);
+            Assert.False(GarneZo.Audio.MusicPlayer.Current.Player.PrimarySource.source.isPlaying);
+            Program.Run(3f);
+            Assert.Equal("Level Track", GarneZo.Audio.MusicPlayer.Current.Player.PrimarySource.track.name);
+
+            Program.ToMenu();
+            Assert.Equal("Level Track", SaveManager.saveFiles.Find(f => f.worldName == "Alpha").musicTrack);
             Assert.Equal("", errors);
         }
     }
