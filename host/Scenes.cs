@@ -205,6 +205,7 @@ public static partial class Scenes
     private static void BuildGameplay()
     {
         GameObject ground = new GameObject("Ground");
+        ground.layer = LayerMask.NameToLayer("Terrain");
         ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
         ground.transform.position = new Vector3(0f, -0.5f, 0f);
 

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>The island's managers, sky and music, as the jobs from `play`'s island read them.</summary>
+    /// <summary>The island's managers, sky, music and ground, as the jobs from `play`'s island read them.</summary>
     public class ManagersTests : IslandTest
     {
         [Fact]
@@ -104,6 +104,20 @@ namespace Game.Tests.StartJobs
             Program.ToMenu();
             Assert.Equal("Level Track", SaveManager.saveFiles.Find(f => f.worldName == "Alpha").musicTrack);
             Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ThePiecesTerrainCheckFindsTheIslandsGround()
+        {
+            Island();
+            BuildSettings settings = ScriptableObject.CreateInstance<BuildSettings>();
+            EngineTest.Set(settings, "_terrainVolumes", new[] { new BoxCastInfo { position = Vector3.zero, size = Vector3.one } });
+            Transform piece = new GameObject("Piece").transform;
+
+            piece.position = Player.Instance.transform.position;
+            Assert.True(settings.CheckForTerrainObstruction(piece));
+            piece.position += Vector3.up * 2f;
+            Assert.False(settings.CheckForTerrainObstruction(piece));
         }
     }
 }
