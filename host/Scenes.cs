@@ -205,6 +205,7 @@ public static partial class Scenes
     private static void BuildGameplay()
     {
         GameObject ground = new GameObject("Ground");
+        ground.layer = LayerMask.NameToLayer("Terrain");
         ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
         ground.transform.position = new Vector3(0f, -0.5f, 0f);
 
@@ -219,19 +220,21 @@ public static partial class Scenes
         components.BillboardTransform = new GameObject("Billboards").transform;
         components.BillboardTransform.SetParent(sky.transform, false);
         sky.AddComponent<TOD_Animation>();
+        SkyEffects(sky.GetComponent<TOD_Sky>());
 
         Cameras();
         Camera.main.transform.rotation = Quaternion.Euler(35f, 45f, 0f);
         Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
+        CameraEffects(Camera.main.gameObject);
         Databases(true);
-        Wire(Add<GameManager>("GameManager"));
+        Managers(Wire(Add<GameManager>("GameManager")));
         StatsManager stats = Add<StatsManager>("StatsManager");
         Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
         Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
-        Wire(Add<Quest_Manager>("Quest_Manager"));
+        Quests();
         Wire(Add<Quest_Log>("Quest_Log"));
         Add<DroppedBackpackManager>("DroppedBackpackManager");
 
@@ -241,6 +244,7 @@ public static partial class Scenes
         tracks.Reset();
         GarneZo.Audio.MusicPlayer music = tracks.gameObject.AddComponent<GarneZo.Audio.MusicPlayer>();
         Set(music, "_tracks", new List<AudioClip> { new AudioClip { name = "Level Track", length = 120f } });
+        LevelMusic(music, music.Tracks[0]);
     }
 
     /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>
