@@ -253,6 +253,7 @@ public static partial class Scenes
         GameObject canvas = new GameObject("MainCanvas", typeof(RectTransform));
         canvas.AddComponent<Canvas>();
         canvas.AddComponent<MainCanvas>();
+        canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
     }
 
     /// <summary>
@@ -481,7 +482,7 @@ public static partial class Scenes
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
 
-        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", null);
+        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
         GameObject prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
