@@ -467,6 +467,7 @@ public static partial class Scenes
 
     private static InventoryUI BuildHud()
     {
+        Transform hud = MainCameraNew();
         GameObject cm = new GameObject("CM Camera");
         CameraController camera = cm.AddComponent<CameraController>();
         camera.virtualCam = cm.AddComponent<Cinemachine.CinemachineVirtualCamera>();
@@ -490,12 +491,13 @@ public static partial class Scenes
         numbers.numberPrefab = numbers.blockPrefab = number;
 
         Wire(Add<RectTransform>("UIDragDropManager").gameObject.AddComponent<UIDragDropManager>());
-        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI"));
+        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI", hud));
         GameObject notice = new GameObject("Notification");
         notice.SetActive(false);
+        notice.transform.SetParent(hud, false);
         notice.AddComponent<Animator>();
         inventory.notificationPrefab = Wire(notice.AddComponent<NotificationController>());
-        Hotbar hotbar = Add<Hotbar>("Hotbar");
+        Hotbar hotbar = Add<Hotbar>("Hotbar", hud);
         hotbar.gameObject.AddComponent<AudioSource>();
         hotbar.popupMenu = Add<ItemPopupMenu>("PopupMenu", hotbar.transform);
         hotbar.roll = Wire(Add<AbilitySlot>("Roll", hotbar.transform));

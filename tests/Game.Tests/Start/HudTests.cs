@@ -1,5 +1,7 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.PostProcessing;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.StartJobs
@@ -19,6 +21,69 @@ namespace Game.Tests.StartJobs
             Assert.Equal("-" + (100f - Player.Instance.health.HP), number.GetComponentInChildren<TextMeshProUGUI>().text);
             Vector3 seen = Camera.main.WorldToViewportPoint(Player.Instance.transform.position);
             Assert.Equal(new Vector2(seen.x * Screen.width - Screen.width / 2f, seen.y * Screen.height - Screen.height / 2f), number.thisObjRec.anchoredPosition);
+            Assert.Equal("", errors);
+        }
+
+        /// <summary>The planar way the point-and-click walk goes from the island's camera angle.</summary>
+        private static readonly Vector3 Ahead = new Vector3(1f, 0f, 1f).normalized;
+
+        /// <summary>A level's LoadLevel: a trigger three steps ahead of the spot, leading to the level, and the exit where it lets the player in.</summary>
+        private static void Door(Vector3 spot, int level, Vector3 exit)
+        {
+            GameObject go = new GameObject("LoadLevel");
+            go.transform.position = spot + Ahead * 3f;
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            go.GetComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
+            LoadLevel door = go.AddComponent<LoadLevel>();
+            door.loadLevel = level;
+            door.exitPoint = new GameObject("Exit").transform;
+            door.exitPoint.position = exit;
+            door.postProcessing = ScriptableObject.CreateInstance<PostProcessingProfile>();
+        }
+
+        /// <summary>Walks ahead into the level's door and runs until the level it leads to is in.</summary>
+        private static void WalkThrough(string level)
+        {
+            Program.Walk(1.5f);
+            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != level; i++)
+            {
+                Engine.Step(1f / 30f);
+            }
+            Program.Run(1f);
+            Assert.Equal(level, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ATripThroughTheLevelsDoorsComesBackAtTheIslandsExitWithTheSameCameraAndHud()
+        {
+            Vector3 islandExit = new Vector3(-20f, 0.1f, -20f), townExit = new Vector3(5f, 0.1f, 5f);
+            SaveFileUIManager saves = Start();
+            Engine.SceneBuilder = s =>
+            {
+                Scenes.Build(s);
+                if (s.name == "IslandScene")
+                {
+                    Door(new Vector3(12f, 0f, 30f), 4, islandExit);
+                }
+                else if (s.name == "TownScene")
+                {
+                    Door(townExit, 3, townExit);
+                }
+            };
+            Assert.True(Program.Play(saves, "Alpha"));
+            GameObject cam = Camera.main.gameObject;
+            InventoryUI hud = InventoryUI.Instance;
+            Assert.Same(cam.transform, hud.transform.parent.parent);
+
+            WalkThrough("TownScene");
+            Assert.InRange(Vector3.Distance(townExit, Player.Instance.transform.position), 0f, 1f);
+            WalkThrough("IslandScene");
+            Assert.InRange(Vector3.Distance(islandExit, Player.Instance.transform.position), 0f, 1f);
+            Assert.Same(cam, Camera.main.gameObject);
+            Assert.Same(cam, NamedSingleton.namedSingletons["Main Camera New"].Item1);
+            Assert.NotNull(cam.GetComponent<PostProcessingBehaviour>().profile);
+            Assert.Same(hud, InventoryUI.Instance);
+            Assert.Single(Object.FindObjectsOfType<InventoryUI>());
             Assert.Equal("", errors);
         }
     }

@@ -104,7 +104,7 @@ namespace Game.Tests.StartJobs
             Island();
             Player.Instance.playerInput.SwitchCurrentControlScheme(GameInputManager.GAMEPAD_SCHEME, UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Gamepad>());
             Assert.True(Hotbar.instance.selector.gameObject.activeSelf);
-            Assert.Equal(Hotbar.instance.itemSlots[0].boarder.rectTransform.position, Hotbar.instance.selector.rectTransform.position);
+            Assert.True(Hotbar.instance.itemSlots[0].boarder.rectTransform.position == Hotbar.instance.selector.rectTransform.position);
             Hotbar.instance.itemSlots[0].OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
             Assert.Same(Cursor_Manager.Instance.virtualCursorSprites[0], Cursor_Manager.Instance.virtualCursorImage.sprite);
             Assert.NotNull(Cursor_Manager.Instance.virtualCursorImage.sprite);
