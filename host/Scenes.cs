@@ -475,8 +475,11 @@ public static partial class Scenes
         cm.AddComponent<Cinemachine.CinemachineRecomposer>();
         ScreenshotMode shots = Wire(Add<ScreenshotMode>("ScreenshotMode"));
         shots.postProccess = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
-        shots.dofEffect = shots.gameObject.AddComponent<DepthOfFieldEffect>();
-        shots.turnOffUI = shots.hideScreenshotUI = new GameObject[0];
+        shots.dofEffect = hud.parent.GetComponent<DepthOfFieldEffect>();
+        shots.turnOffUI = new[] { hud.gameObject };
+        shots.hideScreenshotUI = new GameObject[0];
+        shots.screenshotUIGroup.SetActive(false);
+        UnityEngine.Object.FindObjectOfType<PauseMenu>().screenshotScript = shots;
         shots.ambOccToggleElement = Toggle("AmbientOcclusion", shots.transform);
         shots.colourToggleElement = Toggle("Grading", shots.transform);
         shots.vigToggleElement = Toggle("Vignette", shots.transform);

@@ -86,5 +86,34 @@ namespace Game.Tests.StartJobs
             Assert.Single(Object.FindObjectsOfType<InventoryUI>());
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void ScreenshotModeHidesTheHudShowsItsOwnUiAndFocusesTheCameraUntilLeft()
+        {
+            Play();
+            Program.Run(1f);
+            ScreenshotMode shots = ScreenshotMode.Instance;
+            PostProcessingBehaviour camera = Camera.main.GetComponent<PostProcessingBehaviour>();
+            PostProcessingProfile own = camera.profile;
+            Assert.False(shots.screenshotUIGroup.activeInHierarchy);
+
+            Program.Press("ScreenShot");
+            Assert.Equal(States.Screenshot, PlayerInfo.playerState);
+            Assert.False(InventoryUI.Instance.gameObject.activeInHierarchy);
+            Assert.False(Hotbar.instance.gameObject.activeInHierarchy);
+            Assert.True(shots.screenshotUIGroup.activeInHierarchy);
+            Assert.Same(shots.postProccess, camera.profile);
+            Assert.True(Camera.main.GetComponent<DepthOfFieldEffect>().enabled);
+            Program.Run(1f);
+
+            Program.Press("ScreenShot");
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+            Assert.True(InventoryUI.Instance.gameObject.activeInHierarchy);
+            Assert.False(shots.screenshotUIGroup.activeInHierarchy);
+            Assert.Same(own, camera.profile);
+            Assert.False(Camera.main.GetComponent<DepthOfFieldEffect>().enabled);
+            Program.Run(1f);
+            Assert.Equal("", errors);
+        }
     }
 }
