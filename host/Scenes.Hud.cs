@@ -22,4 +22,20 @@ public static partial class Scenes
         hud.SetParent(cam.transform, false);
         return hud;
     }
+
+    /// <summary>
+    /// The HUD's low-health effects: a red overlay that deepens, and the main camera's colour that drains and splits, as
+    /// health falls through its low range.
+    /// </summary>
+    private static HealthFX HealthEffects(Transform hud)
+    {
+        HealthFX fx = Add<HealthFX>("HealthFX", hud);
+        fx.redOverlayImage = Ui<Image>("RedOverlay", fx.transform);
+        fx.redOverlayColor = new Gradient();
+        fx.redOverlayColor.SetKeys(new[] { new GradientColorKey(Color.red, 0f) }, new[] { new GradientAlphaKey(0f, 0f), new GradientAlphaKey(0.5f, 1f) });
+        fx.profile = hud.parent.GetComponent<PostProcessingBehaviour>().profile;
+        fx.abberationAmount = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        fx.saturationAmount = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+        return fx;
+    }
 }

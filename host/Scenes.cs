@@ -517,6 +517,7 @@ public static partial class Scenes
             slot.boarder = Ui<Image>("Border", slot.transform);
         }
         hotbar.selector = Ui<Image>("Selector", hotbar.transform);
+        hotbar.healthFX = HealthEffects(hud);
         Wire(hotbar);
         return inventory;
     }

@@ -2,6 +2,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.StartJobs
@@ -113,6 +114,25 @@ namespace Game.Tests.StartJobs
             Assert.Same(own, camera.profile);
             Assert.False(Camera.main.GetComponent<DepthOfFieldEffect>().enabled);
             Program.Run(1f);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AHardFallTurnsTheScreenRedAndDrainsTheCamerasColour()
+        {
+            Play();
+            Program.Run(1f);
+            PostProcessingProfile seen = Camera.main.GetComponent<PostProcessingBehaviour>().profile;
+            Image overlay = Hotbar.instance.healthFX.redOverlayImage;
+            Assert.Equal(0f, overlay.color.a);
+            Assert.Equal(1f, seen.colorGrading.settings.basic.saturation);
+
+            PlayerInfo.motor.SetPositionAndRotation(Player.Instance.transform.position + Vector3.up * 12f, Quaternion.identity);
+            Program.Run(3f);
+            Assert.InRange(Player.Instance.health.HP, 1f, 30f);
+            Assert.True(overlay.color.a > 0.1f);
+            Assert.True(seen.colorGrading.settings.basic.saturation < 0.8f);
+            Assert.True(seen.chromaticAberration.settings.intensity > 0.2f);
             Assert.Equal("", errors);
         }
     }
