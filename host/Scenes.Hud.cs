@@ -1,3 +1,4 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
@@ -37,5 +38,29 @@ public static partial class Scenes
         fx.abberationAmount = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         fx.saturationAmount = AnimationCurve.Linear(0f, 1f, 1f, 0f);
         return fx;
+    }
+
+    /// <summary>
+    /// The inventory's counter and notice for each resource of the pouch, in the pouch's own order, which the pouch binds
+    /// to by index when it starts: a count with its fill bar, and an inactive notice that shows "+n", "-n" and "Full of".
+    /// </summary>
+    private static void Counts(InventoryUI inventory, Player_ResourceManager pouch)
+    {
+        Transform counts = Ui<RectTransform>("Resources", inventory.transform).transform;
+        Transform notices = Ui<RectTransform>("Resource Notices", inventory.transform).transform;
+        inventory.resources = new Cost[pouch.resources.Length];
+        inventory.notifications = new NotificationController[pouch.resources.Length];
+        for (int i = 0; i < pouch.resources.Length; i++)
+        {
+            Scriptable_Resource resource = pouch.resources[i].resource;
+            Image bar = Ui<Image>(resource.itemName.ToString(), counts);
+            inventory.resources[i] = new Cost { resource = resource, container = bar, text = Ui<TextMeshProUGUI>("Count", bar.transform) };
+            GameObject notice = new GameObject(resource.itemName.ToString(), typeof(RectTransform));
+            notice.SetActive(false);
+            notice.transform.SetParent(notices, false);
+            notice.AddComponent<Animator>();
+            inventory.notifications[i] = Wire(notice.AddComponent<NotificationController>());
+            inventory.notifications[i].thisResource = resource.itemName;
+        }
     }
 }

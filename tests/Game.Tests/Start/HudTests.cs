@@ -135,5 +135,38 @@ namespace Game.Tests.StartJobs
             Assert.True(seen.chromaticAberration.settings.intensity > 0.2f);
             Assert.Equal("", errors);
         }
+
+        /// <summary>Drops a pile of that much wood at the player's feet and runs until it is picked up (it settles for 0.6 s).</summary>
+        private static void DropWood(int amount)
+        {
+            Set(Object.Instantiate(Resources.Load<GameObject>("Pickups/WoodPickup"), Player.Instance.transform.position, Quaternion.identity).GetComponent<Item_Pickup>(), "itemQuantity", amount);
+            Program.Run(0.8f);
+        }
+
+        [Fact]
+        public void PickedUpWoodShowsItsCountAndNoticesUntilThePouchIsFull()
+        {
+            Play();
+            Program.Run(1f);
+            Player_ResourceManager pouch = Player_ResourceManager.Instance;
+            int wood = System.Array.FindIndex(pouch.resources, c => c.resource.itemName == ResourceTypes.Wood);
+            NotificationController notice = InventoryUI.Instance.notifications[wood];
+            Assert.Equal(pouch.resources.Length, InventoryUI.Instance.notifications.Length);
+            Assert.Equal("0", pouch.resources[wood].text.text);
+            Assert.False(notice.gameObject.activeSelf);
+
+            DropWood(pouch.maxAmount);
+            Assert.Equal(pouch.maxAmount.ToString("n0"), pouch.resources[wood].text.text);
+            Assert.True(notice.gameObject.activeInHierarchy);
+            Assert.StartsWith("+" + pouch.maxAmount.ToString("n0") + " ", notice.textMain.text);
+            Program.Run(2f);
+            Assert.False(notice.gameObject.activeSelf);
+
+            DropWood(10);
+            Assert.True(notice.gameObject.activeInHierarchy);
+            Assert.True(notice.textFull.enabled);
+            Assert.Equal("Full of Wood", notice.textFull.text);
+            Assert.Equal("", errors);
+        }
     }
 }
