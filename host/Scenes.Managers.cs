@@ -71,15 +71,4 @@ public static partial class Scenes
         effects.fogAmount = 0.01f;
         effects.bloomAmount = 1f;
     }
-
-    /// <summary>
-    /// The main camera's post-processing, which the sky's bloom and the scene's effects find by the camera's name as a
-    /// NamedSingleton, kept across the gameplay scenes.
-    /// </summary>
-    private static void CameraEffects(GameObject cam)
-    {
-        cam.name = "Main Camera New";
-        cam.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
-        cam.AddComponent<NamedSingleton>();
-    }
 }

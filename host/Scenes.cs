@@ -225,7 +225,6 @@ public static partial class Scenes
         Cameras();
         Camera.main.transform.rotation = Quaternion.Euler(35f, 45f, 0f);
         Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
-        CameraEffects(Camera.main.gameObject);
         Databases(true);
         Managers(Wire(Add<GameManager>("GameManager")));
         StatsManager stats = Add<StatsManager>("StatsManager");
@@ -234,6 +233,7 @@ public static partial class Scenes
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
+        Counts(inventory, UnityEngine.Object.FindObjectOfType<Player_ResourceManager>());
         Quests();
         Wire(Add<Quest_Log>("Quest_Log"));
         Add<DroppedBackpackManager>("DroppedBackpackManager");
@@ -257,6 +257,7 @@ public static partial class Scenes
         GameObject canvas = new GameObject("MainCanvas", typeof(RectTransform));
         canvas.AddComponent<Canvas>();
         canvas.AddComponent<MainCanvas>();
+        canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
     }
 
     /// <summary>
@@ -470,6 +471,7 @@ public static partial class Scenes
 
     private static InventoryUI BuildHud()
     {
+        Transform hud = MainCameraNew();
         GameObject cm = new GameObject("CM Camera");
         CameraController camera = cm.AddComponent<CameraController>();
         camera.virtualCam = cm.AddComponent<Cinemachine.CinemachineVirtualCamera>();
@@ -477,15 +479,18 @@ public static partial class Scenes
         cm.AddComponent<Cinemachine.CinemachineRecomposer>();
         ScreenshotMode shots = Wire(Add<ScreenshotMode>("ScreenshotMode"));
         shots.postProccess = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
-        shots.dofEffect = shots.gameObject.AddComponent<DepthOfFieldEffect>();
-        shots.turnOffUI = shots.hideScreenshotUI = new GameObject[0];
+        shots.dofEffect = hud.parent.GetComponent<DepthOfFieldEffect>();
+        shots.turnOffUI = new[] { hud.gameObject };
+        shots.hideScreenshotUI = new GameObject[0];
+        shots.screenshotUIGroup.SetActive(false);
+        UnityEngine.Object.FindObjectOfType<PauseMenu>().screenshotScript = shots;
         shots.ambOccToggleElement = Toggle("AmbientOcclusion", shots.transform);
         shots.colourToggleElement = Toggle("Grading", shots.transform);
         shots.vigToggleElement = Toggle("Vignette", shots.transform);
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
 
-        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", null);
+        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
         GameObject prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
@@ -493,12 +498,13 @@ public static partial class Scenes
         numbers.numberPrefab = numbers.blockPrefab = number;
 
         Wire(Add<RectTransform>("UIDragDropManager").gameObject.AddComponent<UIDragDropManager>());
-        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI"));
+        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI", hud));
         GameObject notice = new GameObject("Notification");
         notice.SetActive(false);
+        notice.transform.SetParent(hud, false);
         notice.AddComponent<Animator>();
         inventory.notificationPrefab = Wire(notice.AddComponent<NotificationController>());
-        Hotbar hotbar = Add<Hotbar>("Hotbar");
+        Hotbar hotbar = Add<Hotbar>("Hotbar", hud);
         hotbar.gameObject.AddComponent<AudioSource>();
         hotbar.popupMenu = Add<ItemPopupMenu>("PopupMenu", hotbar.transform);
         hotbar.roll = Wire(Add<AbilitySlot>("Roll", hotbar.transform));
@@ -515,6 +521,7 @@ public static partial class Scenes
             slot.boarder = Ui<Image>("Border", slot.transform);
         }
         hotbar.selector = Ui<Image>("Selector", hotbar.transform);
+        hotbar.healthFX = HealthEffects(hud);
         Wire(hotbar);
         BuildHudParts(hotbar);
         return inventory;
