@@ -450,6 +450,7 @@ public static partial class Scenes
         }
         input.actionEvents = events.ToArray();
         input.controlsChangedEvent.AddListener(player.OnControlsChanged);
+        PlayerParts(player);
         return player;
     }
 
@@ -481,7 +482,7 @@ public static partial class Scenes
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
 
-        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", null);
+        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
         GameObject prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
