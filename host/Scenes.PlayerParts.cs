@@ -1,11 +1,29 @@
 using UnityEngine;
 
-/// <summary>The parts of the player's prefab that its other jobs need: the hurtbox.</summary>
+/// <summary>The parts of the player's prefab that its other jobs need (the hurtbox), and the pack its death drops.</summary>
 public static partial class Scenes
 {
     /// <summary>Adds to the player the parts its prefab holds beside those BuildPlayer sets: the hurtbox on its capsule.</summary>
     private static void PlayerParts(Player player)
     {
         player.gameObject.AddComponent<Hurtbox>().health = player.GetComponent<Health>();
+    }
+
+    /// <summary>
+    /// The dropped-pack manager's pack prefab, one entry for each of the databases' four backpack levels, and the ground it
+    /// lays a pack on.
+    /// </summary>
+    private static void DroppedPacks(DroppedBackpackManager manager)
+    {
+        // Under an inactive holder that goes with the manager, which lives on through the level loads.
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        prefabs.transform.SetParent(manager.transform, false);
+        GameObject pack = new GameObject("DroppedBackpack");
+        pack.transform.SetParent(prefabs.transform, false);
+        pack.AddComponent<BoxCollider>().isTrigger = true;
+        DroppedBackpack prefab = pack.AddComponent<DroppedBackpack>();
+        Set(manager, "droppedBackpackPrefabs", new[] { prefab, prefab, prefab, prefab });
+        Set(manager, "groundLayerMask", (LayerMask)LayerMask.GetMask("Terrain"));
     }
 }

@@ -233,7 +233,7 @@ public static partial class Scenes
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
         Wire(Add<Quest_Manager>("Quest_Manager"));
         Wire(Add<Quest_Log>("Quest_Log"));
-        Add<DroppedBackpackManager>("DroppedBackpackManager");
+        DroppedPacks(Add<DroppedBackpackManager>("DroppedBackpackManager"));
 
         TrackPlayer tracks = Add<TrackPlayer>("Level Music");
         tracks.gameObject.AddComponent<AudioSource>();
