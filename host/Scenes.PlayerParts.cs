@@ -1,12 +1,17 @@
 using UnityEngine;
 
-/// <summary>The parts of the player's prefab that its other jobs need (the hurtbox), and the pack its death drops.</summary>
+/// <summary>The parts of the player's prefab that its other jobs need (hurtbox, fishing), and the pack its death drops.</summary>
 public static partial class Scenes
 {
-    /// <summary>Adds to the player the parts its prefab holds beside those BuildPlayer sets: the hurtbox on its capsule.</summary>
+    /// <summary>
+    /// Adds to the player the parts its prefab holds beside those BuildPlayer sets: the hurtbox on its capsule, the fishing
+    /// state's catch clip and the fishing minigame's controller, which goes with the player through the levels.
+    /// </summary>
     private static void PlayerParts(Player player)
     {
         player.gameObject.AddComponent<Hurtbox>().health = player.GetComponent<Health>();
+        ((Lenstate_Fishing)Get(player, "fishingState")).catchAnimation = new AnimationClip { name = "Catch", length = 1.5f };
+        Add<Minigame.Fishing.FishingController>("FishingController", player.transform);
     }
 
     /// <summary>

@@ -31,7 +31,6 @@ namespace Game.Tests.MinigamesJobs
             player = MakePlayer(Vector3.zero, actions, "Fishing_Mode");
             reel = Bind(player, "Fishing_Mode/Reel", player.ReelLine);
             cancel = Bind(player, "Fishing_Mode/Cancel", player.CancelFishing);
-            new GameObject("Controller").AddComponent<FishingController>();
             fish = Res(ResourceTypes.GoldCoins + 20);
             bigFish = Res(ResourceTypes.GoldCoins + 21);
             fish.itemProfile = With(ScriptableObject.CreateInstance<ItemProfile>(), "_itemSet", ItemSet.FishRaw);
@@ -86,7 +85,6 @@ namespace Game.Tests.MinigamesJobs
             });
 
             fishing = (Lenstate_Fishing)typeof(Player).GetField("fishingState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
-            fishing.catchAnimation = new AnimationClip { length = 2f };
             PlayerInfo.activeWeapon = rod;
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             typeof(Player).GetProperty("currentState").SetValue(player, fishing);

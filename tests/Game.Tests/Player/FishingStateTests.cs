@@ -10,7 +10,7 @@ namespace Game.Tests.PlayerJobs
     public class FishingStateTests : EngineTest
     {
         /// <summary>A rod whose cast is the one-second swing: the line flies out in the active phase, the zone is sought in the crit window.</summary>
-        private static ItemProfile Rod()
+        internal static ItemProfile Rod()
         {
             return PlayerRig.Profile<FishingRod>("Rod", setup: rod =>
             {
@@ -38,7 +38,7 @@ namespace Game.Tests.PlayerJobs
             });
         }
 
-        private static FishingZone Pond(Vector3 at)
+        internal static FishingZone Pond(Vector3 at)
         {
             FishingPatternRewardGroup group = new FishingPatternRewardGroup();
             EngineTest.Set(group, "pattern", ScriptableObject.CreateInstance<FishingPattern>());
@@ -51,7 +51,6 @@ namespace Game.Tests.PlayerJobs
                 EngineTest.Set(zone, "fishParticles", new ParticleSystem[0]);
                 EngineTest.Set(zone, "patternRewards", new List<FishingPatternRewardGroup> { group });
                 zone.fishRange = new Vector2Int(1, 1);
-                new GameObject("Fishing").AddComponent<FishingController>();
             });
             return zone;
         }

@@ -1,9 +1,13 @@
+using Minigame;
+using Minigame.Fishing;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
 using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>The player's own parts, driven from `play`'s island: hurtbox, the pack dropped at death.</summary>
+    /// <summary>The player's own parts, driven from `play`'s island: hurtbox, the pack dropped at death, fishing.</summary>
     public class PlayerPartsTests : IslandTest
     {
         [Fact]
@@ -44,6 +48,45 @@ namespace Game.Tests.StartJobs
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
             Assert.Equal(10, Player_ResourceManager.Instance.resources[0].amount);
             Assert.Empty(DroppedBackpackManager.GetBackpacks());
+            Assert.Equal("", errors);
+        }
+
+        /// <summary>Moves the mouse over the point, as a player does to aim a cast.</summary>
+        private static void PointAt(Vector3 point)
+        {
+            foreach (InputDevice device in InputSystem.devices)
+            {
+                if (device.native && device is Mouse)
+                {
+                    InputState.Change(device, new MouseState { position = Camera.main.WorldToScreenPoint(point) });
+                }
+            }
+        }
+
+        [Fact]
+        public void ARodCastIntoWaterAheadStartsTheRoundAndCancelReelsInBackToTheGround()
+        {
+            Play();
+            Player player = Player.Instance;
+            FishingZone pond = PlayerJobs.FishingStateTests.Pond(player.transform.position + player.transform.forward * 3f + Vector3.up * 0.4f);
+            player.EquipItem(PlayerJobs.FishingStateTests.Rod(), false, 0);
+            Program.Press("Item1");
+            PointAt(pond.transform.position);
+            Program.Run(0.5f);
+            // The Attack key (left Ctrl) held and let go: the cast switches the controls to the fishing map.
+            InputAction attack = Program.Action("Attack");
+            attack.Raise(1f);
+            Program.Run(0.1f);
+            attack.Raise(0f);
+            Assert.Equal(States.Fishing, PlayerInfo.playerState);
+            Program.Run(1.5f);
+            Assert.Equal(MinigameState.Pregame, FishingController.GameState);
+
+            Program.Press("Cancel");
+            Assert.Equal(MinigameState.Canceled, FishingController.GameState);
+            Program.Run(3f);
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+            Assert.Equal(GameInputManager.MOUSE_ACTION_MAP, player.playerInput.currentActionMap.name);
             Assert.Equal("", errors);
         }
     }
