@@ -1,6 +1,7 @@
+using System.Reflection;
 using UnityEngine;
 
-/// <summary>The parts of the player's prefab that its other jobs need (hurtbox, fishing), and the pack its death drops.</summary>
+/// <summary>The parts of the player's prefab that its other jobs need (hurtbox, fishing, audio), and the pack its death drops.</summary>
 public static partial class Scenes
 {
     /// <summary>
@@ -12,6 +13,47 @@ public static partial class Scenes
         player.gameObject.AddComponent<Hurtbox>().health = player.GetComponent<Health>();
         ((Lenstate_Fishing)Get(player, "fishingState")).catchAnimation = new AnimationClip { name = "Catch", length = 1.5f };
         Add<Minigame.Fishing.FishingController>("FishingController", player.transform);
+        PlayerAudio(player);
+    }
+
+    /// <summary>
+    /// The player's audio: the movement sounds (a sound named after each of the controller's sound fields), the ground its
+    /// footsteps cast at (objects, terrain, water) from just above the feet, the water splash, the terrain texture reader
+    /// beside it, and the listener over the player's head: the body the ambience zones look for, placed by the
+    /// Player_AudioManager.
+    /// </summary>
+    private static void PlayerAudio(Player player)
+    {
+        Player_AudioController audio = player.audioController;
+        foreach (FieldInfo f in typeof(Player_AudioController).GetFields())
+        {
+            if (f.FieldType == typeof(Stem.ID))
+            {
+                f.SetValue(audio, new Stem.ID(f.Name));
+            }
+        }
+        audio.rayLayer = LayerMask.GetMask("Default", "Terrain", "Water");
+        audio.raycastPos = new GameObject("StepRay").transform;
+        audio.raycastPos.SetParent(audio.transform, false);
+        audio.raycastPos.localPosition = Vector3.up * 0.5f;
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        prefabs.transform.SetParent(audio.transform, false);
+        Set(audio, "waterStepParticles", Add<ParticleSystem>("WaterStep", prefabs.transform).gameObject);
+        audio.gameObject.AddComponent<GetTerrainTexture>().terrainRayLayer = LayerMask.GetMask("Terrain");
+
+        GameObject ears = new GameObject("PlayerAudio");
+        ears.tag = "PlayerAudio";
+        ears.layer = player.gameObject.layer;
+        ears.transform.SetParent(player.transform, false);
+        SphereCollider body = ears.AddComponent<SphereCollider>();
+        body.isTrigger = true;
+        body.radius = 0.1f;
+        Player_AudioManager manager = ears.AddComponent<Player_AudioManager>();
+        Set(manager, "listener", ears.AddComponent<AudioListener>());
+        Set(manager, "player", player.transform);
+        // Raised towards the sky, as SetDistance says: over the head (the capsule is 2 high), clear of the shots from the hands.
+        Set(manager, "offset", Vector3.up * 2.5f);
     }
 
     /// <summary>

@@ -397,7 +397,6 @@ public static partial class Scenes
         PlayerClothing model = Clothing(go.transform);
         model.gameObject.AddComponent<Animator>();
         Player_AudioController audio = Add<Player_AudioController>("Audio", go.transform);
-        audio.raycastPos = audio.transform;
         Transform backpack = new GameObject("BackpackHolder").transform;
         backpack.SetParent(go.transform, false);
         ParticleSystem water = Add<ParticleSystem>("WaterParticles", go.transform);

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>The player's own parts, driven from `play`'s island: hurtbox, the pack dropped at death, fishing.</summary>
+    /// <summary>The player's own parts, driven from `play`'s island: hurtbox, the pack dropped at death, fishing, audio.</summary>
     public class PlayerPartsTests : IslandTest
     {
         [Fact]
@@ -87,6 +87,47 @@ namespace Game.Tests.StartJobs
             Program.Run(3f);
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
             Assert.Equal(GameInputManager.MOUSE_ACTION_MAP, player.playerInput.currentActionMap.name);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void TheIslandsPlayerHearsTheGroundItWalksOnAndTheAmbienceZoneItStandsIn()
+        {
+            Play();
+            Player player = Player.Instance;
+            // Level content: grass terrain (splat layer 1) under the island, a beach zone and a low wooden deck where the player stands.
+            GameObject land = new GameObject("Terrain") { tag = "Terrain", layer = LayerMask.NameToLayer("Terrain") };
+            Terrain terrain = land.AddComponent<Terrain>();
+            terrain.terrainData.size = new Vector3(100f, 10f, 100f);
+            float[,,] splat = new float[1, 1, 2];
+            splat[0, 0, 1] = 1f;
+            terrain.terrainData.SetAlphamaps(0, 0, splat);
+            land.AddComponent<TerrainCollider>();
+            land.AddComponent<ActiveTerrainChanger>();
+            IslandAmbienceZone.curZones.Clear();
+            GameObject beachZone = new GameObject("Beach");
+            beachZone.transform.position = player.transform.position;
+            beachZone.AddComponent<BoxCollider>().isTrigger = true;
+            beachZone.transform.localScale = new Vector3(10f, 10f, 10f);
+            IslandAmbienceZone beach = beachZone.AddComponent<IslandAmbienceZone>();
+            GameObject deck = new GameObject("Deck");
+            deck.transform.position = player.transform.position;
+            deck.AddComponent<BoxCollider>().size = new Vector3(2f, 0.2f, 2f);
+            deck.AddComponent<Audio_Trigger>().material = MaterialType.wood;
+            Program.Run(0.5f);
+
+            Assert.Same(beach, IslandAmbienceZone.curZone);
+            Assert.Equal(player.transform.position + Vector3.up * 2.5f, Object.FindObjectOfType<AudioListener>().transform.position);
+            // A walk animation's footstep event: the ground check finds the deck underfoot.
+            player.audioController.Step(0);
+            Assert.Equal(deck.GetComponent<Audio_Trigger>(), player.audioController.curAudioTrigger);
+            // Off the deck: the jump's and the next step's sounds are picked by the terrain texture read under the feet.
+            Program.Walk(1f);
+            Program.Press("Jump");
+            Program.Run(1.5f);
+            player.audioController.Step(1);
+            Assert.Equal(1, player.audioController.GetComponent<GetTerrainTexture>().surfaceIndex);
+            Assert.Equal(player.transform.position + Vector3.up * 2.5f, Object.FindObjectOfType<AudioListener>().transform.position);
             Assert.Equal("", errors);
         }
     }
