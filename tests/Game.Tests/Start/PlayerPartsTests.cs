@@ -95,13 +95,14 @@ namespace Game.Tests.StartJobs
         {
             Play();
             Player player = Player.Instance;
-            // Level content: grass terrain (splat layer 1) under the island, a beach zone and a low wooden deck where the player stands.
+            // Level content: grass terrain (splat layer 1) just over the island's ground, a beach zone and a low wooden deck where the player stands.
             GameObject land = new GameObject("Terrain") { tag = "Terrain", layer = LayerMask.NameToLayer("Terrain") };
             Terrain terrain = land.AddComponent<Terrain>();
             terrain.terrainData.size = new Vector3(100f, 10f, 100f);
             float[,,] splat = new float[1, 1, 2];
             splat[0, 0, 1] = 1f;
             terrain.terrainData.SetAlphamaps(0, 0, splat);
+            land.transform.position = new Vector3(0f, 0.05f, 0f);
             land.AddComponent<TerrainCollider>();
             land.AddComponent<ActiveTerrainChanger>();
             IslandAmbienceZone.curZones.Clear();
