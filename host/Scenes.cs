@@ -236,7 +236,7 @@ public static partial class Scenes
         Counts(inventory, UnityEngine.Object.FindObjectOfType<Player_ResourceManager>());
         Quests();
         Wire(Add<Quest_Log>("Quest_Log"));
-        Add<DroppedBackpackManager>("DroppedBackpackManager");
+        DroppedPacks(Add<DroppedBackpackManager>("DroppedBackpackManager"));
 
         TrackPlayer tracks = Add<TrackPlayer>("Level Music");
         tracks.gameObject.AddComponent<AudioSource>();
@@ -402,7 +402,6 @@ public static partial class Scenes
         PlayerClothing model = Clothing(go.transform);
         model.gameObject.AddComponent<Animator>();
         Player_AudioController audio = Add<Player_AudioController>("Audio", go.transform);
-        audio.raycastPos = audio.transform;
         Transform backpack = new GameObject("BackpackHolder").transform;
         backpack.SetParent(go.transform, false);
         ParticleSystem water = Add<ParticleSystem>("WaterParticles", go.transform);
@@ -455,6 +454,7 @@ public static partial class Scenes
         }
         input.actionEvents = events.ToArray();
         input.controlsChangedEvent.AddListener(player.OnControlsChanged);
+        PlayerParts(player);
         return player;
     }
 
