@@ -257,8 +257,9 @@ public static partial class Scenes
 
     /// <summary>
     /// The player's actions asset: per line the map, the action, the Player handler its PlayerInput event calls ("-" for
-    /// none), B(utton) or V(alue), the keyboard and mouse binding ("WASD" for the 2D composite of those keys, "Click" for
-    /// the left button giving up, the way the point-and-click walk reads it) and the gamepad binding.
+    /// none), B(utton), V(alue) or P(ass-through, as a mouse wheel is), the keyboard and mouse binding ("WASD" for the 2D
+    /// composite of those keys, "Click" for the left button giving up, the way the point-and-click walk reads it) and the
+    /// gamepad binding.
     /// </summary>
     private static readonly string[] ActionTable =
     {
@@ -278,7 +279,7 @@ public static partial class Scenes
         "* Item4 OnItem4 B <Keyboard>/4 -",
         "* Item5 OnItem5 B <Keyboard>/5 -",
         "* Item6 OnItem6 B <Keyboard>/6 -",
-        "* Scroll OnScroll V <Mouse>/scroll/y -",
+        "* Scroll OnScroll P <Mouse>/scroll/y -",
         "* HotbarSelector OnMoveHotbarSelector V - <Gamepad>/dpad/x",
         "* UseSelection OnUseHotbarSelection B - <Gamepad>/dpad/up",
         "* Food UseFirstFood B <Keyboard>/f <Gamepad>/dpad/down",
@@ -336,7 +337,7 @@ public static partial class Scenes
             foreach (string mapName in a[0] == "*" ? PlayerMaps : new[] { a[0] })
             {
                 InputActionMap map = asset.FindActionMap(mapName) ?? asset.AddActionMap(mapName);
-                InputAction action = map.AddAction(a[1], a[3] == "V" ? InputActionType.Value : InputActionType.Button);
+                InputAction action = map.AddAction(a[1], a[3] == "V" ? InputActionType.Value : a[3] == "P" ? InputActionType.PassThrough : InputActionType.Button);
                 if (a[4] == "WASD")
                 {
                     action.AddCompositeBinding("2DVector").With("Up", "<Keyboard>/w", GameInputManager.KEYBOARD_SCHEME).With("Down", "<Keyboard>/s", GameInputManager.KEYBOARD_SCHEME)
