@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
 using Xunit;
 
 namespace Game.Tests.StartJobs
@@ -24,6 +25,46 @@ namespace Game.Tests.StartJobs
             Engine.Step(1f / 30f);
             scroll.Raise(0f);
             Assert.Equal(1, steps);
+            Assert.Equal("", errors);
+        }
+
+        /// <summary>A chest with its interaction collider a few metres ahead of the island's player, as a level holds one.</summary>
+        private static InteractableObject Chest()
+        {
+            InteractableObject chest = null;
+            Engine.Build(() =>
+            {
+                GameObject go = new GameObject("Chest");
+                go.transform.position = Player.Instance.transform.position + new Vector3(0f, 0.5f, 3f);
+                go.AddComponent<MeshRenderer>();
+                chest = go.AddComponent<InteractableObject>();
+                chest.interactionColliders.Add(go.AddComponent<BoxCollider>());
+            });
+            return chest;
+        }
+
+        /// <summary>Moves the mouse over the point, as the player does, and runs a few frames.</summary>
+        private static void Point(Vector3 world)
+        {
+            foreach (InputDevice device in InputSystem.devices)
+            {
+                if (device.native && device is Mouse)
+                {
+                    InputState.Change(device, new MouseState { position = Camera.main.WorldToScreenPoint(world) });
+                }
+            }
+            Program.Run(0.2f);
+        }
+
+        [Fact]
+        public void TheCursorOverAnInteractablePicksIt()
+        {
+            Island();
+            InteractableObject chest = Chest();
+            Point(chest.transform.position);
+            Assert.Same(chest, InteractionManager.nextInteraction);
+            Point(chest.transform.position + new Vector3(4f, -0.5f, 0f));
+            Assert.Null(InteractionManager.manuallySetInteractable);
             Assert.Equal("", errors);
         }
     }
