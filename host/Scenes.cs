@@ -231,6 +231,7 @@ public static partial class Scenes
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
+        DebugTools();
         Wire(Add<Quest_Manager>("Quest_Manager"));
         Wire(Add<Quest_Log>("Quest_Log"));
         Add<DroppedBackpackManager>("DroppedBackpackManager");

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -23,15 +22,9 @@ namespace Game.Tests.SavesJobs
             {
                 SavesKit.Sky(10f);
                 player = SavesKit.Player(new Vector3(1f, 0f, 2f), "DebugConsole:ToggleDebugConsole");
-                console = SavesKit.Wired<DebugConsole>(c =>
-                {
-                    c.completionText = new GameObject("Completion").AddComponent<TextMeshProUGUI>();
-                    c.inputField.gameObject.SetActive(false);
-                });
-                GameObject canvas = new GameObject("Debugger");
-                canvas.AddComponent<Canvas>();
-                overlay = SavesKit.Wired<CustomDebugger>(d => d.debugText = new GameObject("Text").AddComponent<TextMeshProUGUI>(), canvas);
-                canvas.AddComponent<SaveFile_Displayer>();
+                console = Scenes.DebugTools();
+                overlay = UnityEngine.Object.FindObjectOfType<CustomDebugger>();
+                overlay.gameObject.AddComponent<SaveFile_Displayer>();
                 SavesKit.Wired<WarpPortal>(w => w.landing.position = new Vector3(7f, 0f, 7f));
             });
         }

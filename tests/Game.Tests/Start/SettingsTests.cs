@@ -67,5 +67,24 @@ namespace Game.Tests.StartJobs
             Assert.Null(InteractionManager.manuallySetInteractable);
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void TheDebugConsoleKeyOpensTheConsoleWhoseCommandsRun()
+        {
+            Island();
+            Program.Press("DebugConsole");
+            TMPro.TMP_InputField field = Object.FindObjectOfType<DebugConsole>().inputField;
+            Assert.True(field.isFocused);
+            field.text = "sethunger 40";
+            field.onSubmit.Invoke(field.text);
+            Assert.Equal(40f, Player.Instance.hunger);
+            Assert.False(field.gameObject.activeSelf);
+
+            Program.Press("DebugConsole");
+            field.text = "debug";
+            field.onSubmit.Invoke(field.text);
+            Assert.True(Object.FindObjectOfType<CustomDebugger>().GetComponent<Canvas>().enabled);
+            Assert.Equal("", errors);
+        }
     }
 }
