@@ -17,4 +17,12 @@ public static partial class Scenes
         debugger.debugText = Ui<TMPro.TextMeshProUGUI>("Text", debugger.transform);
         return console;
     }
+
+    /// <summary>The manager that draws the hover outlines after the main camera renders, with blank outline and depth materials.</summary>
+    private static void Highlights()
+    {
+        CheddarHighlightManager highlights = Add<CheddarHighlightManager>("CheddarHighlightManager");
+        Set(highlights, "applyOutline", new Material((Shader)null));
+        Set(highlights, "addDepth", new Material((Shader)null));
+    }
 }

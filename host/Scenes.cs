@@ -232,6 +232,7 @@ public static partial class Scenes
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
         DebugTools();
+        Highlights();
         Wire(Add<Quest_Manager>("Quest_Manager"));
         Wire(Add<Quest_Log>("Quest_Log"));
         Add<DroppedBackpackManager>("DroppedBackpackManager");

@@ -190,7 +190,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs one frame: pending scene loads (and what they destroyed), input, Start, fixed steps, Update, Invokes, coroutines, LateUpdate, end of frame, deferred Destroy.</summary>
+        /// <summary>Runs one frame: pending scene loads (and what they destroyed), input, Start, fixed steps, Update, Invokes, coroutines, LateUpdate, OnRenderObject (the render), end of frame, deferred Destroy.</summary>
         public static void Step(float deltaTime)
         {
             inStep = true;
@@ -232,6 +232,7 @@ namespace UnityEngine
                 Dispatch("Update");
                 ResumeCoroutines(WaitNextFrame);
                 Dispatch("LateUpdate");
+                Dispatch("OnRenderObject");
                 inEndOfFrame = true;
                 ResumeCoroutines(WaitEndOfFrame);
                 inEndOfFrame = false;

@@ -53,7 +53,7 @@ namespace Game.Tests.StartJobs
                     InputState.Change(device, new MouseState { position = Camera.main.WorldToScreenPoint(world) });
                 }
             }
-            Program.Run(0.2f);
+            Program.Run(0.5f);
         }
 
         [Fact]
@@ -84,6 +84,30 @@ namespace Game.Tests.StartJobs
             field.text = "debug";
             field.onSubmit.Invoke(field.text);
             Assert.True(Object.FindObjectOfType<CustomDebugger>().GetComponent<Canvas>().enabled);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void TheCursorOverAnInteractableOutlinesItInItsProfilesColour()
+        {
+            Island();
+            InteractableObject chest = Chest();
+            CheddarHighlightEffect outline = new CheddarHighlightEffect();
+            EngineTest.Set(outline, "highlightType", CheddarHighlightType.Outline);
+            EngineTest.Set(outline, "highlightColor", Color.yellow);
+            CheddarHighlightProfile profile = ScriptableObject.CreateInstance<CheddarHighlightProfile>();
+            profile.HighlightEffects.Add(outline);
+            Engine.Build(() =>
+            {
+                CheddarHighlight highlight = chest.gameObject.AddComponent<CheddarHighlight>();
+                highlight.meshesToOutline.Add(chest.gameObject.AddComponent<MeshFilter>());
+                highlight.meshesToOutline[0].sharedMesh = new Mesh();
+                EngineTest.Set(highlight, "highlightProfiles", new System.Collections.Generic.List<CheddarHighlightProfile> { profile });
+            });
+            Point(chest.transform.position);
+            CheddarHighlightManager manager = Object.FindObjectOfType<CheddarHighlightManager>();
+            Material drawn = (Material)typeof(CheddarHighlightManager).GetField("outlineMat", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(manager);
+            Assert.Equal(Color.yellow, drawn.GetColor("_OutlineColor"));
             Assert.Equal("", errors);
         }
     }
