@@ -142,7 +142,7 @@ public static partial class Scenes
         go.AddComponent<Button>().onClick.AddListener(action);
     }
 
-    /// <summary>The pause and settings menu, with the frame cap choices its settings read.</summary>
+    /// <summary>The pause and settings menu, with the frame cap choices its settings read and its settings panel.</summary>
     public static PauseMenu Pause()
     {
         PauseMenu pause = Wire(Add<PauseMenu>("PauseMenu"));
@@ -152,6 +152,7 @@ public static partial class Scenes
         pause.settingsCloseButton.onClick.AddListener(pause.SettingsClose);
         pause.atkAimDropdown.image = pause.atkAimDropdown.gameObject.AddComponent<Image>();
         pause.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "90", "120", "Unlimited" });
+        SettingsPanel(pause);
         return pause;
     }
 
@@ -231,6 +232,7 @@ public static partial class Scenes
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
+        IslandSettings();
         DebugTools();
         Highlights();
         Wire(Add<Quest_Manager>("Quest_Manager"));

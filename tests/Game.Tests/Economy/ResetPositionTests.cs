@@ -13,12 +13,9 @@ namespace Game.Tests.EconomyJobs
             PlayerRig rig = new PlayerRig();
             rig.Player.playerInput.actions.AddActionMap("UI");
             PauseMenu pause = null;
-            ResetPositionButton reset = null;
             Engine.Build(() =>
             {
                 pause = Scenes.Pause();
-                reset = Scenes.Wire(Ui<ResetPositionButton>("ResetPosition"));
-                reset.resetButton.onClick.AddListener(reset.ResetPosition);
                 KillY pit = PlayerRig.Box("Pit", new Vector3(50f, -20f, 0f), new Vector3(20f, 4f, 20f)).gameObject.AddComponent<KillY>();
                 pit.useFadeSequence = true;
                 pit.fadeTime = 0.3f;
@@ -29,7 +26,8 @@ namespace Game.Tests.EconomyJobs
             PlayerInfo.lastStableGroundPosition = new Vector3(-5f, 0f, -5f);
             pause.PauseGame();
 
-            reset.resetButton.onClick.Invoke();
+            Program.Click(pause.resetPositionButton);
+            Program.Click(pause.resetPositionConfirmationWindow.transform.Find("Yes").gameObject);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(pause.pauseMenuActive);
             Assert.False(rig.Player.playerInput.currentActionMap.enabled);

@@ -101,10 +101,7 @@ namespace Game.Tests.PlayerJobs
                 {
                     toggle.onDisable = new UnityEvent();
                 }
-                PauseMenu pause = new GameObject("Pause").AddComponent<PauseMenu>();
-                pause.hudGroup = new CanvasGroup[0];
-                pause.screenshotScript = shots;
-                PlayerRig.Wire(pause);
+                Scenes.Pause().screenshotScript = shots;
             });
             PostProcessingProfile own = camera.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
             PlayerRig.Run(0.1f);

@@ -56,8 +56,6 @@ namespace Game.Tests.SavesJobs
             player = SavesKit.Play("IslandScene", Vector3.zero, "Pause:OnPause", "UI/Escape:OnEscape");
             PauseMenu pause = PauseMenu.Instance;
             pause.hudGroup = new[] { new GameObject("Hud").AddComponent<CanvasGroup>() };
-            pause.pauseCloseButton.onClick.AddListener(pause.UnPauseGame);
-            pause.settingsCloseButton.onClick.AddListener(pause.SettingsClose);
             var standard = player.playerInput.actions.FindActionMap("Player_StandardControls");
             pause.ToggleHUD(false);
             SavesKit.Press(player, "Pause");
@@ -93,7 +91,6 @@ namespace Game.Tests.SavesJobs
                 row = SavesKit.Wired<UIRebindActionBehaviour>(r => r.inputActionReference = InputActionReference.Create(jump));
             });
             PauseMenu pause = PauseMenu.Instance;
-            pause.rebindPopup = SavesKit.Wired<RebindPopup>(p => p.text = p.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
             pause.OnPause();
             pause.SettingsOpen();
 

@@ -70,15 +70,13 @@ namespace Game.Tests.SavesJobs
             return go;
         }
 
-        /// <summary>The PauseMenu every scene holds, its frame-cap dropdown listing its options.</summary>
-        public static PauseMenu Pause(Action<PauseMenu> set = null) => Wired<PauseMenu>(p =>
+        /// <summary>The host's PauseMenu, which every scene holds.</summary>
+        public static PauseMenu Pause()
         {
-            p.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "120", "Unlimited" });
-            p.atkAimDropdown.image = p.atkAimDropdown.gameObject.AddComponent<UnityEngine.UI.Image>();
-            p.mainVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
-            p.musicVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
-            set?.Invoke(p);
-        });
+            PauseMenu pause = null;
+            Engine.Build(() => pause = Scenes.Pause());
+            return pause;
+        }
 
         /// <summary>The menu's MainMenu, PauseMenu and save-slot list with its slot prefab (an inactive template, as a prefab asset is).</summary>
         public static SaveFileUIManager Slots()

@@ -85,8 +85,7 @@ namespace Game.Tests.StartJobs
             PauseMenu pause = PauseMenu.Instance;
             Program.Press("Pause");
             pause.SettingsOpen();
-            pause.ChangeInput(1);
-            pause.ApplyControlsSettings();
+            pause.inputDropdown.value = 1;
             Program.Click(pause.settingsCloseButton.gameObject);
             Program.Click(pause.pauseCloseButton.gameObject);
             Assert.Equal(GameInputManager.WASD_ACTION_MAP, Player.Instance.playerInput.currentActionMap.name);

@@ -8,6 +8,66 @@ namespace Game.Tests.StartJobs
     /// <summary>The island's settings, debug console, hover outlines, cursor picking and mouse wheel, driven as a player would.</summary>
     public class SettingsTests : IslandTest
     {
+        /// <summary>The pause menu opened with the Pause key, then its settings panel through its Settings button.</summary>
+        private static PauseMenu OpenSettings()
+        {
+            PauseMenu pause = PauseMenu.Instance;
+            Program.Press("Pause");
+            Program.Click(pause.pauseGroup.transform.Find("Settings").gameObject);
+            Assert.True(pause.settingsGroup.activeSelf);
+            return pause;
+        }
+
+        [Fact]
+        public void TheSettingsPanelsControlsChangeTheGameAndAreSaved()
+        {
+            KeepStatics(typeof(Settings));
+            Island();
+            PauseMenu pause = OpenSettings();
+            pause.mainVolumeSlider.value = 2f;
+            pause.mainVolumeMixer.audioMixer.GetFloat("Master Volume", out float main);
+            Assert.Equal(-5f, main);
+            pause.uiScale.value = 3;
+            Assert.Equal(1.5f, UIScaler.globalScale);
+            pause.toggleHUD.isOn = false;
+            Assert.Equal(0f, Hotbar.instance.GetComponent<CanvasGroup>().alpha);
+            pause.inputDropdown.value = 1;
+            Program.Click(pause.settingsCloseButton.gameObject);
+            Program.Click(pause.pauseCloseButton.gameObject);
+            Assert.Equal(GameInputManager.WASD_ACTION_MAP, Player.Instance.playerInput.currentActionMap.name);
+            Assert.Equal(2f, PlayerPrefs.GetFloat("MainVolume"));
+            Assert.Equal(3, PlayerPrefs.GetInt("UIScale"));
+
+            Program.Press("Pause");
+            Assert.Equal(1f, Hotbar.instance.GetComponent<CanvasGroup>().alpha);
+            Assert.False(pause.pauseMenuActive);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ARebindRowRebindsBothControlMapsAndTheResetPositionButtonAsksFirst()
+        {
+            Island();
+            PauseMenu pause = OpenSettings();
+            InputActionAsset actions = Player.Instance.playerInput.actions;
+            Program.Click(pause.controlListMouse.transform.Find("Jump").GetComponent<UIRebindActionBehaviour>().rebindButton.gameObject);
+            Assert.True(pause.rebindPopup.group.activeSelf);
+            InputActionRebindingExtensions.RebindingOperation.running[0].Complete("<Keyboard>/j");
+            Assert.False(pause.rebindPopup.group.activeSelf);
+            Assert.Equal("<Keyboard>/j", actions.FindAction(GameInputManager.MOUSE_ACTION_MAP + "/Jump").bindings[0].effectivePath);
+            Assert.Equal("<Keyboard>/j", actions.FindAction(GameInputManager.WASD_ACTION_MAP + "/Jump").bindings[0].effectivePath);
+            Program.Click(pause.controlListMouse.transform.Find("Reset All").gameObject);
+            Assert.Equal("<Keyboard>/space", actions.FindAction(GameInputManager.MOUSE_ACTION_MAP + "/Jump").bindings[0].effectivePath);
+
+            Program.Click(pause.resetPositionButton);
+            Assert.True(pause.resetPositionConfirmationWindow.activeSelf);
+            Program.Click(pause.resetPositionConfirmationWindow.transform.Find("Yes").gameObject);
+            Assert.False(pause.pauseMenuActive);
+            Assert.True(PlayerInfo.playerResetting);
+            Program.Run(3f);
+            Assert.Equal("", errors);
+        }
+
         [Fact]
         public void OneNotchOfTheMouseWheelReachesThePlayersScrollHandlerOnce()
         {
