@@ -241,6 +241,7 @@ public static partial class Scenes
         tracks.Reset();
         GarneZo.Audio.MusicPlayer music = tracks.gameObject.AddComponent<GarneZo.Audio.MusicPlayer>();
         Set(music, "_tracks", new List<AudioClip> { new AudioClip { name = "Level Track", length = 120f } });
+        BuildMap();
     }
 
     /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>
