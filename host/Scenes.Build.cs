@@ -65,4 +65,106 @@ public static partial class Scenes
         Set(pin, "m_image", marker);
         Set(screen, "m_markerPrefab", marker.transform);
     }
+
+    /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>
+    private static PlaceableObject[][] BuildMenuPieces()
+    {
+        return new[]
+        {
+            new PlaceableObject[] { BuildingManager.constructLibrary["Foundation"], BuildingManager.constructLibrary["Fence"] },
+            new PlaceableObject[] { BuildingManager.constructLibrary["Farm"] },
+            new PlaceableObject[] { BuildingManager.decorationLibrary["Crate"] },
+        };
+    }
+
+    /// <summary>The construct database's entry of each piece the build menu lists that it does not hold yet: unlocked, from a new game on.</summary>
+    private static void BuildMenuConstructs(ConstructDatabase db)
+    {
+        foreach (PlaceableObject[] list in BuildMenuPieces())
+        {
+            foreach (PlaceableObject piece in list)
+            {
+                if (!db.constructs.ContainsKey(piece.styleLibrary))
+                {
+                    db.constructs[piece.styleLibrary] = db.defaultConstructs[piece.styleLibrary] = true;
+                }
+            }
+        }
+    }
+
+    /// <summary>Sets a radial menu's type, which it registers under when it wakes.</summary>
+    private static void MenuType(RadialMenu_Base menu, RadialMenuType type)
+    {
+        typeof(RadialMenu_Base).GetField("menuType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(menu, type);
+    }
+
+    /// <summary>
+    /// The building controls, on one object that both controllers keep across scene loads: the build controller and its
+    /// build menu (Building_UI), which the object shows in the edit and building states: the four lists, the cost slots
+    /// (after the title the controller skips: back, icon, amount), the popup, the dropdown of the styles the pieces have;
+    /// the menu's button prefab; the building edit with its edit and build UI groups. Its radial Edit and Paint menus are
+    /// in Resources/UI_Prefabs/RadialMenuHolder, which the interaction manager loads.
+    /// </summary>
+    private static void BuildBuilding()
+    {
+        Player_BuildingController controller = Ui<Player_BuildingController>("Building Controls", null);
+        GameObject root = controller.gameObject;
+        root.AddComponent<Canvas>();
+        root.AddComponent<AudioSource>();
+        Building_UI menu = Wire(Ui<Building_UI>("Build Menu", root.transform));
+        new GameObject("Title").transform.SetParent(menu.costGroupParent.transform, false);
+        for (int i = 0; i < 2; i++)
+        {
+            Transform slot = Ui<RectTransform>("Cost " + i, menu.costGroupParent.transform);
+            Ui<Image>("Back", slot);
+            Ui<Image>("Icon", slot);
+            Ui<TMPro.TextMeshProUGUI>("Amount", slot);
+        }
+        menu.styleDropdown.AddOptions(new List<string> { "Wood", "Stone" });
+        menu.styleDropdown.onValueChanged.AddListener(_ => menu.UpdateBuildList());
+        root.AddComponent<StateBasedUIManager>().stateUI = new[] { new StateBasedUI { UI = menu.gameObject, activeStates = new[] { States.Edit, States.Building } } };
+
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.transform.SetParent(root.transform, false);
+        prefabs.SetActive(false);
+        UI_BuildingButton button = Wire(Ui<UI_BuildingButton>("Build Button", prefabs.transform));
+        button.whiteColor = Color.white;
+        button.lockedColor = Color.gray;
+        controller.buildUI = menu;
+        controller.UISlotPrefab = button.gameObject;
+        PlaceableObject[][] pieces = BuildMenuPieces();
+        controller.baseBuildingItems = pieces[0];
+        controller.farmingItems = pieces[1];
+        controller.decorationItems = pieces[2];
+
+        BuildingEdit edit = root.AddComponent<BuildingEdit>();
+        edit.editUIGroup = new GameObject("Edit UI");
+        edit.editUIGroup.transform.SetParent(root.transform, false);
+        edit.buildUIGroup = new GameObject("Build UI");
+        edit.buildUIGroup.transform.SetParent(root.transform, false);
+        edit.audioSource = root.GetComponent<AudioSource>();
+        edit.raycastLayer = LayerMask.GetMask("Construct");
+        Previewer();
+    }
+
+    /// <summary>
+    /// The construction previewer, which hides itself until a piece is chosen, with its ghosts: the standard one that
+    /// takes the piece's meshes, and the fence ghost holding a fence of its own that sets its posts on the ground. It
+    /// builds on the terrain and on constructs.
+    /// </summary>
+    public static ConstructionPreviewer Previewer()
+    {
+        ConstructionPreviewer previewer = Add<ConstructionPreviewer>("Construction Previewer");
+        PlaceablePreviewObject ghost = Add<PlaceablePreviewObject>("Ghost", previewer.transform);
+        ghost.meshFilter = ghost.gameObject.AddComponent<MeshFilter>();
+        ghost.meshRenderer = ghost.gameObject.AddComponent<MeshRenderer>();
+        PlaceablePreviewFence fence = Add<PlaceablePreviewFence>("Fence Ghost", previewer.transform);
+        fence.fence = Object.Instantiate(BuildingManager.constructLibrary["Fence"].styleLibrary.styles[0].skins[0].prefab, fence.transform).GetComponent<FencePositioner>();
+        fence.fenceRenderers = fence.fence.GetComponentsInChildren<MeshRenderer>();
+        fence.gameObject.SetActive(false);
+        previewer.standardpreviewGhost = ghost;
+        previewer.fenceGhost = fence;
+        previewer.buildMask = LayerMask.GetMask("Terrain", "Construct");
+        return previewer;
+    }
 }

@@ -164,6 +164,7 @@ public static partial class Scenes
         db.weaponDB.weapons = new ItemEntry();
         db.consumableDB = ScriptableObject.CreateInstance<ConsumablesDataBase>();
         db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
+        BuildMenuConstructs(db.constructDB);
         db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
         db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
         GameObject pack = new GameObject("Backpack");
@@ -242,6 +243,7 @@ public static partial class Scenes
         GarneZo.Audio.MusicPlayer music = tracks.gameObject.AddComponent<GarneZo.Audio.MusicPlayer>();
         Set(music, "_tracks", new List<AudioClip> { new AudioClip { name = "Level Track", length = 120f } });
         BuildMap();
+        BuildBuilding();
     }
 
     /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>
@@ -495,9 +497,13 @@ public static partial class Scenes
         notice.SetActive(false);
         notice.AddComponent<Animator>();
         inventory.notificationPrefab = Wire(notice.AddComponent<NotificationController>());
+        // The popup wakes first, registering as the ItemPopup menu, before the hotbar's Awake hides it.
+        ItemPopupMenu popup = Add<ItemPopupMenu>("PopupMenu");
+        MenuType(popup, RadialMenuType.ItemPopup);
         Hotbar hotbar = Add<Hotbar>("Hotbar");
+        popup.transform.SetParent(hotbar.transform, false);
         hotbar.gameObject.AddComponent<AudioSource>();
-        hotbar.popupMenu = Add<ItemPopupMenu>("PopupMenu", hotbar.transform);
+        hotbar.popupMenu = popup;
         hotbar.roll = Wire(Add<AbilitySlot>("Roll", hotbar.transform));
         hotbar.secondaryAbility = Wire(Add<AbilitySlot>("SecondaryAbility", hotbar.transform));
         for (int i = 0; i < hotbar.abilitySlots.Length; i++)

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
 using Xunit;
 
 namespace Game.Tests.StartJobs
@@ -36,6 +37,91 @@ namespace Game.Tests.StartJobs
             RectTransform loaded = Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
             Assert.Equal(placed, loaded.anchoredPosition);
             Assert.Same(CheddarMapUIManager.Instance.MapRawImage, loaded.parent);
+            Assert.Equal("", errors);
+        }
+    }
+
+    /// <summary>Edit mode's build menu, the previewer that places the chosen piece, and the radial menus that edit it.</summary>
+    public class BuildTests : IslandTest
+    {
+        private static Scriptable_Resource Wood => BuildingManager.constructLibrary["Foundation"].styleLibrary.styles[0].cost[0].resource;
+
+        /// <summary>The wood's place in the pouch.</summary>
+        private static Cost Pouch => Player_ResourceManager.Instance.resources.First(c => c.resource == Wood);
+
+        /// <summary>
+        /// The island with 20 wood in the pouch, its ground on the Terrain layer (issue 25 puts it there). The building library
+        /// keeps the assets of the first test that loaded it, so the pouch takes its wood.
+        /// </summary>
+        private static void Start()
+        {
+            Play();
+            GameObject.Find("Ground").layer = LayerMask.NameToLayer("Terrain");
+            Player_ResourceManager.Instance.resources.First(c => c.resource.name == Wood.name).resource = Wood;
+            Player_ResourceManager.Instance.AddResource(Wood, 20, false);
+        }
+
+        /// <summary>The pointer onto the screen point, as a mouse move.</summary>
+        private static void PointAt(Vector3 screen)
+        {
+            InputState.Change(Cursor_Manager.Instance.currentMouse, new MouseState { position = screen, delta = Vector2.one });
+            Engine.Step(1f / 30f);
+        }
+
+        [Fact]
+        public void EditModeOffersThePiecesAndTheChosenOneIsPlacedWhereThePointerIs()
+        {
+            Start();
+            Program.Press("Edit");
+            Building_UI menu = Object.FindObjectOfType<Building_UI>();
+            Assert.Equal(States.Edit, PlayerInfo.playerState);
+            Assert.True(menu.gameObject.activeInHierarchy);
+            Assert.Equal(new[] { "Foundation", "Fence" }, menu.buildListHolder.GetComponentsInChildren<UI_BuildingButton>().Select(b => b.item.name));
+            Assert.Equal("Farm", menu.farmingListHolder.GetComponentInChildren<UI_BuildingButton>().item.name);
+            Assert.Equal("Crate", menu.decoListHolder.GetComponentInChildren<UI_BuildingButton>().item.name);
+
+            UI_BuildingButton foundation = menu.buildListHolder.GetComponentInChildren<UI_BuildingButton>();
+            foundation.OnPointerEnter(new PointerEventData(EventSystem.current));
+            InputState.Change(Cursor_Manager.Instance.currentMouse.leftButton, 1f);
+            Engine.Step(1f / 30f);
+            InputState.Change(Cursor_Manager.Instance.currentMouse.leftButton, 0f);
+            foundation.OnPointerExit(new PointerEventData(EventSystem.current));
+            Assert.Equal(States.Building, PlayerInfo.playerState);
+            Vector3 spot = Player.Instance.transform.position + new Vector3(4f, 0f, 0f);
+            PointAt(Camera.main.WorldToScreenPoint(spot));
+            Assert.True(ConstructionPreviewer.instance.canBuild);
+            Program.Press("Place");
+
+            Foundation placed = Object.FindObjectsOfType<Foundation>().Single(f => f.building);
+            Assert.True(Vector3.Distance(spot, placed.transform.position) < 2f);
+            Assert.Equal(15, Pouch.amount);
+            Program.Press("Back");
+            Assert.Equal(States.Edit, PlayerInfo.playerState);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void SelectingAPieceInEditModeOpensTheRadialEditMenuWhoseStyleButtonRestylesIt()
+        {
+            Start();
+            Transform player = Player.Instance.transform;
+            Foundation piece = (Foundation)Object.Instantiate(BuildingManager.constructLibrary["Foundation"], new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f, Quaternion.identity);
+            piece.currentStyle = piece.styleLibrary.styles[0];
+            BuildingManager.MakeNewBuilding(piece);
+            Program.Press("Edit");
+            Program.Run(0.3f);
+            Program.Press("Select");
+
+            Radial_EditMenu menu = (Radial_EditMenu)RadialMenu_Base.radialMenus[RadialMenuType.Edit];
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Same(piece, Radial_EditMenu.placeable);
+            Assert.Equal(new[] { "Wood", "Stone" }, menu.styleButtons.Select(b => b.styleName.text));
+            menu.styleButtons[1].PurchaseStyle();
+            Assert.Equal("Stone", piece.currentStyle.name);
+            Assert.Equal(17, Pouch.amount);
+            Assert.False(menu.gameObject.activeSelf);
+            Assert.IsType<Radial_PaintMenu>(RadialMenu_Base.radialMenus[RadialMenuType.Paint]);
+            Assert.IsType<ItemPopupMenu>(RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup]);
             Assert.Equal("", errors);
         }
     }
