@@ -1,10 +1,11 @@
+using Game.Tests.StartJobs;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.BuildingJobs
 {
-    public class BuildEditMenuTests : EngineTest
+    public class BuildEditMenuTests : IslandTest
     {
         private static void Press(KeyCode key)
         {
@@ -17,52 +18,33 @@ namespace Game.Tests.BuildingJobs
         [Fact]
         public void TheEditKeyMenuAndTheRadialMenuEachWorkOnThePieceTheyOpenOn()
         {
-            Player_ResourceManager wallet = BuildWorld.Make(20);
-            Foundation near = BuildWorld.Place(new Vector3(0, 0.7f, 0));
-            Foundation far = BuildWorld.Place(new Vector3(10, 0.7f, 0));
-            InteractableObject iObj = near.gameObject.AddComponent<InteractableObject>();
-            iObj.enabled = false;
-            iObj.requestedMenu = RadialMenuType.Edit;
-            Radial_EditMenu menu = null;
-            Radial_PaintMenu paints = null;
-            Engine.Build(() =>
-            {
-                ScreenshotMode shots = new GameObject("Screenshots").AddComponent<ScreenshotMode>();
-                shots.postProccess = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
-                shots.enabled = false;
-                SavesJobs.SavesKit.Pause();
-                BuildingEdit edit = new GameObject("BuildingEdit").AddComponent<BuildingEdit>();
-                edit.editUIGroup = new GameObject("EditUI");
-                edit.buildUIGroup = new GameObject("BuildUI");
-                edit.audioSource = edit.gameObject.AddComponent<AudioSource>();
-                edit.raycastLayer = LayerMask.GetMask("Construct");
-                menu = new GameObject("EditMenu").AddComponent<Radial_EditMenu>();
-                EngineTest.Set(menu, "menuType", RadialMenuType.Edit);
-                menu.styleButtons = new[] { BuildEditTests.StyleButton(menu.gameObject), BuildEditTests.StyleButton(menu.gameObject) };
-                paints = new GameObject("PaintMenu").AddComponent<Radial_PaintMenu>();
-                EngineTest.Set(paints, "menuType", RadialMenuType.Paint);
-                paints.skinButtons = new[] { BuildEditTests.SkinButton(paints.gameObject), BuildEditTests.SkinButton(paints.gameObject) };
-            });
+            Play();
+            Cost wood = BuildWorld.IslandWood(20);
+            Vector3 player = Player.Instance.transform.position;
+            Foundation near = BuildWorld.Place(new Vector3(player.x + 3, 0.7f, player.z));
+            Foundation far = BuildWorld.Place(new Vector3(player.x + 10, 0.7f, player.z));
+            Radial_EditMenu menu = (Radial_EditMenu)RadialMenu_Base.radialMenus[RadialMenuType.Edit];
+            Radial_PaintMenu paints = (Radial_PaintMenu)RadialMenu_Base.radialMenus[RadialMenuType.Paint];
             Engine.Step(0.05f);
 
             Press(KeyCode.F);
-            BuildWorld.PointAt(10, 0);
-            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(far.transform.position);
             Input.SetMouseButton(0, true);
             Engine.Step(0.05f);
             Assert.Same(far, menu.styleButtons[1].buildObject);
             Input.SetMouseButton(0, false);
             Press(KeyCode.F);
 
-            iObj.BeginInteraction();
+            Program.Press("Edit");
+            near.iObj.BeginInteraction();
             paints.OpenMenu();
             paints.SetupSkinButtons();
             paints.skinButtons[1].OnPointerEnter(new PointerEventData(EventSystem.current));
             Input.SetMouseButton(1, true);
             Input.SetMouseButton(1, false);
             Engine.Step(0.05f);
-            Assert.Equal(("Painted", "Plain", 18), (near.currentSkin.name, far.currentSkin.name, wallet.resources[0].amount));
-            Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
+            Assert.Equal(("Painted", "Plain", 18), (near.currentSkin.name, far.currentSkin.name, wood.amount));
+            Assert.Equal("", errors);
         }
     }
 }

@@ -122,8 +122,6 @@ namespace Game.Tests.BuildingJobs
             step.transform.position = new Vector3(5, 0, 0);
             Fence fence = (Fence)BuildingManager.constructLibrary["Fence"];
             ConstructionPreviewer previewer = BuildWorld.MakePreviewer();
-            FencePositioner ghost = Object.Instantiate(fence.styleLibrary.styles[0].skins[0].prefab, previewer.fenceGhost.transform).GetComponent<FencePositioner>();
-            previewer.fenceGhost.fence = ghost;
             BuildWorld.PointAt(-0.5f, 0);
             previewer.ActivatePreview(fence, fence.styleLibrary.styles[0]);
             previewer.PlaceBuilding();

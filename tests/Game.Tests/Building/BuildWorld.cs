@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using KinematicCharacterController;
 using UnityEngine;
@@ -62,6 +63,20 @@ namespace Game.Tests.BuildingJobs
             return wallet;
         }
 
+        /// <summary>
+        /// On the host's island: its ground on the Terrain layer (issue 25 puts it there) and the given wood in the pouch, which
+        /// takes the library's wood (the library keeps the assets of the process's first test that loaded it). Returns the
+        /// pouch's wood.
+        /// </summary>
+        public static Cost IslandWood(int wood)
+        {
+            GameObject.Find("Ground").layer = LayerMask.NameToLayer("Terrain");
+            Cost pouch = Player_ResourceManager.Instance.resources.First(c => c.resource.name == Wood.name);
+            pouch.resource = Wood;
+            Player_ResourceManager.Instance.AddResource(Wood, wood, false);
+            return pouch;
+        }
+
         /// <summary>Puts the mouse over the ground point (x, z) and moves it, as the player would.</summary>
         public static void PointAt(float x, float z)
         {
@@ -87,22 +102,11 @@ namespace Game.Tests.BuildingJobs
         }
 
 
+        /// <summary>The host's construction previewer, as the island holds it.</summary>
         public static ConstructionPreviewer MakePreviewer()
         {
             ConstructionPreviewer previewer = null;
-            Engine.Build(() =>
-            {
-                GameObject ghost = new GameObject("Ghost");
-                PlaceablePreviewObject standard = ghost.AddComponent<PlaceablePreviewObject>();
-                standard.meshFilter = ghost.AddComponent<MeshFilter>();
-                standard.meshRenderer = ghost.AddComponent<MeshRenderer>();
-                GameObject fence = new GameObject("FenceGhost");
-                fence.SetActive(false);
-                previewer = new GameObject("Previewer").AddComponent<ConstructionPreviewer>();
-                previewer.standardpreviewGhost = standard;
-                previewer.fenceGhost = fence.AddComponent<PlaceablePreviewFence>();
-                previewer.buildMask = LayerMask.GetMask("Terrain", "Construct");
-            });
+            Engine.Build(() => previewer = Scenes.Previewer());
             return previewer;
         }
     }

@@ -44,21 +44,13 @@ namespace Game.Tests.StartJobs
     /// <summary>Edit mode's build menu, the previewer that places the chosen piece, and the radial menus that edit it.</summary>
     public class BuildTests : IslandTest
     {
-        private static Scriptable_Resource Wood => BuildingManager.constructLibrary["Foundation"].styleLibrary.styles[0].cost[0].resource;
+        private Cost wood;
 
-        /// <summary>The wood's place in the pouch.</summary>
-        private static Cost Pouch => Player_ResourceManager.Instance.resources.First(c => c.resource == Wood);
-
-        /// <summary>
-        /// The island with 20 wood in the pouch, its ground on the Terrain layer (issue 25 puts it there). The building library
-        /// keeps the assets of the first test that loaded it, so the pouch takes its wood.
-        /// </summary>
-        private static void Start()
+        /// <summary>The island with 20 wood in the pouch.</summary>
+        private void Start()
         {
             Play();
-            GameObject.Find("Ground").layer = LayerMask.NameToLayer("Terrain");
-            Player_ResourceManager.Instance.resources.First(c => c.resource.name == Wood.name).resource = Wood;
-            Player_ResourceManager.Instance.AddResource(Wood, 20, false);
+            wood = BuildingJobs.BuildWorld.IslandWood(20);
         }
 
         /// <summary>The pointer onto the screen point, as a mouse move.</summary>
@@ -94,7 +86,7 @@ namespace Game.Tests.StartJobs
 
             Foundation placed = Object.FindObjectsOfType<Foundation>().Single(f => f.building);
             Assert.True(Vector3.Distance(spot, placed.transform.position) < 2f);
-            Assert.Equal(15, Pouch.amount);
+            Assert.Equal(15, wood.amount);
             Program.Press("Back");
             Assert.Equal(States.Edit, PlayerInfo.playerState);
             Assert.Equal("", errors);
@@ -118,7 +110,7 @@ namespace Game.Tests.StartJobs
             Assert.Equal(new[] { "Wood", "Stone" }, menu.styleButtons.Select(b => b.styleName.text));
             menu.styleButtons[1].PurchaseStyle();
             Assert.Equal("Stone", piece.currentStyle.name);
-            Assert.Equal(17, Pouch.amount);
+            Assert.Equal(17, wood.amount);
             Assert.False(menu.gameObject.activeSelf);
             Assert.IsType<Radial_PaintMenu>(RadialMenu_Base.radialMenus[RadialMenuType.Paint]);
             Assert.IsType<ItemPopupMenu>(RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup]);
