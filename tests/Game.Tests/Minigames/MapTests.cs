@@ -1,169 +1,122 @@
 using System.Collections.Generic;
+using System.Linq;
+using Game.Tests.StartJobs;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
-    /// <summary>The world map: reveal, open/pan/zoom and markers (J3-J5).</summary>
-    public class MapTests : MinigameTest
+    /// <summary>The island's world map: reveal, open/pan/zoom and markers (J3-J5).</summary>
+    public class MapTests : IslandTest
     {
-        private Player player;
-        private Mesh mesh;
-        private Transform mapRoot;
+        private static Mesh MapMesh => CheddarMapManager.Instance.GetComponentInChildren<MeshFilter>().sharedMesh;
 
-        private static CheddarMapData Level(int buildIndex)
+        private static RectTransform Image => CheddarMapUIManager.Instance.MapRawImage;
+
+        /// <summary>The reveal of the map vertex nearest the world point (the map takes 0.004 a metre).</summary>
+        private static float Alpha(Vector3 world)
         {
-            return With(new CheddarMapData(), "m_mapBuildIndex", buildIndex);
+            Vector3[] v = MapMesh.vertices;
+            Vector2 p = new Vector2(world.x, world.z) * 0.004f;
+            return MapMesh.colors[Enumerable.Range(0, v.Length).OrderBy(i => (new Vector2(v[i].x, v[i].z) - p).sqrMagnitude).First()].a;
         }
 
-        /// <summary>The persistent map holder in the island scene: a two-vertex mesh, vertices at world x 0 and 1.</summary>
-        private CheddarMapManager Map()
+        /// <summary>A scroll of the wheel, one notch up (1) or down (-1).</summary>
+        private static void Scroll(float notch)
         {
-            SceneManager.LoadScene(3);
-            Engine.Step(0.02f);
-            InputActionAsset actions = ScriptableObject.CreateInstance<InputActionAsset>();
-            InputActionMap map = actions.AddActionMap("Player");
-            map.AddAction("Map", InputActionType.Button);
-            map.AddAction("Scroll", InputActionType.PassThrough);
-            player = MakePlayer(Vector3.zero, actions, "Player");
-            mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right } };
-            CheddarMapManager manager = null;
-            Engine.Build(() =>
-            {
-                GameObject root = new GameObject("Map Manager");
-                Transform map = new GameObject("Map").transform;
-                mapRoot = map;
-                map.SetParent(root.transform);
-                Transform playerRef = new GameObject("Player Ref").transform;
-                playerRef.SetParent(map);
-                manager = root.AddComponent<CheddarMapManager>();
-                With(manager, "m_mapData", new List<CheddarMapData> { Level(3), Level(4) });
-                With(manager, "m_playerReference", playerRef);
-                With(manager, "m_map", map);
-                With(manager, "m_mesh", mesh);
-                With(manager, "m_mapRend", map.gameObject.AddComponent<MeshRenderer>());
-            });
-            return manager;
+            Program.Action("Scroll").Raise(notch);
+            Program.Action("Scroll").Raise(0f);
+        }
+
+        /// <summary>A left click on the map at the screen point that far from the centre, which places a marker there.</summary>
+        private static RectTransform Mark(Vector2 fromCentre)
+        {
+            Mouse.current.WarpCursorPosition(new Vector2(Screen.width / 2f, Screen.height / 2f) + fromCentre);
+            Image.GetComponent<CheddarMapMakerPlacing>().OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+            return CheddarMapManager.Instance._currentMapData.PlacedMapMarkers.Last();
         }
 
         [Fact]
         public void ExploringRevealsTheMapAndEachLevelKeepsItsReveal()
         {
-            Map();
-            Engine.Run(0.5f);
-            Assert.Equal(1f, mesh.colors[0].a);
-            Assert.Equal(0f, mesh.colors[1].a);
+            Island();
+            Program.Run(0.5f);
+            Vector3 start = Player.Instance.transform.position, away = new Vector3(-75f, 0.1f, -75f);
+            Assert.True(Alpha(start) > 0f);
+            Assert.Equal(0f, Alpha(away));
 
-            player.transform.position = new Vector3(250, 0, 0);
-            Engine.Run(0.5f);
-            Assert.Equal(1f, mesh.colors[0].a);
-            Assert.Equal(1f, mesh.colors[1].a);
+            Player.Instance.motor.SetPosition(away);
+            Program.Run(0.5f);
+            Assert.True(Alpha(start) > 0f && Alpha(away) > 0.99f);
 
             SceneManager.LoadScene(4);
             Engine.Run(0.1f);
-            Assert.Equal(0f, mesh.colors[0].a);
+            Assert.Equal(0f, Alpha(start));
             SceneManager.LoadScene(3);
             Engine.Run(0.1f);
-            Assert.True(mesh.colors[0].a == 1f && mesh.colors[1].a == 1f, Errors);
-        }
-    
-        /// <summary>The map screen (hidden at start) over a 2048 map image.</summary>
-        private static RectTransform MapUi(RectTransform markerPrefab = null)
-        {
-            RectTransform image = null;
-            Engine.Build(() =>
-            {
-                GameObject go = new GameObject("Map UI", typeof(RectTransform));
-                image = new GameObject("Map Image", typeof(RectTransform)).GetComponent<RectTransform>();
-                image.SetParent(go.transform);
-                image.sizeDelta = new Vector2(2048, 2048);
-                CheddarMapUIManager ui = go.AddComponent<CheddarMapUIManager>();
-                With(ui, "m_mapRectTransform", image);
-                With(ui, "m_markerPrefab", markerPrefab);
-            });
-            return image;
+            Assert.True(Alpha(start) > 0f && Alpha(away) > 0.99f);
+            Assert.Equal("", errors);
         }
 
         [Fact]
         public void OpenCentresOnThePlayerScrollZoomsAndTheMapFollowsTheWalk()
         {
-            Map();
-            RectTransform image = MapUi();
-            InputAction open = Bind(player, "Player/Map", player.OnMap);
-            InputAction scroll = Bind(player, "Player/Scroll", player.OnScroll);
-            player.transform.position = new Vector3(250, 0, 0);
-            Engine.Run(0.1f);
+            Island();
+            Program.Run(0.2f);
             Assert.False(CheddarMapUIManager.MapOpen);
 
-            Press(open);
-            Engine.Run(0.1f);
+            Program.Press("Map");
             Assert.True(CheddarMapUIManager.MapOpen);
-            Assert.Equal(new Vector2(1024, 0), image.anchoredPosition);
+            Vector2 centred = Image.anchoredPosition;
+            Assert.Equal(Player.Instance.transform.position.x * 0.004f * 1024f, centred.x, 1);
 
-            scroll.Raise(3f);
-            Assert.Equal(2298f, image.sizeDelta.x);
-            Assert.Equal(1149f, image.anchoredPosition.x, 1);
+            Scroll(1f);
+            float size = Image.sizeDelta.x;
+            Assert.True(size > 2048f);
+            Assert.Equal(centred.x * size / 2048f, Image.anchoredPosition.x, 1);
             for (int i = 0; i < 10; i++)
             {
-                scroll.Raise(1f);
+                Scroll(1f);
             }
-            Assert.Equal(4096f, image.sizeDelta.x);
+            Assert.Equal(4096f, Image.sizeDelta.x);
 
-            player.motor.BaseVelocity = Vector3.right;
-            player.transform.position = new Vector3(500, 0, 0);
-            Engine.Run(2f);
-            Assert.Equal(player.transform.position.x * 0.004f * 2048f, image.anchoredPosition.x, 0);
-            Press(open);
+            Program.Walk(1f);
+            Assert.InRange(Image.anchoredPosition.x - Player.Instance.transform.position.x * 0.004f * 2048f, -2f, 2f);
+            Program.Press("Map");
             Assert.False(CheddarMapUIManager.MapOpen);
+            Assert.Equal("", errors);
         }
 
-        /// <summary>The marker prefab: a pin and a flag (hidden) with the toggle and the click handler.</summary>
-        private static RectTransform MarkerPrefab()
+        /// <summary>The events of a placed marker, as its prefab asset wires them (the stand-in's events keep no listeners over Instantiate).</summary>
+        private static CheddarMapMarker Wire(RectTransform placed)
         {
-            GameObject prefab = new GameObject("Marker", typeof(RectTransform));
-            new GameObject("Pin").transform.SetParent(prefab.transform);
-            new GameObject("Flag").transform.SetParent(prefab.transform);
-            prefab.transform.Find("Flag").gameObject.SetActive(false);
-            Engine.Build(() =>
-            {
-                CheddarMapMarkerToggle toggle = prefab.AddComponent<CheddarMapMarkerToggle>();
-                With(toggle, "m_markerTypes", new List<GameObject> { prefab.transform.Find("Pin").gameObject, prefab.transform.Find("Flag").gameObject });
-                With(toggle, "m_rectTransform", prefab.transform);
-                CheddarMapMarker marker = prefab.AddComponent<CheddarMapMarker>();
-                With(marker, "m_maptoggler", toggle);
-                With(marker, "m_rectTransform", prefab.transform);
-                With(marker, "m_button", prefab.AddComponent<Button>());
-                With(marker, "m_image", prefab.AddComponent<Image>());
-            });
-            return (RectTransform)prefab.transform;
-        }
-
-        [Fact]
-        public void MarkersArePlacedCycledFollowedAndRemovedByHolding()
-        {
-            CheddarMapManager manager = Map();
-            RectTransform image = MapUi(MarkerPrefab());
-            CheddarMapUIManager.ToggleMap();
-            Engine.Run(0.1f);
-
-            Mouse.current.WarpCursorPosition(new Vector2(100, 50));
-            image.gameObject.AddComponent<CheddarMapMakerPlacing>().OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
-            RectTransform placed = Assert.Single(manager._currentMapData.PlacedMapMarkers);
-            Assert.Same(image, placed.parent);
-            Assert.Equal(new Vector2(100, 50), placed.anchoredPosition);
-
-            // The marker prefab's events, as wired in its asset.
             CheddarMapMarker m = placed.GetComponent<CheddarMapMarker>();
             CheddarMapMarkerToggle t = placed.GetComponent<CheddarMapMarkerToggle>();
             UnityEngine.Events.UnityEvent toggle = new UnityEngine.Events.UnityEvent(), remove = new UnityEngine.Events.UnityEvent();
             toggle.AddListener(t.ToggleMarkerType);
             remove.AddListener(() => t.DestroyMarker(placed));
-            With(With(m, "m_onToggleButtonType", toggle), "m_onRemoveButton", remove);
+            Set(m, "m_onToggleButtonType", toggle);
+            Set(m, "m_onRemoveButton", remove);
             m.Button.onClick.AddListener(() => m.SelectPlacedMarker(placed));
+            return m;
+        }
+
+        [Fact]
+        public void MarkersArePlacedCycledFollowedAndRemovedByHolding()
+        {
+            Island();
+            Program.Press("Map");
+            Program.Run(0.1f);
+
+            RectTransform placed = Mark(new Vector2(100, 50));
+            Assert.Same(placed, Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers));
+            Assert.Same(Image, placed.parent);
+            Vector2 at = placed.anchoredPosition;
+            Assert.True(Vector2.Distance(new Vector2(100, 50) - Image.anchoredPosition, at) < 0.01f);
+            CheddarMapMarker m = Wire(placed);
             PointerEventData right = new PointerEventData(null) { button = PointerEventData.InputButton.Right };
 
             m.OnPointerDown(right);
@@ -172,52 +125,54 @@ namespace Game.Tests.MinigamesJobs
             Assert.False(placed.Find("Pin").gameObject.activeSelf);
             Assert.True(placed.Find("Flag").gameObject.activeSelf);
 
-            CheddarMapUIManager.Instance.ScrollMap(1);
-            Assert.Equal(100f * 2298f / 2048f, placed.anchoredPosition.x, 2);
+            Scroll(1f);
+            Assert.Equal(at.x * Image.sizeDelta.x / 2048f, placed.anchoredPosition.x, 2);
             m.Button.onClick.Invoke();
             Engine.Run(1f);
-            Assert.Equal(-placed.anchoredPosition, image.anchoredPosition);
+            Assert.True(Vector2.Distance(-placed.anchoredPosition, Image.anchoredPosition) < 0.01f);
 
             m.OnPointerDown(right);
             Engine.Run(2.2f);
             m.OnPointerUp(right);
             Engine.Step(0.02f);
-            Assert.Empty(manager._currentMapData.PlacedMapMarkers);
-            Assert.True(placed == null, Errors);
+            Assert.Empty(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
+            Assert.True(placed == null);
+            Assert.Equal("", errors);
         }
 
         [Fact]
         public void RevealAndMarkersSurviveASaveAndLoad()
         {
-            CheddarMapManager manager = Map();
-            MapUi(MarkerPrefab());
-            CheddarMapUIManager.ToggleMap();
-            Engine.Run(0.5f);
-            Mouse.current.WarpCursorPosition(new Vector2(100, 50));
-            CheddarMapUIManager.Instance.PlaceNewMarker();
-            RectTransform placed = manager._currentMapData.PlacedMapMarkers[0];
+            Island();
+            Program.Press("Map");
+            Program.Run(0.5f);
+            RectTransform placed = Mark(new Vector2(100, 50));
+            Vector2 at = placed.anchoredPosition;
             placed.GetComponent<CheddarMapMarkerToggle>().ToggleMarkerType();
-            CheddarMapUIManager.Instance.ScrollMap(1);
+            Scroll(1f);
+            int revealed = MapMesh.colors.Count(c => c.a > 0f);
             SaveManager.CreateNewSave(0, "Atlas");
             SaveManager.Save(SaveLoadMask.LEVEL_INFO);
 
             // After the save the player explores further and zooms out; then the file is read back from disk and loaded.
-            player.transform.position = new Vector3(250, 0, 0);
-            Engine.Run(0.5f);
-            CheddarMapUIManager.Instance.ScrollMap(-1);
-            player.transform.position = Vector3.zero;
+            Vector3 start = Player.Instance.transform.position;
+            Player.Instance.motor.SetPosition(new Vector3(-75f, 0.1f, -75f));
+            Program.Run(0.5f);
+            Scroll(-1f);
+            Player.Instance.motor.SetPosition(start);
             typeof(SaveManager).GetMethod("LoadAllFiles", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
             SaveManager.SetActiveSaveFile(SaveManager.saveFiles.FindIndex(f => f.worldName == "Atlas"));
             SaveManager.LoadSaveFile(SaveManager.currentFileIndex, SaveLoadMask.LEVEL_INFO);
-            Engine.Run(0.5f);
+            Program.Run(0.5f);
 
-            Assert.Equal((1f, 0f), (mesh.colors[0].a, mesh.colors[1].a));
-            RectTransform loaded = Assert.Single(manager._currentMapData.PlacedMapMarkers);
-            Assert.True(placed == null, Errors);
-            Assert.Equal(new Vector2(100, 50), loaded.anchoredPosition);
+            Assert.Equal(revealed, MapMesh.colors.Count(c => c.a > 0f));
+            RectTransform loaded = Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
+            Assert.True(placed == null);
+            Assert.True(Vector2.Distance(at, loaded.anchoredPosition) < 0.01f);
             Assert.True(loaded.Find("Flag").gameObject.activeSelf && !loaded.Find("Pin").gameObject.activeSelf);
             loaded.GetComponent<CheddarMapMarkerToggle>().ToggleMarkerType();
             Assert.True(loaded.Find("Pin").gameObject.activeSelf && !loaded.Find("Flag").gameObject.activeSelf);
+            Assert.Equal("", errors);
             SaveManager.saveFiles.Clear();
             SaveManager.SetActiveSaveFile(-1);
         }
