@@ -101,9 +101,10 @@ public static partial class Scenes
     /// <summary>
     /// The building controls, on one object that both controllers keep across scene loads: the build controller and its
     /// build menu (Building_UI), which the object shows in the edit and building states: the four lists, the cost slots
-    /// (after the title the controller skips: back, icon, amount), the popup, the dropdown of the styles the pieces have;
-    /// the menu's button prefab; the building edit with its edit and build UI groups. Its radial Edit and Paint menus are
-    /// in Resources/UI_Prefabs/RadialMenuHolder, which the interaction manager loads.
+    /// (after the title the controller skips: back, icon, amount), the popup a hovered button shows, the dropdown of the
+    /// styles the pieces have; the menu's button prefab; the building edit with its edit and build UI groups. The radial
+    /// Edit and Paint menus are in Resources/UI_Prefabs/RadialMenuHolder, which the interaction manager loads. Then the
+    /// scene's construction previewer.
     /// </summary>
     private static void BuildBuilding()
     {
@@ -120,6 +121,7 @@ public static partial class Scenes
             Ui<Image>("Icon", slot);
             Ui<TMPro.TextMeshProUGUI>("Amount", slot);
         }
+        menu.buildingPartPopup.SetActive(false);
         menu.styleDropdown.AddOptions(new List<string> { "Wood", "Stone" });
         menu.styleDropdown.onValueChanged.AddListener(_ => menu.UpdateBuildList());
         root.AddComponent<StateBasedUIManager>().stateUI = new[] { new StateBasedUI { UI = menu.gameObject, activeStates = new[] { States.Edit, States.Building } } };

@@ -74,6 +74,11 @@ namespace Game.Tests.BuildingJobs
             Cost pouch = Player_ResourceManager.Instance.resources.First(c => c.resource.name == Wood.name);
             pouch.resource = Wood;
             Player_ResourceManager.Instance.AddResource(Wood, wood, false);
+            // The paint buttons weigh a skin's cost against the pouch's first resource, which gets as much.
+            if (Player_ResourceManager.Instance.resources[0] != pouch)
+            {
+                Player_ResourceManager.Instance.resources[0].amount += wood;
+            }
             return pouch;
         }
 

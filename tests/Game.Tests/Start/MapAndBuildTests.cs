@@ -97,9 +97,7 @@ namespace Game.Tests.StartJobs
         {
             Start();
             Transform player = Player.Instance.transform;
-            Foundation piece = (Foundation)Object.Instantiate(BuildingManager.constructLibrary["Foundation"], new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f, Quaternion.identity);
-            piece.currentStyle = piece.styleLibrary.styles[0];
-            BuildingManager.MakeNewBuilding(piece);
+            Foundation piece = BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f);
             Program.Press("Edit");
             Program.Run(0.3f);
             Program.Press("Select");
