@@ -61,7 +61,7 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void EditModeOffersThePiecesAndTheChosenOneIsPlacedWhereThePointerIs()
+        public void EditModeOffersThePiecesAndTheChosenOneIsTurnedAndPlacedWhereThePointerIs()
         {
             Start();
             Program.Press("Edit");
@@ -82,10 +82,12 @@ namespace Game.Tests.StartJobs
             Vector3 spot = Player.Instance.transform.position + new Vector3(4f, 0f, 0f);
             PointAt(Camera.main.WorldToScreenPoint(spot));
             Assert.True(ConstructionPreviewer.instance.canBuild);
+            Program.Press("Rotate");
             Program.Press("Place");
 
             Foundation placed = Object.FindObjectsOfType<Foundation>().Single(f => f.building);
             Assert.True(Vector3.Distance(spot, placed.transform.position) < 2f);
+            Assert.Equal(90f, placed.transform.eulerAngles.y, 3);
             Assert.Equal(15, wood.amount);
             Program.Press("Back");
             Assert.Equal(States.Edit, PlayerInfo.playerState);
