@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The island's map, and what building and editing read: the build menu, the previewer and the edit menus.</summary>
+public static partial class Scenes
+{
+    /// <summary>
+    /// The map manager and the map screen, on one object that the manager keeps across scene loads (the markers it
+    /// shows and hides per level stay on the screen's map image): the map, a plane of 11×11 vertices over ±0.5 (the
+    /// manager maps the player by 0.004, so ±125 m of each level), with the player's reference on it; one map entry for
+    /// each gameplay scene; the screen, hidden until the Map action, placed as a Screen Space - Camera canvas stands
+    /// before the main camera, one unit a pixel, whose ray PlaceNewMarker reads; its map image takes the clicks that
+    /// place markers; the marker prefab with a pin and a flag.
+    /// </summary>
+    private static void BuildMap()
+    {
+        CheddarMapManager manager = Add<CheddarMapManager>("Map");
+        Transform map = Add<MeshRenderer>("Map Mesh", manager.transform).transform;
+        Mesh mesh = new Mesh();
+        Vector3[] vertices = new Vector3[121];
+        for (int i = 0; i < vertices.Length; i++)
+        {
+            vertices[i] = new Vector3(i % 11 * 0.1f - 0.5f, 0f, i / 11 * 0.1f - 0.5f);
+        }
+        mesh.vertices = vertices;
+        map.gameObject.AddComponent<MeshFilter>().sharedMesh = mesh;
+        Set(manager, "m_map", map);
+        Set(manager, "m_mesh", mesh);
+        Set(manager, "m_mapRend", map.GetComponent<MeshRenderer>());
+        Transform reference = new GameObject("Player Reference").transform;
+        reference.SetParent(map, false);
+        Set(manager, "m_playerReference", reference);
+        List<CheddarMapData> levels = new List<CheddarMapData>();
+        for (int level = 3; level < Program.SceneList.Length; level++)
+        {
+            CheddarMapData data = new CheddarMapData();
+            Set(data, "m_mapBuildIndex", level);
+            levels.Add(data);
+        }
+        Set(manager, "m_mapData", levels);
+
+        Camera cam = Camera.main;
+        CheddarMapUIManager screen = Ui<CheddarMapUIManager>("Map Screen", manager.transform);
+        screen.gameObject.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+        screen.transform.SetPositionAndRotation(cam.transform.position + cam.transform.forward * 10f, cam.transform.rotation);
+        screen.transform.localScale = Vector3.one * (20f * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad) / Screen.height);
+        RectTransform image = (RectTransform)Ui<Image>("Map Image", screen.transform).transform;
+        image.sizeDelta = new Vector2(2048f, 2048f);
+        image.gameObject.AddComponent<CheddarMapMakerPlacing>();
+        Set(screen, "m_mapRectTransform", image);
+
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.transform.SetParent(manager.transform, false);
+        prefabs.SetActive(false);
+        Image marker = Ui<Image>("Marker", prefabs.transform);
+        CheddarMapMarkerToggle toggle = marker.gameObject.AddComponent<CheddarMapMarkerToggle>();
+        Set(toggle, "m_markerTypes", new List<GameObject> { Ui<Image>("Pin", marker.transform).gameObject, Ui<Image>("Flag", marker.transform).gameObject });
+        toggle.MarkerTypes[1].SetActive(false);
+        Set(toggle, "m_rectTransform", marker.transform);
+        CheddarMapMarker pin = marker.gameObject.AddComponent<CheddarMapMarker>();
+        Set(pin, "m_maptoggler", toggle);
+        Set(pin, "m_rectTransform", marker.transform);
+        Set(pin, "m_button", marker.gameObject.AddComponent<Button>());
+        Set(pin, "m_image", marker);
+        Set(screen, "m_markerPrefab", marker.transform);
+    }
+
+    /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>
+    private static PlaceableObject[][] BuildMenuPieces()
+    {
+        return new[]
+        {
+            new PlaceableObject[] { BuildingManager.constructLibrary["Foundation"], BuildingManager.constructLibrary["Fence"] },
+            new PlaceableObject[] { BuildingManager.constructLibrary["Farm"] },
+            new PlaceableObject[] { BuildingManager.decorationLibrary["Crate"] },
+        };
+    }
+
+    /// <summary>The construct database's entry of each piece the build menu lists that it does not hold yet: unlocked, from a new game on.</summary>
+    private static void BuildMenuConstructs(ConstructDatabase db)
+    {
+        foreach (PlaceableObject[] list in BuildMenuPieces())
+        {
+            foreach (PlaceableObject piece in list)
+            {
+                if (!db.constructs.ContainsKey(piece.styleLibrary))
+                {
+                    db.constructs[piece.styleLibrary] = db.defaultConstructs[piece.styleLibrary] = true;
+                }
+            }
+        }
+    }
+
+    /// <summary>Sets a radial menu's type, which it registers under when it wakes.</summary>
+    private static void MenuType(RadialMenu_Base menu, RadialMenuType type)
+    {
+        typeof(RadialMenu_Base).GetField("menuType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(menu, type);
+    }
+
+    /// <summary>
+    /// The building controls, on one object that both controllers keep across scene loads: the build controller and its
+    /// build menu (Building_UI), which the object shows in the edit and building states: the four lists, the cost slots
+    /// (after the title the controller skips: back, icon, amount), the popup a hovered button shows, the dropdown of the
+    /// styles the pieces have; the menu's button prefab; the building edit with its edit and build UI groups. The radial
+    /// Edit and Paint menus are in Resources/UI_Prefabs/RadialMenuHolder, which the interaction manager loads. Then the
+    /// scene's construction previewer.
+    /// </summary>
+    private static void BuildBuilding()
+    {
+        Player_BuildingController controller = Ui<Player_BuildingController>("Building Controls", null);
+        GameObject root = controller.gameObject;
+        root.AddComponent<Canvas>();
+        root.AddComponent<AudioSource>();
+        Building_UI menu = Wire(Ui<Building_UI>("Build Menu", root.transform));
+        new GameObject("Title").transform.SetParent(menu.costGroupParent.transform, false);
+        for (int i = 0; i < 2; i++)
+        {
+            Transform slot = Ui<RectTransform>("Cost " + i, menu.costGroupParent.transform);
+            Ui<Image>("Back", slot);
+            Ui<Image>("Icon", slot);
+            Ui<TMPro.TextMeshProUGUI>("Amount", slot);
+        }
+        menu.buildingPartPopup.SetActive(false);
+        menu.styleDropdown.AddOptions(new List<string> { "Wood", "Stone" });
+        menu.styleDropdown.onValueChanged.AddListener(_ => menu.UpdateBuildList());
+        root.AddComponent<StateBasedUIManager>().stateUI = new[] { new StateBasedUI { UI = menu.gameObject, activeStates = new[] { States.Edit, States.Building } } };
+
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.transform.SetParent(root.transform, false);
+        prefabs.SetActive(false);
+        UI_BuildingButton button = Wire(Ui<UI_BuildingButton>("Build Button", prefabs.transform));
+        button.whiteColor = Color.white;
+        button.lockedColor = Color.gray;
+        controller.buildUI = menu;
+        controller.UISlotPrefab = button.gameObject;
+        PlaceableObject[][] pieces = BuildMenuPieces();
+        controller.baseBuildingItems = pieces[0];
+        controller.farmingItems = pieces[1];
+        controller.decorationItems = pieces[2];
+
+        BuildingEdit edit = root.AddComponent<BuildingEdit>();
+        edit.editUIGroup = new GameObject("Edit UI");
+        edit.editUIGroup.transform.SetParent(root.transform, false);
+        edit.buildUIGroup = new GameObject("Build UI");
+        edit.buildUIGroup.transform.SetParent(root.transform, false);
+        edit.audioSource = root.GetComponent<AudioSource>();
+        edit.raycastLayer = LayerMask.GetMask("Construct");
+        Previewer();
+    }
+
+    /// <summary>
+    /// The construction previewer, which hides itself until a piece is chosen, with its ghosts: the standard one that
+    /// takes the piece's meshes, and the fence ghost holding a fence of its own that sets its posts on the ground. It
+    /// builds on the terrain and on constructs.
+    /// </summary>
+    public static ConstructionPreviewer Previewer()
+    {
+        ConstructionPreviewer previewer = Add<ConstructionPreviewer>("Construction Previewer");
+        PlaceablePreviewObject ghost = Add<PlaceablePreviewObject>("Ghost", previewer.transform);
+        ghost.meshFilter = ghost.gameObject.AddComponent<MeshFilter>();
+        ghost.meshRenderer = ghost.gameObject.AddComponent<MeshRenderer>();
+        PlaceablePreviewFence fence = Add<PlaceablePreviewFence>("Fence Ghost", previewer.transform);
+        fence.fence = Object.Instantiate(BuildingManager.constructLibrary["Fence"].styleLibrary.styles[0].skins[0].prefab, fence.transform).GetComponent<FencePositioner>();
+        fence.fenceRenderers = fence.fence.GetComponentsInChildren<MeshRenderer>();
+        fence.gameObject.SetActive(false);
+        previewer.standardpreviewGhost = ghost;
+        previewer.fenceGhost = fence;
+        previewer.buildMask = LayerMask.GetMask("Terrain", "Construct");
+        return previewer;
+    }
+}

@@ -1,0 +1,120 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using Xunit;
+
+namespace Game.Tests.StartJobs
+{
+    /// <summary>The island's map: the Map action opens it, walking reveals it, a click marks it, the save keeps both.</summary>
+    public class MapTests : IslandTest
+    {
+        private static Mesh MapMesh => CheddarMapManager.Instance.GetComponentInChildren<MeshFilter>().sharedMesh;
+
+        [Fact]
+        public void TheMapKeyOpensTheMapThatRevealsWhereThePlayerWentAndKeepsItsMarkersInTheSave()
+        {
+            Play();
+            Program.Run(1f);
+            int revealed = MapMesh.colors.Count(c => c.a > 0f);
+            Assert.InRange(revealed, 1, 20);
+
+            Program.Press("Map");
+            Assert.True(CheddarMapUIManager.MapOpen);
+            RectTransform image = CheddarMapUIManager.Instance.MapRawImage;
+            Mouse.current.WarpCursorPosition(new Vector2(Screen.width / 2f + 100f, Screen.height / 2f + 50f));
+            image.GetComponent<CheddarMapMakerPlacing>().OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+            RectTransform marker = Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
+            Assert.True(Vector2.Distance(new Vector2(100f, 50f) - image.anchoredPosition, marker.anchoredPosition) < 0.01f);
+            Vector2 placed = marker.anchoredPosition;
+            Program.Press("Map");
+            Assert.False(CheddarMapUIManager.MapOpen);
+
+            Program.Play(Program.ToMenu(), "Alpha");
+            Program.Run(0.5f);
+            Assert.Equal(revealed, MapMesh.colors.Count(c => c.a > 0f));
+            RectTransform loaded = Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
+            Assert.Equal(placed, loaded.anchoredPosition);
+            Assert.Same(CheddarMapUIManager.Instance.MapRawImage, loaded.parent);
+            Assert.Equal("", errors);
+        }
+    }
+
+    /// <summary>Edit mode's build menu, the previewer that places the chosen piece, and the radial menus that edit it.</summary>
+    public class BuildTests : IslandTest
+    {
+        private Cost wood;
+
+        /// <summary>The island with 20 wood in the pouch.</summary>
+        private void Start()
+        {
+            Play();
+            wood = BuildingJobs.BuildWorld.IslandWood(20);
+        }
+
+        /// <summary>The pointer onto the screen point, as a mouse move.</summary>
+        private static void PointAt(Vector3 screen)
+        {
+            InputState.Change(Cursor_Manager.Instance.currentMouse, new MouseState { position = screen, delta = Vector2.one });
+            Engine.Step(1f / 30f);
+        }
+
+        [Fact]
+        public void EditModeOffersThePiecesAndTheChosenOneIsTurnedAndPlacedWhereThePointerIs()
+        {
+            Start();
+            Program.Press("Edit");
+            Building_UI menu = Object.FindObjectOfType<Building_UI>();
+            Assert.Equal(States.Edit, PlayerInfo.playerState);
+            Assert.True(menu.gameObject.activeInHierarchy);
+            Assert.Equal(new[] { "Foundation", "Fence" }, menu.buildListHolder.GetComponentsInChildren<UI_BuildingButton>().Select(b => b.item.name));
+            Assert.Equal("Farm", menu.farmingListHolder.GetComponentInChildren<UI_BuildingButton>().item.name);
+            Assert.Equal("Crate", menu.decoListHolder.GetComponentInChildren<UI_BuildingButton>().item.name);
+
+            UI_BuildingButton foundation = menu.buildListHolder.GetComponentInChildren<UI_BuildingButton>();
+            foundation.OnPointerEnter(new PointerEventData(EventSystem.current));
+            InputState.Change(Cursor_Manager.Instance.currentMouse.leftButton, 1f);
+            Engine.Step(1f / 30f);
+            InputState.Change(Cursor_Manager.Instance.currentMouse.leftButton, 0f);
+            foundation.OnPointerExit(new PointerEventData(EventSystem.current));
+            Assert.Equal(States.Building, PlayerInfo.playerState);
+            Vector3 spot = Player.Instance.transform.position + new Vector3(4f, 0f, 0f);
+            PointAt(Camera.main.WorldToScreenPoint(spot));
+            Assert.True(ConstructionPreviewer.instance.canBuild);
+            Program.Press("Rotate");
+            Program.Press("Place");
+
+            Foundation placed = Object.FindObjectsOfType<Foundation>().Single(f => f.building);
+            Assert.True(Vector3.Distance(spot, placed.transform.position) < 2f);
+            Assert.Equal(90f, placed.transform.eulerAngles.y, 3);
+            Assert.Equal(15, wood.amount);
+            Program.Press("Back");
+            Assert.Equal(States.Edit, PlayerInfo.playerState);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void SelectingAPieceInEditModeOpensTheRadialEditMenuWhoseStyleButtonRestylesIt()
+        {
+            Start();
+            Transform player = Player.Instance.transform;
+            Foundation piece = BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f);
+            Program.Press("Edit");
+            Program.Run(0.3f);
+            Program.Press("Select");
+
+            Radial_EditMenu menu = (Radial_EditMenu)RadialMenu_Base.radialMenus[RadialMenuType.Edit];
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Same(piece, Radial_EditMenu.placeable);
+            Assert.Equal(new[] { "Wood", "Stone" }, menu.styleButtons.Select(b => b.styleName.text));
+            menu.styleButtons[1].PurchaseStyle();
+            Assert.Equal("Stone", piece.currentStyle.name);
+            Assert.Equal(17, wood.amount);
+            Assert.False(menu.gameObject.activeSelf);
+            Assert.IsType<Radial_PaintMenu>(RadialMenu_Base.radialMenus[RadialMenuType.Paint]);
+            Assert.IsType<ItemPopupMenu>(RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup]);
+            Assert.Equal("", errors);
+        }
+    }
+}
