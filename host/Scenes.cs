@@ -166,12 +166,9 @@ public static partial class Scenes
         db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
         db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
         db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
-        GameObject pack = new GameObject("Backpack");
-        pack.SetActive(false);
         for (int i = 0; i < db.backPackLevels.Length; i++)
         {
-            db.backPackLevels[i] = ScriptableObject.CreateInstance<BackpackProfile>();
-            db.backPackLevels[i].prefab = pack;
+            db.backPackLevels[i] = Resources.Load<BackpackProfile>("Backpacks/Backpack" + i);
         }
         foreach (CosmeticWrapper wrapper in db.cosmeticsDB.cosmetics.Values)
         {
@@ -392,7 +389,7 @@ public static partial class Scenes
         input.defaultActionMap = PlayerMaps[0];
         input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
         Player_ResourceManager resources = go.AddComponent<Player_ResourceManager>();
-        resources.resources = new[] { new Cost { resource = Resources.Load<Scriptable_Resource>("BuildParts/Wood") } };
+        resources.resources = Pouch();
 
         PlayerClothing model = Clothing(go.transform);
         model.gameObject.AddComponent<Animator>();
@@ -421,7 +418,7 @@ public static partial class Scenes
             snaps[i] = new ItemSnapPoint { holdType = (HoldType)i, follower = hand };
         }
         Set(player, "snapPoints", snaps);
-        // One hotbar slot for each slot of the first backpack (3, the profiles' default, in the host's databases).
+        // One hotbar slot for each slot of the first backpack (3, Resources/Backpacks/Backpack0).
         for (int i = 0; i < 3; i++)
         {
             player.items.Add(new EquippedItem(null, null));

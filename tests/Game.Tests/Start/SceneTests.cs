@@ -15,7 +15,7 @@ namespace Game.Tests.StartJobs
         }
 
         /// <summary>The wood in the pouch that pickups fill.</summary>
-        private static int Wood => Player_ResourceManager.Instance.resources[0].amount;
+        private static int Wood => Player_ResourceManager.Instance.FindMatchingResource(Resources.Load<Scriptable_Resource>("BuildParts/Wood")).amount;
 
         [Fact]
         public void ANewWorldAfterTheMenuStartsFreshAndTheSlotsActOnTheWorldTheyShow()

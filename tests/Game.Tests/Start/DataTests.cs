@@ -1,0 +1,82 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.StartJobs
+{
+    /// <summary>The data the island's jobs read: the pouch's resources, the backpacks, the databases and the stats.</summary>
+    public class DataTests : IslandTest
+    {
+        private static Scriptable_Resource Resource(string name) => Resources.Load<Scriptable_Resource>("BuildParts/" + name);
+
+        /// <summary>A pile of the resource (its asset's pickup) at the player's feet, holding the given amount.</summary>
+        private static void Drop(string name, int amount)
+        {
+            GameObject pile = Object.Instantiate(Resource(name).spawnPrefab, Player.Instance.transform.position, Quaternion.identity);
+            pile.GetComponent<Item_Pickup>().ItemQuantity = amount;
+        }
+
+        [Fact]
+        public void GoldIsTheHudsMoneyAndARefundPastAFullPouchSpillsAsAPickup()
+        {
+            Play();
+            Player_ResourceManager pouch = Player_ResourceManager.Instance;
+            Scriptable_Resource wood = Resource("Wood"), gold = Resource("GoldCoins");
+            Assert.Same(gold, pouch.resources[0].resource);
+            Assert.Contains(pouch.resources, c => c.resource == Resource("Bread"));
+            Drop("Wood", 50);
+            Drop("GoldCoins", 80);
+            Program.Run(3f);
+            Assert.Equal(50, pouch.maxAmount);
+
+            DroppedBackpack pack = null;
+            Engine.Build(() =>
+            {
+                pack = new GameObject("Dropped Backpack").AddComponent<DroppedBackpack>();
+                pack.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                pack.transform.position = Player.Instance.transform.position;
+            });
+            pack.SetResources(new[] { new Cost { resource = wood, amount = 15 }, new Cost { resource = gold, amount = 20 } });
+            Program.Run(0.5f);
+
+            Assert.Equal(50, pouch.GetResourceAmount(wood));
+            Assert.Equal(100, pouch.GetResourceAmount(gold));
+            Item_Pickup spilled = Object.FindObjectsOfType<Item_Pickup>().Single(p => p.name.StartsWith("WoodPickup"));
+            Assert.Equal(15, spilled.ItemQuantity);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void BuyingTheNextBackpackGivesItsSlotsCapacityAndLook()
+        {
+            Play();
+            Player player = Player.Instance;
+            Assert.Equal(3, player.items.Count);
+            Drop("GoldCoins", 300);
+            Program.Run(2f);
+            BackpackVendor vendor = null;
+            Engine.Build(() =>
+            {
+                vendor = Scenes.Wire(new GameObject("Backpack Vendor").AddComponent<BackpackVendor>());
+                vendor.highlight = vendor.gameObject.AddComponent<CheddarHighlight>();
+                vendor.interactor = vendor.gameObject.AddComponent<InteractableObject>();
+                vendor.buyButton.onClick.AddListener(vendor.PurchaseBackpack);
+                vendor.costSlots = new[] { Scenes.Wire(new GameObject("Cost").AddComponent<CostSlot>()) };
+            });
+            Program.Run(0.1f);
+            vendor.OpenUI();
+            Assert.Equal("Rucksack", vendor.title.text);
+            Assert.Equal(300, Player_ResourceManager.Instance.GetResourceAmount(Resource("GoldCoins")));
+            Assert.True(vendor.buyButton.interactable);
+
+            Program.Click(vendor.buyButton.gameObject);
+            Program.Run(0.1f);
+
+            Assert.Equal(4, player.items.Count);
+            Assert.Equal(100, Player_ResourceManager.Instance.maxAmount);
+            Assert.Equal(50, Player_ResourceManager.Instance.GetResourceAmount(Resource("GoldCoins")));
+            Assert.Equal("Rucksack(Clone)", player.backPackHolder.GetChild(0).name);
+            Assert.Equal("", errors);
+        }
+    }
+}
