@@ -223,8 +223,8 @@ public static partial class Scenes
         Databases(true);
         Wire(Add<GameManager>("GameManager"));
         StatsManager stats = Add<StatsManager>("StatsManager");
-        Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
-        Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+        Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
+        Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;

@@ -36,7 +36,8 @@ namespace Game.Tests.BuildingJobs
                 db.constructDB = constructs;
                 db.enabled = false;
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
+                EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
                 stats.enabled = false;
                 new GameObject("EventSystem").AddComponent<EventSystem>();
                 Player body = Scenes.BuildPlayer(Vector3.zero);

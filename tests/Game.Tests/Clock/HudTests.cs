@@ -177,7 +177,7 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void BuildButtonColoursItsCostsByThePouchAndHighlightsOnlyWhenAffordable()
         {
-            Scriptable_Resource gold = ScriptableObject.CreateInstance<Scriptable_Resource>();
+            Scriptable_Resource gold = Resources.Load<Scriptable_Resource>("BuildParts/GoldCoins");
             StyleLibrary walls = ScriptableObject.CreateInstance<StyleLibrary>();
             walls.styles = new[] { new Style { name = "Plank wall", cost = new[] { new Cost { resource = gold, amount = 5 } } } };
             Databases().constructDB.constructs.Add(walls, true);

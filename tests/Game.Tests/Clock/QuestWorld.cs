@@ -95,8 +95,7 @@ namespace Game.Tests.ClockJobs
 
         private void Build(Action<QuestWorld> quests)
         {
-            Gold = ScriptableObject.CreateInstance<Scriptable_Resource>();
-            Gold.itemName = ResourceTypes.GoldCoins;
+            Gold = Resources.Load<Scriptable_Resource>("BuildParts/GoldCoins");
 
             Db = Databases();
 

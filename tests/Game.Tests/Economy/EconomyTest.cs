@@ -28,13 +28,8 @@ namespace Game.Tests.EconomyJobs
             IrrigationManager.activeWindmills.Clear();
         }
 
-        protected static Scriptable_Resource Res(ResourceTypes type)
-        {
-            Scriptable_Resource r = ScriptableObject.CreateInstance<Scriptable_Resource>();
-            r.itemName = type;
-            r.name = type.ToString();
-            return r;
-        }
+        /// <summary>The host's asset of the resource.</summary>
+        protected static Scriptable_Resource Res(ResourceTypes type) => Resources.Load<Scriptable_Resource>("BuildParts/" + type);
 
         /// <summary>
         /// A standing player (the host's, its Update and motor off), the databases, stats, HUD and a backpack of the given
@@ -47,7 +42,7 @@ namespace Game.Tests.EconomyJobs
             {
                 db = Ui<DataBase_Manager>("Databases");
                 db.backPackLevels = new[] { Pack(capacity, 3) };
-                stats = ScriptableObject.CreateInstance<StatsDatabase>();
+                stats = Resources.Load<StatsDatabase>("DataBases/Stats");
                 StatsManager statsManager = db.gameObject.AddComponent<StatsManager>();
                 Set(statsManager, "m_StatsDB", stats);
                 Set(statsManager, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());

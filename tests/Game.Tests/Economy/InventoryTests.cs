@@ -5,22 +5,12 @@ namespace Game.Tests.EconomyJobs
 {
     public class InventoryTests : EconomyTest
     {
-        private GameObject PickupPrefab(Scriptable_Resource r)
-        {
-            GameObject prefab = Resources.Load<GameObject>("Pickups/WoodPickup");
-            Set(prefab.GetComponent<Item_Pickup>(), "item", r);
-            r.spawnPrefab = prefab;
-            return prefab;
-        }
-
         [Fact]
         public void RefundOverCapSpawnsPickupWithLeftoverAndCountsStat()
         {
             Scriptable_Resource gold = Res(ResourceTypes.GoldCoins);
             Scriptable_Resource wood = Res(ResourceTypes.Wood);
-            PickupPrefab(wood);
             MakeWorld(50, C(gold, 0), C(wood, 40));
-            stats.m_Stats.Add(new GameStat { statTag = "Resource: Wood" });
             Transform spot = new GameObject("Spot").transform;
             spot.position = new Vector3(3, 0, 0);
 
@@ -28,7 +18,7 @@ namespace Game.Tests.EconomyJobs
 
             Assert.Equal(50, Amount(wood));
             Assert.Equal(500, Amount(gold));
-            Assert.Equal(10, stats.m_Stats[0].statAmount);
+            Assert.Equal(10, stats.m_Stats.Find(s => s.statTag == "Resource: Wood").statAmount);
             Item_Pickup spawned = Object.FindObjectOfType<Item_Pickup>();
             Assert.Equal(15, spawned.ItemQuantity);
             Assert.Equal(new Vector3(3, 0.5f, 0), spawned.transform.position);
@@ -53,7 +43,7 @@ namespace Game.Tests.EconomyJobs
         public void WalkingIntoDropPicksUpWhatFitsUnderCap()
         {
             Scriptable_Resource wood = Res(ResourceTypes.Wood);
-            GameObject prefab = PickupPrefab(wood);
+            GameObject prefab = wood.spawnPrefab;
             MakeWorld(15, C(Res(ResourceTypes.GoldCoins), 0), C(wood, 8));
             Item_Pickup drop = Object.Instantiate(prefab, new Vector3(0, 0, 5), Quaternion.identity).GetComponent<Item_Pickup>();
 
@@ -70,7 +60,7 @@ namespace Game.Tests.EconomyJobs
         public void GoldDropIsTakenEvenAtCap()
         {
             Scriptable_Resource gold = Res(ResourceTypes.GoldCoins);
-            GameObject prefab = PickupPrefab(gold);
+            GameObject prefab = gold.spawnPrefab;
             MakeWorld(15, C(gold, 15));
             Item_Pickup drop = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity).GetComponent<Item_Pickup>();
 

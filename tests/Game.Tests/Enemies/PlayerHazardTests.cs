@@ -30,7 +30,7 @@ namespace Game.Tests.EnemiesJobs
                 pack.hotbarSlots = 6;
                 new GameObject("DB").AddComponent<DataBase_Manager>().backPackLevels = new[] { pack };
                 var stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
                 EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
                 var hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");

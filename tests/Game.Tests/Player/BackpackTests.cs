@@ -8,8 +8,7 @@ namespace Game.Tests.PlayerJobs
         [Fact]
         public void DeathDropsTheResourcesGainedSinceTheSaveAndWalkingIntoThePackGivesThemBack()
         {
-            Scriptable_Resource wood = ScriptableObject.CreateInstance<Scriptable_Resource>();
-            wood.name = "Wood";
+            Scriptable_Resource wood = Resources.Load<Scriptable_Resource>("BuildParts/Wood");
             PlayerRig rig = new PlayerRig(p => p.playerRecources.resources = new[] { new Cost { resource = wood, amount = 40 } });
             PlayerRig.AddGameManager();
             DroppedBackpackManager packs = new GameObject("Packs").AddComponent<DroppedBackpackManager>();

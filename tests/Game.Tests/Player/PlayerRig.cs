@@ -60,7 +60,7 @@ namespace Game.Tests.PlayerJobs
                 db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
                 db.weaponDB.weapons = new ItemEntry();
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
                 EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
                 InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");

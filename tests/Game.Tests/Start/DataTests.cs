@@ -78,5 +78,25 @@ namespace Game.Tests.StartJobs
             Assert.Equal("Rucksack(Clone)", player.backPackHolder.GetChild(0).name);
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void WoodGatheredAndRollsAreCountedAndFiveRollsUnlockTheirAchievement()
+        {
+            Play();
+            Drop("Wood", 10);
+            Program.Run(2f);
+            for (int i = 0; i < 5; i++)
+            {
+                Program.Press("Roll");
+                Program.Run(1f);
+            }
+
+            StatsManager stats = StatsManager._instance;
+            Assert.Equal(10, stats.SortedStatsList(stats.ResourcePrefix).Single(s => s.statTag == "Resource: Wood").statAmount);
+            Assert.Equal(5, stats.SortedStatsList("Other").Single(s => s.statTag == "Rolls").statAmount);
+            Assert.True(stats.AchievementDatabase.m_AchievementDatabase.Single(a => a.StatTag == "Rolls").Unlocked);
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ROLLS", out bool unlocked) && unlocked);
+            Assert.Equal("", errors);
+        }
     }
 }
