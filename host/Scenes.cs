@@ -155,26 +155,19 @@ public static partial class Scenes
         return pause;
     }
 
-    /// <summary>The DataBase_Manager with its databases: one cosmetic of each type with one unlocked skin.</summary>
+    /// <summary>The DataBase_Manager with its databases (Resources/DataBases, Scenes.Cosmetics) and backpack levels (Resources/Backpacks).</summary>
     private static DataBase_Manager Databases(bool singleton)
     {
         DataBase_Manager db = Add<DataBase_Manager>("DataBase_Manager");
         db.makeSingleton = singleton;
-        db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-        db.weaponDB.weapons = new ItemEntry();
-        db.consumableDB = ScriptableObject.CreateInstance<ConsumablesDataBase>();
-        db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
+        db.weaponDB = Resources.Load<WeaponDataBase>("DataBases/Weapons");
+        db.consumableDB = Resources.Load<ConsumablesDataBase>("DataBases/Consumables");
+        db.constructDB = Resources.Load<ConstructDatabase>("DataBases/Constructs");
         db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
-        db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
+        db.cosmeticsDB = Cosmetics();
         for (int i = 0; i < db.backPackLevels.Length; i++)
         {
             db.backPackLevels[i] = Resources.Load<BackpackProfile>("Backpacks/Backpack" + i);
-        }
-        foreach (CosmeticWrapper wrapper in db.cosmeticsDB.cosmetics.Values)
-        {
-            Cosmetic cosmetic = ScriptableObject.CreateInstance<Cosmetic>();
-            cosmetic.skins = new[] { new CosmeticSkin { defaultSkin = true, unlocked = true, materials = new Material[0], cost = new Cost[0] } };
-            wrapper.cosmetics = new[] { cosmetic };
         }
         return db;
     }

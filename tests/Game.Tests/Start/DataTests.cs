@@ -98,5 +98,68 @@ namespace Game.Tests.StartJobs
             Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ROLLS", out bool unlocked) && unlocked);
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void AnUnlockedSwordIsTheLastBonusItemAndIsEquippedDrawnAndSwung()
+        {
+            Play();
+            WeaponDataBase weapons = DataBase_Manager.WeaponDB;
+            ItemProfile sword = weapons.GetItemByTrueName("Sword");
+            Assert.True(weapons.weapons[weapons.GetItemByTrueName("Axe")].unlocked);
+            Assert.False(weapons.weapons[sword].unlocked);
+
+            DataBase_Manager.UnlockWeapon(sword);
+            Player player = Player.Instance;
+            player.EquipItem(sword, false, 0);
+            Program.Press("Item1");
+            Program.Run(0.2f);
+            Program.Press("Attack");
+            Program.Run(0.1f);
+
+            Assert.True(weapons.weapons[sword].unlocked);
+            Assert.Equal(new[] { 1, 1 }, StatsManager._instance.SortedStatsList("Bonus Items Unlocked").Select(s => s.statAmount));
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ALL_BONUS_ITEMS", out bool all) && all);
+            Assert.Same(player.items[0].worldItem, PlayerInfo.primaryWeapon);
+            Assert.Equal(States.Attack, player.currentState.state);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void PickedBerriesGoToTheHotbarAndEatingOneFillsHungerAndIsCounted()
+        {
+            Play();
+            Player player = Player.Instance;
+            player.hunger = 10f;
+            Drop("BlueBerry", 5);
+            Program.Run(2f);
+            Assert.Same(DataBase_Manager.ConsumablesDataBase.GetFoodByName("Berries (ItemProfile)"), player.items[0].profile);
+
+            Program.Press("Item1");
+            Program.Run(0.2f);
+
+            Assert.Equal(4, player.items[0].worldItem.curStack);
+            Assert.Equal(30f, player.hunger, 0);
+            Assert.Equal(1, StatsManager._instance.SortedStatsList("Food: BlueBerry").Single().statAmount);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AnUnlockerOpensTheFarmPlotAndARewardUnlocksTheSecondHairStyle()
+        {
+            Play();
+            StyleLibrary farm = DataBase_Manager.ConstructDB.GetConstructByName("FarmStyles");
+            Assert.True(DataBase_Manager.ConstructDataBase[DataBase_Manager.ConstructDB.GetConstructByName("FenceStyles")]);
+            Assert.False(DataBase_Manager.ConstructDataBase[farm]);
+            Assert.False(DataBase_Manager.CosmeticDataBase.CosmeticIsUnlocked(CosmeticType.Hair, 1));
+            DatabaseItemUnlocker unlocker = null;
+            Engine.Build(() => (unlocker = new GameObject("Blueprint").AddComponent<DatabaseItemUnlocker>()).unlockedConstructs = new[] { farm });
+
+            unlocker.UnlockAll();
+            EventHandler.OnUnlockCosmetic(CosmeticType.Hair, 1);
+
+            Assert.True(DataBase_Manager.ConstructDataBase[farm]);
+            Assert.True(DataBase_Manager.CosmeticDataBase.CosmeticIsUnlocked(CosmeticType.Hair, 1));
+            Assert.Equal("", errors);
+        }
     }
 }
