@@ -156,7 +156,7 @@ public static partial class Scenes
     }
 
     /// <summary>The DataBase_Manager with its databases (Resources/DataBases, Scenes.Cosmetics) and backpack levels (Resources/Backpacks).</summary>
-    private static DataBase_Manager Databases(bool singleton)
+    public static DataBase_Manager Databases(bool singleton)
     {
         DataBase_Manager db = Add<DataBase_Manager>("DataBase_Manager");
         db.makeSingleton = singleton;

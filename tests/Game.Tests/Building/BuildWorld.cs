@@ -31,13 +31,13 @@ namespace Game.Tests.BuildingJobs
             Player_ResourceManager wallet = null;
             Engine.Build(() =>
             {
-                DataBase_Manager db = new GameObject("DataBase").AddComponent<DataBase_Manager>();
+                DataBase_Manager db = Scenes.Databases(true);
                 db.backPackLevels = new[] { pack };
                 db.constructDB = constructs;
                 db.enabled = false;
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
                 EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
                 stats.enabled = false;
                 new GameObject("EventSystem").AddComponent<EventSystem>();
                 Player body = Scenes.BuildPlayer(Vector3.zero);

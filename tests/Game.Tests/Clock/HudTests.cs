@@ -42,7 +42,7 @@ namespace Game.Tests.ClockJobs
         [Fact]
         public void WeaponSetPanelCountsUnlockedWeaponsAndOpensTheBonusSlotWhenComplete()
         {
-            DataBase_Manager db = Databases();
+            DataBase_Manager db = Scenes.Databases(true);
             ItemProfile[] items = { ScriptableObject.CreateInstance<ItemProfile>(), ScriptableObject.CreateInstance<ItemProfile>() };
             db.weaponDB.weapons.Add(items[0], new WeaponDBInfo(true, true));
             db.weaponDB.weapons.Add(items[1], new WeaponDBInfo(false, false));
@@ -180,7 +180,7 @@ namespace Game.Tests.ClockJobs
             Scriptable_Resource gold = Resources.Load<Scriptable_Resource>("BuildParts/GoldCoins");
             StyleLibrary walls = ScriptableObject.CreateInstance<StyleLibrary>();
             walls.styles = new[] { new Style { name = "Plank wall", cost = new[] { new Cost { resource = gold, amount = 5 } } } };
-            Databases().constructDB.constructs.Add(walls, true);
+            Scenes.Databases(true).constructDB.constructs.Add(walls, true);
             Player_ResourceManager pouch = New<Player_ResourceManager>("Resources");
             pouch.resources = new[] { new Cost { resource = gold, amount = 2 } };
             Player_BuildingController builder = Scenes.Wire(New<Player_BuildingController>("Builder"));

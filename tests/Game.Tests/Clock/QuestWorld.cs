@@ -31,17 +31,6 @@ namespace Game.Tests.ClockJobs
 
         internal static T New<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
 
-        internal static DataBase_Manager Databases()
-        {
-            DataBase_Manager db = New<DataBase_Manager>("DataBase_Manager");
-            db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-            db.weaponDB.weapons = new ItemEntry();
-            db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
-            db.backPackLevels = new[] { ScriptableObject.CreateInstance<BackpackProfile>() };
-            return db;
-        }
-
-
         // Points the component's unset references at its object's own components (as its prefab does), then sets the fields given.
         internal static T Own<T>(T c, params (string Field, object Value)[] values) where T : Component
         {
@@ -97,7 +86,7 @@ namespace Game.Tests.ClockJobs
         {
             Gold = Resources.Load<Scriptable_Resource>("BuildParts/GoldCoins");
 
-            Db = Databases();
+            Db = Scenes.Databases(true);
 
             Hud = Scenes.Wire(New<InventoryUI>("InventoryUI"));
             Hud.resources = new Cost[0];

@@ -32,7 +32,7 @@ namespace Game.Tests.EconomyJobs
         protected static Scriptable_Resource Res(ResourceTypes type) => Resources.Load<Scriptable_Resource>("BuildParts/" + type);
 
         /// <summary>
-        /// A standing player (the host's, its Update and motor off), the databases, stats, HUD and a backpack of the given
+        /// A standing player (the host's, its Update and motor off), the host's databases and stats, a HUD and a backpack of the given
         /// capacity, the player's pouch holding the given resources.
         /// </summary>
         protected void MakeWorld(int capacity, params Cost[] held)
@@ -40,12 +40,12 @@ namespace Game.Tests.EconomyJobs
             KeepStatics(typeof(PlayerInfo));
             Engine.Build(() =>
             {
-                db = Ui<DataBase_Manager>("Databases");
+                db = Scenes.Databases(true);
                 db.backPackLevels = new[] { Pack(capacity, 3) };
                 stats = Resources.Load<StatsDatabase>("DataBases/Stats");
                 StatsManager statsManager = db.gameObject.AddComponent<StatsManager>();
                 Set(statsManager, "m_StatsDB", stats);
-                Set(statsManager, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                Set(statsManager, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
 
                 player = Scenes.BuildPlayer(Vector3.zero);
 

@@ -28,10 +28,10 @@ namespace Game.Tests.EnemiesJobs
                 var pack = ScriptableObject.CreateInstance<BackpackProfile>();
                 pack.prefab = new GameObject("Pack");
                 pack.hotbarSlots = 6;
-                new GameObject("DB").AddComponent<DataBase_Manager>().backPackLevels = new[] { pack };
+                Scenes.Databases(true).backPackLevels = new[] { pack };
                 var stats = new GameObject("Stats").AddComponent<StatsManager>();
                 EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
                 var hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");

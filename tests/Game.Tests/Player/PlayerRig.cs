@@ -52,16 +52,14 @@ namespace Game.Tests.PlayerJobs
                 cam.tag = "MainCamera";
                 cam.AddComponent<Camera>();
                 new GameObject("EventSystem").AddComponent<EventSystem>();
-                DataBase_Manager db = new GameObject("DB").AddComponent<DataBase_Manager>();
+                DataBase_Manager db = Scenes.Databases(true);
                 BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
                 pack.prefab = new GameObject("Pack");
                 pack.hotbarSlots = 6;
                 db.backPackLevels = new[] { pack };
-                db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-                db.weaponDB.weapons = new ItemEntry();
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
                 EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
                 InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");

@@ -194,9 +194,7 @@ namespace Game.Tests.SavesJobs
                 GameObject cam = new GameObject("Main Camera");
                 cam.tag = "MainCamera";
                 cam.AddComponent<Camera>();
-                BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
-                pack.prefab = new GameObject("Pack");
-                new GameObject("DataBase").AddComponent<DataBase_Manager>().backPackLevels = new[] { pack };
+                Scenes.Databases(true);
                 InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");
