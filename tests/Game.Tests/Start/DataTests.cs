@@ -100,7 +100,7 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void AnUnlockedSwordIsTheLastBonusItemAndIsEquippedDrawnAndSwung()
+        public void AnUnlockedSwordIsTheLastBonusItemAndIsEquippedDrawnSwungAndKeptOnContinue()
         {
             Play();
             WeaponDataBase weapons = DataBase_Manager.WeaponDB;
@@ -121,6 +121,11 @@ namespace Game.Tests.StartJobs
             Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ALL_BONUS_ITEMS", out bool all) && all);
             Assert.Same(player.items[0].worldItem, PlayerInfo.primaryWeapon);
             Assert.Equal(States.Attack, player.currentState.state);
+
+            Program.Run(2f);
+            Assert.True(Program.Play(Program.ToMenu(), "Alpha"));
+            Assert.Same(sword, Player.Instance.items[0].profile);
+            Assert.True(DataBase_Manager.WeaponDataBase[sword].unlocked);
             Assert.Equal("", errors);
         }
 
