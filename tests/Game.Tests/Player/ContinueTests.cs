@@ -9,17 +9,14 @@ namespace Game.Tests.PlayerJobs
         [Fact]
         public void ASavedHotbarOfABiggerBackpackWithFoodComesBackSlotForSlotOneItemEach()
         {
-            Scriptable_Resource berry = ScriptableObject.CreateInstance<Scriptable_Resource>();
-            berry.slotStackAmount = 5;
-            ItemProfile food = PlayerRig.Profile<Food>("Berries", ActivationType.UseOnSelect, setup: f => f.resource = berry);
-            food.itemGroup = ItemGroup.Food;
-            ItemProfile[] start = { PlayerRig.Profile<Weapon>("Sword"), PlayerRig.Profile<Weapon>("Axe"), PlayerRig.Profile<Weapon>("Pick") };
+            Scriptable_Resource berry = Resources.Load<Scriptable_Resource>("BuildParts/BlueBerry");
+            ItemProfile food = berry.itemProfile;
+            ItemProfile[] start = { Resources.Load<ItemProfile>("Items/Sword"), Resources.Load<ItemProfile>("Items/Axe"), Resources.Load<ItemProfile>("Items/Pickaxe") };
             PlayerRig rig = new PlayerRig(p =>
             {
                 PlayerRig.StartItems(p, start);
                 p.playerRecources.resources = new[] { new Cost { resource = berry, amount = 3 } };
             });
-            (Object.FindObjectOfType<DataBase_Manager>().consumableDB = ScriptableObject.CreateInstance<ConsumablesDataBase>()).consumables = new[] { food };
             PlayerData before = SaveManager.playerData;
             SaveManager.playerData = new PlayerData { primary = 0 };
             SaveManager.playerData.equipment[0] = start[0].ToString();

@@ -64,14 +64,11 @@ namespace Game.Tests.PlayerJobs
         [Fact]
         public void FoodDraggedFromThePantryTakesAStackFromStorageAndEatingItFeedsThePlayer()
         {
-            Scriptable_Resource berry = ScriptableObject.CreateInstance<Scriptable_Resource>();
-            berry.slotStackAmount = 5;
+            Scriptable_Resource berry = Resources.Load<Scriptable_Resource>("BuildParts/BlueBerry");
             PantryController pantry = null;
             PlayerRig rig = new PlayerRig(p =>
             {
-                berry.itemProfile = PlayerRig.Profile<Food>("Berries", ActivationType.UseOnSelect, setup: f => { f.resource = berry; f.hungerFill = 20f; });
-                berry.itemProfile.itemGroup = ItemGroup.Food;
-                p.playerRecources.resources = new[] { new Cost { resource = berry, amount = 8 } };
+                p.playerRecources.resources = new[] { new Cost { resource = berry, amount = 15 } };
                 p.hunger = 0f;
                 pantry = PlayerRig.Wire(new GameObject("Pantry").AddComponent<PantryController>());
                 pantry.slotPrefab = PlayerRig.Wire(PlayerRig.Prefab<ItemSlot>("Slot"));
@@ -81,13 +78,13 @@ namespace Game.Tests.PlayerJobs
             ItemSlot hotbarSlot = Hotbar.instance.itemSlots[2];
             EventHandler.OnDrop(pantry.foodList[0], hotbarSlot);
             Assert.Same(berry.itemProfile, hotbarSlot.item);
-            Assert.Equal(5, rig[2].curStack);
-            Assert.Equal(3, rig.Player.playerRecources.resources[0].amount);
+            Assert.Equal(10, rig[2].curStack);
+            Assert.Equal(5, rig.Player.playerRecources.resources[0].amount);
 
             rig.Press("Item3");
             Assert.Equal(20f, rig.Player.hunger, 0);
-            Assert.Equal(4, rig[2].curStack);
-            Assert.Equal("4", hotbarSlot.stackCountText.text);
+            Assert.Equal(9, rig[2].curStack);
+            Assert.Equal("9", hotbarSlot.stackCountText.text);
         }
     }
 }
