@@ -22,21 +22,13 @@ namespace Game.Tests.SavesJobs
             SavesKit.Enter("IslandScene", () =>
             {
                 SavesKit.Sky(10f);
-                ItemProfile axe = ScriptableObject.CreateInstance<ItemProfile>();
-                GameObject shown = new GameObject("AxeDisplay");
-                shown.SetActive(false);
-                axe.worldItem = shown.AddComponent<WorldItem>();
-                DataBase_Manager db = new GameObject("DataBase").AddComponent<DataBase_Manager>();
-                db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-                db.weaponDB.weapons = new ItemEntry { { axe, new WeaponDBInfo(false, false) } };
-                db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
-                db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
-                db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
+                ItemProfile sword = Resources.Load<ItemProfile>("Items/Sword");
+                Scenes.Databases(true);
                 spot = new GameObject("Spot").transform;
                 Vendor vendor = new GameObject("Vendor").AddComponent<Vendor>();
                 vendor.vendorItems = new VendorItemGroups
                 {
-                    { VendorItemType.Weapon, new ItemGroupWrapper { spawnLocations = new[] { spot }, groups = new[] { new ItemVendorGroup { items = new[] { axe } } } } }
+                    { VendorItemType.Weapon, new ItemGroupWrapper { spawnLocations = new[] { spot }, groups = new[] { new ItemVendorGroup { items = new[] { sword } } } } }
                 };
             });
             Assert.Equal(1, spot.childCount);
