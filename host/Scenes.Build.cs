@@ -77,21 +77,6 @@ public static partial class Scenes
         };
     }
 
-    /// <summary>The construct database's entry of each piece the build menu lists that it does not hold yet: unlocked, from a new game on.</summary>
-    private static void BuildMenuConstructs(ConstructDatabase db)
-    {
-        foreach (PlaceableObject[] list in BuildMenuPieces())
-        {
-            foreach (PlaceableObject piece in list)
-            {
-                if (!db.constructs.ContainsKey(piece.styleLibrary))
-                {
-                    db.constructs[piece.styleLibrary] = db.defaultConstructs[piece.styleLibrary] = true;
-                }
-            }
-        }
-    }
-
     /// <summary>Sets a radial menu's type, which it registers under when it wakes.</summary>
     private static void MenuType(RadialMenu_Base menu, RadialMenuType type)
     {

@@ -156,30 +156,19 @@ public static partial class Scenes
         return pause;
     }
 
-    /// <summary>The DataBase_Manager with its databases: one cosmetic of each type with one unlocked skin.</summary>
-    private static DataBase_Manager Databases(bool singleton)
+    /// <summary>The DataBase_Manager with its databases (Resources/DataBases, Scenes.Cosmetics) and backpack levels (Resources/Backpacks).</summary>
+    public static DataBase_Manager Databases(bool singleton)
     {
         DataBase_Manager db = Add<DataBase_Manager>("DataBase_Manager");
         db.makeSingleton = singleton;
-        db.weaponDB = ScriptableObject.CreateInstance<WeaponDataBase>();
-        db.weaponDB.weapons = new ItemEntry();
-        db.consumableDB = ScriptableObject.CreateInstance<ConsumablesDataBase>();
-        db.constructDB = ScriptableObject.CreateInstance<ConstructDatabase>();
-        BuildMenuConstructs(db.constructDB);
+        db.weaponDB = Resources.Load<WeaponDataBase>("DataBases/Weapons");
+        db.consumableDB = Resources.Load<ConsumablesDataBase>("DataBases/Consumables");
+        db.constructDB = Resources.Load<ConstructDatabase>("DataBases/Constructs");
         db.tutorialDB = Tutorials();
-        db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
-        GameObject pack = new GameObject("Backpack");
-        pack.SetActive(false);
+        db.cosmeticsDB = Cosmetics();
         for (int i = 0; i < db.backPackLevels.Length; i++)
         {
-            db.backPackLevels[i] = ScriptableObject.CreateInstance<BackpackProfile>();
-            db.backPackLevels[i].prefab = pack;
-        }
-        foreach (CosmeticWrapper wrapper in db.cosmeticsDB.cosmetics.Values)
-        {
-            Cosmetic cosmetic = ScriptableObject.CreateInstance<Cosmetic>();
-            cosmetic.skins = new[] { new CosmeticSkin { defaultSkin = true, unlocked = true, materials = new Material[0], cost = new Cost[0] } };
-            wrapper.cosmetics = new[] { cosmetic };
+            db.backPackLevels[i] = Resources.Load<BackpackProfile>("Backpacks/Backpack" + i);
         }
         return db;
     }
@@ -230,8 +219,8 @@ public static partial class Scenes
         Databases(true);
         Managers(Wire(Add<GameManager>("GameManager")));
         StatsManager stats = Add<StatsManager>("StatsManager");
-        Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
-        Set(stats, "achievementDatabase", ScriptableObject.CreateInstance<AchievementDatabase>());
+        Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
+        Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
@@ -405,7 +394,7 @@ public static partial class Scenes
         input.defaultActionMap = PlayerMaps[0];
         input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
         Player_ResourceManager resources = go.AddComponent<Player_ResourceManager>();
-        resources.resources = new[] { new Cost { resource = Resources.Load<Scriptable_Resource>("BuildParts/Wood") } };
+        resources.resources = Pouch();
 
         PlayerClothing model = Clothing(go.transform);
         model.gameObject.AddComponent<Animator>();
@@ -433,7 +422,7 @@ public static partial class Scenes
             snaps[i] = new ItemSnapPoint { holdType = (HoldType)i, follower = hand };
         }
         Set(player, "snapPoints", snaps);
-        // One hotbar slot for each slot of the first backpack (3, the profiles' default, in the host's databases).
+        // One hotbar slot for each slot of the first backpack (3, Resources/Backpacks/Backpack0).
         for (int i = 0; i < 3; i++)
         {
             player.items.Add(new EquippedItem(null, null));

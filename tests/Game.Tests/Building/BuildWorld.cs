@@ -32,12 +32,13 @@ namespace Game.Tests.BuildingJobs
             Player_ResourceManager wallet = null;
             Engine.Build(() =>
             {
-                DataBase_Manager db = new GameObject("DataBase").AddComponent<DataBase_Manager>();
+                DataBase_Manager db = Scenes.Databases(true);
                 db.backPackLevels = new[] { pack };
                 db.constructDB = constructs;
                 db.enabled = false;
                 StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", ScriptableObject.CreateInstance<StatsDatabase>());
+                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
+                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
                 stats.enabled = false;
                 new GameObject("EventSystem").AddComponent<EventSystem>();
                 Player body = Scenes.BuildPlayer(Vector3.zero);
@@ -64,15 +65,11 @@ namespace Game.Tests.BuildingJobs
         }
 
         /// <summary>
-        /// On the host's island: its ground on the Terrain layer (issue 25 puts it there) and the given wood in the pouch, which
-        /// takes the library's wood (the library keeps the assets of the process's first test that loaded it). Returns the
-        /// pouch's wood.
+        /// On the host's island: the given wood in the pouch. Returns the pouch's wood.
         /// </summary>
         public static Cost IslandWood(int wood)
         {
-            GameObject.Find("Ground").layer = LayerMask.NameToLayer("Terrain");
-            Cost pouch = Player_ResourceManager.Instance.resources.First(c => c.resource.name == Wood.name);
-            pouch.resource = Wood;
+            Cost pouch = Player_ResourceManager.Instance.FindMatchingResource(Wood);
             Player_ResourceManager.Instance.AddResource(Wood, wood, false);
             // The paint buttons weigh a skin's cost against the pouch's first resource, which gets as much.
             if (Player_ResourceManager.Instance.resources[0] != pouch)

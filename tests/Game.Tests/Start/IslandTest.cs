@@ -30,6 +30,9 @@ namespace Game.Tests.StartJobs
             };
         }
 
+        /// <summary>The wood in the pouch that pickups fill.</summary>
+        protected static int Wood => Player_ResourceManager.Instance.FindMatchingResource(Resources.Load<Scriptable_Resource>("BuildParts/Wood")).amount;
+
         /// <summary>The start up to the menu's save slots, with the game's scene hooks in place.</summary>
         protected static SaveFileUIManager Start()
         {

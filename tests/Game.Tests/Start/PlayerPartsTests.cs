@@ -46,7 +46,7 @@ namespace Game.Tests.StartJobs
             Program.Walk(1f);
             Program.Run(1f);
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
-            Assert.Equal(10, Player_ResourceManager.Instance.resources[0].amount);
+            Assert.Equal(10, Wood);
             Assert.Empty(DroppedBackpackManager.GetBackpacks());
             Assert.Equal("", errors);
         }

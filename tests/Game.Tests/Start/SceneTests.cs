@@ -14,9 +14,6 @@ namespace Game.Tests.StartJobs
             Program.Run(2f);
         }
 
-        /// <summary>The wood in the pouch that pickups fill.</summary>
-        private static int Wood => Player_ResourceManager.Instance.resources[0].amount;
-
         [Fact]
         public void ANewWorldAfterTheMenuStartsFreshAndTheSlotsActOnTheWorldTheyShow()
         {
