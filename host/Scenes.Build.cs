@@ -66,6 +66,35 @@ public static partial class Scenes
         Set(screen, "m_markerPrefab", marker.transform);
     }
 
+    /// <summary>
+    /// The hotbar's item popup, which an interactable asking for the ItemPopup menu opens (a weapon found or shown in the
+    /// world), in a canvas of its own that the hotbar's SetPopup and the menu's MoveTo place (not under the HUD, whose root
+    /// is the main camera): its slot prefab and the slot's parent, the texts, banners and icon, the ability rows and cost area it
+    /// shows or hides, three cost slots (each with the holder of its hover label, which the slot hides), the drag text,
+    /// the unlock effect, and its buttons joined to their handlers: unlock, craft, buy and take unlock the item, learn
+    /// unlocks the construct.
+    /// </summary>
+    private static void ItemPopup(ItemPopupMenu popup)
+    {
+        popup.transform.SetParent(Ui<Canvas>("Item Popup", null).transform, false);
+        Wire(popup);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.transform.SetParent(popup.transform, false);
+        prefabs.SetActive(false);
+        popup.slotPrefab = Wire(Ui<ItemSlot>("Item Slot", prefabs.transform));
+        popup.costSlots = new CostSlot[3];
+        for (int i = 0; i < popup.costSlots.Length; i++)
+        {
+            popup.costSlots[i] = Wire(Ui<CostSlot>("Cost " + i, popup.costSlotsParent.transform));
+            popup.costSlots[i].hoverText.transform.SetParent(Ui<RectTransform>("Hover", popup.costSlots[i].transform), false);
+        }
+        foreach (Button button in new[] { popup.unlockButton, popup.craftButton, popup.buyButton, popup.takeButton })
+        {
+            button.onClick.AddListener(popup.UnlockWeapon);
+        }
+        popup.learnButton.onClick.AddListener(popup.UnlockConstruct);
+    }
+
     /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>
     private static PlaceableObject[][] BuildMenuPieces()
     {

@@ -504,8 +504,8 @@ public static partial class Scenes
         // The popup wakes first, registering as the ItemPopup menu, before the hotbar's Awake hides it.
         ItemPopupMenu popup = Add<ItemPopupMenu>("PopupMenu");
         MenuType(popup, RadialMenuType.ItemPopup);
+        ItemPopup(popup);
         Hotbar hotbar = Add<Hotbar>("Hotbar", hud);
-        popup.transform.SetParent(hotbar.transform, false);
         hotbar.gameObject.AddComponent<AudioSource>();
         hotbar.popupMenu = popup;
         hotbar.roll = Wire(Add<AbilitySlot>("Roll", hotbar.transform));

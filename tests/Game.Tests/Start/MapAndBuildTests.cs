@@ -117,4 +117,46 @@ namespace Game.Tests.StartJobs
             Assert.Equal("", errors);
         }
     }
+
+    /// <summary>The hotbar's item popup, which a weapon found on the island opens.</summary>
+    public class ItemPopupTests : IslandTest
+    {
+        [Fact]
+        public void AFoundWeaponOpensTheItemPopupThatUnlocksItAndItsSlotDraggedOntoTheHotbarEquipsIt()
+        {
+            Play();
+            ItemProfile sword = Resources.Load<ItemProfile>("Items/Sword");
+            Transform player = Player.Instance.transform;
+            GameObject relic = new GameObject("Sword Relic");
+            relic.transform.position = player.position + player.forward * 0.5f;
+            relic.AddComponent<MeshRenderer>();
+            relic.AddComponent<HighlightPlus.HighlightEffect>();
+            InteractableObject interactable = relic.AddComponent<InteractableObject>();
+            interactable.requestedMenu = RadialMenuType.ItemPopup;
+            DiscoverItem found = relic.AddComponent<DiscoverItem>();
+            found.thisItem = sword;
+            interactable.beginEvents.AddListener(found.Selectitem);
+            Program.Run(0.3f);
+            Vector3 view = Camera.main.transform.position;
+            Program.Press("Interact");
+
+            ItemPopupMenu popup = (ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup];
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Assert.Equal("Sword", popup.title.text);
+            Assert.True(DataBase_Manager.WeaponDataBase[sword].unlocked);
+            Assert.True(popup.dragText.activeSelf);
+            Assert.Equal(view, Camera.main.transform.position);
+            ItemSlot shown = popup.slotParent.GetComponentInChildren<ItemSlot>();
+            ItemSlot free = Object.FindObjectOfType<Hotbar>().itemSlots.First(s => s.item == null);
+            PointerEventData left = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            shown.OnDrag(left);
+            free.OnPointerEnter(left);
+            shown.OnPointerUp(left);
+            Engine.Step(1f / 30f);
+
+            Assert.Same(sword, free.item);
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.Equal("", errors);
+        }
+    }
 }
