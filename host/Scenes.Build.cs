@@ -11,7 +11,8 @@ public static partial class Scenes
     /// manager maps the player by 0.004, so ±125 m of each level), with the player's reference on it; one map entry for
     /// each gameplay scene; the screen, hidden until the Map action, placed as a Screen Space - Camera canvas stands
     /// before the main camera, one unit a pixel, whose ray PlaceNewMarker reads; its map image takes the clicks that
-    /// place markers; the marker prefab with a pin and a flag.
+    /// place markers; the marker prefab with a pin and a flag, whose events its copies keep: a click selects it (the map
+    /// follows it), a right-click switches pin and flag, a right-click held removes it.
     /// </summary>
     private static void BuildMap()
     {
@@ -63,7 +64,11 @@ public static partial class Scenes
         Set(pin, "m_rectTransform", marker.transform);
         Set(pin, "m_button", marker.gameObject.AddComponent<Button>());
         Set(pin, "m_image", marker);
-        Set(screen, "m_markerPrefab", marker.transform);
+        RectTransform rect = (RectTransform)marker.transform;
+        pin.Button.onClick.AddPersistentListener<RectTransform>(pin.SelectPlacedMarker, rect);
+        ((UnityEngine.Events.UnityEvent)Get(pin, "m_onToggleButtonType")).AddPersistentListener(toggle.ToggleMarkerType);
+        ((UnityEngine.Events.UnityEvent)Get(pin, "m_onRemoveButton")).AddPersistentListener<RectTransform>(toggle.DestroyMarker, rect);
+        Set(screen, "m_markerPrefab", rect);
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners.
+// Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime and persistent listeners.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -19,11 +20,46 @@ namespace UnityEngine.Events
     /// <summary>A callback with four arguments.</summary>
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    /// <summary>Holds the listeners of an event; the scene's listeners are added with AddListener.</summary>
+    /// <summary>
+    /// Holds the listeners of an event; the scene's listeners are added with AddListener. A prefab's listeners, which
+    /// Instantiate copies pointed at the copy's own objects, are added with AddPersistentListener.
+    /// </summary>
     [Serializable]
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> listeners = new List<Delegate>();
+
+        /// <summary>A call set in the inspector: the target object, its method and the object passed to it, if any.</summary>
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object target;
+            public MethodInfo method;
+            public Object argument;
+        }
+
+        private List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+        /// <summary>Stand-in: a listener as the inspector sets one, a method of an engine object, copied by Instantiate.</summary>
+        public void AddPersistentListener(UnityAction call)
+        {
+            persistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method });
+        }
+
+        /// <summary>Stand-in: a listener as the inspector sets one, with the object it passes, copied by Instantiate.</summary>
+        public void AddPersistentListener<T>(UnityAction<T> call, T argument) where T : Object
+        {
+            persistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method, argument = argument });
+        }
+
+        /// <summary>Calls the persistent listeners, before the runtime ones, as Unity does.</summary>
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in persistentCalls.ToArray())
+            {
+                call.method.Invoke(call.target, BindingFlags.DoNotWrapExceptions, null, call.argument == null ? null : new object[] { call.argument }, null);
+            }
+        }
 
         protected void Add(Delegate call)
         {
@@ -60,6 +96,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate call in Calls())
             {
                 ((UnityAction)call)();

@@ -90,20 +90,6 @@ namespace Game.Tests.MinigamesJobs
             Assert.Equal("", errors);
         }
 
-        /// <summary>The events of a placed marker, as its prefab asset wires them (the stand-in's events keep no listeners over Instantiate).</summary>
-        private static CheddarMapMarker Wire(RectTransform placed)
-        {
-            CheddarMapMarker m = placed.GetComponent<CheddarMapMarker>();
-            CheddarMapMarkerToggle t = placed.GetComponent<CheddarMapMarkerToggle>();
-            UnityEngine.Events.UnityEvent toggle = new UnityEngine.Events.UnityEvent(), remove = new UnityEngine.Events.UnityEvent();
-            toggle.AddListener(t.ToggleMarkerType);
-            remove.AddListener(() => t.DestroyMarker(placed));
-            Set(m, "m_onToggleButtonType", toggle);
-            Set(m, "m_onRemoveButton", remove);
-            m.Button.onClick.AddListener(() => m.SelectPlacedMarker(placed));
-            return m;
-        }
-
         [Fact]
         public void MarkersArePlacedCycledFollowedAndRemovedByHolding()
         {
@@ -116,7 +102,7 @@ namespace Game.Tests.MinigamesJobs
             Assert.Same(Image, placed.parent);
             Vector2 at = placed.anchoredPosition;
             Assert.True(Vector2.Distance(new Vector2(100, 50) - Image.anchoredPosition, at) < 0.01f);
-            CheddarMapMarker m = Wire(placed);
+            CheddarMapMarker m = placed.GetComponent<CheddarMapMarker>();
             PointerEventData right = new PointerEventData(null) { button = PointerEventData.InputButton.Right };
 
             m.OnPointerDown(right);

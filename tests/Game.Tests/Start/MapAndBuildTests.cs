@@ -7,13 +7,13 @@ using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>The island's map: the Map action opens it, walking reveals it, a click marks it, the save keeps both.</summary>
+    /// <summary>The island's map: the Map action opens it, walking reveals it, a click marks it, the save keeps both; a right-click switches a marker, a held one removes it.</summary>
     public class MapTests : IslandTest
     {
         private static Mesh MapMesh => CheddarMapManager.Instance.GetComponentInChildren<MeshFilter>().sharedMesh;
 
         [Fact]
-        public void TheMapKeyOpensTheMapThatRevealsWhereThePlayerWentAndKeepsItsMarkersInTheSave()
+        public void TheMapKeyOpensTheMapThatRevealsWhereThePlayerWentAndKeepsItsMarkersThatAreSwitchedAndRemovedByRightClicks()
         {
             Play();
             Program.Run(1f);
@@ -28,6 +28,10 @@ namespace Game.Tests.StartJobs
             RectTransform marker = Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
             Assert.True(Vector2.Distance(new Vector2(100f, 50f) - image.anchoredPosition, marker.anchoredPosition) < 0.01f);
             Vector2 placed = marker.anchoredPosition;
+            PointerEventData right = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right };
+            marker.GetComponent<CheddarMapMarker>().OnPointerDown(right);
+            marker.GetComponent<CheddarMapMarker>().OnPointerUp(right);
+            Assert.True(marker.Find("Flag").gameObject.activeSelf && !marker.Find("Pin").gameObject.activeSelf);
             Program.Press("Map");
             Assert.False(CheddarMapUIManager.MapOpen);
 
@@ -37,6 +41,15 @@ namespace Game.Tests.StartJobs
             RectTransform loaded = Assert.Single(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
             Assert.Equal(placed, loaded.anchoredPosition);
             Assert.Same(CheddarMapUIManager.Instance.MapRawImage, loaded.parent);
+            Assert.True(loaded.Find("Flag").gameObject.activeSelf);
+
+            Program.Press("Map");
+            loaded.GetComponent<CheddarMapMarker>().OnPointerDown(right);
+            Program.Run(2.5f);
+            loaded.GetComponent<CheddarMapMarker>().OnPointerUp(right);
+            Engine.Step(1f / 30f);
+            Assert.Empty(CheddarMapManager.Instance._currentMapData.PlacedMapMarkers);
+            Assert.True(loaded == null);
             Assert.Equal("", errors);
         }
     }
