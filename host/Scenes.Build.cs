@@ -11,7 +11,8 @@ public static partial class Scenes
     /// manager maps the player by 0.004, so ±125 m of each level), with the player's reference on it; one map entry for
     /// each gameplay scene; the screen, hidden until the Map action, placed as a Screen Space - Camera canvas stands
     /// before the main camera, one unit a pixel, whose ray PlaceNewMarker reads; its map image takes the clicks that
-    /// place markers; the marker prefab with a pin and a flag.
+    /// place markers; the marker prefab with a pin and a flag, whose events its copies keep: a click selects it (the map
+    /// follows it), a right-click switches pin and flag, a right-click held removes it.
     /// </summary>
     private static void BuildMap()
     {
@@ -63,7 +64,40 @@ public static partial class Scenes
         Set(pin, "m_rectTransform", marker.transform);
         Set(pin, "m_button", marker.gameObject.AddComponent<Button>());
         Set(pin, "m_image", marker);
-        Set(screen, "m_markerPrefab", marker.transform);
+        RectTransform rect = (RectTransform)marker.transform;
+        pin.Button.onClick.AddPersistentListener<RectTransform>(pin.SelectPlacedMarker, rect);
+        ((UnityEngine.Events.UnityEvent)Get(pin, "m_onToggleButtonType")).AddPersistentListener(toggle.ToggleMarkerType);
+        ((UnityEngine.Events.UnityEvent)Get(pin, "m_onRemoveButton")).AddPersistentListener<RectTransform>(toggle.DestroyMarker, rect);
+        Set(screen, "m_markerPrefab", rect);
+    }
+
+    /// <summary>
+    /// The hotbar's item popup, which an interactable asking for the ItemPopup menu opens (a weapon found or shown in the
+    /// world), in a canvas of its own that the hotbar's SetPopup and the menu's MoveTo place (not under the HUD, whose root
+    /// is the main camera): its slot prefab and the slot's parent, the texts, banners and icon, the ability rows and cost area it
+    /// shows or hides, three cost slots (each with the holder of its hover label, which the slot hides), the drag text,
+    /// the unlock effect, and its buttons joined to their handlers: unlock, craft, buy and take unlock the item, learn
+    /// unlocks the construct.
+    /// </summary>
+    private static void ItemPopup(ItemPopupMenu popup)
+    {
+        popup.transform.SetParent(Ui<Canvas>("Item Popup", null).transform, false);
+        Wire(popup);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.transform.SetParent(popup.transform, false);
+        prefabs.SetActive(false);
+        popup.slotPrefab = Wire(Ui<ItemSlot>("Item Slot", prefabs.transform));
+        popup.costSlots = new CostSlot[3];
+        for (int i = 0; i < popup.costSlots.Length; i++)
+        {
+            popup.costSlots[i] = Wire(Ui<CostSlot>("Cost " + i, popup.costSlotsParent.transform));
+            popup.costSlots[i].hoverText.transform.SetParent(Ui<RectTransform>("Hover", popup.costSlots[i].transform), false);
+        }
+        foreach (Button button in new[] { popup.unlockButton, popup.craftButton, popup.buyButton, popup.takeButton })
+        {
+            button.onClick.AddListener(popup.UnlockWeapon);
+        }
+        popup.learnButton.onClick.AddListener(popup.UnlockConstruct);
     }
 
     /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>
