@@ -59,15 +59,38 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// What the island's settings panel holds beyond the main menu's: the HUD groups that its HUD toggle hides, and in each
-    /// of the player's two control lists a reset-all button and a rebind row for each keyboard binding of its map, which
-    /// a rebind mirrors to the same binding of the other map.
+    /// What the island's settings panel holds beyond the main menu's: the HUD groups that its HUD toggle hides; its rebind
+    /// rows act on the player's actions.
     /// </summary>
     private static void IslandSettings()
     {
         PauseMenu pause = Object.FindObjectOfType<PauseMenu>();
         pause.hudGroup = new[] { Object.FindObjectOfType<Hotbar>().gameObject.AddComponent<CanvasGroup>(), Object.FindObjectOfType<InventoryUI>().gameObject.AddComponent<CanvasGroup>() };
-        InputActionAsset actions = Object.FindObjectOfType<Player>().GetComponent<PlayerInput>().actions;
+        RebindRows(pause, Object.FindObjectOfType<Player>().GetComponent<PlayerInput>().actions);
+    }
+
+    /// <summary>
+    /// The main menu's GameInputHelper: a PlayerInput holding the player's actions asset, which the helper hands to
+    /// GameInputManager, so that the menu's settings switch the control scheme and save the bindings; the menu's settings
+    /// panel has its rebind rows for that asset. Its current map is UI, so the player's maps stay disabled, as a rebind
+    /// needs them.
+    /// </summary>
+    private static void MenuInput(PauseMenu pause)
+    {
+        PlayerInput input = Add<PlayerInput>("GameInputHelper");
+        input.actions = PlayerActions();
+        input.defaultActionMap = "UI";
+        input.defaultControlScheme = GameInputManager.KEYBOARD_SCHEME;
+        input.gameObject.AddComponent<GameInputHelper>();
+        RebindRows(pause, input.actions);
+    }
+
+    /// <summary>
+    /// In each of the player's two control lists, a reset-all button and a rebind row for each keyboard binding of its
+    /// map, which a rebind mirrors to the same binding of the other map.
+    /// </summary>
+    private static void RebindRows(PauseMenu pause, InputActionAsset actions)
+    {
         GameObject[] lists = { pause.controlListMouse, pause.controlListWASD };
         for (int m = 0; m < lists.Length; m++)
         {

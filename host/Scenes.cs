@@ -94,7 +94,7 @@ public static partial class Scenes
     private static void BuildMainMenu()
     {
         Cameras();
-        Pause();
+        MenuInput(Pause());
 
         Databases(false);
         CharacterCustomizer customizer = Wire(Add<CharacterCustomizer>("CharacterCustomizer"));

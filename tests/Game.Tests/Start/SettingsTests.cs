@@ -69,6 +69,32 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
+        public void TheMainMenusSettingsRebindAndSaveOnCloseAndTheIslandsPlayerThenHoldsTheInput()
+        {
+            KeepStatics(typeof(Settings));
+            SaveFileUIManager saves = Start();
+            PauseMenu pause = PauseMenu.Instance;
+            Program.Click(pause.pauseGroup.transform.Find("Settings").gameObject);
+            pause.musicVolumeSlider.value = 3f;
+            Program.Click(pause.controlListMouse.transform.Find("Jump").GetComponent<UIRebindActionBehaviour>().rebindButton.gameObject);
+            InputActionRebindingExtensions.RebindingOperation.running[0].Complete("<Keyboard>/j");
+            Program.Click(pause.settingsCloseButton.gameObject);
+            Assert.Equal(3f, PlayerPrefs.GetFloat("MusicVolume"));
+            Assert.Contains("<Keyboard>/j", PlayerPrefs.GetString("Bindings"));
+
+            Assert.True(Program.Play(saves, "Alpha"));
+            Assert.Same(Player.Instance.playerInput, GameInputManager.playerInput);
+            Assert.Equal("<Keyboard>/j", Program.Action("Jump").bindings[0].effectivePath);
+            Program.ToMenu();
+            PlayerInput menuInput = Object.FindObjectOfType<GameInputHelper>().GetComponent<PlayerInput>();
+            Assert.Same(menuInput, GameInputManager.playerInput);
+            Assert.Equal("<Keyboard>/j", menuInput.actions.FindAction(GameInputManager.WASD_ACTION_MAP + "/Jump").bindings[0].effectivePath);
+            Program.Click(PauseMenu.Instance.pauseGroup.transform.Find("Settings").gameObject);
+            Program.Click(PauseMenu.Instance.settingsCloseButton.gameObject);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
         public void OneNotchOfTheMouseWheelReachesThePlayersScrollHandlerOnce()
         {
             Island();
