@@ -150,13 +150,11 @@ namespace Game.Tests.SavesJobs
         public void InteractWorksRightAfterAMenuClosedByWalkingAway()
         {
             SavesKit.Fresh();
-            RadialMenu_Base menu = null;
             int begun = 0;
             Player player = SavesKit.Play("IslandScene", Vector3.zero, "Interact:OnInteract");
+            RadialMenu_Base menu = RadialMenu_Base.radialMenus[RadialMenuType.Paint];
             Engine.Build(() =>
             {
-                menu = new GameObject("PaintMenu").AddComponent<Radial_PaintMenu>();
-                Set(menu, "menuType", RadialMenuType.Paint);
                 GameObject go = new GameObject("Chest");
                 go.transform.position = new Vector3(0f, 0f, 2f);
                 go.AddComponent<MeshRenderer>();

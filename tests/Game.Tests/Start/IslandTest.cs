@@ -11,16 +11,6 @@ namespace Game.Tests.StartJobs
 
         protected IslandTest()
         {
-            // InteractionManager's static constructor makes its indicator and radial menu holder, kept across scene loads, once
-            // a process: where a test before this one made them and the engine's reset destroyed them, they are made again, as
-            // a new program makes them.
-            if (InteractionManager.radialMenuHolder == null)
-            {
-                foreach (string make in new[] { "CreateIndicator", "CreateMenuHolder" })
-                {
-                    typeof(InteractionManager).GetMethod(make, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
-                }
-            }
             Application.logMessageReceived += (text, trace, type) =>
             {
                 if (type == LogType.Exception)
