@@ -29,10 +29,7 @@ namespace Game.Tests.ClockJobs
                 parts.Light = new GameObject("Light");
                 parts.Light.AddComponent<NGSS_Directional>();
                 New<GameManager>("GameManager");
-                PauseMenu pause = Scenes.Wire(New<PauseMenu>("PauseMenu"));
-                pause.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "90", "120", "Unlimited" });
-                pause.atkAimDropdown.image = pause.atkAimDropdown.gameObject.AddComponent<UnityEngine.UI.Image>();
-                pause.mainVolumeMixer = pause.musicVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
+                Scenes.Pause();
                 more?.Invoke(sky);
             };
             SceneManager.LoadScene("IslandScene");
