@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests.SavesJobs
 {
     /// <summary>J33-J36: debug console, debug overlay, garbage collection and pooling, screenshot mode.</summary>
-    public class DebugToolTests : SavesTest
+    public class DebugToolTests : Game.Tests.StartJobs.IslandTest
     {
         private Player player;
         private DebugConsole console;
@@ -111,17 +111,10 @@ namespace Game.Tests.SavesJobs
         [Fact]
         public void GarbageIsCollectedOnlyWhenItsRulesAllowAndDestructiblesArePooled()
         {
-            SavesKit.Fresh();
-            GameObject rock = null;
-            ForceGarbageCollector button = null;
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f).gameObject.AddComponent<EnemyManager>();
-                SavesKit.Player(Vector3.zero);
-                new GameObject("GC").AddComponent<GarbageManager>();
-                button = new GameObject("GC Button").AddComponent<ForceGarbageCollector>();
-                rock = new GameObject("Rock");
-            });
+            Island();
+            ForceGarbageCollector button = new GameObject("GC Button").AddComponent<ForceGarbageCollector>();
+            GameObject rock = new GameObject("Rock");
+            Program.Run(0.1f);
             Assert.Equal(UnityEngine.Scripting.GarbageCollector.Mode.Disabled, UnityEngine.Scripting.GarbageCollector.GCMode);
             GarbageManager.lasttimecollected = 20f;
             button.CollectGarbage();
@@ -153,33 +146,12 @@ namespace Game.Tests.SavesJobs
         [Fact]
         public void ScreenshotModeSwapsTheProfileHidesUiAndRestoresOnExit()
         {
-            SavesKit.Fresh();
-            Player player = null;
-            ScreenshotMode shot = null;
-            UnityEngine.PostProcessing.PostProcessingBehaviour camera = null;
-            UnityEngine.PostProcessing.PostProcessingProfile profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
-            SavesKit.Enter("IslandScene", () =>
-            {
-                SavesKit.Sky(10f);
-                player = SavesKit.Player(Vector3.zero, "ScreenShot:ToScreenShotMode");
-                GameObject cam = new GameObject("Main Camera New");
-                camera = cam.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
-                camera.profile = profile;
-                cam.AddComponent<NamedSingleton>();
-                GameObject cm = new GameObject("CM Camera");
-                cm.AddComponent<Cinemachine.CinemachineCameraOffset>();
-                cm.AddComponent<Cinemachine.CinemachineRecomposer>();
-                shot = SavesKit.Wired<ScreenshotMode>(m =>
-                {
-                    m.postProccess = profile;
-                    m.dofEffect = new GameObject("DOF").AddComponent<DepthOfFieldEffect>();
-                    m.ambOccToggleElement = SavesKit.Wired<Toggle_Elements>();
-                    m.colourToggleElement = SavesKit.Wired<Toggle_Elements>();
-                    m.vigToggleElement = SavesKit.Wired<Toggle_Elements>();
-                });
-            });
-            PauseMenu.Instance.screenshotScript = shot;
-            SavesKit.Press(player, "ScreenShot");
+            Island();
+            ScreenshotMode shot = ScreenshotMode.Instance;
+            UnityEngine.PostProcessing.PostProcessingBehaviour camera = Camera.main.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+            UnityEngine.PostProcessing.PostProcessingProfile profile = camera.profile;
+            Program.Run(0.1f);
+            Program.Press("ScreenShot");
             Assert.Equal(States.Screenshot, PlayerInfo.playerState);
             Assert.True(shot.screenshotModeActive);
             Assert.NotSame(profile, camera.profile);
