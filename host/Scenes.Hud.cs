@@ -12,7 +12,7 @@ public static partial class Scenes
     /// NamedSingleton that keeps it across levels with the HUD under it (a later level's copy goes, HUD and all). Returns
     /// the HUD's object under it, where LoadLevel looks for the InventoryUI.
     /// </summary>
-    private static Transform MainCameraNew()
+    public static Transform MainCameraNew()
     {
         GameObject cam = GameObject.Find("Main Camera");
         cam.name = "Main Camera New";
@@ -28,7 +28,7 @@ public static partial class Scenes
     /// The HUD's low-health effects: a red overlay that deepens, and the main camera's colour that drains and splits, as
     /// health falls through its low range.
     /// </summary>
-    private static HealthFX HealthEffects(Transform hud)
+    public static HealthFX HealthEffects(Transform hud)
     {
         HealthFX fx = Add<HealthFX>("HealthFX", hud);
         fx.redOverlayImage = Ui<Image>("RedOverlay", fx.transform);

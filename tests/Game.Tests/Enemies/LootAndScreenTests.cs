@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.PostProcessing;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.EnemiesJobs
@@ -34,42 +33,33 @@ namespace Game.Tests.EnemiesJobs
         {
             NamedSingleton.namedSingletons.Clear();
             var player = EnemyRig.FakePlayer(Vector3.zero);
-            player.health = new GameObject("PlayerHealth").AddComponent<Health>();
-            player.health.maxHP = 100;
+            player.health = player.GetComponent<Health>();
             player.health.HP = 10;
             HealthFX fx = null;
-            PostProcessingBehaviour post = null;
             Engine.Build(() =>
             {
-                var cam = new GameObject("Main Camera New");
-                cam.AddComponent<NamedSingleton>();
-                post = cam.AddComponent<PostProcessingBehaviour>();
-                fx = new GameObject("HealthFX").AddComponent<HealthFX>();
-                fx.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
-                fx.redOverlayImage = new GameObject("Overlay").AddComponent<Image>();
-                fx.redOverlayColor = new Gradient();
-                fx.redOverlayColor.colorKeys = new[] { new GradientColorKey(Color.clear, 0f), new GradientColorKey(Color.red, 1f) };
-                fx.abberationAmount = AnimationCurve.Linear(0, 0, 1, 2);
-                fx.saturationAmount = AnimationCurve.Linear(0, 1, 1, 0);
+                new GameObject("Main Camera");
+                fx = Scenes.HealthEffects(Scenes.MainCameraNew());
             });
             Engine.Step(1f / 30f);
+            var post = GameObject.Find("Main Camera New").GetComponent<PostProcessingBehaviour>();
 
             Assert.NotSame(fx.profile, post.profile);
-            Assert.Equal(1.5f, post.profile.chromaticAberration.settings.intensity, 3);
+            Assert.Equal(0.75f, post.profile.chromaticAberration.settings.intensity, 3);
             Assert.Equal(0.25f, post.profile.colorGrading.settings.basic.saturation, 3);
-            Assert.Equal(0.75f, fx.redOverlayImage.color.r, 3);
+            Assert.Equal(0.375f, fx.redOverlayImage.color.a, 3);
             Assert.Equal(0f, fx.profile.chromaticAberration.settings.intensity);
 
             player.health.HP = 0;
             Engine.Run(0.1f);
-            Assert.InRange(post.profile.chromaticAberration.settings.intensity, 1.6f, 1.8f);
+            Assert.InRange(post.profile.chromaticAberration.settings.intensity, 0.8f, 0.9f);
             Engine.Run(0.3f);
-            Assert.Equal(2f, post.profile.chromaticAberration.settings.intensity, 3);
+            Assert.Equal(1f, post.profile.chromaticAberration.settings.intensity, 3);
 
             player.health.HP = 100;
             Engine.Run(1.1f);
             Assert.Equal(0f, post.profile.chromaticAberration.settings.intensity);
-            Assert.Equal(0f, fx.redOverlayImage.color.r);
+            Assert.Equal(0f, fx.redOverlayImage.color.a);
         }
     }
 }
