@@ -1,8 +1,4 @@
-using System.Reflection;
-using KinematicCharacterController;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests.EnemiesJobs
@@ -10,58 +6,11 @@ namespace Game.Tests.EnemiesJobs
     /// <summary>Hazards that act on the live player: BouncePad and KillY (J28).</summary>
     public class PlayerHazardTests : EngineTest
     {
+        /// <summary>The host's player, as the player rig stands it on the ground.</summary>
         private static Player LivePlayer(Vector3 position)
         {
-            KeepStatics(typeof(PlayerInfo));
-            typeof(PlayerInfo).GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             SaveManager.saveLock = false;
-            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
-            asset.AddActionMap("Player_StandardControls").AddAction("Move", InputActionType.Value);
-            Player player = null;
-            Engine.Build(() =>
-            {
-                var ground = new GameObject("Ground");
-                ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-                ground.transform.position = new Vector3(0f, -0.5f, 0f);
-                new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-                new GameObject("EventSystem").AddComponent<EventSystem>();
-                var pack = ScriptableObject.CreateInstance<BackpackProfile>();
-                pack.prefab = new GameObject("Pack");
-                pack.hotbarSlots = 6;
-                Scenes.Databases(true).backPackLevels = new[] { pack };
-                var stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
-                var hud = new GameObject("HUD").AddComponent<InventoryUI>();
-                hud.inventoryPanel = new GameObject("Panel");
-                hud.resourcePopUp = new GameObject("PopUp");
-                var go = new GameObject("Player") { tag = "Player", layer = LayerMask.NameToLayer("Player") };
-                go.transform.position = position;
-                go.AddComponent<KinematicCharacterMotor>();
-                var input = go.AddComponent<PlayerInput>();
-                input.actions = asset;
-                input.defaultActionMap = "Player_StandardControls";
-                var health = go.AddComponent<Health>();
-                health.maxHP = 100;
-                health.HP = 100;
-                go.AddComponent<UnderTerrainChecker>();
-                var model = new GameObject("Model");
-                model.transform.SetParent(go.transform);
-                model.AddComponent<Animator>();
-                model.AddComponent<PlayerClothing>();
-                var audio = new GameObject("Audio");
-                audio.transform.SetParent(go.transform);
-                player = go.AddComponent<Player>();
-                player.audioController = audio.AddComponent<Player_AudioController>();
-                player.audioController.raycastPos = audio.transform;
-                player.backPackHolder = audio.transform;
-                player.statusEffectProcessor = go.AddComponent<StatusEffectProcessor>();
-                player.lenMesh = model;
-                player.waterParticles = model.AddComponent<ParticleSystem>();
-                player.inputActionMaps = new[] { "Player_StandardControls" };
-                player.decaryRate = AnimationCurve.Constant(0f, 1f, 1f);
-            });
-            return player;
+            return new PlayerJobs.PlayerRig(position: position).Player;
         }
 
         [Fact]
