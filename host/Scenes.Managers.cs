@@ -17,13 +17,14 @@ public static partial class Scenes
     }
 
     /// <summary>The Quest_Manager with its log entry prefab, which each accepted quest copies into the quest log.</summary>
-    private static void Quests()
+    public static Quest_Manager Quests()
     {
         GameObject entry = new GameObject("Quest Log Container");
         entry.SetActive(false);
         Quest_Manager quests = Add<Quest_Manager>("Quest_Manager");
         quests.m_QuestLogContainer = Wire(entry.AddComponent<Quest_Log_Container>()).gameObject;
         Wire(quests);
+        return quests;
     }
 
     /// <summary>

@@ -121,11 +121,7 @@ namespace Game.Tests.ClockJobs
             EngineTest.Set(Board, "m_QuestTitle", New<TextMeshProUGUI>("Title"));
             EngineTest.Set(Board, "m_QuestDescription", New<TextMeshProUGUI>("Description"));
 
-            Manager = New<Quest_Manager>("Quest_Manager");
-            GameObject container = new GameObject("Log Container");
-            container.SetActive(false);
-            Scenes.Wire(container.AddComponent<Quest_Log_Container>());
-            Manager.m_QuestLogContainer = container;
+            Manager = Scenes.Quests();
             Manager.m_StandaloneQuestChance = 100;
             Manager.m_SequencedQuestChance = 100;
             quests?.Invoke(this);
