@@ -60,7 +60,7 @@ public static partial class Scenes
     /// The dropped-pack manager's pack prefab, one entry for each of the databases' four backpack levels, and the ground it
     /// lays a pack on.
     /// </summary>
-    private static void DroppedPacks(DroppedBackpackManager manager)
+    public static void DroppedPacks(DroppedBackpackManager manager)
     {
         // Under an inactive holder that goes with the manager, which lives on through the level loads.
         GameObject prefabs = new GameObject("Prefabs");

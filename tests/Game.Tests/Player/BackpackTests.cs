@@ -11,11 +11,7 @@ namespace Game.Tests.PlayerJobs
             Scriptable_Resource wood = Resources.Load<Scriptable_Resource>("BuildParts/Wood");
             PlayerRig rig = new PlayerRig(p => p.playerRecources.resources = new[] { new Cost { resource = wood, amount = 40 } });
             PlayerRig.AddGameManager();
-            DroppedBackpackManager packs = new GameObject("Packs").AddComponent<DroppedBackpackManager>();
-            DroppedBackpack prefab = PlayerRig.Prefab<DroppedBackpack>("Pack");
-            prefab.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            EngineTest.Set(packs, "droppedBackpackPrefabs", new[] { prefab });
-            EngineTest.Set(packs, "groundLayerMask", (LayerMask)1);
+            Scenes.DroppedPacks(new GameObject("DroppedBackpackManager").AddComponent<DroppedBackpackManager>());
             SaveManager.activeSave.playerData.resources["Wood"] = 10;
             try
             {
