@@ -40,11 +40,8 @@ namespace Game.Tests.ClockJobs
         public static PostProcessingProfile MainCamera()
         {
             NamedSingleton.namedSingletons.Clear();
-            GameObject cam = new GameObject("Main Camera New");
-            PostProcessingProfile profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
-            cam.AddComponent<PostProcessingBehaviour>().profile = profile;
-            cam.AddComponent<NamedSingleton>();
-            return profile;
+            new GameObject("Main Camera");
+            return Scenes.MainCameraNew().parent.GetComponent<PostProcessingBehaviour>().profile;
         }
     }
 }
