@@ -218,9 +218,7 @@ public static partial class Scenes
         Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
         Databases(true);
         Managers(Wire(Add<GameManager>("GameManager")));
-        StatsManager stats = Add<StatsManager>("StatsManager");
-        Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-        Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
+        Stats();
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;

@@ -36,10 +36,7 @@ namespace Game.Tests.BuildingJobs
                 db.backPackLevels = new[] { pack };
                 db.constructDB = constructs;
                 db.enabled = false;
-                StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
-                stats.enabled = false;
+                Scenes.Stats().enabled = false;
                 new GameObject("EventSystem").AddComponent<EventSystem>();
                 Player body = Scenes.BuildPlayer(Vector3.zero);
                 body.GetComponent<KinematicCharacterMotor>().enabled = false;

@@ -43,9 +43,7 @@ namespace Game.Tests.EconomyJobs
                 db = Scenes.Databases(true);
                 db.backPackLevels = new[] { Pack(capacity, 3) };
                 stats = Resources.Load<StatsDatabase>("DataBases/Stats");
-                StatsManager statsManager = db.gameObject.AddComponent<StatsManager>();
-                Set(statsManager, "m_StatsDB", stats);
-                Set(statsManager, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
+                Scenes.Stats();
 
                 player = Scenes.BuildPlayer(Vector3.zero);
 

@@ -57,9 +57,7 @@ namespace Game.Tests.PlayerJobs
                 pack.prefab = new GameObject("Pack");
                 pack.hotbarSlots = 6;
                 db.backPackLevels = new[] { pack };
-                StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
+                Scenes.Stats();
                 InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
                 hud.inventoryPanel = new GameObject("Panel");
                 hud.resourcePopUp = new GameObject("PopUp");
