@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.EnemiesJobs
 {
     /// <summary>Enemy manager, spawners and encounters, respawn timers and the boss bar (J22-J25).</summary>
-    public class EncounterTests : EngineTest
+    public class EncounterTests : Game.Tests.StartJobs.IslandTest
     {
         /// <summary>The scene's wiring of an enemy prefab: death despawns it.</summary>
         private class DespawnOnDeath : MonoBehaviour
@@ -145,16 +144,8 @@ namespace Game.Tests.EnemiesJobs
         [Fact]
         public void BossBarShowsTheBossAndTheTrailingFillCatchesUp()
         {
-            BossUI ui = null;
-            Engine.Build(() =>
-            {
-                ui = new GameObject("BossUI").AddComponent<BossUI>();
-                ui.uiGroup = new GameObject("Group");
-                ui.bossText = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
-                ui.instantFill = new GameObject("Instant").AddComponent<Image>();
-                ui.lerpFill = new GameObject("Lerp").AddComponent<Image>();
-            });
-            ui.uiGroup.SetActive(false);
+            Island();
+            BossUI ui = BossUI.instance;
             var boss = EnemyRig.Enemy(Vector3.zero);
             var bridge = new GameObject("Bridge").AddComponent<BossHealthUIBridge>();
             bridge.bossName = "Crab King";
