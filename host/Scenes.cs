@@ -493,12 +493,7 @@ public static partial class Scenes
         numbers.numberPrefab = numbers.blockPrefab = number;
 
         Wire(Add<RectTransform>("UIDragDropManager").gameObject.AddComponent<UIDragDropManager>());
-        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI", hud));
-        GameObject notice = new GameObject("Notification");
-        notice.SetActive(false);
-        notice.transform.SetParent(hud, false);
-        notice.AddComponent<Animator>();
-        inventory.notificationPrefab = Wire(notice.AddComponent<NotificationController>());
+        InventoryUI inventory = Inventory(hud);
         // The popup wakes first, registering as the ItemPopup menu, before the hotbar's Awake hides it.
         ItemPopupMenu popup = Add<ItemPopupMenu>("PopupMenu");
         MenuType(popup, RadialMenuType.ItemPopup);

@@ -88,12 +88,9 @@ namespace Game.Tests.ClockJobs
 
             Db = Scenes.Databases(true);
 
-            Hud = Scenes.Wire(New<InventoryUI>("InventoryUI"));
+            Hud = Scenes.Inventory(null);
             Hud.resources = new Cost[0];
             Hud.notifications = new NotificationController[0];
-            GameObject notice = new GameObject("Notice");
-            notice.SetActive(false);
-            Hud.notificationPrefab = Scenes.Wire(notice.AddComponent<NotificationController>());
 
             Pouch = Player.Instance.playerRecources;
             Pouch.InventoryUI = Hud;

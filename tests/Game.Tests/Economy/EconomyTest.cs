@@ -47,9 +47,7 @@ namespace Game.Tests.EconomyJobs
 
                 player = Scenes.BuildPlayer(Vector3.zero);
 
-                InventoryUI ui = Scenes.Wire(Ui<InventoryUI>("HUD"));
-                ui.notificationPrefab = Scenes.Wire(Ui<NotificationController>("Notice"));
-                ui.notificationPrefab.gameObject.SetActive(false);
+                InventoryUI ui = Scenes.Inventory(null);
                 inventory = player.playerRecources;
                 inventory.InventoryUI = ui;
                 inventory.resources = held;

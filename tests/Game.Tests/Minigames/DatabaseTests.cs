@@ -1,8 +1,6 @@
 using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.MinigamesJobs
@@ -36,26 +34,7 @@ namespace Game.Tests.MinigamesJobs
             db.cosmeticsDB.cosmetics[CosmeticType.Head].cosmetics = new[] { hat };
             db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
             db.tutorialDB.prompts.Add("Fishing", false);
-            Engine.Build(() =>
-            {
-                InventoryUI ui = new GameObject("Inventory UI").AddComponent<InventoryUI>();
-                ui.inventoryPanel = new GameObject("Panel");
-                ui.resourcePopUp = new GameObject("Popup");
-                ui.notificationPrefab = Notification();
-                ui.notificationParent = ui.transform;
-            });
-        }
-
-        /// <summary>A resource popup as the HUD holds it.</summary>
-        protected static NotificationController Notification()
-        {
-            GameObject go = new GameObject("Notification");
-            go.AddComponent<Animator>();
-            NotificationController n = go.AddComponent<NotificationController>();
-            n.textMain = Ui<TextMeshProUGUI>("main", go.transform);
-            n.textFull = Ui<TextMeshProUGUI>("full", go.transform);
-            n.icon = Ui<Image>("icon", go.transform);
-            return n;
+            Engine.Build(() => Scenes.Inventory(null));
         }
 
         [Fact]

@@ -58,11 +58,7 @@ namespace Game.Tests.PlayerJobs
                 pack.hotbarSlots = 6;
                 db.backPackLevels = new[] { pack };
                 Scenes.Stats();
-                InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
-                hud.inventoryPanel = new GameObject("Panel");
-                hud.resourcePopUp = new GameObject("PopUp");
-                hud.notificationParent = hud.transform;
-                hud.notificationPrefab = Wire(Prefab<NotificationController>("Notice", true));
+                InventoryUI hud = Scenes.Inventory(null);
 
                 GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
                 UI_HitDamageDisplay numbers = new GameObject("Numbers", typeof(RectTransform)).AddComponent<UI_HitDamageDisplay>();

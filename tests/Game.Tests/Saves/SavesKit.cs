@@ -193,14 +193,7 @@ namespace Game.Tests.SavesJobs
                 cam.tag = "MainCamera";
                 cam.AddComponent<Camera>();
                 Scenes.Databases(true);
-                InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
-                hud.inventoryPanel = new GameObject("Panel");
-                hud.resourcePopUp = new GameObject("PopUp");
-                GameObject note = new GameObject("Note");
-                note.SetActive(false);
-                note.AddComponent<Animator>();
-                hud.notificationPrefab = Wired<NotificationController>(null, note);
-                hud.notificationParent = hud.transform;
+                InventoryUI hud = Scenes.Inventory(null);
                 Wired<UIDragDropManager>();
                 player = Scenes.BuildPlayer(position);
                 player.playerRecources.InventoryUI = hud;
