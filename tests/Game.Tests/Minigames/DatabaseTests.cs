@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
-    /// <summary>Tutorial prompts and unlocks kept across save and load (J7, J8).</summary>
+    /// <summary>Unlocks and shown tutorial prompts kept across save and load (J8); the prompts themselves (J7) are HudPartsTests' on the island.</summary>
     public class DatabaseTests : MinigameTest
     {
         private DataBase_Manager db;
@@ -13,7 +13,7 @@ namespace Game.Tests.MinigamesJobs
         private StyleLibrary wall;
         private Cosmetic hat;
 
-        /// <summary>The island scene's database holder: one weapon, one wall, one locked hat, one tutorial prompt.</summary>
+        /// <summary>The island scene's database holder: one weapon, one wall, one locked hat, the host's tutorial prompts.</summary>
         private void Databases()
         {
             SceneManager.LoadScene(3);
@@ -32,32 +32,7 @@ namespace Game.Tests.MinigamesJobs
             db.constructDB.constructs.Add(wall, false);
             db.cosmeticsDB = ScriptableObject.CreateInstance<CosmeticDatabase>();
             db.cosmeticsDB.cosmetics[CosmeticType.Head].cosmetics = new[] { hat };
-            db.tutorialDB = ScriptableObject.CreateInstance<TutorialDatabase>();
-            db.tutorialDB.prompts.Add("Fishing", false);
             Engine.Build(() => Scenes.Inventory(null));
-        }
-
-        [Fact]
-        public void ATutorialPromptShowsOnceAndPausesUntilClosed()
-        {
-            Databases();
-            GameObject prompt = new GameObject("Fishing prompt");
-            prompt.SetActive(false);
-            TutorialPromptManager manager = new GameObject("Prompts").AddComponent<TutorialPromptManager>();
-            manager.tutorialPrompts.Add("Fishing", prompt);
-            TutorialPromptActivator activator = new GameObject("Rod pickup").AddComponent<TutorialPromptActivator>();
-            activator.prompt = "Fishing";
-
-            activator.Activate();
-            Assert.True(prompt.activeSelf);
-            Assert.Equal(0f, Time.timeScale);
-            manager.ClosePrompt();
-            prompt.SetActive(false);
-            Assert.Equal(1f, Time.timeScale);
-
-            activator.Activate();
-            Assert.False(prompt.activeSelf);
-            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]
