@@ -242,7 +242,7 @@ public static partial class Scenes
     }
 
     /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>
-    private static void Cameras()
+    public static void Cameras()
     {
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using KinematicCharacterController;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.LowLevel;
 
@@ -37,7 +36,6 @@ namespace Game.Tests.BuildingJobs
                 db.constructDB = constructs;
                 db.enabled = false;
                 Scenes.Stats().enabled = false;
-                new GameObject("EventSystem").AddComponent<EventSystem>();
                 Player body = Scenes.BuildPlayer(Vector3.zero);
                 body.GetComponent<KinematicCharacterMotor>().enabled = false;
                 body.GetComponent<UnderTerrainChecker>().enabled = false;
@@ -48,9 +46,8 @@ namespace Game.Tests.BuildingJobs
                 GameObject ground = new GameObject("Ground") { layer = LayerMask.NameToLayer("Terrain") };
                 ground.transform.position = new Vector3(0, -0.5f, 0);
                 ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-                GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-                cam.AddComponent<Camera>();
-                cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+                Scenes.Cameras();
+                Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
             });
             RadialMenu_Base.radialMenus.Clear();
             PlayerInfo.currentBuilding = null;

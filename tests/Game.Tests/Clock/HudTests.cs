@@ -144,10 +144,7 @@ namespace Game.Tests.ClockJobs
         public void DraggingAnItemShowsItsIconUntilDroppedOnASlotOrCancelledByAHit()
         {
             QuestWorld.MenuPlayer();
-            GameObject canvas = new GameObject("Main Canvas");
-            canvas.AddComponent<RectTransform>();
-            canvas.AddComponent<Canvas>();
-            canvas.AddComponent<MainCanvas>();
+            Scenes.Cameras();
             UIDragDropManager drag = Scenes.Wire(New<UIDragDropManager>("Drag Icon"));
             GameObject storage = new GameObject("Storage");
             storage.SetActive(false);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 
 namespace Game.Tests.PlayerJobs
@@ -48,10 +47,7 @@ namespace Game.Tests.PlayerJobs
             Engine.Build(() =>
             {
                 Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f), false);
-                GameObject cam = new GameObject("Main Camera");
-                cam.tag = "MainCamera";
-                cam.AddComponent<Camera>();
-                new GameObject("EventSystem").AddComponent<EventSystem>();
+                Scenes.Cameras();
                 DataBase_Manager db = Scenes.Databases(true);
                 BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
                 pack.prefab = new GameObject("Pack");

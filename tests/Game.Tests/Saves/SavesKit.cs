@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 
@@ -185,13 +184,10 @@ namespace Game.Tests.SavesJobs
             Player player = null;
             Engine.Build(() =>
             {
-                new GameObject("EventSystem").AddComponent<EventSystem>();
                 GameObject ground = new GameObject("Ground");
                 ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
                 ground.transform.position = new Vector3(0f, -0.5f, 0f);
-                GameObject cam = new GameObject("Main Camera");
-                cam.tag = "MainCamera";
-                cam.AddComponent<Camera>();
+                Scenes.Cameras();
                 Scenes.Databases(true);
                 InventoryUI hud = Scenes.Inventory(null);
                 Wired<UIDragDropManager>();
