@@ -50,10 +50,7 @@ public static partial class Scenes
         Set(slot, "popup", Wire(popup));
         Ui<StatusEffectSlots>("StatusEffects", canvas).slotPrefab = Wire(slot);
 
-        TextMeshProUGUI title = Ui<TextMeshProUGUI>("LocationTitle", canvas);
-        LocationTitleController titles = title.gameObject.AddComponent<LocationTitleController>();
-        titles.textMesh = title;
-        titles.textAnimator = title.gameObject.AddComponent<Febucci.UI.TextAnimatorPlayer>();
+        LocationTitle(canvas);
 
         TutorialPromptManager tutorials = Ui<TutorialPromptManager>("TutorialPrompts", canvas);
         foreach (string key in TutorialKeys)

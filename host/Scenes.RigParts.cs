@@ -1,6 +1,7 @@
+using TMPro;
 using UnityEngine;
 
-/// <summary>The island's stats manager and inventory HUD, which the test rigs hold too.</summary>
+/// <summary>The island's stats manager, inventory HUD and location title, which the test rigs hold too.</summary>
 public static partial class Scenes
 {
     /// <summary>The StatsManager with the stats and achievement databases (Resources/DataBases).</summary>
@@ -22,5 +23,15 @@ public static partial class Scenes
         notice.AddComponent<Animator>();
         inventory.notificationPrefab = Wire(notice.AddComponent<NotificationController>());
         return inventory;
+    }
+
+    /// <summary>The HUD's location title under the given parent: the text an area's title zone writes, animated in.</summary>
+    public static TextMeshProUGUI LocationTitle(Transform canvas)
+    {
+        TextMeshProUGUI title = Ui<TextMeshProUGUI>("LocationTitle", canvas);
+        LocationTitleController titles = title.gameObject.AddComponent<LocationTitleController>();
+        titles.textMesh = title;
+        titles.textAnimator = title.gameObject.AddComponent<Febucci.UI.TextAnimatorPlayer>();
+        return title;
     }
 }

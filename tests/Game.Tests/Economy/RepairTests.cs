@@ -18,9 +18,7 @@ namespace Game.Tests.EconomyJobs
             List<string> upgraded = new List<string>();
             Engine.Build(() =>
             {
-                title = Ui<TextMeshProUGUI>("LocationTitle");
-                LocationTitleController titles = title.gameObject.AddComponent<LocationTitleController>();
-                titles.textAnimator = title.gameObject.AddComponent<Febucci.UI.TextAnimatorPlayer>();
+                title = Scenes.LocationTitle(null);
                 GameObject go = new GameObject("Bridge");
                 go.transform.position = new Vector3(4, 0, 7);
                 InteractableObject interactable = go.AddComponent<InteractableObject>();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Febucci.UI;
 using GarneZo.Audio;
 using TMPro;
 using UnityEngine;
@@ -29,12 +28,7 @@ namespace Game.Tests.MinigamesJobs
             return p;
         }
 
-        private static void Titles() => Engine.Build(() =>
-        {
-            GameObject hud = new GameObject("Title");
-            hud.AddComponent<TextMeshProUGUI>();
-            hud.AddComponent<LocationTitleController>().textAnimator = hud.AddComponent<TextAnimatorPlayer>();
-        });
+        private static void Titles() => Engine.Build(() => Scenes.LocationTitle(null));
 
         private static void Tracks(TrackPlayer music, params TrackTOD[] day) => Engine.Build(() =>
         {

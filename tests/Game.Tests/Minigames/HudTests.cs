@@ -1,4 +1,3 @@
-using Febucci.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -101,12 +100,7 @@ namespace Game.Tests.MinigamesJobs
         {
             LocationTitleZone.curTitle = null;
             TextMeshProUGUI title = null;
-            Engine.Build(() =>
-            {
-                GameObject hud = new GameObject("Title");
-                title = hud.AddComponent<TextMeshProUGUI>();
-                hud.AddComponent<LocationTitleController>().textAnimator = hud.AddComponent<TextAnimatorPlayer>();
-            });
+            Engine.Build(() => title = Scenes.LocationTitle(null));
             LocationTitleZone beach = Zone("Sunny Beach", new Vector3(0, 0, 0));
             LocationTitleZone town = Zone("Old Town", new Vector3(20, 0, 0));
             town.triggersOnce = false;
