@@ -1,6 +1,5 @@
 using Game.Tests.PlayerJobs;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests.EngineJobs
@@ -16,7 +15,7 @@ namespace Game.Tests.EngineJobs
             Hotbar bar = Hotbar.instance;
             bar.itemSlots[1].transform.localPosition = new Vector3(60f, 0f, 0f);
 
-            rig.Add("Player_StandardControls", "HotbarRight", "OnMoveHotbarSelector", InputActionType.Value).Raise(1f);
+            rig["HotbarSelector"].Raise(1f);
             Assert.Equal(1, bar.selectedSlot);
             Assert.Equal(bar.itemSlots[1].boarder.transform.position, bar.selector.transform.position);
             Assert.NotEqual(bar.itemSlots[0].boarder.transform.position, bar.selector.transform.position);

@@ -1,6 +1,5 @@
 using Cinemachine;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests.PlayerJobs
@@ -51,19 +50,15 @@ namespace Game.Tests.PlayerJobs
         public void InEditModeOrbitPanAndZoomStopAtTheirLimitsAndLeavingResetsTheView()
         {
             PlayerRig rig = new PlayerRig();
-            InputAction edit = rig.Add("Player_StandardControls", "Edit", "OnEdit");
-            InputAction orbit = rig.Add("Edit_ScreenShot_Mode", "Orbit", "OnOrbit", InputActionType.Value);
-            InputAction pan = rig.Add("Edit_ScreenShot_Mode", "Pan", "OnPan", InputActionType.Value);
-            InputAction zoom = rig.Add("Edit_ScreenShot_Mode", "Zoom", "OnZoom", InputActionType.Value);
-            InputAction leave = rig.Add("Edit_ScreenShot_Mode", "Edit", "OnEdit");
             CameraController cam = Rig();
+            new GameObject("Previewer").AddComponent<ConstructionPreviewer>();
             PlayerRig.Run(0.1f);
-            edit.Raise(1f);
+            rig["Edit"].Raise(1f);
             Assert.Equal(States.Edit, PlayerInfo.playerState);
 
-            orbit.Raise(new Vector2(1f, 0f));
-            pan.Raise(new Vector2(0f, 1f));
-            zoom.Raise(1f);
+            rig["Orbit"].Raise(new Vector2(1f, 0f));
+            rig["Pan"].Raise(new Vector2(0f, 1f));
+            rig["Zoom"].Raise(1f);
             PlayerRig.Run(1f);
             Assert.Equal(330f, cam.transform.eulerAngles.y, 1);
             PlayerRig.Run(2f);
@@ -71,10 +66,10 @@ namespace Game.Tests.PlayerJobs
             Assert.Equal(5f, cam.offsetTarget.y);
             Assert.Equal(15f, Zoom(cam));
 
-            orbit.Raise(Vector2.zero);
-            pan.Raise(Vector2.zero);
-            zoom.Raise(0f);
-            leave.Raise(1f);
+            rig["Orbit"].Raise(Vector2.zero);
+            rig["Pan"].Raise(Vector2.zero);
+            rig["Zoom"].Raise(0f);
+            rig.Press("Edit");
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
             Assert.Equal(Vector3.zero, cam.offsetTarget);
             Assert.Equal(45f, cam.transform.eulerAngles.y, 3);
@@ -84,17 +79,15 @@ namespace Game.Tests.PlayerJobs
         public void WhileTheModifierIsHeldEditModeLeavesAZoneZoomBeyondItsLimit()
         {
             PlayerRig rig = new PlayerRig();
-            InputAction edit = rig.Add("Player_StandardControls", "Edit", "OnEdit");
-            InputAction modifier = rig.Add("Edit_ScreenShot_Mode", "Modifier2", "Modifier2");
             CameraController cam = Rig();
             cam.SetCameraAngleZone(new Vector3(0f, 0f, 20f), 0f, 0f, 0f, 1f);
             PlayerRig.Run(1f);
-            edit.Raise(1f);
-            modifier.Raise(1f);
+            rig["Edit"].Raise(1f);
+            rig["Modifier2"].Raise(1f);
             PlayerRig.Run(0.5f);
             Assert.True(Zoom(cam) > 19f);
 
-            modifier.Raise(0f);
+            rig["Modifier2"].Raise(0f);
             Engine.Step(0.02f);
             Assert.Equal(15f, Zoom(cam));
         }
