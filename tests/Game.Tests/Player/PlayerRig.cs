@@ -88,15 +88,6 @@ namespace Game.Tests.PlayerJobs
 
         public InputAction this[string name] => Player.playerInput.currentActionMap.FindAction(name);
 
-        /// <summary>Adds an action to a map of the player's asset (and the map if new), wired to the named Player handler.</summary>
-        public InputAction Add(string map, string action, string method, InputActionType type = InputActionType.Button)
-        {
-            InputActionAsset asset = Player.playerInput.actions;
-            InputAction added = (asset.FindActionMap(map) ?? asset.AddActionMap(map)).AddAction(action, type);
-            Player.playerInput.actionEvents = new List<PlayerInput.ActionEvent>(Player.playerInput.actionEvents) { Scenes.Join(added, Player, method) }.ToArray();
-            return added;
-        }
-
         private static GameObject assets;
 
         /// <summary>A prefab asset: kept under an inactive root, so only its clones run.</summary>
