@@ -11,6 +11,8 @@ namespace Game.Tests.StartJobs
 
         protected IslandTest()
         {
+            // The island makes the player, as the rigs do: the first test to use PlayerInfo leaves it as new too.
+            KeepStatics(typeof(PlayerInfo));
             // InteractionManager's static constructor makes its indicator and radial menu holder, kept across scene loads, once
             // a process: where a test before this one made them and the engine's reset destroyed them, they are made again, as
             // a new program makes them.
