@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 
-/// <summary>The island's stats manager, inventory HUD and location title, which the test rigs hold too.</summary>
+/// <summary>The island's stats manager, inventory HUD, location title and damage numbers, which the test rigs hold too.</summary>
 public static partial class Scenes
 {
     /// <summary>The StatsManager with the stats and achievement databases (Resources/DataBases).</summary>
@@ -33,5 +33,17 @@ public static partial class Scenes
         titles.textMesh = title;
         titles.textAnimator = title.gameObject.AddComponent<Febucci.UI.TextAnimatorPlayer>();
         return title;
+    }
+
+    /// <summary>The damage numbers on the main canvas, with the number prefab (an inactive template) for hits and blocks.</summary>
+    public static UI_HitDamageDisplay DamageNumbers()
+    {
+        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
+        Ui<TextMeshProUGUI>("Text", number.transform);
+        numbers.numberPrefab = numbers.blockPrefab = number;
+        return numbers;
     }
 }

@@ -485,12 +485,7 @@ public static partial class Scenes
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
 
-        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
-        Ui<TMPro.TextMeshProUGUI>("Text", number.transform);
-        numbers.numberPrefab = numbers.blockPrefab = number;
+        DamageNumbers();
 
         Wire(Add<RectTransform>("UIDragDropManager").gameObject.AddComponent<UIDragDropManager>());
         InventoryUI inventory = Inventory(hud);

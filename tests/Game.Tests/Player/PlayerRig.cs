@@ -55,14 +55,7 @@ namespace Game.Tests.PlayerJobs
                 db.backPackLevels = new[] { pack };
                 Scenes.Stats();
                 InventoryUI hud = Scenes.Inventory(null);
-
-                GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
-                UI_HitDamageDisplay numbers = new GameObject("Numbers", typeof(RectTransform)).AddComponent<UI_HitDamageDisplay>();
-                numbers.transform.SetParent(canvas.transform);
-                numbers.numberPrefab = numbers.blockPrefab = Prefab<UI_DamageNumberDisplay>("Number", true).gameObject;
-                GameObject text = new GameObject("Text", typeof(RectTransform));
-                text.transform.SetParent(numbers.numberPrefab.transform);
-                text.AddComponent<TMPro.TextMeshProUGUI>();
+                Scenes.DamageNumbers();
                 GameObject bar = new GameObject("Hotbar");
                 bar.AddComponent<AudioSource>();
                 Hotbar hotbar = Wire(bar.AddComponent<Hotbar>(), typeof(AbilitySlot), typeof(ItemPopupMenu));
