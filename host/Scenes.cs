@@ -218,9 +218,7 @@ public static partial class Scenes
         Camera.main.transform.position = PlayerStart - Camera.main.transform.forward * 20f;
         Databases(true);
         Managers(Wire(Add<GameManager>("GameManager")));
-        StatsManager stats = Add<StatsManager>("StatsManager");
-        Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-        Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
+        Stats();
         Pause();
         InventoryUI inventory = BuildHud();
         BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
@@ -244,7 +242,7 @@ public static partial class Scenes
     }
 
     /// <summary>The main camera, the EventSystem and the main canvas the cursor reads, as every scene holds them.</summary>
-    private static void Cameras()
+    public static void Cameras()
     {
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
@@ -487,20 +485,10 @@ public static partial class Scenes
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
 
-        UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
-        Ui<TMPro.TextMeshProUGUI>("Text", number.transform);
-        numbers.numberPrefab = numbers.blockPrefab = number;
+        DamageNumbers();
 
         Wire(Add<RectTransform>("UIDragDropManager").gameObject.AddComponent<UIDragDropManager>());
-        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI", hud));
-        GameObject notice = new GameObject("Notification");
-        notice.SetActive(false);
-        notice.transform.SetParent(hud, false);
-        notice.AddComponent<Animator>();
-        inventory.notificationPrefab = Wire(notice.AddComponent<NotificationController>());
+        InventoryUI inventory = Inventory(hud);
         // The popup wakes first, registering as the ItemPopup menu, before the hotbar's Awake hides it.
         ItemPopupMenu popup = Add<ItemPopupMenu>("PopupMenu");
         MenuType(popup, RadialMenuType.ItemPopup);

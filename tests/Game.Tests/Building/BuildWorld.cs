@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using KinematicCharacterController;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.LowLevel;
 
@@ -24,7 +23,6 @@ namespace Game.Tests.BuildingJobs
         /// </summary>
         public static Player_ResourceManager Make(int wood)
         {
-            EngineTest.KeepStatics(typeof(PlayerInfo));
             BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
             pack.resourceCapcity = 100;
             ConstructDatabase constructs = ScriptableObject.CreateInstance<ConstructDatabase>();
@@ -36,11 +34,7 @@ namespace Game.Tests.BuildingJobs
                 db.backPackLevels = new[] { pack };
                 db.constructDB = constructs;
                 db.enabled = false;
-                StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
-                stats.enabled = false;
-                new GameObject("EventSystem").AddComponent<EventSystem>();
+                Scenes.Stats().enabled = false;
                 Player body = Scenes.BuildPlayer(Vector3.zero);
                 body.GetComponent<KinematicCharacterMotor>().enabled = false;
                 body.GetComponent<UnderTerrainChecker>().enabled = false;
@@ -51,9 +45,8 @@ namespace Game.Tests.BuildingJobs
                 GameObject ground = new GameObject("Ground") { layer = LayerMask.NameToLayer("Terrain") };
                 ground.transform.position = new Vector3(0, -0.5f, 0);
                 ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-                GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-                cam.AddComponent<Camera>();
-                cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+                Scenes.Cameras();
+                Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
             });
             RadialMenu_Base.radialMenus.Clear();
             PlayerInfo.currentBuilding = null;

@@ -29,10 +29,7 @@ namespace Game.Tests.ClockJobs
                 parts.Light = new GameObject("Light");
                 parts.Light.AddComponent<NGSS_Directional>();
                 New<GameManager>("GameManager");
-                PauseMenu pause = Scenes.Wire(New<PauseMenu>("PauseMenu"));
-                pause.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "90", "120", "Unlimited" });
-                pause.atkAimDropdown.image = pause.atkAimDropdown.gameObject.AddComponent<UnityEngine.UI.Image>();
-                pause.mainVolumeMixer = pause.musicVolumeMixer = new UnityEngine.Audio.AudioMixerGroup();
+                Scenes.Pause();
                 more?.Invoke(sky);
             };
             SceneManager.LoadScene("IslandScene");
@@ -43,11 +40,8 @@ namespace Game.Tests.ClockJobs
         public static PostProcessingProfile MainCamera()
         {
             NamedSingleton.namedSingletons.Clear();
-            GameObject cam = new GameObject("Main Camera New");
-            PostProcessingProfile profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
-            cam.AddComponent<PostProcessingBehaviour>().profile = profile;
-            cam.AddComponent<NamedSingleton>();
-            return profile;
+            new GameObject("Main Camera");
+            return Scenes.MainCameraNew().parent.GetComponent<PostProcessingBehaviour>().profile;
         }
     }
 }

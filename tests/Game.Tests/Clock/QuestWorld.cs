@@ -75,7 +75,6 @@ namespace Game.Tests.ClockJobs
 
         public static Player MenuPlayer()
         {
-            EngineTest.KeepStatics(typeof(PlayerInfo));
             Player p = null;
             Engine.Build(() => p = Scenes.BuildPlayer(Vector3.zero));
             p.gameObject.SetActive(false);
@@ -88,12 +87,9 @@ namespace Game.Tests.ClockJobs
 
             Db = Scenes.Databases(true);
 
-            Hud = Scenes.Wire(New<InventoryUI>("InventoryUI"));
+            Hud = Scenes.Inventory(null);
             Hud.resources = new Cost[0];
             Hud.notifications = new NotificationController[0];
-            GameObject notice = new GameObject("Notice");
-            notice.SetActive(false);
-            Hud.notificationPrefab = Scenes.Wire(notice.AddComponent<NotificationController>());
 
             Pouch = Player.Instance.playerRecources;
             Pouch.InventoryUI = Hud;
@@ -121,11 +117,7 @@ namespace Game.Tests.ClockJobs
             EngineTest.Set(Board, "m_QuestTitle", New<TextMeshProUGUI>("Title"));
             EngineTest.Set(Board, "m_QuestDescription", New<TextMeshProUGUI>("Description"));
 
-            Manager = New<Quest_Manager>("Quest_Manager");
-            GameObject container = new GameObject("Log Container");
-            container.SetActive(false);
-            Scenes.Wire(container.AddComponent<Quest_Log_Container>());
-            Manager.m_QuestLogContainer = container;
+            Manager = Scenes.Quests();
             Manager.m_StandaloneQuestChance = 100;
             Manager.m_SequencedQuestChance = 100;
             quests?.Invoke(this);

@@ -37,21 +37,16 @@ namespace Game.Tests.EconomyJobs
         /// </summary>
         protected void MakeWorld(int capacity, params Cost[] held)
         {
-            KeepStatics(typeof(PlayerInfo));
             Engine.Build(() =>
             {
                 db = Scenes.Databases(true);
                 db.backPackLevels = new[] { Pack(capacity, 3) };
                 stats = Resources.Load<StatsDatabase>("DataBases/Stats");
-                StatsManager statsManager = db.gameObject.AddComponent<StatsManager>();
-                Set(statsManager, "m_StatsDB", stats);
-                Set(statsManager, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
+                Scenes.Stats();
 
                 player = Scenes.BuildPlayer(Vector3.zero);
 
-                InventoryUI ui = Scenes.Wire(Ui<InventoryUI>("HUD"));
-                ui.notificationPrefab = Scenes.Wire(Ui<NotificationController>("Notice"));
-                ui.notificationPrefab.gameObject.SetActive(false);
+                InventoryUI ui = Scenes.Inventory(null);
                 inventory = player.playerRecources;
                 inventory.InventoryUI = ui;
                 inventory.resources = held;

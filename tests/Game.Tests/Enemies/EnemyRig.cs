@@ -53,7 +53,6 @@ namespace Game.Tests.EnemiesJobs
         /// <summary>The host's player, inactive, registered as the Player singleton as its Awake would, with none of its parts running.</summary>
         public static Player FakePlayer(Vector3 pos)
         {
-            EngineTest.KeepStatics(typeof(PlayerInfo));
             Player player = null;
             Engine.Build(() =>
             {

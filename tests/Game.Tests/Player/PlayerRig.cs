@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 
 namespace Game.Tests.PlayerJobs
@@ -33,7 +32,6 @@ namespace Game.Tests.PlayerJobs
 
         public PlayerRig(Action<Player> setup = null, Vector3 position = default)
         {
-            EngineTest.KeepStatics(typeof(PlayerInfo));
             EngineTest.KeepStatics(typeof(Settings));
             foreach (KeyValuePair<FieldInfo, object> start in StartValues)
             {
@@ -48,31 +46,15 @@ namespace Game.Tests.PlayerJobs
             Engine.Build(() =>
             {
                 Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f), false);
-                GameObject cam = new GameObject("Main Camera");
-                cam.tag = "MainCamera";
-                cam.AddComponent<Camera>();
-                new GameObject("EventSystem").AddComponent<EventSystem>();
+                Scenes.Cameras();
                 DataBase_Manager db = Scenes.Databases(true);
                 BackpackProfile pack = ScriptableObject.CreateInstance<BackpackProfile>();
                 pack.prefab = new GameObject("Pack");
                 pack.hotbarSlots = 6;
                 db.backPackLevels = new[] { pack };
-                StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
-                EngineTest.Set(stats, "m_StatsDB", Resources.Load<StatsDatabase>("DataBases/Stats"));
-                EngineTest.Set(stats, "achievementDatabase", Resources.Load<AchievementDatabase>("DataBases/Achievements"));
-                InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
-                hud.inventoryPanel = new GameObject("Panel");
-                hud.resourcePopUp = new GameObject("PopUp");
-                hud.notificationParent = hud.transform;
-                hud.notificationPrefab = Wire(Prefab<NotificationController>("Notice", true));
-
-                GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
-                UI_HitDamageDisplay numbers = new GameObject("Numbers", typeof(RectTransform)).AddComponent<UI_HitDamageDisplay>();
-                numbers.transform.SetParent(canvas.transform);
-                numbers.numberPrefab = numbers.blockPrefab = Prefab<UI_DamageNumberDisplay>("Number", true).gameObject;
-                GameObject text = new GameObject("Text", typeof(RectTransform));
-                text.transform.SetParent(numbers.numberPrefab.transform);
-                text.AddComponent<TMPro.TextMeshProUGUI>();
+                Scenes.Stats();
+                InventoryUI hud = Scenes.Inventory(null);
+                Scenes.DamageNumbers();
                 GameObject bar = new GameObject("Hotbar");
                 bar.AddComponent<AudioSource>();
                 Hotbar hotbar = Wire(bar.AddComponent<Hotbar>(), typeof(AbilitySlot), typeof(ItemPopupMenu));
@@ -97,15 +79,6 @@ namespace Game.Tests.PlayerJobs
         }
 
         public InputAction this[string name] => Player.playerInput.currentActionMap.FindAction(name);
-
-        /// <summary>Adds an action to a map of the player's asset (and the map if new), wired to the named Player handler.</summary>
-        public InputAction Add(string map, string action, string method, InputActionType type = InputActionType.Button)
-        {
-            InputActionAsset asset = Player.playerInput.actions;
-            InputAction added = (asset.FindActionMap(map) ?? asset.AddActionMap(map)).AddAction(action, type);
-            Player.playerInput.actionEvents = new List<PlayerInput.ActionEvent>(Player.playerInput.actionEvents) { Scenes.Join(added, Player, method) }.ToArray();
-            return added;
-        }
 
         private static GameObject assets;
 

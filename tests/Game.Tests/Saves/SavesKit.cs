@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 
@@ -180,27 +179,16 @@ namespace Game.Tests.SavesJobs
 
         public static Player Player(Vector3 position, InputActionAsset asset, params string[] actions)
         {
-            EngineTest.KeepStatics(typeof(PlayerInfo));
             InputActionMap map = asset.FindActionMap("Player_StandardControls");
             Player player = null;
             Engine.Build(() =>
             {
-                new GameObject("EventSystem").AddComponent<EventSystem>();
                 GameObject ground = new GameObject("Ground");
                 ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
                 ground.transform.position = new Vector3(0f, -0.5f, 0f);
-                GameObject cam = new GameObject("Main Camera");
-                cam.tag = "MainCamera";
-                cam.AddComponent<Camera>();
+                Scenes.Cameras();
                 Scenes.Databases(true);
-                InventoryUI hud = new GameObject("HUD").AddComponent<InventoryUI>();
-                hud.inventoryPanel = new GameObject("Panel");
-                hud.resourcePopUp = new GameObject("PopUp");
-                GameObject note = new GameObject("Note");
-                note.SetActive(false);
-                note.AddComponent<Animator>();
-                hud.notificationPrefab = Wired<NotificationController>(null, note);
-                hud.notificationParent = hud.transform;
+                InventoryUI hud = Scenes.Inventory(null);
                 Wired<UIDragDropManager>();
                 player = Scenes.BuildPlayer(position);
                 player.playerRecources.InventoryUI = hud;
