@@ -114,6 +114,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             foreach (Delegate call in Calls())
             {
                 ((UnityAction<T0>)call)(arg0);

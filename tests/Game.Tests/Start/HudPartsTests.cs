@@ -18,7 +18,7 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void AStatusEffectGetsASlotWithItsPopupInTheStripUntilItEnds()
+        public void AStatusEffectGetsASlotInTheStripWhosePopupShowsOnHoverUntilItEnds()
         {
             Play();
             StatusEffectDescriptor guard = new StatusEffectDescriptor
@@ -35,6 +35,11 @@ namespace Game.Tests.StartJobs
             Assert.False(popup.gameObject.activeSelf);
             Assert.Equal("Guard", popup.transform.Find("titleText").GetComponent<TextMeshProUGUI>().text);
             Assert.Single(popup.GetComponentsInChildren<EffectStat>(true));
+            slot.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+            Program.Run(0.6f);
+            Assert.True(popup.gameObject.activeSelf);
+            slot.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerExit(null);
+            Assert.False(popup.gameObject.activeSelf);
             Program.Run(1f);
             Assert.Null(Object.FindObjectOfType<StatusEffectSlot>());
             Assert.Equal("", errors);
