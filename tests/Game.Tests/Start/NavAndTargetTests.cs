@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>Issue 26: nav agents on the ground, a gone interactable leaves the choice, on the host's island.</summary>
-    public class Issue26Tests : IslandTest
+    /// <summary>Nav agents on the ground, and a gone interactable leaving the choice, on the host's island.</summary>
+    public class NavAndTargetTests : IslandTest
     {
         [Fact]
         public void AnEnemySentToAPointInItsAreaOrAfterThePlayerStaysOnTheGround()
