@@ -1,6 +1,5 @@
 using Game.Tests.StartJobs;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.BuildingJobs
@@ -24,7 +23,6 @@ namespace Game.Tests.BuildingJobs
             Foundation near = BuildWorld.Place(new Vector3(player.x + 3, 0.7f, player.z));
             Foundation far = BuildWorld.Place(new Vector3(player.x + 10, 0.7f, player.z));
             Radial_EditMenu menu = (Radial_EditMenu)RadialMenu_Base.radialMenus[RadialMenuType.Edit];
-            Radial_PaintMenu paints = (Radial_PaintMenu)RadialMenu_Base.radialMenus[RadialMenuType.Paint];
             Engine.Step(0.05f);
 
             Press(KeyCode.F);
@@ -36,13 +34,7 @@ namespace Game.Tests.BuildingJobs
             Press(KeyCode.F);
 
             Program.Press("Edit");
-            near.iObj.BeginInteraction();
-            paints.OpenMenu();
-            paints.SetupSkinButtons();
-            paints.skinButtons[1].OnPointerEnter(new PointerEventData(EventSystem.current));
-            Input.SetMouseButton(1, true);
-            Input.SetMouseButton(1, false);
-            Engine.Step(0.05f);
+            BuildWorld.PaintWithSecondSkin(near);
             Assert.Equal(("Painted", "Plain", 18), (near.currentSkin.name, far.currentSkin.name, wood.amount));
             Assert.Equal("", errors);
         }

@@ -1,6 +1,5 @@
 using Game.Tests.StartJobs;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.BuildingJobs
@@ -15,16 +14,9 @@ namespace Game.Tests.BuildingJobs
             Vector3 player = Player.Instance.transform.position;
             Foundation piece = BuildWorld.Place(new Vector3(player.x + 3, 0.7f, player.z));
             Radial_EditMenu menu = (Radial_EditMenu)RadialMenu_Base.radialMenus[RadialMenuType.Edit];
-            Radial_PaintMenu paints = (Radial_PaintMenu)RadialMenu_Base.radialMenus[RadialMenuType.Paint];
             Program.Press("Edit");
 
-            piece.iObj.BeginInteraction();
-            paints.OpenMenu();
-            paints.SetupSkinButtons();
-            paints.skinButtons[1].OnPointerEnter(new PointerEventData(EventSystem.current));
-            Input.SetMouseButton(1, true);
-            Input.SetMouseButton(1, false);
-            Engine.Step(0.05f);
+            BuildWorld.PaintWithSecondSkin(piece);
             Assert.Equal("Painted", piece.currentSkin.name);
             Assert.Equal(18, wood.amount);
 

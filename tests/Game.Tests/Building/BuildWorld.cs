@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using KinematicCharacterController;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.LowLevel;
 
@@ -70,6 +71,19 @@ namespace Game.Tests.BuildingJobs
                 Player_ResourceManager.Instance.resources[0].amount += wood;
             }
             return pouch;
+        }
+
+        /// <summary>Opens the paint menu on the piece and takes its second skin, hovered and right-clicked as the player does.</summary>
+        public static void PaintWithSecondSkin(PlaceableObject piece)
+        {
+            Radial_PaintMenu paints = (Radial_PaintMenu)RadialMenu_Base.radialMenus[RadialMenuType.Paint];
+            piece.iObj.BeginInteraction();
+            paints.OpenMenu();
+            paints.SetupSkinButtons();
+            paints.skinButtons[1].OnPointerEnter(new PointerEventData(EventSystem.current));
+            Input.SetMouseButton(1, true);
+            Input.SetMouseButton(1, false);
+            Engine.Step(0.05f);
         }
 
         /// <summary>Puts the mouse over the ground point (x, z) and moves it, as the player would.</summary>
