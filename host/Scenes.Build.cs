@@ -51,10 +51,8 @@ public static partial class Scenes
         image.gameObject.AddComponent<CheddarMapMakerPlacing>();
         Set(screen, "m_mapRectTransform", image);
 
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.transform.SetParent(manager.transform, false);
-        prefabs.SetActive(false);
-        Image marker = Ui<Image>("Marker", prefabs.transform);
+        Transform prefabs = Prefabs(manager.transform);
+        Image marker = Ui<Image>("Marker", prefabs);
         CheddarMapMarkerToggle toggle = marker.gameObject.AddComponent<CheddarMapMarkerToggle>();
         Set(toggle, "m_markerTypes", new List<GameObject> { Ui<Image>("Pin", marker.transform).gameObject, Ui<Image>("Flag", marker.transform).gameObject });
         toggle.MarkerTypes[1].SetActive(false);
@@ -83,10 +81,8 @@ public static partial class Scenes
     {
         popup.transform.SetParent(Ui<Canvas>("Item Popup", null).transform, false);
         Wire(popup);
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.transform.SetParent(popup.transform, false);
-        prefabs.SetActive(false);
-        popup.slotPrefab = Wire(Ui<ItemSlot>("Item Slot", prefabs.transform));
+        Transform prefabs = Prefabs(popup.transform);
+        popup.slotPrefab = Wire(Ui<ItemSlot>("Item Slot", prefabs));
         popup.costSlots = new CostSlot[3];
         for (int i = 0; i < popup.costSlots.Length; i++)
         {
@@ -145,10 +141,8 @@ public static partial class Scenes
         menu.styleDropdown.onValueChanged.AddListener(_ => menu.UpdateBuildList());
         root.AddComponent<StateBasedUIManager>().stateUI = new[] { new StateBasedUI { UI = menu.gameObject, activeStates = new[] { States.Edit, States.Building } } };
 
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.transform.SetParent(root.transform, false);
-        prefabs.SetActive(false);
-        UI_BuildingButton button = Wire(Ui<UI_BuildingButton>("Build Button", prefabs.transform));
+        Transform prefabs = Prefabs(root.transform);
+        UI_BuildingButton button = Wire(Ui<UI_BuildingButton>("Build Button", prefabs));
         button.whiteColor = Color.white;
         button.lockedColor = Color.gray;
         controller.buildUI = menu;

@@ -36,17 +36,16 @@ public static partial class Scenes
     private static void BuildHudParts(Hotbar hotbar)
     {
         Transform canvas = GameObject.Find("MainCanvas").transform;
-        GameObject prefabs = new GameObject("HUD Prefabs");
-        prefabs.SetActive(false);
+        Transform prefabs = Prefabs(null);
 
-        EffectStat row = Ui<EffectStat>("EffectStat", prefabs.transform);
+        EffectStat row = Ui<EffectStat>("EffectStat", prefabs);
         Text(row, "nameText");
         Text(row, "modifierText");
-        EffectStatsGroup popup = Ui<EffectStatsGroup>("Popup", prefabs.transform);
+        EffectStatsGroup popup = Ui<EffectStatsGroup>("Popup", prefabs);
         Set(popup, "effectStatPrefab", Wire(row));
         Text(popup, "titleText");
         Text(popup, "timerText");
-        StatusEffectSlot slot = Ui<StatusEffectSlot>("StatusEffectSlot", prefabs.transform);
+        StatusEffectSlot slot = Ui<StatusEffectSlot>("StatusEffectSlot", prefabs);
         popup.transform.SetParent(slot.transform, false);
         Set(slot, "popup", Wire(popup));
         Ui<StatusEffectSlots>("StatusEffects", canvas).slotPrefab = Wire(slot);

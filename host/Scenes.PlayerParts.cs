@@ -36,10 +36,8 @@ public static partial class Scenes
         audio.raycastPos = new GameObject("StepRay").transform;
         audio.raycastPos.SetParent(audio.transform, false);
         audio.raycastPos.localPosition = Vector3.up * 0.5f;
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        prefabs.transform.SetParent(audio.transform, false);
-        Set(audio, "waterStepParticles", Add<ParticleSystem>("WaterStep", prefabs.transform).gameObject);
+        Transform prefabs = Prefabs(audio.transform);
+        Set(audio, "waterStepParticles", Add<ParticleSystem>("WaterStep", prefabs).gameObject);
         audio.gameObject.AddComponent<GetTerrainTexture>().terrainRayLayer = LayerMask.GetMask("Terrain");
 
         GameObject ears = new GameObject("PlayerAudio");
@@ -63,11 +61,9 @@ public static partial class Scenes
     public static void DroppedPacks(DroppedBackpackManager manager)
     {
         // Under an inactive holder that goes with the manager, which lives on through the level loads.
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        prefabs.transform.SetParent(manager.transform, false);
+        Transform prefabs = Prefabs(manager.transform);
         GameObject pack = new GameObject("DroppedBackpack");
-        pack.transform.SetParent(prefabs.transform, false);
+        pack.transform.SetParent(prefabs, false);
         pack.AddComponent<BoxCollider>().isTrigger = true;
         DroppedBackpack prefab = pack.AddComponent<DroppedBackpack>();
         Set(manager, "droppedBackpackPrefabs", new[] { prefab, prefab, prefab, prefab });

@@ -39,9 +39,8 @@ public static partial class Scenes
     public static UI_HitDamageDisplay DamageNumbers()
     {
         UI_HitDamageDisplay numbers = Ui<UI_HitDamageDisplay>("UI_HitDamageDisplay", GameObject.Find("MainCanvas").transform);
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs.transform).gameObject;
+        Transform prefabs = Prefabs(null);
+        GameObject number = Ui<UI_DamageNumberDisplay>("DamageNumber", prefabs).gameObject;
         Ui<TextMeshProUGUI>("Text", number.transform);
         numbers.numberPrefab = numbers.blockPrefab = number;
         return numbers;

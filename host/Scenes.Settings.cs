@@ -59,17 +59,6 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// What the island's settings panel holds beyond the main menu's: the HUD groups that its HUD toggle hides; its rebind
-    /// rows act on the player's actions.
-    /// </summary>
-    private static void IslandSettings()
-    {
-        PauseMenu pause = Object.FindObjectOfType<PauseMenu>();
-        pause.hudGroup = new[] { Object.FindObjectOfType<Hotbar>().gameObject.AddComponent<CanvasGroup>(), Object.FindObjectOfType<InventoryUI>().gameObject.AddComponent<CanvasGroup>() };
-        RebindRows(pause, Object.FindObjectOfType<Player>().GetComponent<PlayerInput>().actions);
-    }
-
-    /// <summary>
     /// The main menu's GameInputHelper: a PlayerInput holding the player's actions asset, which the helper hands to
     /// GameInputManager, so that the menu's settings switch the control scheme and save the bindings; the menu's settings
     /// panel has its rebind rows for that asset. Its current map is UI, so the player's maps stay disabled, as a rebind

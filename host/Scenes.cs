@@ -219,11 +219,12 @@ public static partial class Scenes
         Databases(true);
         Managers(Wire(Add<GameManager>("GameManager")));
         Stats();
-        Pause();
-        InventoryUI inventory = BuildHud();
-        BuildPlayer(PlayerStart).playerRecources.InventoryUI = inventory;
-        Counts(inventory, UnityEngine.Object.FindObjectOfType<Player_ResourceManager>());
-        IslandSettings();
+        PauseMenu pause = Pause();
+        InventoryUI inventory = BuildHud(pause);
+        Player_ResourceManager pouch = BuildPlayer(PlayerStart).playerRecources;
+        pouch.InventoryUI = inventory;
+        Counts(inventory, pouch);
+        RebindRows(pause, pouch.GetComponent<PlayerInput>().actions);
         DebugTools();
         Highlights();
         Quests();
@@ -464,7 +465,7 @@ public static partial class Scenes
         return clothing;
     }
 
-    private static InventoryUI BuildHud()
+    private static InventoryUI BuildHud(PauseMenu pause)
     {
         Transform hud = MainCameraNew();
         GameObject cm = new GameObject("CM Camera");
@@ -478,7 +479,7 @@ public static partial class Scenes
         shots.turnOffUI = new[] { hud.gameObject };
         shots.hideScreenshotUI = new GameObject[0];
         shots.screenshotUIGroup.SetActive(false);
-        UnityEngine.Object.FindObjectOfType<PauseMenu>().screenshotScript = shots;
+        pause.screenshotScript = shots;
         shots.ambOccToggleElement = Toggle("AmbientOcclusion", shots.transform);
         shots.colourToggleElement = Toggle("Grading", shots.transform);
         shots.vigToggleElement = Toggle("Vignette", shots.transform);
@@ -512,6 +513,8 @@ public static partial class Scenes
         hotbar.selector = Ui<Image>("Selector", hotbar.transform);
         hotbar.healthFX = HealthEffects(hud);
         Wire(hotbar);
+        // The groups that the settings' HUD toggle hides.
+        pause.hudGroup = new[] { hotbar.gameObject.AddComponent<CanvasGroup>(), inventory.gameObject.AddComponent<CanvasGroup>() };
         BuildHudParts(hotbar);
         return inventory;
     }
@@ -525,6 +528,15 @@ public static partial class Scenes
         toggle.onActivate = new UnityEvent();
         toggle.onDisable = new UnityEvent();
         return toggle;
+    }
+
+    /// <summary>An inactive holder under the parent (or at the root) for the prefabs that copies are made from.</summary>
+    private static Transform Prefabs(Transform parent)
+    {
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        prefabs.transform.SetParent(parent, false);
+        return prefabs.transform;
     }
 
     /// <summary>A UI element: an object with a RectTransform holding the component.</summary>
