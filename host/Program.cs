@@ -98,7 +98,6 @@ public static class Program
                 return false;
             }
             slot.input.text = world;
-            slot.ValidateName();
             if (!slot.createButton.interactable)
             {
                 Console.WriteLine("Name refused: " + slot.nameWarning.text);

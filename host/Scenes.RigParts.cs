@@ -13,10 +13,11 @@ public static partial class Scenes
         return stats;
     }
 
-    /// <summary>The HUD's InventoryUI under the given parent, with its notice prefab (an inactive template beside it).</summary>
+    /// <summary>The HUD's InventoryUI under the given parent, scaled by the UI scale, with its notice prefab (an inactive template beside it).</summary>
     public static InventoryUI Inventory(Transform hud)
     {
-        InventoryUI inventory = Wire(Add<InventoryUI>("InventoryUI", hud));
+        InventoryUI inventory = Wire(Ui<InventoryUI>("InventoryUI", hud));
+        inventory.gameObject.AddComponent<UIScaler>();
         GameObject notice = new GameObject("Notification");
         notice.SetActive(false);
         notice.transform.SetParent(hud, false);

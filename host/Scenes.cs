@@ -120,6 +120,15 @@ public static partial class Scenes
         }
         OnClick(menu.playButton, menu.OpenSaves);
         OnClick(Add<RectTransform>("Start", menu.customizerGroup.transform).gameObject, () => menu.StartGame(true));
+        CustomizerButtons(menu.customizerGroup.transform, customizer);
+        UIPanelQuitBehaviour quit = Add<UIPanelQuitBehaviour>("Quit", menu.transform);
+        OnClick(quit.gameObject, quit.ButtonPressedQuitGame);
+        menu.mainMenuGroup = new[] { quit.gameObject };
+        for (int i = 0; i < 4; i++)
+        {
+            int social = i;
+            OnClick(Add<RectTransform>("Social " + i, menu.socialButtons.transform).gameObject, () => menu.SocialButtonClick(social));
+        }
 
         // The list sits on the save-slot group, inactive until the menu shows it, so it is built after the menu's rescan.
         menu.saveSlotGroup.SetActive(false);
@@ -132,8 +141,34 @@ public static partial class Scenes
             slot.playButton.onClick.AddListener(slot.PlaySave);
             slot.createButton.onClick.AddListener(slot.CreateNewSave);
             slot.deleteButton.onClick.AddListener(slot.DeleteSave);
+            slot.input.onValueChanged.AddListener(_ => slot.ValidateName());
             saves.slots.Add(slot);
         }
+        OnClick(Add<RectTransform>("Back", saves.slotParent).gameObject, menu.LoadMainMenu);
+        OnClick(Add<RectTransform>("Open Folder", saves.slotParent).gameObject, saves.OpenFilesLocation);
+    }
+
+    /// <summary>
+    /// The customizer group's choice buttons, each named for its call: "Race i" per skin tone, "Gender 0" and "Gender 1",
+    /// "Hair -1" / "Hair +1" and the same for Jacket, Shirt and Pants, and "Reset".
+    /// </summary>
+    private static void CustomizerButtons(Transform group, CharacterCustomizer customizer)
+    {
+        for (int i = 0; i < 2; i++)
+        {
+            int n = i;
+            OnClick(Add<RectTransform>("Race " + i, group).gameObject, () => customizer.SetRace(n));
+            OnClick(Add<RectTransform>("Gender " + i, group).gameObject, () => customizer.SwapGender(n));
+        }
+        foreach (int step in new[] { -1, 1 })
+        {
+            string s = step > 0 ? " +1" : " -1";
+            OnClick(Add<RectTransform>("Hair" + s, group).gameObject, () => customizer.SwapHair(step));
+            OnClick(Add<RectTransform>("Jacket" + s, group).gameObject, () => customizer.SwapJacket(step));
+            OnClick(Add<RectTransform>("Shirt" + s, group).gameObject, () => customizer.SwapShirt(step));
+            OnClick(Add<RectTransform>("Pants" + s, group).gameObject, () => customizer.SwapPants(step));
+        }
+        OnClick(Add<RectTransform>("Reset", group).gameObject, customizer.ResetPlayerClothes);
     }
 
     /// <summary>Gives the object a Button that calls the action, as the scene's button events do.</summary>
@@ -154,6 +189,18 @@ public static partial class Scenes
         pause.frameCapDropdown.AddOptions(new System.Collections.Generic.List<string> { "30", "60", "90", "120", "Unlimited" });
         SettingsPanel(pause);
         return pause;
+    }
+
+    /// <summary>
+    /// The island's pause panel buttons besides Save to Menu and Quit: Screenshot, Bug Report, and in the save-cancel group
+    /// the two that leave without saving ("Main Menu", "Quit").
+    /// </summary>
+    private static void PauseButtons(PauseMenu pause)
+    {
+        OnClick(Add<RectTransform>("Screenshot", pause.pauseGroup.transform).gameObject, pause.EnterScreenshotMode);
+        OnClick(Add<RectTransform>("Bug Report", pause.pauseGroup.transform).gameObject, pause.OpenBugReport);
+        OnClick(Add<RectTransform>("Main Menu", pause.saveCancelGroup.transform).gameObject, pause.MainMenuNoSave);
+        OnClick(Add<RectTransform>("Quit", pause.saveCancelGroup.transform).gameObject, pause.QuitNoSave);
     }
 
     /// <summary>The DataBase_Manager with its databases (Resources/DataBases, Scenes.Cosmetics) and backpack levels (Resources/Backpacks).</summary>
@@ -468,6 +515,7 @@ public static partial class Scenes
     private static InventoryUI BuildHud(PauseMenu pause)
     {
         Transform hud = MainCameraNew();
+        hud.parent.gameObject.AddComponent<CameraManager>().gameplayCamera = hud.parent.GetComponent<Camera>();
         GameObject cm = new GameObject("CM Camera");
         CameraController camera = cm.AddComponent<CameraController>();
         camera.virtualCam = cm.AddComponent<Cinemachine.CinemachineVirtualCamera>();
@@ -480,6 +528,7 @@ public static partial class Scenes
         shots.hideScreenshotUI = new GameObject[0];
         shots.screenshotUIGroup.SetActive(false);
         pause.screenshotScript = shots;
+        PauseButtons(pause);
         shots.ambOccToggleElement = Toggle("AmbientOcclusion", shots.transform);
         shots.colourToggleElement = Toggle("Grading", shots.transform);
         shots.vigToggleElement = Toggle("Vignette", shots.transform);
@@ -494,7 +543,8 @@ public static partial class Scenes
         ItemPopupMenu popup = Add<ItemPopupMenu>("PopupMenu");
         MenuType(popup, RadialMenuType.ItemPopup);
         ItemPopup(popup);
-        Hotbar hotbar = Add<Hotbar>("Hotbar", hud);
+        Hotbar hotbar = Ui<Hotbar>("Hotbar", hud);
+        hotbar.gameObject.AddComponent<UIScaler>();
         hotbar.gameObject.AddComponent<AudioSource>();
         hotbar.popupMenu = popup;
         hotbar.roll = Wire(Add<AbilitySlot>("Roll", hotbar.transform));

@@ -7,7 +7,10 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    /// <summary>An editable text; focused once selected until disabled or another object is selected. The host or a test submits with onSubmit.Invoke(text).</summary>
+    /// <summary>
+    /// An editable text; focused once selected until disabled or another object is selected. Setting the text to a new
+    /// value raises onValueChanged, as typing does. The host or a test submits with onSubmit.Invoke(text).
+    /// </summary>
     public class TMP_InputField : Selectable
     {
         /// <summary>The submit event, carrying the text.</summary>
@@ -16,14 +19,29 @@ namespace TMPro
         {
         }
 
+        /// <summary>The value-changed event, carrying the text.</summary>
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
         [SerializeField] private string m_Text = string.Empty;
 
         public SubmitEvent onSubmit = new SubmitEvent();
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public string text
         {
             get => m_Text;
-            set => m_Text = value ?? string.Empty;
+            set
+            {
+                if (m_Text == (value ?? string.Empty))
+                {
+                    return;
+                }
+                m_Text = value ?? string.Empty;
+                onValueChanged.Invoke(m_Text);
+            }
         }
 
         private bool focused;

@@ -29,6 +29,8 @@ namespace Game.Tests.StartJobs
             Assert.Equal(-5f, main);
             pause.uiScale.value = 3;
             Assert.Equal(1.5f, UIScaler.globalScale);
+            Assert.Equal(Vector3.one * 1.5f, Hotbar.instance.transform.localScale);
+            Assert.Equal(Vector3.one * 1.5f, InventoryUI.Instance.transform.localScale);
             pause.toggleHUD.isOn = false;
             Assert.Equal(0f, Hotbar.instance.GetComponent<CanvasGroup>().alpha);
             pause.inputDropdown.value = 1;
