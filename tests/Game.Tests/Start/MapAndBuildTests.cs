@@ -131,32 +131,77 @@ namespace Game.Tests.StartJobs
         }
     }
 
-    /// <summary>The hotbar's item popup, which a weapon found on the island opens.</summary>
+    /// <summary>The hotbar's item popup, which a weapon stand or an item found on the island opens.</summary>
     public class ItemPopupTests : IslandTest
     {
+        /// <summary>Level content a step ahead of the player that shows the item and opens the item popup for it.</summary>
+        private static GameObject Shown(ItemProfile item)
+        {
+            Transform player = Player.Instance.transform;
+            GameObject shown = new GameObject(item.name + " Shown");
+            shown.transform.position = player.position + player.forward * 0.5f;
+            shown.AddComponent<MeshRenderer>();
+            InteractableObject interactable = shown.AddComponent<InteractableObject>();
+            interactable.requestedMenu = RadialMenuType.ItemPopup;
+            WorldItem world = shown.AddComponent<WorldItem>();
+            world.thisItem = item;
+            interactable.beginEvents.AddListener(world.Selectitem);
+            return shown;
+        }
+
+        /// <summary>Interacts with what is ahead and returns the popup it opened.</summary>
+        private static ItemPopupMenu Open()
+        {
+            Program.Run(0.3f);
+            Program.Press("Interact");
+            ItemPopupMenu popup = (ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup];
+            Assert.True(popup.gameObject.activeInHierarchy);
+            return popup;
+        }
+
         [Fact]
-        public void AFoundWeaponOpensTheItemPopupThatUnlocksItAndItsSlotDraggedOntoTheHotbarEquipsIt()
+        public void AStandSellsTheSwordThroughThePopupsBuyButtonForItsCostFromThePouch()
         {
             Play();
             ItemProfile sword = Resources.Load<ItemProfile>("Items/Sword");
-            Transform player = Player.Instance.transform;
-            GameObject relic = new GameObject("Sword Relic");
-            relic.transform.position = player.position + player.forward * 0.5f;
-            relic.AddComponent<MeshRenderer>();
-            relic.AddComponent<HighlightPlus.HighlightEffect>();
-            InteractableObject interactable = relic.AddComponent<InteractableObject>();
-            interactable.requestedMenu = RadialMenuType.ItemPopup;
-            DiscoverItem found = relic.AddComponent<DiscoverItem>();
-            found.thisItem = sword;
-            interactable.beginEvents.AddListener(found.Selectitem);
-            Program.Run(0.3f);
-            Vector3 view = Camera.main.transform.position;
-            Program.Press("Interact");
+            Scriptable_Resource iron = Resources.Load<Scriptable_Resource>("BuildParts/IronShards");
+            Player_ResourceManager.Instance.AddResource(iron, 12, false);
+            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wood"), 5, false);
+            Shown(sword);
+            ItemPopupMenu popup = Open();
 
-            ItemPopupMenu popup = (ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup];
-            Assert.True(popup.gameObject.activeInHierarchy);
             Assert.Equal("Sword", popup.title.text);
+            Assert.True(popup.buyButton.gameObject.activeSelf && popup.buyButton.interactable);
+            Assert.False(popup.takeButton.gameObject.activeSelf || popup.craftButton.gameObject.activeSelf);
+            Assert.True(popup.costSlotsParent.activeSelf);
+            Program.Click(popup.buyButton.gameObject);
+
             Assert.True(DataBase_Manager.WeaponDataBase[sword].unlocked);
+            Assert.Equal(2, Player_ResourceManager.Instance.FindMatchingResource(iron).amount);
+            Assert.Equal(0, Wood);
+            Assert.False(popup.buyButton.gameObject.activeSelf);
+            Assert.True(popup.dragText.activeSelf);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AFoundSickleIsTakenFreeThroughThePopupsTakeButtonAndItsSlotDraggedOntoTheHotbarEquipsIt()
+        {
+            Play();
+            ItemProfile sickle = Resources.Load<ItemProfile>("Items/Sickle");
+            GameObject relic = Shown(sickle);
+            relic.AddComponent<HighlightPlus.HighlightEffect>();
+            DiscoverItem found = relic.AddComponent<DiscoverItem>();
+            found.thisItem = sickle;
+            found.destroyOnPickup = true;
+            Vector3 view = Camera.main.transform.position;
+            ItemPopupMenu popup = Open();
+
+            Assert.Equal("Sickle", popup.title.text);
+            Assert.True(popup.takeButton.gameObject.activeSelf);
+            Assert.False(popup.buyButton.gameObject.activeSelf || popup.costSlotsParent.activeSelf);
+            Program.Click(popup.takeButton.gameObject);
+            Assert.True(DataBase_Manager.WeaponDataBase[sickle].unlocked);
             Assert.True(popup.dragText.activeSelf);
             Assert.Equal(view, Camera.main.transform.position);
             ItemSlot shown = popup.slotParent.GetComponentInChildren<ItemSlot>();
@@ -167,8 +212,9 @@ namespace Game.Tests.StartJobs
             shown.OnPointerUp(left);
             Engine.Step(1f / 30f);
 
-            Assert.Same(sword, free.item);
+            Assert.Same(sickle, free.item);
             Assert.False(popup.gameObject.activeSelf);
+            Assert.True(relic == null);
             Assert.Equal("", errors);
         }
     }
