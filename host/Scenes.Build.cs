@@ -7,8 +7,9 @@ public static partial class Scenes
 {
     /// <summary>
     /// The map manager and the map screen, on one object that the manager keeps across scene loads (the markers it
-    /// shows and hides per level stay on the screen's map image): the map, a plane of 11×11 vertices over ±0.5 (the
-    /// manager maps the player by 0.004, so ±125 m of each level), with the player's reference on it; one map entry for
+    /// shows and hides per level stay on the screen's map image): the map, a plane of 11×11 vertices over ±0.5 in its local
+    /// XY (the manager maps the player by 0.004, so ±125 m of each level), turned to lie flat (its local y to the north),
+    /// with the player's reference beside it, whose local XZ the manager sets and reads back in the map's XY; one map entry for
     /// each gameplay scene; the screen, hidden until the Map action, placed as a Screen Space - Camera canvas stands
     /// before the main camera, one unit a pixel, whose ray PlaceNewMarker reads; its map image takes the clicks that
     /// place markers; the marker prefab with a pin and a flag, whose events its copies keep: a click selects it (the map
@@ -22,15 +23,16 @@ public static partial class Scenes
         Vector3[] vertices = new Vector3[121];
         for (int i = 0; i < vertices.Length; i++)
         {
-            vertices[i] = new Vector3(i % 11 * 0.1f - 0.5f, 0f, i / 11 * 0.1f - 0.5f);
+            vertices[i] = new Vector3(i % 11 * 0.1f - 0.5f, i / 11 * 0.1f - 0.5f, 0f);
         }
         mesh.vertices = vertices;
+        map.localRotation = Quaternion.Euler(90f, 0f, 0f);
         map.gameObject.AddComponent<MeshFilter>().sharedMesh = mesh;
         Set(manager, "m_map", map);
         Set(manager, "m_mesh", mesh);
         Set(manager, "m_mapRend", map.GetComponent<MeshRenderer>());
         Transform reference = new GameObject("Player Reference").transform;
-        reference.SetParent(map, false);
+        reference.SetParent(manager.transform, false);
         Set(manager, "m_playerReference", reference);
         List<CheddarMapData> levels = new List<CheddarMapData>();
         for (int level = 3; level < Program.SceneList.Length; level++)

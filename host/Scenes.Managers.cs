@@ -29,19 +29,23 @@ public static partial class Scenes
 
     /// <summary>
     /// The sky dome's day cycle: light brightening through the morning and dimming through the afternoon, bloom, the wind
-    /// zone it blows the clouds with, and the fill light beside the sun.
+    /// zone it blows the clouds with, whose wind is rolled each day as the window from 10 to 16 h opens and calmed as it
+    /// closes; and the fill light beside the sun, dim and blue at night, brightest and warm at noon.
     /// </summary>
     private static void SkyEffects(TOD_Sky sky)
     {
         DayCycle_EventsController cycle = sky.gameObject.AddComponent<DayCycle_EventsController>();
         cycle.skyDome = sky;
         cycle.windZone = Add<WindZone>("Wind", sky.transform);
+        cycle.windTimeframe = new Vector2(10f, 16f);
         cycle.morningLightIntensity = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         cycle.afternoonLightIntensity = AnimationCurve.Linear(0f, 1f, 1f, 0f);
         cycle.morningBloomIntensity = cycle.afternoonBloomIntensity = cycle.nightBloomIntensity = cycle.currentBloomCurve = AnimationCurve.Constant(0f, 1f, 1f);
         Sky_FillLight fill = Add<Light>("Fill Light", sky.transform).gameObject.AddComponent<Sky_FillLight>();
         fill.lightColor = new Gradient();
-        fill.lightLevel = AnimationCurve.Constant(0f, 1f, 0.5f);
+        Color night = new Color(0.4f, 0.5f, 0.8f), noon = new Color(1f, 0.95f, 0.85f);
+        fill.lightColor.SetKeys(new[] { new GradientColorKey(night, 0.2f), new GradientColorKey(noon, 0.5f), new GradientColorKey(night, 0.8f) }, new[] { new GradientAlphaKey(1f, 0f) });
+        fill.lightLevel = new AnimationCurve(new Keyframe(0.2f, 0.1f), new Keyframe(0.5f, 0.6f), new Keyframe(0.8f, 0.1f));
     }
 
     /// <summary>

@@ -371,7 +371,8 @@ public static partial class Scenes
     /// <summary>
     /// The player as its prefab holds it, at the given spot: motor, health, input with its actions joined to the Player's
     /// handlers, the model with its clothing as first child, audio, hand snap points, backpack holder, the resource manager
-    /// that lives and dies with it, and the states' tuning. The caller sets the resource manager's HUD, as the scene does.
+    /// that lives and dies with it, the terrain check that finds each level's ground, and the states' tuning (a roll and
+    /// an attack cost hunger). The caller sets the resource manager's HUD, as the scene does.
     /// </summary>
     public static Player BuildPlayer(Vector3 position)
     {
@@ -385,7 +386,7 @@ public static partial class Scenes
         health.HP = 100f;
         health.dmgColor = DamageColor.Normal;
         Set(health, "weaknesses", Enum.GetValues(typeof(DamageType)));
-        go.AddComponent<UnderTerrainChecker>();
+        go.AddComponent<UnderTerrainChecker>().updateNearestTerrain = true;
         StatusEffectProcessor effects = go.AddComponent<StatusEffectProcessor>();
         PlayerInput input = go.AddComponent<PlayerInput>();
         input.actions = PlayerActions();
@@ -434,6 +435,8 @@ public static partial class Scenes
         roll.speedOverTime = roll.rotOverTime = AnimationCurve.Constant(0f, 1f, 1f);
         roll.iFrames = new Gradient { mode = GradientMode.Fixed };
         roll.iFrames.SetKeys(new[] { new GradientColorKey(Color.green, 0.5f), new GradientColorKey(Color.white, 1f) }, new GradientAlphaKey[0]);
+        roll.hungerDrain = 1f;
+        ((LenState_Attack)Get(player, "attackState")).hungerDrain = 0.5f;
         LenState_Landing landing = (LenState_Landing)Get(player, "landingState");
         landing.landStrCurve = landing.landTimeCurve = landing.fallDamageCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         landing.landMoveCurve = AnimationCurve.Constant(0f, 1f, 1f);

@@ -16,12 +16,12 @@ namespace Game.Tests.MinigamesJobs
 
         private static RectTransform Image => CheddarMapUIManager.Instance.MapRawImage;
 
-        /// <summary>The reveal of the map vertex nearest the world point (the map takes 0.004 a metre).</summary>
+        /// <summary>The reveal of the map vertex nearest the world point (the map takes 0.004 a metre; its local y is north).</summary>
         private static float Alpha(Vector3 world)
         {
             Vector3[] v = MapMesh.vertices;
             Vector2 p = new Vector2(world.x, world.z) * 0.004f;
-            return MapMesh.colors[Enumerable.Range(0, v.Length).OrderBy(i => (new Vector2(v[i].x, v[i].z) - p).sqrMagnitude).First()].a;
+            return MapMesh.colors[Enumerable.Range(0, v.Length).OrderBy(i => (new Vector2(v[i].x, v[i].y) - p).sqrMagnitude).First()].a;
         }
 
         /// <summary>A scroll of the wheel, one notch up (1) or down (-1).</summary>

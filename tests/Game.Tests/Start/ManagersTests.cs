@@ -86,7 +86,7 @@ namespace Game.Tests.StartJobs
             Program.Run(1f);
 
             Assert.Equal(0.5f, sky.Day.LightIntensity, 1);
-            Assert.Equal(0.5f, sky.GetComponentInChildren<Sky_FillLight>().GetComponent<Light>().intensity);
+            Assert.InRange(sky.GetComponentInChildren<Sky_FillLight>().GetComponent<Light>().intensity, 0.1f, 0.2f);
             Assert.Equal(1f, NamedSingleton.namedSingletons["Main Camera New"].Item1.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile.bloom.settings.bloom.intensity);
             Assert.Equal("", errors);
         }
