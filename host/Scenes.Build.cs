@@ -118,8 +118,8 @@ public static partial class Scenes
     /// build menu (Building_UI), which the object shows in the edit and building states: the four lists, the cost slots
     /// (after the title the controller skips: back, icon, amount), the popup a hovered button shows, the dropdown of the
     /// styles the pieces have; the menu's button prefab; the building edit with its edit and build UI groups. The radial
-    /// Edit and Paint menus are in Resources/UI_Prefabs/RadialMenuHolder, which the interaction manager loads. Then the
-    /// scene's construction previewer.
+    /// Edit, Paint, Plant and Harvest menus are in Resources/UI_Prefabs/RadialMenuHolder, which the interaction manager
+    /// loads. Then the scene's construction previewer.
     /// </summary>
     private static void BuildBuilding()
     {

@@ -22,19 +22,21 @@ namespace UnityEngine.Events
 
     /// <summary>
     /// Holds the listeners of an event; the scene's listeners are added with AddListener. A prefab's listeners, which
-    /// Instantiate copies pointed at the copy's own objects, are added with AddPersistentListener.
+    /// Instantiate copies pointed at the copy's own objects, are added with AddPersistentListener, or in a Resources
+    /// prefab as {"persistentCalls":[{"target":{"ref":...,"component":...},"methodName":...}]}.
     /// </summary>
     [Serializable]
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> listeners = new List<Delegate>();
 
-        /// <summary>A call set in the inspector: the target object, its method and the object passed to it, if any.</summary>
+        /// <summary>A call set in the inspector: the target object, its method (or the method's name) and the object passed to it, if any.</summary>
         [Serializable]
         private class PersistentCall
         {
             public Object target;
             public MethodInfo method;
+            public string methodName;
             public Object argument;
         }
 
@@ -57,7 +59,8 @@ namespace UnityEngine.Events
         {
             foreach (PersistentCall call in persistentCalls.ToArray())
             {
-                call.method.Invoke(call.target, BindingFlags.DoNotWrapExceptions, null, call.argument == null ? null : new object[] { call.argument }, null);
+                MethodInfo method = call.method ?? call.target.GetType().GetMethod(call.methodName, call.argument == null ? Type.EmptyTypes : new[] { call.argument.GetType() });
+                method.Invoke(call.target, BindingFlags.DoNotWrapExceptions, null, call.argument == null ? null : new object[] { call.argument }, null);
             }
         }
 

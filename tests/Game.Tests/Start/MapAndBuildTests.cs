@@ -108,7 +108,7 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void SelectingAPieceInEditModeOpensTheRadialEditMenuWhoseStyleButtonRestylesIt()
+        public void SelectingAPieceInEditModeOpensTheRadialEditMenuWhoseStyleButtonRestylesItAndWhoseDestroyButtonRemovesIt()
         {
             Start();
             Transform player = Player.Instance.transform;
@@ -121,9 +121,17 @@ namespace Game.Tests.StartJobs
             Assert.True(menu.gameObject.activeSelf);
             Assert.Same(piece, Radial_EditMenu.placeable);
             Assert.Equal(new[] { "Wood", "Stone" }, menu.styleButtons.Select(b => b.styleName.text));
-            menu.styleButtons[1].PurchaseStyle();
+            Program.Click(menu.styleButtons[1].gameObject);
             Assert.Equal("Stone", piece.currentStyle.name);
             Assert.Equal(17, wood.amount);
+            Assert.False(menu.gameObject.activeSelf);
+
+            Program.Press("Select");
+            Assert.True(menu.gameObject.activeSelf);
+            Program.Click(menu.destroyButton);
+            Engine.Step(1f / 30f);
+            Assert.True(piece == null);
+            Assert.Equal(25, wood.amount);
             Assert.False(menu.gameObject.activeSelf);
             Assert.IsType<Radial_PaintMenu>(RadialMenu_Base.radialMenus[RadialMenuType.Paint]);
             Assert.IsType<ItemPopupMenu>(RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup]);
