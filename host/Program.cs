@@ -121,12 +121,13 @@ public static class Program
         return Player.Instance.playerInput.currentActionMap.FindAction(name);
     }
 
-    /// <summary>A press and release of the action's key.</summary>
+    /// <summary>A press and release of the action's key (released on the action pressed, though the press switched the map).</summary>
     public static void Press(string action)
     {
-        Action(action).Raise(1f);
+        InputAction key = Action(action);
+        key.Raise(1f);
         Engine.Step(Frame);
-        Action(action).Raise(0f);
+        key.Raise(0f);
     }
 
     /// <summary>

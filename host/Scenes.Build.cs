@@ -72,8 +72,8 @@ public static partial class Scenes
     /// <summary>
     /// The hotbar's item popup, which an interactable asking for the ItemPopup menu opens (a weapon found or shown in the
     /// world), in a canvas of its own that the hotbar's SetPopup and the menu's MoveTo place (not under the HUD, whose root
-    /// is the main camera): its slot prefab and the slot's parent, the texts, banners and icon, the ability rows and cost area it
-    /// shows or hides, three cost slots (each with the holder of its hover label, which the slot hides), the drag text,
+    /// is the main camera): its slot prefab and the slot's parent, the texts, banners and icon, the ability rows (a row with
+    /// frame and icon for each of a weapon's three special attacks, locked and unlocked) and cost area it shows or hides, three cost slots (each with the holder of its hover label, which the slot hides), the drag text,
     /// the unlock effect, and its buttons joined to their handlers: unlock, craft, buy and take unlock the item, learn
     /// unlocks the construct.
     /// </summary>
@@ -83,6 +83,8 @@ public static partial class Scenes
         Wire(popup);
         Transform prefabs = Prefabs(popup.transform);
         popup.slotPrefab = Wire(Ui<ItemSlot>("Item Slot", prefabs));
+        popup.abilitySlots = AbilityRows(popup.abilitySlotParent.transform);
+        popup.unlockedAbilitySlots = AbilityRows(popup.unlockedAbilitySlotParent.transform);
         popup.costSlots = new CostSlot[3];
         for (int i = 0; i < popup.costSlots.Length; i++)
         {
@@ -94,6 +96,19 @@ public static partial class Scenes
             button.onClick.AddListener(popup.UnlockWeapon);
         }
         popup.learnButton.onClick.AddListener(popup.UnlockConstruct);
+    }
+
+    /// <summary>The popup's row for each special attack a weapon can have: its frame and its icon, which the popup colours.</summary>
+    private static GameObject[] AbilityRows(Transform parent)
+    {
+        GameObject[] rows = new GameObject[3];
+        for (int i = 0; i < rows.Length; i++)
+        {
+            rows[i] = Ui<RectTransform>("Ability " + i, parent).gameObject;
+            Ui<Image>("Frame", rows[i].transform);
+            Ui<Image>("Icon", rows[i].transform);
+        }
+        return rows;
     }
 
     /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>

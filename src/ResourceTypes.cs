@@ -1,6 +1,6 @@
 /// <summary>
 /// Identity of a resource. The names are shown to the player and used as stat keys, so they match
-/// the resource list of ResourceColor, plus Munny.
+/// the resource list of ResourceColor, plus Fish (the raw fish a catch gives) and Munny.
 /// </summary>
 public enum ResourceTypes
 {
@@ -30,6 +30,7 @@ public enum ResourceTypes
     HappySapling,
     Flour,
     Bread,
+    Fish,
     /// <summary>Never blocked by the carry cap when picked up.</summary>
     Munny
 }

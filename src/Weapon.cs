@@ -429,7 +429,7 @@ public class Weapon : Equipable
         }
         // Letting go of the button for a charging attack of the same type launches it early, at
         // whatever charge has built up.
-        if (atk == curAtkType && isChargeAttack && isCharging && i.performed == false)
+        if (atk == curAtkType && isChargeAttack && isCharging && i.canceled)
         {
             chargeState = ChargeState.Releasing;
             StartAttack();
