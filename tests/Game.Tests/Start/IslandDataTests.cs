@@ -145,7 +145,7 @@ namespace Game.Tests.StartJobs
             Assert.Equal(90, Player_ResourceManager.Instance.GetResourceAmount(Resource("GoldCoins")));
             Assert.Equal((10, 10), (Stat("Hit Damage"), Stat("Bee Damage")));
             Assert.Equal(100, Stat("Resource: GoldCoins"));
-            Assert.Equal(System.Enum.GetNames(typeof(ResourceColor)).Select(n => "Resource: " + n), StatsManager._instance.SortedStatsList(StatsManager._instance.ResourcePrefix).Select(s => s.statTag));
+            Assert.Equal(Player_ResourceManager.Instance.resources.Select(c => "Resource: " + c.resource.itemName), StatsManager._instance.SortedStatsList(StatsManager._instance.ResourcePrefix).Select(s => s.statTag));
             Assert.Equal("", errors);
         }
 
