@@ -4,7 +4,6 @@ using System.Linq;
 using Minigame;
 using Minigame.Fishing;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -32,15 +31,8 @@ namespace Game.Tests.StartJobs
             interactable.beginEvents.AddListener(found.Selectitem);
             Program.Run(0.3f);
             Program.Press("Interact");
-            ItemSlot shown = ((ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup]).slotParent.GetComponentInChildren<ItemSlot>();
-            ItemSlot[] slots = Object.FindObjectOfType<Hotbar>().itemSlots;
-            ItemSlot free = slots.First(s => s.item == null);
-            PointerEventData left = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            shown.OnDrag(left);
-            free.OnPointerEnter(left);
-            shown.OnPointerUp(left);
-            Engine.Step(1f / 30f);
-            int slot = Array.IndexOf(slots, free);
+            ItemSlot free = ItemPopupTests.DragOntoHotbar((ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup]);
+            int slot = Array.IndexOf(Object.FindObjectOfType<Hotbar>().itemSlots, free);
             Program.Press("Item" + (slot + 1));
             return (T)Player.Instance.items[slot].worldItem;
         }

@@ -167,6 +167,19 @@ namespace Game.Tests.StartJobs
             return popup;
         }
 
+        /// <summary>Drags the popup's item slot onto the hotbar's first free slot, which it returns.</summary>
+        internal static ItemSlot DragOntoHotbar(ItemPopupMenu popup)
+        {
+            ItemSlot shown = popup.slotParent.GetComponentInChildren<ItemSlot>();
+            ItemSlot free = Object.FindObjectOfType<Hotbar>().itemSlots.First(s => s.item == null);
+            PointerEventData left = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            shown.OnDrag(left);
+            free.OnPointerEnter(left);
+            shown.OnPointerUp(left);
+            Engine.Step(1f / 30f);
+            return free;
+        }
+
         [Fact]
         public void AStandSellsTheSwordThroughThePopupsBuyButtonForItsCostFromThePouch()
         {
@@ -212,13 +225,7 @@ namespace Game.Tests.StartJobs
             Assert.True(DataBase_Manager.WeaponDataBase[sickle].unlocked);
             Assert.True(popup.dragText.activeSelf);
             Assert.Equal(view, Camera.main.transform.position);
-            ItemSlot shown = popup.slotParent.GetComponentInChildren<ItemSlot>();
-            ItemSlot free = Object.FindObjectOfType<Hotbar>().itemSlots.First(s => s.item == null);
-            PointerEventData left = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            shown.OnDrag(left);
-            free.OnPointerEnter(left);
-            shown.OnPointerUp(left);
-            Engine.Step(1f / 30f);
+            ItemSlot free = DragOntoHotbar(popup);
 
             Assert.Same(sickle, free.item);
             Assert.False(popup.gameObject.activeSelf);
