@@ -22,6 +22,7 @@ namespace Game.Tests.StartJobs
                 meadow.nightTracks = new List<TrackSettings>();
                 meadow.jingleTracks = new TrackSettings[0];
                 meadow.battleTrack = meadow.tensionTrack = new TrackSettings();
+                meadow.windController = new AudioSourceController(meadow.gameObject.AddComponent<AudioSource>());
             });
             Program.Run(2f);
 
