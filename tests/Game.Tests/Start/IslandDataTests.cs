@@ -131,11 +131,7 @@ namespace Game.Tests.StartJobs
             Program.Run(1f);
             table.CloseUI();
 
-            GameObject bee = new GameObject("Bee");
-            bee.transform.position = Player.Instance.transform.position + Vector3.up;
-            bee.AddComponent<BoxCollider>().isTrigger = true;
-            Hitbox sting = bee.AddComponent<Hitbox>();
-            sting.hitMask = LayerMask.GetMask("Player");
+            Hitbox sting = HitboxOnPlayer("Bee");
             sting.OnEnter.DMG = 10f;
             sting.OnEnter.dmgSource = "Bee";
             sting.OnEnter.ratios = new DamageRatios { stab = 1f };

@@ -23,6 +23,17 @@ namespace Game.Tests.StartJobs
         /// <summary>The wood in the pouch that pickups fill.</summary>
         protected static int Wood => Player_ResourceManager.Instance.FindMatchingResource(Resources.Load<Scriptable_Resource>("BuildParts/Wood")).amount;
 
+        /// <summary>An enemy's blow: a trigger hitbox one above the player that strikes the Player layer, with the hit the caller sets.</summary>
+        protected static Hitbox HitboxOnPlayer(string name)
+        {
+            GameObject blow = new GameObject(name);
+            blow.transform.position = Player.Instance.transform.position + Vector3.up;
+            blow.AddComponent<BoxCollider>().isTrigger = true;
+            Hitbox hitbox = blow.AddComponent<Hitbox>();
+            hitbox.hitMask = LayerMask.GetMask("Player");
+            return hitbox;
+        }
+
         /// <summary>The start up to the menu's save slots, with the game's scene hooks in place.</summary>
         protected static SaveFileUIManager Start()
         {

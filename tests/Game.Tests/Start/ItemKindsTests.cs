@@ -178,14 +178,10 @@ namespace Game.Tests.StartJobs
         /// <summary>The enemy's blow: its claw, a hitbox on the player, out for a moment.</summary>
         private static void Blow(Health enemy)
         {
-            GameObject claw = new GameObject("Claw");
-            claw.transform.position = Player.Instance.transform.position + Vector3.up;
-            claw.AddComponent<BoxCollider>().isTrigger = true;
-            Hitbox hitbox = claw.AddComponent<Hitbox>();
-            hitbox.OnEnter = new HitInformation { DMG = 20, owner = enemy.gameObject, ratios = new DamageRatios { slash = 1 } };
-            hitbox.hitMask = LayerMask.GetMask("Player");
+            Hitbox claw = HitboxOnPlayer("Claw");
+            claw.OnEnter = new HitInformation { DMG = 20, owner = enemy.gameObject, ratios = new DamageRatios { slash = 1 } };
             Program.Run(0.1f);
-            Object.Destroy(claw);
+            Object.Destroy(claw.gameObject);
         }
 
         [Fact]

@@ -14,11 +14,7 @@ namespace Game.Tests.StartJobs
         public void AnEnemysClawHurtsTheIslandsPlayer()
         {
             Play();
-            GameObject enemy = new GameObject("Claw");
-            enemy.transform.position = Player.Instance.transform.position + Vector3.up;
-            enemy.AddComponent<BoxCollider>().isTrigger = true;
-            Hitbox claw = enemy.AddComponent<Hitbox>();
-            claw.hitMask = LayerMask.GetMask("Player");
+            Hitbox claw = HitboxOnPlayer("Claw");
             claw.OnEnter.DMG = 10f;
             claw.OnEnter.ratios = new DamageRatios { slash = 1f };
             Program.Run(0.2f);
