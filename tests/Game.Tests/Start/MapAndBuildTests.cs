@@ -60,7 +60,7 @@ namespace Game.Tests.StartJobs
         private Cost wood;
 
         /// <summary>The island with 20 wood in the pouch.</summary>
-        private void Start()
+        private void PlayWithWood()
         {
             Play();
             wood = BuildingJobs.BuildWorld.IslandWood(20);
@@ -76,7 +76,7 @@ namespace Game.Tests.StartJobs
         [Fact]
         public void EditModeOffersThePiecesAndTheChosenOneIsTurnedAndPlacedWhereThePointerIs()
         {
-            Start();
+            PlayWithWood();
             Program.Press("Edit");
             Building_UI menu = Object.FindObjectOfType<Building_UI>();
             Assert.Equal(States.Edit, PlayerInfo.playerState);
@@ -110,7 +110,7 @@ namespace Game.Tests.StartJobs
         [Fact]
         public void SelectingAPieceInEditModeOpensTheRadialEditMenuWhoseStyleButtonRestylesItAndWhoseDestroyButtonRemovesIt()
         {
-            Start();
+            PlayWithWood();
             Transform player = Player.Instance.transform;
             Foundation piece = BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f);
             Program.Press("Edit");

@@ -10,7 +10,7 @@ namespace Game.Tests.StartJobs
         private Scriptable_Resource wheat;
 
         /// <summary>The island with 3 wheat in the pouch.</summary>
-        private void Start()
+        private void PlayWithWheat()
         {
             Play();
             wheat = Resources.Load<Scriptable_Resource>("BuildParts/Wheat");
@@ -39,7 +39,7 @@ namespace Game.Tests.StartJobs
         [Fact]
         public void APlotIsPlantedFromThePlantMenuAndTheGrownCropHarvestedFromTheHarvestMenu()
         {
-            Start();
+            PlayWithWheat();
             Transform player = Player.Instance.transform;
             PlantZone zone = Plot(player.position + player.forward * 0.5f);
             InteractWith(zone);
@@ -69,7 +69,7 @@ namespace Game.Tests.StartJobs
         [Fact]
         public void APlantAllButtonPlantsThePlotAndThePlantLastButtonDoesSoAgainOnTheNextPlot()
         {
-            Start();
+            PlayWithWheat();
             Transform player = Player.Instance.transform;
             PlantZone first = Plot(player.position + player.forward * 0.5f);
             PlantZone next = Plot(player.position + new Vector3(5f, 0f, 0f));
