@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -182,7 +183,8 @@ public static partial class Scenes
     /// <summary>
     /// The construction previewer, which hides itself until a piece is chosen, with its ghosts: the standard one that
     /// takes the piece's meshes, and the fence ghost holding a fence of its own that sets its posts on the ground. It
-    /// builds on the terrain and on constructs.
+    /// builds on the terrain, on constructs and on the snap colliders of its pools, one pool per collider type with its
+    /// BuildCollider prefab (`Resources/BuildParts/*Collider`) that the pieces with fixed connections spawn.
     /// </summary>
     public static ConstructionPreviewer Previewer()
     {
@@ -196,7 +198,8 @@ public static partial class Scenes
         fence.gameObject.SetActive(false);
         previewer.standardpreviewGhost = ghost;
         previewer.fenceGhost = fence;
-        previewer.buildMask = LayerMask.GetMask("Terrain", "Construct");
+        previewer.buildMask = LayerMask.GetMask("Terrain", "Construct", "BuildingHelper");
+        previewer.colliderPools = new[] { "Wall", "Ceiling", "Roof", "Stairs", "Railing" }.Select(type => new ColliderObjectPool { prefab = Resources.Load<BuildCollider>("BuildParts/" + type + "Collider") }).ToArray();
         return previewer;
     }
 }
