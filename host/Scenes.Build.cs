@@ -114,13 +114,17 @@ public static partial class Scenes
         return rows;
     }
 
-    /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>
+    /// <summary>
+    /// The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library: the
+    /// house's pieces from the foundation up, then the railings; the farms.
+    /// </summary>
     private static PlaceableObject[][] BuildMenuPieces()
     {
+        string[] build = { "Foundation", "Fence", "Wall", "Window", "Archway", "Baywindow", "Ceiling", "Skylight", "Hatch", "Balcony", "Roof", "Straight Stairs", "Ladder", "FoundationSteps", "Railing", "RalingHalf", "Gate" };
         return new[]
         {
-            new PlaceableObject[] { BuildingManager.constructLibrary["Foundation"], BuildingManager.constructLibrary["Fence"] },
-            new PlaceableObject[] { BuildingManager.constructLibrary["Farm"] },
+            build.Select(name => (PlaceableObject)BuildingManager.constructLibrary[name]).ToArray(),
+            new PlaceableObject[] { BuildingManager.constructLibrary["Farm"], BuildingManager.constructLibrary["LatticeFarm"], BuildingManager.constructLibrary["RooftopFarm"] },
             new PlaceableObject[] { BuildingManager.decorationLibrary["Crate"] },
         };
     }

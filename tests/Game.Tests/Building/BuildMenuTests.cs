@@ -18,8 +18,8 @@ namespace Game.Tests.BuildingJobs
             Engine.Step(0.05f);
 
             UI_BuildingButton[] buttons = ui.buildListHolder.GetComponentsInChildren<UI_BuildingButton>();
-            Assert.Equal(new[] { "Stone", "Stone" }, buttons.Select(b => b.curStyle.name));
-            Assert.Equal(new[] { "Foundation", "Fence" }, buttons.Select(b => b.item.name));
+            Assert.Equal(17, buttons.Length);
+            Assert.All(buttons, b => Assert.Equal("Stone", b.curStyle.name));
             Assert.Equal("Stone", ui.farmingListHolder.GetComponentInChildren<UI_BuildingButton>().curStyle.name);
             Assert.Equal("", errors);
         }

@@ -81,8 +81,8 @@ namespace Game.Tests.StartJobs
             Building_UI menu = Object.FindObjectOfType<Building_UI>();
             Assert.Equal(States.Edit, PlayerInfo.playerState);
             Assert.True(menu.gameObject.activeInHierarchy);
-            Assert.Equal(new[] { "Foundation", "Fence" }, menu.buildListHolder.GetComponentsInChildren<UI_BuildingButton>().Select(b => b.item.name));
-            Assert.Equal("Farm", menu.farmingListHolder.GetComponentInChildren<UI_BuildingButton>().item.name);
+            Assert.Equal(new[] { "Foundation", "Fence", "Wall", "Window", "Archway", "Baywindow", "Ceiling", "Skylight", "Hatch", "Balcony", "Roof", "Straight Stairs", "Ladder", "FoundationSteps", "Railing", "RalingHalf", "Gate" }, menu.buildListHolder.GetComponentsInChildren<UI_BuildingButton>().Select(b => b.item.name));
+            Assert.Equal(new[] { "Farm", "LatticeFarm", "RooftopFarm" }, menu.farmingListHolder.GetComponentsInChildren<UI_BuildingButton>().Select(b => b.item.name));
             Assert.Equal("Crate", menu.decoListHolder.GetComponentInChildren<UI_BuildingButton>().item.name);
 
             UI_BuildingButton foundation = menu.buildListHolder.GetComponentInChildren<UI_BuildingButton>();
