@@ -47,40 +47,77 @@ namespace Game.Tests.StartJobs
         /// <summary>The helpers the previewer shows for the chosen piece to snap to.</summary>
         private static int Helpers => Object.FindObjectsOfType<BuildCollider>().Count(c => c.gameObject.activeInHierarchy && !c.destroying);
 
-        [Fact]
-        public void AFoundationsEdgesTakeWallsAWindowAndAnArchwayWhichTakeACeilingAndItARoofWithStairsUpToItAllPaidFor()
+        /// <summary>
+        /// Builds the house from the build menu: a foundation beside the player, walls on two edges, a window and an archway on
+        /// the others, straight stairs in it, a ceiling on the walls and a roof on the ceiling. Returns the pieces in that order.
+        /// </summary>
+        private static Construct[] BuildHouse()
         {
-            PlayInEditMode();
             Choose("Foundation");
             Foundation foundation = Place<Foundation>(Player.Instance.transform.position + new Vector3(-3f, 0f, -3f));
             Transform f = foundation.transform;
-
             Choose("Wall");
             Assert.Equal(4, Helpers);
             Wall wall = Place<Wall>(f.TransformPoint(new Vector3(0f, 2.6f, 1.5f)));
-            Assert.True(Vector3.Distance(f.TransformPoint(new Vector3(0f, 0.5f, 1.5f)), wall.transform.position) < 0.01f);
             Assert.Equal(3, Helpers);
             Wall back = Place<Wall>(f.TransformPoint(new Vector3(1.5f, 2.6f, 0f)));
-            Assert.Equal(90f, back.transform.eulerAngles.y - f.eulerAngles.y, 3);
             Choose("Window");
             Window window = Place<Window>(f.TransformPoint(new Vector3(0f, 2.6f, -1.5f)));
             Choose("Archway");
             Assert.Equal(1, Helpers);
             Archway archway = Place<Archway>(f.TransformPoint(new Vector3(-1.5f, 2.6f, 0f)));
-            Assert.True(Vector3.Distance(f.TransformPoint(new Vector3(-1.5f, 0.5f, 0f)), archway.transform.position) < 0.01f);
-
             Choose("Straight Stairs");
             Stairs stairs = Place<Stairs>(f.TransformPoint(new Vector3(0f, 2.1f, 0f)));
             Choose("Ceiling");
             Ceiling ceiling = Place<Ceiling>(f.TransformPoint(new Vector3(0f, 2.95f, 0f)));
-            Assert.True(Vector3.Distance(f.TransformPoint(new Vector3(0f, 3f, 0f)), ceiling.transform.position) < 0.01f);
             Choose("Roof");
             Roof roof = Place<Roof>(f.TransformPoint(new Vector3(0f, 5.4f, 0f)));
-            Assert.True(Vector3.Distance(ceiling.transform.position, roof.transform.position) < 0.01f);
+            return new Construct[] { foundation, wall, back, window, archway, stairs, ceiling, roof };
+        }
 
-            Building house = foundation.building;
-            Assert.Equal(new[] { 6, 1, 1, 0 }, house.floorManagers.Select(floor => floor.constructs.Count));
-            Assert.Equal((1, 2, 0), (ceiling.floorNum, roof.floorNum, stairs.floorNum));
+        [Fact]
+        public void AFoundationsEdgesTakeWallsAWindowAndAnArchwayWhichTakeACeilingAndItARoofWithStairsUpToItAllPaidFor()
+        {
+            PlayInEditMode();
+            Construct[] house = BuildHouse();
+
+            Transform f = house[0].transform;
+            Vector3[] snaps = { new Vector3(0f, 0.5f, 1.5f), new Vector3(1.5f, 0.5f, 0f), new Vector3(0f, 0.5f, -1.5f), new Vector3(-1.5f, 0.5f, 0f), new Vector3(0f, 0.5f, 0f), new Vector3(0f, 3f, 0f), new Vector3(0f, 3f, 0f) };
+            for (int i = 0; i < snaps.Length; i++)
+            {
+                Assert.True(Vector3.Distance(f.TransformPoint(snaps[i]), house[i + 1].transform.position) < 0.01f, house[i + 1].name);
+                Assert.Equal(i < 4 ? Mathf.Repeat(f.eulerAngles.y + 90f * i, 360f) : house[i + 1].transform.eulerAngles.y, house[i + 1].transform.eulerAngles.y, 3);
+            }
+            Building building = house[0].building;
+            Assert.All(house, piece => Assert.Same(building, piece.building));
+            Assert.Equal(new[] { 6, 1, 1, 0 }, building.floorManagers.Select(floor => floor.constructs.Count));
+            Assert.Equal((0, 1, 2), (house[5].floorNum, house[6].floorNum, house[7].floorNum));
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void TheFloorTogglesHideTheHousesUpperFloorsAndItsRoofFadesWhileThePlayerIsUnderIt()
+        {
+            PlayInEditMode();
+            Construct[] house = BuildHouse();
+            Building building = house[0].building;
+            Program.Press("Back");
+            Object.FindObjectOfType<BuildingFadeToggle>().toggleFloors[0].OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+            Program.Run(1f);
+            Assert.Equal(new[] { 0f, 0f, 1f, 1f }, new[] { house[0], house[1], house[6], house[7] }.Select(piece => piece.occluder.alpha));
+            Program.Press("Back");
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+
+            PlayerInfo.motor.SetPositionAndRotation(house[0].transform.TransformPoint(new Vector3(1f, 0.5f, 1f)), Quaternion.identity);
+            Program.Run(1f);
+            Assert.Same(building, PlayerInfo.currentBuilding);
+            Assert.True(Building.playerUnderRoof);
+            Assert.Equal(new[] { 0f, 1f, 1f }, building.floorManagers.Take(3).Select(floor => floor.targetFade));
+            PlayerInfo.motor.SetPositionAndRotation(house[0].transform.TransformPoint(new Vector3(1f, 3f, 1f)), Quaternion.identity);
+            Program.Run(1f);
+            Assert.Equal(1, Building.playerFloorLevel);
+            Assert.Equal(new[] { 0f, 0f, 1f }, building.floorManagers.Take(3).Select(floor => floor.targetFade));
+            Assert.Equal((0f, 1f), (house[6].occluder.alpha, house[7].occluder.alpha));
             Assert.Equal("", errors);
         }
     }
