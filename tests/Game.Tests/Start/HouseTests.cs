@@ -120,5 +120,20 @@ namespace Game.Tests.StartJobs
             Assert.Equal((0f, 1f), (house[6].occluder.alpha, house[7].occluder.alpha));
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void TheSaveKeepsTheHouseWithEachPieceOnItsFloor()
+        {
+            PlayInEditMode();
+            Construct[] house = BuildHouse();
+            string[] built = house.Select(piece => piece.name + " " + piece.floorNum + " " + piece.transform.position).ToArray();
+
+            Program.Play(Program.ToMenu(), "Alpha");
+            Program.Run(0.5f);
+            Building loaded = Object.FindObjectsOfType<Building>().Single(b => b.floorManagers.Any(floor => floor.constructs.Count > 0));
+            Assert.Equal(built.OrderBy(p => p), loaded.floorManagers.SelectMany(floor => floor.constructs).Select(piece => piece.name + " " + piece.floorNum + " " + piece.transform.position).OrderBy(p => p));
+            Assert.IsType<Roof>(loaded.floorManagers[2].constructs.Single());
+            Assert.Equal("", errors);
+        }
     }
 }
