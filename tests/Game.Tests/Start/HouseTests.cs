@@ -19,10 +19,16 @@ namespace Game.Tests.StartJobs
             Program.Press("Edit");
         }
 
+        /// <summary>The piece's button in the build menu.</summary>
+        private static UI_BuildingButton Button(string piece)
+        {
+            return Object.FindObjectOfType<Building_UI>().GetComponentsInChildren<UI_BuildingButton>().Single(b => b.item.name == piece);
+        }
+
         /// <summary>Hovers the piece's button in the build menu and clicks it, which starts its preview.</summary>
         private static void Choose(string piece)
         {
-            UI_BuildingButton button = Object.FindObjectOfType<Building_UI>().GetComponentsInChildren<UI_BuildingButton>().Single(b => b.item.name == piece);
+            UI_BuildingButton button = Button(piece);
             button.OnPointerEnter(new PointerEventData(EventSystem.current));
             InputState.Change(Cursor_Manager.Instance.currentMouse.leftButton, 1f);
             Engine.Step(1f / 30f);
@@ -133,6 +139,49 @@ namespace Game.Tests.StartJobs
             Building loaded = Object.FindObjectsOfType<Building>().Single(b => b.floorManagers.Any(floor => floor.constructs.Count > 0));
             Assert.Equal(built.OrderBy(p => p), loaded.floorManagers.SelectMany(floor => floor.constructs).Select(piece => piece.name + " " + piece.floorNum + " " + piece.transform.position).OrderBy(p => p));
             Assert.IsType<Roof>(loaded.floorManagers[2].constructs.Single());
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ThePiecesBlueprintsTeachSnapOntoFoundationsFarmsWallsAndHatchesOnceLearnt()
+        {
+            PlayInEditMode();
+            Assert.True(Button("Baywindow").lockedIcon.activeSelf);
+            foreach (string piece in new[] { "Baywindow", "Balcony", "Skylight", "Hatch", "Ladder", "Railing", "RalingHalf", "Gate", "FoundationSteps", "LatticeFarm", "RooftopFarm", "Farm" })
+            {
+                EventHandler.OnUnlockConstruct(piece + "Styles");
+            }
+            Assert.False(Button("Baywindow").lockedIcon.activeSelf);
+            Choose("Foundation");
+            Foundation a = Place<Foundation>(Player.Instance.transform.position + new Vector3(-3f, 0f, -3f));
+            Transform f = a.transform;
+            Foundation b = Place<Foundation>(f.TransformPoint(new Vector3(2.5f, 0.5f, 0f)));
+            Choose("Farm");
+            FarmTerrain farm = Place<FarmTerrain>(f.TransformPoint(new Vector3(-2.5f, 0.5f, 0f)));
+            (string, Vector3, Vector3)[] pieces =
+            {
+                ("Baywindow", new Vector3(0f, 2.6f, 1.5f), new Vector3(0f, 0.5f, 1.5f)),
+                ("Railing", new Vector3(1.5f, 1.6f, 0f), new Vector3(1.5f, 0.5f, 0f)),
+                ("RalingHalf", new Vector3(0f, 1.6f, -1.5f), new Vector3(0f, 0.5f, -1.5f)),
+                ("Gate", new Vector3(-1.5f, 1.6f, 0f), new Vector3(-1.5f, 0.5f, 0f)),
+                ("FoundationSteps", new Vector3(0f, 0.4f, -2f), new Vector3(0f, 0f, -1.5f)),
+                ("Ladder", new Vector3(0f, 2.1f, 0f), new Vector3(0f, 0.5f, 0f)),
+                ("Hatch", new Vector3(0f, 2.95f, 0f), new Vector3(0f, 3f, 0f)),
+                ("Balcony", new Vector3(0f, 2.95f, 3f), new Vector3(0f, 3f, 3f)),
+                ("RooftopFarm", new Vector3(0f, 3.9f, 0f), new Vector3(0f, 3.5f, 0f)),
+                ("Wall", new Vector3(3f, 2.6f, -1.5f), new Vector3(3f, 0.5f, -1.5f)),
+                ("Skylight", new Vector3(3f, 2.95f, 0f), new Vector3(3f, 3f, 0f)),
+                ("LatticeFarm", new Vector3(-3f, 2.6f, -1.5f), new Vector3(-3f, 0.5f, -1.5f)),
+            };
+            foreach ((string name, Vector3 aim, Vector3 snap) in pieces)
+            {
+                BuildingJobs.BuildWorld.IslandWood(8);
+                Choose(name);
+                Construct piece = Place<Construct>(f.TransformPoint(aim));
+                Assert.True(Vector3.Distance(f.TransformPoint(snap), piece.transform.position) < 0.01f, name + " at " + f.InverseTransformPoint(piece.transform.position));
+                Assert.Same(a.building, piece.building);
+            }
+            Assert.Equal(new[] { 11, 4, 0, 0 }, a.building.floorManagers.Select(floor => floor.constructs.Count));
             Assert.Equal("", errors);
         }
     }
