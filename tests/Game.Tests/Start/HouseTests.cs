@@ -9,13 +9,11 @@ namespace Game.Tests.StartJobs
     /// <summary>A house built from `play`'s island with the build menu alone: each piece snaps where its connections say.</summary>
     public class HouseTests : IslandTest
     {
-        private Cost wood;
-
-        /// <summary>The island with 80 wood in the pouch, in edit mode.</summary>
-        private void PlayInEditMode()
+        /// <summary>The island with the pouch full of wood, in edit mode.</summary>
+        private static void PlayInEditMode()
         {
             Play();
-            wood = BuildingJobs.BuildWorld.IslandWood(80);
+            BuildingJobs.BuildWorld.IslandWood(80);
             Program.Press("Edit");
         }
 
@@ -92,8 +90,9 @@ namespace Game.Tests.StartJobs
             for (int i = 0; i < snaps.Length; i++)
             {
                 Assert.True(Vector3.Distance(f.TransformPoint(snaps[i]), house[i + 1].transform.position) < 0.01f, house[i + 1].name);
-                Assert.Equal(i < 4 ? Mathf.Repeat(f.eulerAngles.y + 90f * i, 360f) : house[i + 1].transform.eulerAngles.y, house[i + 1].transform.eulerAngles.y, 3);
             }
+            Assert.Equal(new[] { 0f, 90f, 180f, 270f }, house.Skip(1).Take(4).Select(edge => Mathf.Round(Mathf.Repeat(edge.transform.eulerAngles.y - f.eulerAngles.y, 360f))));
+            Assert.Equal(house[6].transform.position.y, house[5].meshObject.colliders[0].bounds.max.y, 3);
             Building building = house[0].building;
             Assert.All(house, piece => Assert.Same(building, piece.building));
             Assert.Equal(new[] { 6, 1, 1, 0 }, building.floorManagers.Select(floor => floor.constructs.Count));
@@ -155,9 +154,9 @@ namespace Game.Tests.StartJobs
             Choose("Foundation");
             Foundation a = Place<Foundation>(Player.Instance.transform.position + new Vector3(-3f, 0f, -3f));
             Transform f = a.transform;
-            Foundation b = Place<Foundation>(f.TransformPoint(new Vector3(2.5f, 0.5f, 0f)));
+            Place<Foundation>(f.TransformPoint(new Vector3(2.5f, 0.5f, 0f)));
             Choose("Farm");
-            FarmTerrain farm = Place<FarmTerrain>(f.TransformPoint(new Vector3(-2.5f, 0.5f, 0f)));
+            Place<FarmTerrain>(f.TransformPoint(new Vector3(-2.5f, 0.5f, 0f)));
             (string, Vector3, Vector3)[] pieces =
             {
                 ("Baywindow", new Vector3(0f, 2.6f, 1.5f), new Vector3(0f, 0.5f, 1.5f)),
