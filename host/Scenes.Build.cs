@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -113,13 +114,17 @@ public static partial class Scenes
         return rows;
     }
 
-    /// <summary>The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library.</summary>
+    /// <summary>
+    /// The pieces the build menu lists, by its lists (build, farming, decoration), from the game's building library: the
+    /// house's pieces from the foundation up, then the railings; the farms.
+    /// </summary>
     private static PlaceableObject[][] BuildMenuPieces()
     {
+        string[] build = { "Foundation", "Fence", "Wall", "Window", "Archway", "Baywindow", "Ceiling", "Skylight", "Hatch", "Balcony", "Roof", "Straight Stairs", "Ladder", "FoundationSteps", "Railing", "RalingHalf", "Gate" };
         return new[]
         {
-            new PlaceableObject[] { BuildingManager.constructLibrary["Foundation"], BuildingManager.constructLibrary["Fence"] },
-            new PlaceableObject[] { BuildingManager.constructLibrary["Farm"] },
+            build.Select(name => (PlaceableObject)BuildingManager.constructLibrary[name]).ToArray(),
+            new PlaceableObject[] { BuildingManager.constructLibrary["Farm"], BuildingManager.constructLibrary["LatticeFarm"], BuildingManager.constructLibrary["RooftopFarm"] },
             new PlaceableObject[] { BuildingManager.decorationLibrary["Crate"] },
         };
     }
@@ -182,7 +187,8 @@ public static partial class Scenes
     /// <summary>
     /// The construction previewer, which hides itself until a piece is chosen, with its ghosts: the standard one that
     /// takes the piece's meshes, and the fence ghost holding a fence of its own that sets its posts on the ground. It
-    /// builds on the terrain and on constructs.
+    /// builds on the terrain, on constructs and on the snap colliders of its pools, one pool per collider type with its
+    /// BuildCollider prefab (`Resources/BuildParts/*Collider`) that the pieces with fixed connections spawn.
     /// </summary>
     public static ConstructionPreviewer Previewer()
     {
@@ -196,7 +202,8 @@ public static partial class Scenes
         fence.gameObject.SetActive(false);
         previewer.standardpreviewGhost = ghost;
         previewer.fenceGhost = fence;
-        previewer.buildMask = LayerMask.GetMask("Terrain", "Construct");
+        previewer.buildMask = LayerMask.GetMask("Terrain", "Construct", "BuildingHelper");
+        previewer.colliderPools = new[] { "Wall", "Ceiling", "Roof", "Stairs", "Railing" }.Select(type => new ColliderObjectPool { prefab = Resources.Load<BuildCollider>("BuildParts/" + type + "Collider") }).ToArray();
         return previewer;
     }
 }
