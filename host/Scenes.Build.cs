@@ -176,6 +176,7 @@ public static partial class Scenes
         edit.buildUIGroup.transform.SetParent(root.transform, false);
         edit.audioSource = root.GetComponent<AudioSource>();
         edit.raycastLayer = LayerMask.GetMask("Construct");
+        EditMenuControls(edit, menu, button);
         Previewer();
     }
 

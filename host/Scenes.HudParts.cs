@@ -115,6 +115,7 @@ public static partial class Scenes
         {
             floor.toggleGroup = System.Array.FindAll(fade.toggleFloors, other => other != floor);
         }
+        ModeControls(controls, editHud, fade);
     }
 
     /// <summary>Gives the component's private text field a text child, as the prefab holds it.</summary>

@@ -271,6 +271,7 @@ public static partial class Scenes
         Player_ResourceManager pouch = BuildPlayer(PlayerStart).playerRecources;
         pouch.InventoryUI = inventory;
         Counts(inventory, pouch);
+        ResourcePopups(inventory);
         RebindRows(pause, pouch.GetComponent<PlayerInput>().actions);
         DebugTools();
         Highlights();
@@ -524,6 +525,7 @@ public static partial class Scenes
         camera.virtualCam = cm.AddComponent<Cinemachine.CinemachineVirtualCamera>();
         cm.AddComponent<Cinemachine.CinemachineCameraOffset>();
         cm.AddComponent<Cinemachine.CinemachineRecomposer>();
+        CameraRig(cm);
         ScreenshotMode shots = Wire(Add<ScreenshotMode>("ScreenshotMode"));
         shots.postProccess = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
         shots.dofEffect = hud.parent.GetComponent<DepthOfFieldEffect>();
@@ -535,6 +537,7 @@ public static partial class Scenes
         shots.ambOccToggleElement = Toggle("AmbientOcclusion", shots.transform);
         shots.colourToggleElement = Toggle("Grading", shots.transform);
         shots.vigToggleElement = Toggle("Vignette", shots.transform);
+        ScreenshotPanel(shots);
         ScreenEffects effects = Wire(Add<ScreenEffects>("ScreenEffects"));
         effects.fadeUI.gameObject.AddComponent<Animator>();
 
@@ -566,6 +569,7 @@ public static partial class Scenes
         hotbar.selector = Ui<Image>("Selector", hotbar.transform);
         hotbar.healthFX = HealthEffects(hud);
         Wire(hotbar);
+        PopupControls(hotbar);
         // The groups that the settings' HUD toggle hides.
         pause.hudGroup = new[] { hotbar.gameObject.AddComponent<CanvasGroup>(), inventory.gameObject.AddComponent<CanvasGroup>() };
         BuildHudParts(hotbar);

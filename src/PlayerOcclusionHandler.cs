@@ -114,6 +114,7 @@ public class PlayerOcclusionHandler : MonoBehaviour
 
     void Update()
     {
+        PerformOcclusionCheck();
     }
 
     private void PerformOcclusionCheck()
@@ -124,6 +125,8 @@ public class PlayerOcclusionHandler : MonoBehaviour
             return;
         else
             nextCheck = Time.time + checkFrequency;
+        GetOccluders();
+        FadeObjects();
     }
     private void GetOccluders()
     {

@@ -9,11 +9,15 @@ namespace Stem
     {
         private static readonly List<SoundBank> banks = new List<SoundBank>();
 
+        /// <summary>Stand-in: the sounds played so far, in order (cleared by Engine.Reset).</summary>
+        public static readonly List<ID> Played = new List<ID>();
+
         static SoundManager()
         {
             Engine.RegisterReset(() =>
             {
                 banks.Clear();
+                Played.Clear();
                 PrimaryBank = null;
             });
         }
@@ -22,6 +26,7 @@ namespace Stem
 
         public static void Play(ID id, float? volume = null, float? pitch = null, float? delay = null, float? panStereo = null)
         {
+            Played.Add(id);
         }
 
         public static void Play3D(ID id, Vector3 position)

@@ -10,10 +10,12 @@ namespace UnityEngine.EventSystems
     {
         PointerEnter = 0,
         PointerExit = 1,
+        PointerDown = 2,
+        PointerUp = 3,
     }
 
     /// <summary>Calls each entry's callback on the pointer event the entry names; a prefab sets its entries.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -32,6 +34,10 @@ namespace UnityEngine.EventSystems
         public void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
 
         public void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+
+        public void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+
+        public void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {
