@@ -143,7 +143,7 @@ namespace Game.Tests.StartJobs
     public class ItemPopupTests : IslandTest
     {
         /// <summary>Level content a step ahead of the player that shows the item and opens the item popup for it.</summary>
-        private static GameObject Shown(ItemProfile item)
+        internal static GameObject Shown(ItemProfile item)
         {
             Transform player = Player.Instance.transform;
             GameObject shown = new GameObject(item.name + " Shown");
@@ -158,7 +158,7 @@ namespace Game.Tests.StartJobs
         }
 
         /// <summary>Interacts with what is ahead and returns the popup it opened.</summary>
-        private static ItemPopupMenu Open()
+        internal static ItemPopupMenu Open()
         {
             Program.Run(0.3f);
             Program.Press("Interact");

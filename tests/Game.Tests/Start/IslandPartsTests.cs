@@ -1,0 +1,114 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests.StartJobs
+{
+    /// <summary>The island's hovers, resource popup, camera occlusion and crops cut by a blow, driven from `play`'s island.</summary>
+    public class IslandPartsTests : IslandTest
+    {
+        private static PointerEventData Pointer => new PointerEventData(EventSystem.current);
+
+        /// <summary>The game's farm plot placed a step ahead of the player, with the player facing it; returns its plant zone.</summary>
+        private static PlantZone Plot()
+        {
+            Transform player = Player.Instance.transform;
+            FarmTerrain plot = Object.Instantiate((FarmTerrain)BuildingManager.constructLibrary["Farm"], player.position + player.forward * 0.5f, Quaternion.identity);
+            plot.currentStyle = plot.styleLibrary.styles[0];
+            plot.PlaceDown(plot.currentStyle, false);
+            PlantZone zone = plot.GetComponentInChildren<PlantZone>();
+            Program.Run(0.3f);
+            return zone;
+        }
+
+        [Fact]
+        public void ThePlantMenusBackButtonAndThePopupsCostSlotsAnswerTheHoverAndThePopupsCloseShutsIt()
+        {
+            Play();
+            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wheat"), 1, false);
+            Plot();
+            Program.Press("Interact");
+            RadialPlantingMenu plant = (RadialPlantingMenu)RadialMenu_Base.radialMenus[RadialMenuType.Plant];
+            EventTrigger back = plant.transform.Find("Back").GetComponent<EventTrigger>();
+            back.OnPointerEnter(Pointer);
+            Assert.True(plant.anim.GetBool("hover"));
+            back.OnPointerExit(Pointer);
+            Assert.False(plant.anim.GetBool("hover"));
+            plant.CloseMenu();
+
+            Hotbar hotbar = Object.FindObjectOfType<Hotbar>();
+            ItemPopupTests.Shown(Resources.Load<ItemProfile>("Items/Sword"));
+            CostSlot cost = ItemPopupTests.Open().costSlots[0];
+            GameObject label = cost.hoverText.transform.parent.gameObject;
+            Assert.False(label.activeSelf);
+            cost.GetComponent<EventTrigger>().OnPointerEnter(Pointer);
+            Assert.True(label.activeSelf);
+            cost.GetComponent<EventTrigger>().OnPointerExit(Pointer);
+            Assert.False(label.activeSelf);
+            Program.Click(hotbar.popupMenu.transform.Find("Close").gameObject);
+            Assert.False(hotbar.popupMenu.gameObject.activeSelf);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void HoveringAResourceCountShowsItsPopup()
+        {
+            Play();
+            InventoryUI inventory = InventoryUI.Instance;
+            Cost wood = inventory.resources.Single(c => c.resource.itemName == ResourceTypes.Wood);
+            Assert.False(inventory.resourcePopUp.activeSelf);
+            wood.container.GetComponent<EventTrigger>().OnPointerEnter(Pointer);
+            Assert.True(inventory.resourcePopUp.activeSelf);
+            Assert.Equal("Wood", inventory.popUpName.text);
+            Assert.Equal(wood.resource.description, inventory.popUpDescription.text);
+            wood.container.GetComponent<EventTrigger>().OnPointerExit(Pointer);
+            Assert.False(inventory.resourcePopUp.activeSelf);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ScenerySeenBetweenTheCameraAndThePlayerIsFoundByTheRigsOcclusionHandler()
+        {
+            Play();
+            GameObject tree = new GameObject("Tree");
+            tree.transform.position = Vector3.Lerp(Player.Instance.transform.position, Camera.main.transform.position, 0.3f);
+            tree.AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
+            Occluder occluder = tree.AddComponent<Occluder>();
+            occluder.occlusionColliders = new Collider[] { tree.GetComponent<BoxCollider>() };
+            Program.Run(0.5f);
+            Assert.True(occluder.detected);
+
+            tree.transform.position += new Vector3(30f, 0f, -30f);
+            Program.Run(0.5f);
+            Assert.False(occluder.detected);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AGrownCropIsCutDownByABlowAndDropsItsHarvest()
+        {
+            Play();
+            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wheat"), 1, false);
+            PlantZone zone = Plot();
+            Program.Press("Interact");
+            RadialPlantingMenu menu = (RadialPlantingMenu)RadialMenu_Base.radialMenus[RadialMenuType.Plant];
+            Program.Click(menu.plantButtonGroup.transform.Find("Wheat").gameObject);
+            menu.CloseMenu();
+            EventHandler.OnWaterSoil(zone.farmPlot.soil.gameObject);
+            GameManager.Instance.skyTime.DayLengthInMinutes = 0.1f;
+            Program.Run(1f);
+            GameManager.Instance.skyTime.DayLengthInMinutes = 24f;
+            Assert.True(zone.plant.fullGrown);
+
+            Hitbox blow = HitboxOnPlayer("Slash");
+            blow.transform.position = zone.plant.transform.position + Vector3.up;
+            blow.hitMask = LayerMask.GetMask("Default");
+            blow.OnEnter = new HitInformation { DMG = 10, owner = Player.Instance.gameObject, ratios = new DamageRatios { slash = 1 } };
+            Program.Run(0.2f);
+            Assert.Null(zone.plant);
+            Assert.Equal(2, Object.FindObjectsOfType<Item_Pickup>().Count(p => p.name == "WheatPickup(Clone)"));
+            Assert.Equal("", errors);
+        }
+    }
+}
