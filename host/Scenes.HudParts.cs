@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>The island HUD's parts beside the hotbar: status effects, titles, tutorial prompts, boss bar, key prompts and the edit HUD.</summary>
@@ -49,13 +48,7 @@ public static partial class Scenes
         popup.transform.SetParent(slot.transform, false);
         Set(slot, "popup", Wire(popup));
         Ui<StatusEffectSlots>("StatusEffects", canvas).slotPrefab = Wire(slot);
-        EventTrigger hover = slot.gameObject.AddComponent<EventTrigger>();
-        foreach (EventTriggerType id in new[] { EventTriggerType.PointerEnter, EventTriggerType.PointerExit })
-        {
-            EventTrigger.Entry entry = new EventTrigger.Entry { eventID = id };
-            entry.callback.AddPersistentListener(id == EventTriggerType.PointerEnter ? (UnityEngine.Events.UnityAction)slot.OnFocus : slot.OnUnfocus);
-            hover.triggers.Add(entry);
-        }
+        Hover(slot.gameObject, slot.OnFocus, slot.OnUnfocus);
 
         LocationTitle(canvas);
 

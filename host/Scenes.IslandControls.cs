@@ -12,19 +12,14 @@ public static partial class Scenes
     private static void ScreenshotPanel(ScreenshotMode shots)
     {
         Transform panel = shots.screenshotUIGroup.transform;
-        OnClick(Ui<RectTransform>("Take Picture", panel).gameObject, shots.TakeScreenshot);
-        OnClick(Ui<RectTransform>("Reset Camera", panel).gameObject, shots.ResetCamera);
-        OnClick(Ui<RectTransform>("Reset DOF", panel).gameObject, shots.ResetDOF);
-        OnClick(Ui<RectTransform>("DOF +", panel).gameObject, shots.PlusDOF);
-        OnClick(Ui<RectTransform>("DOF -", panel).gameObject, shots.MinusDOF);
-        OnClick(Ui<RectTransform>("Focus +", panel).gameObject, shots.upDOF);
-        OnClick(Ui<RectTransform>("Focus -", panel).gameObject, shots.downDOF);
+        Buttons(panel, ("Take Picture", shots.TakeScreenshot), ("Reset Camera", shots.ResetCamera), ("Reset DOF", shots.ResetDOF),
+            ("DOF +", shots.PlusDOF), ("DOF -", shots.MinusDOF), ("Focus +", shots.upDOF), ("Focus -", shots.downDOF));
         for (int i = 0; i < 4; i++)
         {
             int level = i;
-            OnClick(Ui<RectTransform>("Hide Floor " + i, panel).gameObject, () => shots.HideLevel(level));
+            Buttons(panel, ("Hide Floor " + i, () => shots.HideLevel(level)));
         }
-        OnClick(Ui<RectTransform>("Show All Floors", panel).gameObject, shots.DisableLevelHide);
+        Buttons(panel, ("Show All Floors", shots.DisableLevelHide));
     }
 
     /// <summary>
@@ -50,7 +45,7 @@ public static partial class Scenes
         {
             Hover(slot.gameObject, slot.HoverOn, slot.HoverOff);
         }
-        OnClick(Ui<RectTransform>("Close", hotbar.popupMenu.transform).gameObject, hotbar.DisablePopup);
+        Buttons(hotbar.popupMenu.transform, ("Close", hotbar.DisablePopup));
     }
 
     /// <summary>Each resource count of the inventory shows its resource's popup while the pointer is over it.</summary>
@@ -78,41 +73,52 @@ public static partial class Scenes
             OnClick(System.Array.Find(groups[g].toggleObjects, o => o.name == "Back"), () => controls.ChangeStateThroughUI(to));
         }
         Transform pad = Ui<RectTransform>("Camera Pad", controls.transform);
-        Held(Ui<RectTransform>("Orbit Up", pad).gameObject, controls.OrbitUpInput);
-        Held(Ui<RectTransform>("Orbit Down", pad).gameObject, controls.OrbitDownInput);
-        Held(Ui<RectTransform>("Orbit Left", pad).gameObject, controls.OrbitLeftInput);
-        Held(Ui<RectTransform>("Orbit Right", pad).gameObject, controls.OrbitRightInput);
-        Held(Ui<RectTransform>("Pan Up", pad).gameObject, controls.PanUpInput);
-        Held(Ui<RectTransform>("Pan Down", pad).gameObject, controls.PanDownInput);
-        Held(Ui<RectTransform>("Pan Left", pad).gameObject, controls.PanLeftInput);
-        Held(Ui<RectTransform>("Pan Right", pad).gameObject, controls.PanRightInput);
+        foreach ((string name, UnityAction<bool> hold) in new (string, UnityAction<bool>)[]
+        {
+            ("Orbit Up", controls.OrbitUpInput), ("Orbit Down", controls.OrbitDownInput), ("Orbit Left", controls.OrbitLeftInput),
+            ("Orbit Right", controls.OrbitRightInput), ("Pan Up", controls.PanUpInput), ("Pan Down", controls.PanDownInput),
+            ("Pan Left", controls.PanLeftInput), ("Pan Right", controls.PanRightInput),
+        })
+        {
+            Held(Ui<RectTransform>(name, pad).gameObject, hold);
+        }
 
         StateBasedUIManager states = editHud.GetComponentInParent<StateBasedUIManager>();
-        OnClick(Ui<RectTransform>("Edit Mode", editHud.transform).gameObject, () => states.ChangeStateThroughUI((int)States.Edit));
-        OnClick(Ui<RectTransform>("Screenshot Mode", editHud.transform).gameObject, () => states.ChangeStateThroughUI((int)States.Screenshot));
-        // The building edit lives on through the levels, so the buttons call the one kept.
-        OnClick(Ui<RectTransform>("Edit On", editHud.transform).gameObject, () => BuildingEdit.Instance.TurnOnEdit());
-        OnClick(Ui<RectTransform>("Edit Off", editHud.transform).gameObject, () => BuildingEdit.Instance.ForceTurnOffEdit());
-        OnClick(Ui<RectTransform>("Show All", floors.transform).gameObject, floors.DisableHideLevel);
+        // The building edit lives on through the levels, so the edit buttons call the one kept.
+        Buttons(editHud.transform, ("Edit Mode", () => states.ChangeStateThroughUI((int)States.Edit)),
+            ("Screenshot Mode", () => states.ChangeStateThroughUI((int)States.Screenshot)),
+            ("Edit On", () => BuildingEdit.Instance.TurnOnEdit()), ("Edit Off", () => BuildingEdit.Instance.ForceTurnOffEdit()));
+        Buttons(floors.transform, ("Show All", floors.DisableHideLevel));
     }
 
     /// <summary>The building edit's menu buttons, Destroy and Close, and the build menu's buttons' click sound.</summary>
     private static void EditMenuControls(BuildingEdit edit, Building_UI menu, UI_BuildingButton button)
     {
-        OnClick(Ui<RectTransform>("Destroy", edit.editUIGroup.transform).gameObject, edit.OpenDestroyMenu);
-        OnClick(Ui<RectTransform>("Close", edit.editUIGroup.transform).gameObject, edit.CloseMenus);
+        Buttons(edit.editUIGroup.transform, ("Destroy", edit.OpenDestroyMenu), ("Close", edit.CloseMenus));
         menu.clickSound = new Stem.ID("Build Click");
         button.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(menu.ClickSound);
     }
 
-    /// <summary>Gives the object an EventTrigger calling the first action when the pointer enters and the second when it leaves.</summary>
+    /// <summary>Buttons under the parent, each named and calling its action, as the scene's button events do.</summary>
+    private static void Buttons(Transform parent, params (string name, UnityAction click)[] buttons)
+    {
+        foreach ((string name, UnityAction click) in buttons)
+        {
+            OnClick(Ui<RectTransform>(name, parent).gameObject, click);
+        }
+    }
+
+    /// <summary>
+    /// Gives the object an EventTrigger calling the first action when the pointer enters and the second when it leaves, as
+    /// persistent listeners (which a prefab's copies keep).
+    /// </summary>
     private static void Hover(GameObject go, UnityAction on, UnityAction off)
     {
         EventTrigger trigger = go.AddComponent<EventTrigger>();
         foreach (EventTriggerType id in new[] { EventTriggerType.PointerEnter, EventTriggerType.PointerExit })
         {
             EventTrigger.Entry entry = new EventTrigger.Entry { eventID = id };
-            entry.callback.AddListener(_ => (id == EventTriggerType.PointerEnter ? on : off)());
+            entry.callback.AddPersistentListener(id == EventTriggerType.PointerEnter ? on : off);
             trigger.triggers.Add(entry);
         }
     }

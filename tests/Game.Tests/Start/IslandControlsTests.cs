@@ -14,6 +14,9 @@ namespace Game.Tests.StartJobs
             Program.Click(parent.Find(button).gameObject);
         }
 
+        /// <summary>The edit HUD on the main canvas, shown in the camera modes.</summary>
+        private static Transform EditHud => Object.FindObjectsOfType<StateBasedUIManager>().Single(s => s.name == "StateUI").stateUI[0].UI.transform;
+
         /// <summary>The pointer pressed on the object, held for the time, then released.</summary>
         private static void Hold(Transform parent, string button, float seconds)
         {
@@ -81,8 +84,7 @@ namespace Game.Tests.StartJobs
             Hold(pad, "Pan Up", 0.5f);
             Assert.True(rig.offsetTarget.y > 1f);
 
-            StateBasedUIManager states = Object.FindObjectsOfType<StateBasedUIManager>().Single(s => s.name == "StateUI");
-            Transform hud = states.stateUI[0].UI.transform;
+            Transform hud = EditHud;
             Click(hud, "Screenshot Mode");
             Assert.Equal(States.Screenshot, PlayerInfo.playerState);
             Assert.True(ScreenshotMode.Instance.screenshotModeActive);
@@ -103,7 +105,7 @@ namespace Game.Tests.StartJobs
             Transform player = Player.Instance.transform;
             Foundation piece = BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 2f);
             Program.Press("Edit");
-            Transform hud = Object.FindObjectsOfType<StateBasedUIManager>().Single(s => s.name == "StateUI").stateUI[0].UI.transform;
+            Transform hud = EditHud;
             BuildingEdit edit = BuildingEdit.Instance;
             Click(hud, "Edit On");
             Assert.True(edit.buildEditActive && edit.editUIGroup.activeSelf);
