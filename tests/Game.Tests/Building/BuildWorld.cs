@@ -93,6 +93,13 @@ namespace Game.Tests.BuildingJobs
             InputState.Change(Mouse.current, new MouseState { position = new Vector2(Screen.width / 2f, Screen.height / 2f), delta = Vector2.one });
         }
 
+        /// <summary>A foundation in a new building, the given distance ahead of the island's player, its top at the player's feet.</summary>
+        public static Foundation PlaceAhead(float distance)
+        {
+            Transform player = Player.Instance.transform;
+            return Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * distance);
+        }
+
         /// <summary>A foundation placed on the given floor of the building, or in a new building when there is none.</summary>
         public static Foundation Place(Vector3 position, Building building = null, int floor = 0)
         {

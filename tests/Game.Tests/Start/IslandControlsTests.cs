@@ -102,8 +102,7 @@ namespace Game.Tests.StartJobs
         public void TheEditButtonsTurnEditingOnOpenTheHoveredPiecesDestroyMenuCloseItAndTurnEditingOff()
         {
             Play();
-            Transform player = Player.Instance.transform;
-            Foundation piece = BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 2f);
+            Foundation piece = BuildingJobs.BuildWorld.PlaceAhead(2f);
             Program.Press("Edit");
             Transform hud = EditHud;
             BuildingEdit edit = BuildingEdit.Instance;

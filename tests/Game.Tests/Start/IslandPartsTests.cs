@@ -10,15 +10,12 @@ namespace Game.Tests.StartJobs
     {
         private static PointerEventData Pointer => new PointerEventData(EventSystem.current);
 
-        /// <summary>The game's farm plot placed a step ahead of the player, with the player facing it; returns its plant zone.</summary>
-        private static PlantZone Plot()
+        /// <summary>The game's farm plot half a step ahead of the player, who presses Interact at it; returns its plant zone.</summary>
+        private static PlantZone InteractWithPlot()
         {
             Transform player = Player.Instance.transform;
-            FarmTerrain plot = Object.Instantiate((FarmTerrain)BuildingManager.constructLibrary["Farm"], player.position + player.forward * 0.5f, Quaternion.identity);
-            plot.currentStyle = plot.styleLibrary.styles[0];
-            plot.PlaceDown(plot.currentStyle, false);
-            PlantZone zone = plot.GetComponentInChildren<PlantZone>();
-            Program.Run(0.3f);
+            PlantZone zone = PlotTests.Plot(player.position + player.forward * 0.5f);
+            PlotTests.InteractWith(zone);
             return zone;
         }
 
@@ -27,8 +24,7 @@ namespace Game.Tests.StartJobs
         {
             Play();
             Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wheat"), 1, false);
-            Plot();
-            Program.Press("Interact");
+            InteractWithPlot();
             RadialPlantingMenu plant = (RadialPlantingMenu)RadialMenu_Base.radialMenus[RadialMenuType.Plant];
             EventTrigger back = plant.transform.Find("Back").GetComponent<EventTrigger>();
             back.OnPointerEnter(Pointer);
@@ -90,8 +86,7 @@ namespace Game.Tests.StartJobs
         {
             Play();
             Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wheat"), 1, false);
-            PlantZone zone = Plot();
-            Program.Press("Interact");
+            PlantZone zone = InteractWithPlot();
             RadialPlantingMenu menu = (RadialPlantingMenu)RadialMenu_Base.radialMenus[RadialMenuType.Plant];
             Program.Click(menu.plantButtonGroup.transform.Find("Wheat").gameObject);
             menu.CloseMenu();

@@ -111,8 +111,7 @@ namespace Game.Tests.StartJobs
         public void SelectingAPieceInEditModeOpensTheRadialEditMenuWhoseStyleButtonRestylesItAndWhoseDestroyButtonRemovesIt()
         {
             PlayWithWood();
-            Transform player = Player.Instance.transform;
-            Foundation piece = BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f);
+            Foundation piece = BuildingJobs.BuildWorld.PlaceAhead(0.5f);
             Program.Press("Edit");
             Program.Run(0.3f);
             Program.Press("Select");
