@@ -8,6 +8,7 @@ namespace Game.Tests.StartJobs
     /// <summary>The island's hovers, resource popup, camera occlusion and crops cut by a blow, driven from `play`'s island.</summary>
     public class IslandPartsTests : IslandTest
     {
+        /// <summary>A pointer event of the scene's EventSystem, as a hover sends it.</summary>
         private static PointerEventData Pointer => new PointerEventData(EventSystem.current);
 
         /// <summary>The game's farm plot half a step ahead of the player, who presses Interact at it; returns its plant zone.</summary>
