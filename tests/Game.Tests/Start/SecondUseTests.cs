@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.StartJobs
@@ -39,6 +41,77 @@ namespace Game.Tests.StartJobs
                 Program.Run(1f);
                 Assert.Equal(States.Grounded, PlayerInfo.playerState);
             }
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void ARackHangsEachOfTheNewWeaponsPickedFromItsList()
+        {
+            Play();
+            ItemProfile[] weapons = new[] { "Bow", "Hammer", "Shield", "FishingRod", "WateringCan" }.Select(n => Resources.Load<ItemProfile>("Items/" + n)).ToArray();
+            foreach (ItemProfile weapon in weapons)
+            {
+                DataBase_Manager.UnlockWeapon(weapon);
+            }
+            ItemPopupMenu popup = (ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup];
+            WeaponRackController rack = null;
+            Engine.Build(() =>
+            {
+                rack = new GameObject("Rack").AddComponent<WeaponRackController>();
+                rack.dataBase = DataBase_Manager.WeaponDB;
+                rack.canvasParentGroup = new GameObject("Canvas");
+                rack.popupMenu = popup;
+                rack.occluder = new GameObject("House").AddComponent<Occluder>();
+                rack.slotPrefab = popup.slotPrefab;
+                rack.storagePages = new[] { ItemGroup.Misc, ItemGroup.Shield };
+                rack.pageParents = new[] { new GameObject("Misc").transform, new GameObject("Shields").transform };
+                rack.displayPoints = weapons.Select(w => new GameObject(w.name + " Hook").transform).ToArray();
+                rack.displayItems = new WorldItem[weapons.Length];
+            });
+            rack.OpenUI();
+            for (int i = 0; i < weapons.Length; i++)
+            {
+                rack.itemSlots.First(s => s.item == weapons[i]).OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+                Assert.True(popup.gameObject.activeSelf);
+                rack.DisplayItem(i);
+                Assert.Same(weapons[i], rack.displayItems[i].thisItem);
+                Assert.Same(rack.displayPoints[i], rack.displayItems[i].transform.parent);
+            }
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AVendorsSwordOpensThePopupThatBuysIt()
+        {
+            Play();
+            ItemProfile sword = Resources.Load<ItemProfile>("Items/Sword");
+            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/IronShards"), 10, false);
+            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wood"), 5, false);
+            Transform player = Player.Instance.transform;
+            Transform spot = new GameObject("Spot").transform;
+            spot.position = player.position + player.forward * 0.5f;
+            Vendor vendor = null;
+            Engine.Build(() =>
+            {
+                vendor = new GameObject("Vendor").AddComponent<Vendor>();
+                vendor.vendorItems = new VendorItemGroups { { VendorItemType.Weapon, new ItemGroupWrapper { spawnLocations = new[] { spot }, groups = new[] { new ItemVendorGroup { items = new[] { sword } } } } } };
+                vendor.npcScript = new GameObject("Trader").AddComponent<NPC>();
+                vendor.npcScript.npcProfile = ScriptableObject.CreateInstance<NPCProfile>();
+                vendor.npcScript.npcProfile.purchaseSentences = new[] { "Enjoy the [item]!" };
+                vendor.npcScript.npcUI = Scenes.Wire(new GameObject("TraderUI").AddComponent<NPCUI>());
+                vendor.npcScript.npcUI.uiDialogueGroup.SetActive(false);
+            });
+            EventHandler.OnLoadMiscLevelInfo();
+            Program.Run(0.3f);
+            Program.Press("Interact");
+
+            ItemPopupMenu popup = (ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup];
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Assert.Equal("Sword", popup.title.text);
+            Program.Click(popup.buyButton.gameObject);
+            Assert.True(DataBase_Manager.WeaponDataBase[sword].unlocked);
+            Assert.Equal(0, Wood);
+            Assert.Equal("Enjoy the Sword!", vendor.npcScript.npcUI.remarkSentence.text);
             Assert.Equal("", errors);
         }
     }
