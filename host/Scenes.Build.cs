@@ -74,7 +74,8 @@ public static partial class Scenes
     /// <summary>
     /// The hotbar's item popup, which an interactable asking for the ItemPopup menu opens (a weapon found or shown in the
     /// world), in a canvas of its own that the hotbar's SetPopup and the menu's MoveTo place (not under the HUD, whose root
-    /// is the main camera): its slot prefab and the slot's parent, the texts, banners and icon, the ability rows (a row with
+    /// is the main camera), kept across levels as the HUD is (a NamedSingleton): its slot prefab and the slot's parent,
+    /// the texts, banners and icon, the ability rows (a row with
     /// frame and icon for each of a weapon's three special attacks, locked and unlocked) and cost area it shows or hides,
     /// three cost slots (each with the holder of its hover label, which the slot hides), the drag text, the unlock effect,
     /// and its buttons joined to their handlers: unlock, craft, buy and take unlock the item, learn unlocks the construct.
@@ -82,6 +83,7 @@ public static partial class Scenes
     private static void ItemPopup(ItemPopupMenu popup)
     {
         popup.transform.SetParent(Ui<Canvas>("Item Popup", null).transform, false);
+        popup.transform.parent.gameObject.AddComponent<NamedSingleton>();
         Wire(popup);
         Transform prefabs = Prefabs(popup.transform);
         popup.slotPrefab = Wire(Ui<ItemSlot>("Item Slot", prefabs));

@@ -29,10 +29,11 @@ public abstract class RadialMenu_Base : MonoBehaviour
     protected virtual void Awake()
     {
         //Add itself to the Dict if it's not there
-        if (!radialMenus.ContainsKey(menuType))
+        if (!radialMenus.ContainsKey(menuType) || radialMenus[menuType] == null)
         {
-            // A second menu of the same type is never registered, so CloseAll and lookups miss it.
-            radialMenus.Add(menuType, this);
+            // A second menu of the same type is registered only once the first is destroyed (a level's
+            // menu after the main menu), so CloseAll and lookups miss it while the first lives.
+            radialMenus[menuType] = this;
         }
         //Disable use or visibility until called
         gameObject.SetActive(false);

@@ -114,5 +114,33 @@ namespace Game.Tests.StartJobs
             Assert.Equal("Enjoy the Sword!", vendor.npcScript.npcUI.remarkSentence.text);
             Assert.Equal("", errors);
         }
+
+        /// <summary>A sword on show a step ahead of the player, Interact at it, and the item popup it opens, the hotbar's own.</summary>
+        private static ItemPopupMenu OpenSwordOnShow()
+        {
+            Transform player = Player.Instance.transform;
+            Object.Instantiate(Resources.Load<GameObject>("Items/SwordDisplay"), player.position + player.forward * 0.5f, Quaternion.identity);
+            Program.Run(0.3f);
+            Program.Press("Interact");
+            ItemPopupMenu popup = (ItemPopupMenu)RadialMenu_Base.radialMenus[RadialMenuType.ItemPopup];
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Assert.Equal("Sword", popup.title.text);
+            Assert.Same(popup, Object.FindObjectOfType<Hotbar>().popupMenu);
+            return popup;
+        }
+
+        [Fact]
+        public void TheItemPopupOpensAfterADeathReloadAndAfterMainMenuThenPlay()
+        {
+            Play();
+            Player.Instance.health.TakeDamage(new HitInformation { DMG = 1000f, ratios = new DamageRatios { slash = 1f } });
+            Program.Run(9f);
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+            OpenSwordOnShow().CloseMenu();
+
+            Assert.True(Program.Play(Program.ToMenu(), "Alpha"));
+            OpenSwordOnShow();
+            Assert.Equal("", errors);
+        }
     }
 }
