@@ -21,7 +21,8 @@ namespace UnityEngine
     /// Loads assets from Resources/&lt;path&gt;.json: {"type":"FullTypeName","fields":{...}} for a ScriptableObject (or other
     /// asset object), or {"prefab":true,"name":...,"components":[{"type":...,"fields":{...}}],"children":[...]} for a prefab.
     /// Field values: numbers, strings, bools, enums by name, arrays/lists, nested objects, vectors as [x,y,z] or {"x":..},
-    /// {"resource":"path"} for another resource, {"ref":"Child/Path","component":"Type"} for a part of the same prefab.
+    /// {"resource":"path"} for another resource, {"ref":"Child/Path","component":"Type"} for a part of the same prefab
+    /// (in a field of type object, true or false for a bool).
     /// </summary>
     public static class Resources
     {
@@ -419,6 +420,10 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 return Reference(v, t, prefabRoot);
+            }
+            if (t == typeof(object))
+            {
+                return v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.False ? v.GetBoolean() : Reference(v, typeof(Object), prefabRoot);
             }
             if (t.IsArray)
             {

@@ -23,21 +23,22 @@ namespace UnityEngine.Events
     /// <summary>
     /// Holds the listeners of an event; the scene's listeners are added with AddListener. A prefab's listeners, which
     /// Instantiate copies pointed at the copy's own objects, are added with AddPersistentListener, or in a Resources
-    /// prefab as {"persistentCalls":[{"target":{"ref":...,"component":...},"methodName":...}]}.
+    /// prefab as {"persistentCalls":[{"target":{"ref":...,"component":...},"methodName":...}]} (with "argument":true or
+    /// false for a bool the call passes).
     /// </summary>
     [Serializable]
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> listeners = new List<Delegate>();
 
-        /// <summary>A call set in the inspector: the target object, its method (or the method's name) and the object passed to it, if any.</summary>
+        /// <summary>A call set in the inspector: the target object, its method (or the method's name) and the object or bool passed to it, if any.</summary>
         [Serializable]
         private class PersistentCall
         {
             public Object target;
             public MethodInfo method;
             public string methodName;
-            public Object argument;
+            public object argument;
         }
 
         private List<PersistentCall> persistentCalls = new List<PersistentCall>();

@@ -18,7 +18,7 @@ namespace Game.Tests.StartJobs
         }
 
         /// <summary>The game's farm plot placed at the spot; returns its plant zone.</summary>
-        private static PlantZone Plot(Vector3 spot)
+        internal static PlantZone Plot(Vector3 spot)
         {
             FarmTerrain plot = Object.Instantiate((FarmTerrain)BuildingManager.constructLibrary["Farm"], spot, Quaternion.identity);
             plot.currentStyle = plot.styleLibrary.styles[0];
@@ -27,7 +27,7 @@ namespace Game.Tests.StartJobs
         }
 
         /// <summary>The player steps up to the plot, facing it, and presses Interact.</summary>
-        private static void InteractWith(PlantZone zone)
+        internal static void InteractWith(PlantZone zone)
         {
             PlayerInfo.motor.SetPosition(zone.transform.position - Player.Instance.transform.forward * 0.5f);
             Program.Run(0.3f);

@@ -142,5 +142,33 @@ namespace Game.Tests.StartJobs
             OpenSwordOnShow();
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void APlantAllButtonShowsAgainOnItsSeedsHoverWhenThePlantMenuReopens()
+        {
+            Play();
+            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wheat"), 3, false);
+            Transform player = Player.Instance.transform;
+            PlantZone zone = PlotTests.Plot(player.position + player.forward * 0.5f);
+            RadialPlantingMenu menu = (RadialPlantingMenu)RadialMenu_Base.radialMenus[RadialMenuType.Plant];
+            GameObject plantAll = menu.plantAllButtonGroup.transform.Find("Wheat").gameObject;
+            PlotTests.InteractWith(zone);
+            Assert.True(plantAll.activeInHierarchy);
+            PlayerInfo.motor.SetPosition(player.position + new Vector3(5f, 0f, 0f));
+            Program.Run(0.3f);
+            Assert.False(menu.gameObject.activeSelf);
+
+            PlotTests.InteractWith(zone);
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Empty(menu.plantAllButtons.Where(b => b.activeInHierarchy));
+            foreach (IPointerEnterHandler handler in menu.plantButtonGroup.transform.Find("Wheat").GetComponents<IPointerEnterHandler>())
+            {
+                handler.OnPointerEnter(new PointerEventData(EventSystem.current));
+            }
+            Assert.Equal(new[] { plantAll }, menu.plantAllButtons.Where(b => b.activeInHierarchy));
+            Program.Click(plantAll);
+            Assert.Equal("Wheat(Clone)", zone.plant.name);
+            Assert.Equal("", errors);
+        }
     }
 }
