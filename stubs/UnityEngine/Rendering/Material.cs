@@ -112,5 +112,6 @@ namespace UnityEngine
         public float GetFloat(string name) => PropertyValues.GetFloat(props, Shader.PropertyToID(name));
 
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
+        public Color GetColor(string name) => PropertyValues.Get(props, Shader.PropertyToID(name), default(Color));
     }
 }

@@ -170,5 +170,26 @@ namespace Game.Tests.StartJobs
             Assert.Equal("Wheat(Clone)", zone.plant.name);
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void SoilWateredByTheCanTurnsToTheWetSoilsColour()
+        {
+            Play();
+            GameManager.Instance.skyDome.Cycle.Day = 3;
+            Transform player = Player.Instance.transform;
+            FarmPlot plot = PlotTests.Plot(player.position + player.forward * 1.5f).farmPlot;
+            Player.Instance.EquipItem(Resources.Load<ItemProfile>("Items/WateringCan"), false, 0);
+            Program.Press("Item1");
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            Program.Run(1f);
+            plot.soil.GetPropertyBlock(block, 0);
+            Assert.Equal(plot.unWatered.color, block.GetColor("_Color"));
+
+            Program.Press("Attack");
+            Program.Run(42f);
+            plot.soil.GetPropertyBlock(block, 0);
+            Assert.InRange(((Vector4)(block.GetColor("_Color") - plot.watered.color)).magnitude, 0f, 0.01f);
+            Assert.Equal("", errors);
+        }
     }
 }
