@@ -249,6 +249,7 @@ public class InteractableObject : MonoBehaviour
         if (!compatibleUseState)
         {
             Highlight(false);
+            InteractionManager.possibleAutoInteractions.Remove(this);
             return;
         }
 

@@ -191,5 +191,35 @@ namespace Game.Tests.StartJobs
             Assert.InRange(((Vector4)(block.GetColor("_Color") - plot.watered.color)).magnitude, 0f, 0.01f);
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void AHornRingsOnInteractAfterAFoundationWasSelectedInEditMode()
+        {
+            Play();
+            BuildingJobs.BuildWorld.IslandWood(20);
+            Transform player = Player.Instance.transform;
+            BuildingJobs.BuildWorld.Place(new Vector3(player.position.x, 0.7f, player.position.z) + player.forward * 0.5f);
+            // Level content: a horn 40 m ahead whose call plays when Interact begins it.
+            GameObject horn = new GameObject("Horn");
+            horn.transform.position = player.position + player.forward * 40f;
+            horn.AddComponent<MeshRenderer>();
+            InteractableObject interactable = horn.AddComponent<InteractableObject>();
+            interactable.requestedMenu = RadialMenuType.OneShot;
+            AudioSource call = horn.AddComponent<AudioSource>();
+            call.clip = new AudioClip { length = 3f };
+            interactable.beginEvents.AddListener(call.Play);
+            Program.Press("Edit");
+            Program.Run(0.3f);
+            Program.Press("Select");
+            Assert.True(RadialMenu_Base.radialMenus[RadialMenuType.Edit].gameObject.activeSelf);
+            Program.Press("Back");
+            Assert.Equal(States.Grounded, PlayerInfo.playerState);
+
+            PlayerInfo.motor.SetPosition(horn.transform.position - player.forward * 0.5f + player.right * 0.5f);
+            Program.Run(0.3f);
+            Program.Press("Interact");
+            Assert.True(call.isPlaying);
+            Assert.Equal("", errors);
+        }
     }
 }
