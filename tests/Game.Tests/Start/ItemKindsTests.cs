@@ -38,7 +38,7 @@ namespace Game.Tests.StartJobs
         }
 
         /// <summary>An enemy at that distance in front of the player, on the Default layer, weak to every damage type.</summary>
-        private static Health Enemy(float distance)
+        internal static Health Enemy(float distance)
         {
             Transform player = Player.Instance.transform;
             GameObject go = new GameObject("Enemy");
