@@ -1,19 +1,23 @@
-// Stand-in for Stem (audio): SoundManager, which plays nothing here and looks sounds up in the banks.
+// Stand-in for Stem (audio): SoundManager, which plays nothing here, keeps what it was asked to play and looks sounds up in the banks.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Stem
 {
-    /// <summary>Plays sounds by ID (silently here) and finds a sound's data in the banks.</summary>
+    /// <summary>Plays sounds by ID (silently here, keeping each ID in Played) and finds a sound's data in the banks.</summary>
     public static class SoundManager
     {
         private static readonly List<SoundBank> banks = new List<SoundBank>();
+
+        /// <summary>Stand-in: the IDs Play was asked for, in order (cleared by Engine.Reset).</summary>
+        public static readonly List<ID> Played = new List<ID>();
 
         static SoundManager()
         {
             Engine.RegisterReset(() =>
             {
                 banks.Clear();
+                Played.Clear();
                 PrimaryBank = null;
             });
         }
@@ -22,6 +26,7 @@ namespace Stem
 
         public static void Play(ID id, float? volume = null, float? pitch = null, float? delay = null, float? panStereo = null)
         {
+            Played.Add(id);
         }
 
         public static void Play3D(ID id, Vector3 position)

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace TMPro
 {
     /// <summary>
-    /// An editable text; focused once selected until disabled or another object is selected. Setting the text to a new
+    /// An editable text; focused once selected (which raises onSelect) until disabled or another object is selected. Setting the text to a new
     /// value raises onValueChanged, as typing does. The host or a test submits with onSubmit.Invoke(text).
     /// </summary>
     public class TMP_InputField : Selectable
@@ -25,9 +25,16 @@ namespace TMPro
         {
         }
 
+        /// <summary>The select event, carrying the text.</summary>
+        [Serializable]
+        public class SelectionEvent : UnityEvent<string>
+        {
+        }
+
         [SerializeField] private string m_Text = string.Empty;
 
         public SubmitEvent onSubmit = new SubmitEvent();
+        public SelectionEvent onSelect = new SelectionEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public string text
@@ -53,6 +60,7 @@ namespace TMPro
         {
             base.Select();
             focused = true;
+            onSelect.Invoke(m_Text);
         }
 
         protected override void OnDisable()

@@ -10,10 +10,11 @@ namespace UnityEngine.EventSystems
     {
         PointerEnter = 0,
         PointerExit = 1,
+        EndDrag = 14,
     }
 
     /// <summary>Calls each entry's callback on the pointer event the entry names; a prefab sets its entries.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IEndDragHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -32,6 +33,8 @@ namespace UnityEngine.EventSystems
         public void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
 
         public void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+
+        public void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {
