@@ -67,6 +67,7 @@ public class UIRebindActionBehaviour : MonoBehaviour, IPointerEnterHandler, IPoi
 
     public void UpdateBehaviour()
     {
+        UpdateBindingDisplayUI();
     }
 
     private void OnEnable()
