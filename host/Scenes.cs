@@ -94,7 +94,8 @@ public static partial class Scenes
     private static void BuildMainMenu()
     {
         Cameras();
-        MenuInput(Pause());
+        PauseMenu pause = Pause();
+        MenuInput(pause);
 
         Databases(false);
         CharacterCustomizer customizer = Wire(Add<CharacterCustomizer>("CharacterCustomizer"));
@@ -146,6 +147,7 @@ public static partial class Scenes
         }
         OnClick(Add<RectTransform>("Back", saves.slotParent).gameObject, menu.LoadMainMenu);
         OnClick(Add<RectTransform>("Open Folder", saves.slotParent).gameObject, saves.OpenFilesLocation);
+        MainMenuParts(menu, pause);
     }
 
     /// <summary>
@@ -272,6 +274,7 @@ public static partial class Scenes
         pouch.InventoryUI = inventory;
         Counts(inventory, pouch);
         RebindRows(pause, pouch.GetComponent<PlayerInput>().actions);
+        IslandMenuParts(pause, inventory);
         DebugTools();
         Highlights();
         Quests();
@@ -327,6 +330,7 @@ public static partial class Scenes
         "* Item5 OnItem5 B <Keyboard>/5 -",
         "* Item6 OnItem6 B <Keyboard>/6 -",
         "* Scroll OnScroll P <Mouse>/scroll/y -",
+        "* VirtualMouse OnVirtualMouse_Move V - <Gamepad>/rightStick",
         "* HotbarSelector OnMoveHotbarSelector V - <Gamepad>/dpad/x",
         "* UseSelection OnUseHotbarSelection B - <Gamepad>/dpad/up",
         "* Food UseFirstFood B <Keyboard>/f <Gamepad>/dpad/down",
@@ -364,6 +368,7 @@ public static partial class Scenes
         "Fishing_Mode Cancel CancelFishing B <Mouse>/rightButton <Gamepad>/buttonWest",
         "Fishing_Mode Pause OnPause B <Keyboard>/escape <Gamepad>/start",
         "UI Navigate - V WASD <Gamepad>/leftStick",
+        "UI VirtualMouse OnVirtualMouse_Move V - <Gamepad>/rightStick",
         "UI Submit - B <Keyboard>/enter <Gamepad>/buttonSouth",
         "UI Escape OnEscape B <Keyboard>/escape <Gamepad>/start",
         "UI Point - V <Mouse>/position -",
