@@ -1,15 +1,15 @@
-// Stand-in for Stem (audio): SoundManager, which plays nothing here and looks sounds up in the banks.
+// Stand-in for Stem (audio): SoundManager, which plays nothing here, keeps what it was asked to play and looks sounds up in the banks.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Stem
 {
-    /// <summary>Plays sounds by ID (silently here) and finds a sound's data in the banks.</summary>
+    /// <summary>Plays sounds by ID (silently here, keeping each ID in Played) and finds a sound's data in the banks.</summary>
     public static class SoundManager
     {
         private static readonly List<SoundBank> banks = new List<SoundBank>();
 
-        /// <summary>Stand-in: the sounds played so far, in order (cleared by Engine.Reset).</summary>
+        /// <summary>Stand-in: the IDs Play was asked for, in order (cleared by Engine.Reset).</summary>
         public static readonly List<ID> Played = new List<ID>();
 
         static SoundManager()

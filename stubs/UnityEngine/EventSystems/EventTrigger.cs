@@ -12,10 +12,11 @@ namespace UnityEngine.EventSystems
         PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
+        EndDrag = 14,
     }
 
     /// <summary>Calls each entry's callback on the pointer event the entry names; a prefab sets its entries.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IEndDragHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -38,6 +39,8 @@ namespace UnityEngine.EventSystems
         public void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
 
         public void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+
+        public void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {
