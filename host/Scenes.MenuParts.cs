@@ -56,12 +56,9 @@ public static partial class Scenes
     private static void PauseParts(PauseMenu pause)
     {
         Transform group = pause.settingsGroup.transform;
-        OnClick(Add<RectTransform>("Save Graphics", group).gameObject, pause.SaveGraphicsSettings);
-        OnClick(Add<RectTransform>("Save Audio", group).gameObject, pause.SaveAudioSettings);
-        OnClick(Add<RectTransform>("Save Accessibility", group).gameObject, pause.SaveAccessibilitySettings);
-        OnClick(Add<RectTransform>("Save Controls", group).gameObject, pause.SaveControlsSettings);
-        OnClick(Add<RectTransform>("Apply", group).gameObject, pause.ApplySettings);
-        OnClick(Add<RectTransform>("Cancel", group).gameObject, pause.CancelSettings);
+        Buttons(group, ("Save Graphics", pause.SaveGraphicsSettings), ("Save Audio", pause.SaveAudioSettings),
+            ("Save Accessibility", pause.SaveAccessibilitySettings), ("Save Controls", pause.SaveControlsSettings),
+            ("Apply", pause.ApplySettings), ("Cancel", pause.CancelSettings));
         UnityEngine.UI.Toggle shake = Ui<UnityEngine.UI.Toggle>("Screenshake", group);
         shake.SetIsOnWithoutNotify(true);
         shake.onValueChanged.AddListener(pause.AllowScreenshake);
