@@ -194,9 +194,10 @@ public static class Program
         Engine.Run(seconds, Frame);
     }
 
-    /// <summary>A click on the object's button.</summary>
+    /// <summary>A click on the object's button, which selects it.</summary>
     public static void Click(GameObject button)
     {
+        button.GetComponent<Button>().Select();
         button.GetComponent<Button>().onClick.Invoke();
     }
 

@@ -30,8 +30,8 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The island's menu parts: the pause menu's, the inventory panel whose drag's end stores its place in the settings,
-    /// and the gamepad cursor (its canvas and cursor image) that the VirtualMouse action moves.
+    /// The island's menu parts: the pause menu's, and the inventory panel whose drag's end stores its place in the
+    /// settings.
     /// </summary>
     private static void IslandMenuParts(PauseMenu pause, InventoryUI inventory)
     {
@@ -40,12 +40,6 @@ public static partial class Scenes
         EventTrigger.Entry dragEnd = new EventTrigger.Entry { eventID = EventTriggerType.EndDrag };
         dragEnd.callback.AddPersistentListener(pause.SetInventoryPosition);
         inventory.gameObject.AddComponent<EventTrigger>().triggers.Add(dragEnd);
-
-        GamepadCursor cursor = Add<GamepadCursor>("GamepadCursor");
-        cursor.canvas = Ui<Canvas>("Canvas", cursor.transform);
-        cursor.cursor = Ui<Image>("Cursor", cursor.canvas.transform);
-        cursor.cursor.gameObject.SetActive(false);
-        cursor.mainCam = Camera.main;
     }
 
     /// <summary>

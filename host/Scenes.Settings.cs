@@ -114,14 +114,15 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The debug console that the DebugConsole key opens, its input field (whose select keeps typing from the game) and
-    /// completion text hidden until then, and the debugger's canvas that its "debug" command shows.
+    /// The debug console that the DebugConsole key opens, its input field (whose select keeps typing from the game until
+    /// its deselect) and completion text hidden until then, and the debugger's canvas that its "debug" command shows.
     /// </summary>
     public static DebugConsole DebugTools()
     {
         DebugConsole console = Wire(Ui<DebugConsole>("DebugConsole", null));
         console.inputField.gameObject.SetActive(false);
         console.inputField.onSelect.AddListener(_ => console.SelectText());
+        console.inputField.onDeselect.AddListener(_ => console.DselectText());
         console.completionText = Ui<TMPro.TextMeshProUGUI>("Completion", console.transform);
         console.completionText.gameObject.SetActive(false);
         CustomDebugger debugger = Ui<Canvas>("CustomDebugger", null).gameObject.AddComponent<CustomDebugger>();

@@ -102,7 +102,7 @@ public static partial class Scenes
         customizer.clothing = Clothing(customizer.transform);
         customizer.clothing.gameObject.SetActive(false);
         GameObject colorButton = new GameObject("ColorButton");
-        colorButton.SetActive(false);
+        colorButton.transform.SetParent(Prefabs(customizer.transform), false);
         colorButton.AddComponent<Button>();
         Add<Image>("Color", colorButton.transform);
         Wire(colorButton.AddComponent<ColorButton>());

@@ -884,7 +884,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
 
     public void OnVirtualMouse_Move(InputAction.CallbackContext value)
     {
-        GamepadCursor.OnDirectionChange(value);
+        Cursor_Manager.OnDirectionChange(value);
     }
     public void OnVirtualMouse_M0(InputAction.CallbackContext value)
     {

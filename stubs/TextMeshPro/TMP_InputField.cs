@@ -8,7 +8,8 @@ using UnityEngine.UI;
 namespace TMPro
 {
     /// <summary>
-    /// An editable text; focused once selected (which raises onSelect) until disabled or another object is selected. Setting the text to a new
+    /// An editable text; focused once selected (which raises onSelect) until disabled or another object is selected (which
+    /// raises onDeselect). Setting the text to a new
     /// value raises onValueChanged, as typing does. The host or a test submits with onSubmit.Invoke(text).
     /// </summary>
     public class TMP_InputField : Selectable
@@ -35,6 +36,7 @@ namespace TMPro
 
         public SubmitEvent onSubmit = new SubmitEvent();
         public SelectionEvent onSelect = new SelectionEvent();
+        public SelectionEvent onDeselect = new SelectionEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public string text
@@ -63,10 +65,19 @@ namespace TMPro
             onSelect.Invoke(m_Text);
         }
 
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            if (focused)
+            {
+                focused = false;
+                onDeselect.Invoke(m_Text);
+            }
+        }
+
         protected override void OnDisable()
         {
             base.OnDisable();
-            focused = false;
+            OnDeselect(null);
         }
     }
 }

@@ -37,9 +37,18 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        /// <summary>Selects the object; the one selected before, if another, is deselected.</summary>
         public void SetSelectedGameObject(GameObject selected)
         {
+            GameObject previous = currentSelectedGameObject;
             currentSelectedGameObject = selected;
+            if (previous != null && previous != selected)
+            {
+                foreach (UnityEngine.UI.Selectable selectable in previous.GetComponents<UnityEngine.UI.Selectable>())
+                {
+                    selectable.OnDeselect(null);
+                }
+            }
         }
 
         public bool IsPointerOverGameObject()

@@ -65,6 +65,11 @@ namespace UnityEngine.UI
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
         }
+
+        /// <summary>Called when another object is selected after this one.</summary>
+        public virtual void OnDeselect(BaseEventData eventData)
+        {
+        }
     }
 
     /// <summary>The tints of a Selectable's states.</summary>

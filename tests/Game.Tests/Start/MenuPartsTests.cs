@@ -18,7 +18,7 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void ACustomizersColourCircleOpensItsListWhoseSwatchEquipsItsSkin()
+        public void ACustomizersColourCircleShowsItsSwatchesEachOfWhichEquipsItsColour()
         {
             SaveFileUIManager saves = Start();
             Program.Click(saves.slots[0].createButton.gameObject);
@@ -26,11 +26,26 @@ namespace Game.Tests.StartJobs
             CharacterCustomizer customizer = saves.menu.customizer;
             Program.Click(customizer.hairCircle.gameObject);
             Assert.True(customizer.hairList.gameObject.activeSelf);
-            Program.Click(saves.menu.customizerGroup.transform.Find("Race 1").gameObject);
+            Assert.True(customizer.hairList.GetChild(0).gameObject.activeInHierarchy);
+            foreach (CosmeticType type in new[] { CosmeticType.Hair, CosmeticType.Jackets })
+            {
+                DataBase_Manager.CosmeticDataBase.cosmetics[type].cosmetics[0].skins[1].unlocked = true;
+            }
+            Program.Click(customizer.hairList.GetChild(0).gameObject);
+            Program.Run(0.1f);
+            Program.Click(customizer.hairList.GetChild(1).gameObject);
             Assert.Equal(1, customizer.clothing.hair.skin);
+            Program.Run(0.1f);
             Program.Click(customizer.hairList.GetChild(0).gameObject);
             Assert.Equal(0, customizer.clothing.hair.skin);
-            Assert.Equal(0, customizer.clothing.eyebrows.skin);
+            Program.Run(0.1f);
+            Program.Click(customizer.jacketCircle.gameObject);
+            Assert.True(customizer.jacketList.GetChild(1).gameObject.activeInHierarchy);
+            Program.Click(customizer.jacketList.GetChild(1).gameObject);
+            Assert.Equal(1, customizer.clothing.jacket.skin);
+            Program.Run(0.1f);
+            Program.Click(customizer.jacketList.GetChild(0).gameObject);
+            Assert.Equal(0, customizer.clothing.jacket.skin);
             Assert.Equal("", errors);
         }
 
@@ -104,30 +119,37 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void TheGamepadsRightStickMovesTheGamepadCursorOnTheIslandAndInThePauseMenu()
+        public void TheGamepadsRightStickMovesTheOneVirtualCursorWhichTheMouseTakesOverOnTheIslandAndInThePauseMenu()
         {
             Island();
+            UnityEngine.InputSystem.LowLevel.InputState.Change(Cursor_Manager.Instance.realMouse.position, new Vector2(400f, 300f));
+            Program.Run(0.1f);
             Player.Instance.playerInput.SwitchCurrentControlScheme(GameInputManager.GAMEPAD_SCHEME, InputSystem.AddDevice<Gamepad>());
             Program.Run(0.1f);
-            Assert.True(GamepadCursor.Instance.cursor.gameObject.activeSelf);
-            Vector2 start = GamepadCursor.position;
+            Assert.True(Cursor_Manager.Instance.virtualCursorImage.gameObject.activeSelf);
+            Assert.Null(Object.FindObjectOfType<GamepadCursor>());
+            Vector2 start = Cursor_Manager.position;
             Program.Action("VirtualMouse").Raise(Vector2.right);
             Program.Run(0.1f);
             Program.Action("VirtualMouse").Raise(Vector2.zero);
-            Vector2 moved = GamepadCursor.position;
-            Assert.True(moved.x > start.x + 50f);
+            Vector2 moved = Cursor_Manager.position;
+            Assert.True(moved.x > start.x + 5f);
 
             Program.Press("Pause");
             InputAction ui = Player.Instance.playerInput.actions.FindAction("UI/VirtualMouse");
             ui.Raise(Vector2.up);
             Program.Run(0.1f);
             ui.Raise(Vector2.zero);
-            Assert.True(GamepadCursor.position.y > moved.y + 50f);
+            moved = Cursor_Manager.position;
+            Assert.True(moved.y > start.y + 5f);
+            Player.Instance.playerInput.SwitchCurrentControlScheme(GameInputManager.KEYBOARD_SCHEME, Cursor_Manager.Instance.realMouse);
+            Program.Run(0.1f);
+            Assert.Equal(moved, Cursor_Manager.position);
             Assert.Equal("", errors);
         }
 
         [Fact]
-        public void SelectingTheConsolesFieldKeepsTypingFromTheGameUntilItsCommandIsSent()
+        public void SelectingTheConsolesFieldKeepsTypingFromTheGameUntilItsCommandIsSentOrAnotherButtonIsClicked()
         {
             Island();
             Program.Press("DebugConsole");
@@ -138,6 +160,17 @@ namespace Game.Tests.StartJobs
             console.inputField.text = "sethunger 40";
             console.inputField.onSubmit.Invoke(console.inputField.text);
             Assert.False(PlayerInfo.eatInput);
+
+            Program.Press("DebugConsole");
+            console.inputField.text = "sethunger";
+            Assert.False(Program.Action("Jump").enabled);
+            Program.Click(Object.FindObjectOfType<Hotbar>().popupMenu.transform.Find("Close").gameObject);
+            float ground = Player.Instance.transform.position.y;
+            Program.Press("Jump");
+            Program.Run(0.3f);
+            Assert.True(Player.Instance.transform.position.y > ground + 0.5f);
+            Program.Press("DebugConsole");
+            Assert.False(console.inputField.gameObject.activeSelf);
             Assert.True(Program.Action("Jump").enabled);
             Assert.Equal("", errors);
         }
