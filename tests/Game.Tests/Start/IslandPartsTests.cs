@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.StartJobs
 {
-    /// <summary>The island's hovers, resource popup, camera occlusion and crops cut by a blow, driven from `play`'s island.</summary>
+    /// <summary>The island's hovers, resource popup, camera occlusion and crops cut by the sword's swing, driven from `play`'s island.</summary>
     public class IslandPartsTests : IslandTest
     {
         /// <summary>A pointer event of the scene's EventSystem, as a hover sends it.</summary>
@@ -18,6 +18,15 @@ namespace Game.Tests.StartJobs
             PlantZone zone = PlotTests.Plot(player.position + player.forward * 0.5f);
             PlotTests.InteractWith(zone);
             return zone;
+        }
+
+        /// <summary>The player steps back from the plot, out of its interaction's reach, and swings what is in hand at its crop.</summary>
+        private static void SwingAt(PlantZone zone)
+        {
+            PlayerInfo.motor.SetPosition(zone.transform.position - Player.Instance.transform.forward * 1.5f);
+            Program.Run(0.3f);
+            Program.Press("Attack");
+            Program.Run(1.5f);
         }
 
         [Fact]
@@ -83,27 +92,29 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void AGrownCropIsCutDownByABlowAndDropsItsHarvest()
+        public void TheSwordFromTheHotbarLeavesASproutButCutsTheRipeCropWhoseHarvestIsWalkedIntoThePouch()
         {
             Play();
-            Player_ResourceManager.Instance.AddResource(Resources.Load<Scriptable_Resource>("BuildParts/Wheat"), 1, false);
+            Scriptable_Resource wheat = Resources.Load<Scriptable_Resource>("BuildParts/Wheat");
+            Player_ResourceManager.Instance.AddResource(wheat, 1, false);
             PlantZone zone = InteractWithPlot();
             RadialPlantingMenu menu = (RadialPlantingMenu)RadialMenu_Base.radialMenus[RadialMenuType.Plant];
             Program.Click(menu.plantButtonGroup.transform.Find("Wheat").gameObject);
             menu.CloseMenu();
+            Player.Instance.EquipItem(DataBase_Manager.WeaponDB.GetItemByTrueName("Sword"), false, 0);
+            Program.Press("Item1");
+            SwingAt(zone);
+            Assert.False(zone.plant.fullGrown);
+
             EventHandler.OnWaterSoil(zone.farmPlot.soil.gameObject);
             GameManager.Instance.skyTime.DayLengthInMinutes = 0.1f;
             Program.Run(1f);
             GameManager.Instance.skyTime.DayLengthInMinutes = 24f;
             Assert.True(zone.plant.fullGrown);
-
-            Hitbox blow = HitboxOnPlayer("Slash");
-            blow.transform.position = zone.plant.transform.position + Vector3.up;
-            blow.hitMask = LayerMask.GetMask("Default");
-            blow.OnEnter = new HitInformation { DMG = 10, owner = Player.Instance.gameObject, ratios = new DamageRatios { slash = 1 } };
-            Program.Run(0.2f);
+            SwingAt(zone);
             Assert.Null(zone.plant);
-            Assert.Equal(2, Object.FindObjectsOfType<Item_Pickup>().Count(p => p.name == "WheatPickup(Clone)"));
+            Program.Walk(0.5f);
+            Assert.Equal(20, Player_ResourceManager.Instance.GetResourceAmount(wheat));
             Assert.Equal("", errors);
         }
     }
