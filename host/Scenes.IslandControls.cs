@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// The island's on-screen controls beside the HUD's parts: the screenshot panel, the camera pad and mode buttons, the
-/// edit HUD's and menus' buttons, the hovers, the resource popup and the camera rig's occlusion handler.
+/// edit HUD's and menus' buttons, the hovers, the resource popup and the camera rig's view angle.
 /// </summary>
 public static partial class Scenes
 {
@@ -24,18 +24,11 @@ public static partial class Scenes
 
     /// <summary>
     /// The camera rig as its prefab holds it: turned to the island's fixed view angle, which the free camera modes start
-    /// from and their Reset Camera returns to; its occlusion handler casts a sphere of radius 1 from the player's chest to
-    /// the camera (20 away) over the scenery's and the buildings' layers, four times a second.
+    /// from and their Reset Camera returns to.
     /// </summary>
     private static void CameraRig(GameObject rig)
     {
         rig.transform.rotation = Quaternion.Euler(35f, 45f, 0f);
-        PlayerOcclusionHandler handler = rig.AddComponent<PlayerOcclusionHandler>();
-        Set(handler, "shape", PlayerOcclusionHandler.OccluderShape.SphereCast);
-        Set(handler, "occlusionLayers", (LayerMask)LayerMask.GetMask("Default", "Construct"));
-        handler.sCastOffset = Vector3.up;
-        handler.radius = 1f;
-        handler.sCastDistance = 20;
     }
 
     /// <summary>The item popup's hovers: each cost slot's label shown while the pointer is over it, and its Close button.</summary>

@@ -1,7 +1,10 @@
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>The parts of the player's prefab that its other jobs need (hurtbox, fishing, audio), and the pack its death drops.</summary>
+/// <summary>
+/// The parts of the player's prefab that its other jobs need (hurtbox, fishing, audio), the gameplay scene's player's
+/// occlusion handler, and the pack its death drops.
+/// </summary>
 public static partial class Scenes
 {
     /// <summary>
@@ -14,6 +17,21 @@ public static partial class Scenes
         ((Lenstate_Fishing)Get(player, "fishingState")).catchAnimation = new AnimationClip { name = "Catch", length = 1.5f };
         Add<Minigame.Fishing.FishingController>("FishingController", player.transform);
         PlayerAudio(player);
+    }
+
+    /// <summary>
+    /// The gameplay scene's player's occlusion handler, which lives and dies with the player it takes as occludee: it casts
+    /// a sphere of radius 1 from the player's chest to the camera (20 away) over the scenery's and the buildings' layers,
+    /// four times a second.
+    /// </summary>
+    private static void OcclusionHandler(Player player)
+    {
+        PlayerOcclusionHandler handler = player.gameObject.AddComponent<PlayerOcclusionHandler>();
+        Set(handler, "shape", PlayerOcclusionHandler.OccluderShape.SphereCast);
+        Set(handler, "occlusionLayers", (LayerMask)LayerMask.GetMask("Default", "Construct"));
+        handler.sCastOffset = Vector3.up;
+        handler.radius = 1f;
+        handler.sCastDistance = 20;
     }
 
     /// <summary>

@@ -270,7 +270,9 @@ public static partial class Scenes
         Stats();
         PauseMenu pause = Pause();
         InventoryUI inventory = BuildHud(pause);
-        Player_ResourceManager pouch = BuildPlayer(PlayerStart).playerRecources;
+        Player player = BuildPlayer(PlayerStart);
+        OcclusionHandler(player);
+        Player_ResourceManager pouch = player.playerRecources;
         pouch.InventoryUI = inventory;
         Counts(inventory, pouch);
         ResourcePopups(inventory);

@@ -65,9 +65,13 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
-        public void ScenerySeenBetweenTheCameraAndThePlayerIsFoundByTheRigsOcclusionHandler()
+        public void ScenerySeenBetweenTheCameraAndTheNewPlayerIsFoundAfterMainMenuThenPlayAndTheIntroAgainThrowsNothing()
         {
             Play();
+            Assert.True(Program.Play(Program.ToMenu(), "Alpha"));
+            // Away from where the first, destroyed player stood.
+            PlayerInfo.motor.SetPosition(Player.Instance.transform.position + new Vector3(10f, 0f, -10f));
+            Program.Run(0.3f);
             GameObject tree = new GameObject("Tree");
             tree.transform.position = Vector3.Lerp(Player.Instance.transform.position, Camera.main.transform.position, 0.3f);
             tree.AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
@@ -79,6 +83,10 @@ namespace Game.Tests.StartJobs
             tree.transform.position += new Vector3(30f, 0f, -30f);
             Program.Run(0.5f);
             Assert.False(occluder.detected);
+
+            Program.ToMenu();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            Program.Run(1f);
             Assert.Equal("", errors);
         }
 
