@@ -197,8 +197,9 @@ public static class Program
     /// <summary>A click on the object's button, which selects it.</summary>
     public static void Click(GameObject button)
     {
-        button.GetComponent<Button>().Select();
-        button.GetComponent<Button>().onClick.Invoke();
+        Button clicked = button.GetComponent<Button>();
+        clicked.Select();
+        clicked.onClick.Invoke();
     }
 
     private static void Report(string what)

@@ -9,8 +9,8 @@ namespace TMPro
 {
     /// <summary>
     /// An editable text; focused once selected (which raises onSelect) until disabled or another object is selected (which
-    /// raises onDeselect). Setting the text to a new
-    /// value raises onValueChanged, as typing does. The host or a test submits with onSubmit.Invoke(text).
+    /// raises onDeselect). Setting the text to a new value raises onValueChanged, as typing does. The host or a test
+    /// submits with onSubmit.Invoke(text).
     /// </summary>
     public class TMP_InputField : Selectable
     {

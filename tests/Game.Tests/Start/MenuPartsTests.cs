@@ -38,6 +38,7 @@ namespace Game.Tests.StartJobs
             Program.Run(0.1f);
             Program.Click(customizer.hairList.GetChild(0).gameObject);
             Assert.Equal(0, customizer.clothing.hair.skin);
+            Assert.Equal(0, customizer.clothing.eyebrows.skin);
             Program.Run(0.1f);
             Program.Click(customizer.jacketCircle.gameObject);
             Assert.True(customizer.jacketList.GetChild(1).gameObject.activeInHierarchy);
