@@ -168,6 +168,10 @@ public class BlackjackController : MonoBehaviour
         }
         if (gameStarted)
         {
+            gameEnded = true;
+            StopAllCoroutines();
+            CancelInvoke();
+            hitButton.gameObject.SetActive(false);
             PotLost();
         }
         else
