@@ -145,9 +145,9 @@ public class BuildCollider : MonoBehaviour
             return;
         }
 
-        // Only support-locked points have a pending delayed destroy cancelled here; the destroying
-        // flag is cleared in every case.
-        if(supportLock && !destroying)
+        // A pending delayed destroy is cancelled here for support-locked points or when ending
+        // building scheduled it; the destroying flag is cleared in every case.
+        if(supportLock || destroying)
             CancelInvoke("DelayedDestroy");
         destroying = false;
         col.enabled = false;
