@@ -101,13 +101,13 @@ public class BuildSettings : ScriptableObject
         {
             foreach (var cast in buildSeperator)
             {
-                // Layers 22, 30 and 31; volumes after an empty one are never checked because the
-                // method returns false there.
+                // Layers 22, 30 and 31; an empty volume is skipped and the next one is still
+                // checked.
                 LayerMask mask = (LayerMask)((1 << 22) | (1 << 30) | (1 << 31));
                 Collider[] hitInfo = Physics.OverlapBox(t.transform.TransformPoint(cast.position), cast.size / 2f, cast.CastOrientation(t.transform), mask);
                 if (hitInfo.Length == 0)
                 {
-                    return false;
+                    continue;
                 }
                 foreach (var h in hitInfo)
                 {
