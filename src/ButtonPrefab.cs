@@ -193,6 +193,7 @@ public class ButtonPrefab : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             costSlots[i].SetActive(false);
         }
 
+        bool shortfall = false;
         for (int i = 0; i < thisStyle.cost.Length; i++) {
             costSlots[i].gameObject.SetActive(true);
             costSlots[i].transform.GetChild(1).GetComponent<Image>().sprite = this.thisStyle.cost[i].resource.icon;
@@ -203,14 +204,17 @@ public class ButtonPrefab : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
                     // When the player is short, the amount turns red and an inactive button locks.
                     // An active button keeps its buttonEnabled value.
                     if (Player_ResourceManager.Instance.resources[j].amount < this.thisStyle.cost[i].amount) {
+                        shortfall = true;
                         this.canCraft = false;
                         if (buttonActive == false) {
                             this.buttonEnabled = false;
                         }
                         costSlots[i].transform.GetChild(2).GetComponent<TextMeshProUGUI>().color = redColor;
                     } else if (Player_ResourceManager.Instance.resources[j].amount >= this.thisStyle.cost[i].amount) {
-                        this.canCraft = true;
-                        this.buttonEnabled = true;
+                        if (shortfall == false) {
+                            this.canCraft = true;
+                            this.buttonEnabled = true;
+                        }
                         costSlots[i].transform.GetChild(2).GetComponent<TextMeshProUGUI>().color = yellowColor;
                     }
                 }
