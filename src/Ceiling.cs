@@ -91,8 +91,9 @@ public class Ceiling : Construct
     {
         if (!PlayerInfo.currentBuilding) return;
 
-        // previewTarget must be a Construct here, otherwise this throws.
-        if ((ConstructionPreviewer.previewTarget as Construct).buildSettings.GetConnectionsOfType(ConnectionShowType.Contextual, GetConstructType()).Count == 0)
+        // previewTarget must be a Construct with contextual connections for this piece.
+        Construct previewCon = ConstructionPreviewer.previewTarget as Construct;
+        if (previewCon == null || previewCon.buildSettings.GetConnectionsOfType(ConnectionShowType.Contextual, GetConstructType()).Count == 0)
         {
             return;
         }
