@@ -109,6 +109,12 @@ public class CharacterCustomizer : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        EventHandler.CharacterCreationStart -= ActivateLenModel;
+        EventHandler.CharacterCreationStart += ActivateLenModel;
+    }
+
     void OnDisable()
     {
         EventHandler.CharacterCreationStart -= ActivateLenModel;
@@ -137,7 +143,7 @@ public class CharacterCustomizer : MonoBehaviour
             {
                 // Outside the shop, buttons are made only for the unbroken run of unlocked skins
                 // starting at index 0.
-                if (!clothingShop && !DataBase_Manager.CosmeticDataBase.cosmetics[CosmeticType.Hair].cosmetics[clothing.equippedCosmetics[0].style].skins[i].unlocked) { return; }
+                if (!clothingShop && !DataBase_Manager.CosmeticDataBase.cosmetics[CosmeticType.Hair].cosmetics[clothing.equippedCosmetics[0].style].skins[i].unlocked) { break; }
                 GameObject j = Instantiate(colorButtonPrefab, hairList);
                 j.GetComponent<ColorButton>().index = i;
                 j.GetComponent<ColorButton>().category = AppearanceCategory.Hair;
@@ -182,7 +188,7 @@ public class CharacterCustomizer : MonoBehaviour
                 {
                     if (!clothingShop && !DataBase_Manager.CosmeticDataBase.cosmetics[CosmeticType.Jackets].cosmetics[clothing.equippedCosmetics[1].style].skins[i].unlocked) 
                     {
-                        return;
+                        break;
                     }
                     GameObject j = Instantiate(colorButtonPrefab, jacketList);
                     j.GetComponent<ColorButton>().index = i;
@@ -231,7 +237,7 @@ public class CharacterCustomizer : MonoBehaviour
             {
                 if (!clothingShop && !DataBase_Manager.CosmeticDataBase.cosmetics[CosmeticType.Shirts].cosmetics[clothing.equippedCosmetics[2].style].skins[i].unlocked)
                 {
-                    return;
+                    break;
                 }
 
                 GameObject j = Instantiate(colorButtonPrefab, shirtList);
@@ -271,7 +277,7 @@ public class CharacterCustomizer : MonoBehaviour
             {
                 if (!clothingShop && !DataBase_Manager.CosmeticDataBase.cosmetics[CosmeticType.Pants].cosmetics[clothing.equippedCosmetics[3].style].skins[i].unlocked)
                 {
-                    return;
+                    break;
                 }
 
                 GameObject j = Instantiate(colorButtonPrefab, pantList);
@@ -467,8 +473,8 @@ public class CharacterCustomizer : MonoBehaviour
     {
         if (t == CosmeticType.Hair || t == CosmeticType.Eyebrows)
         {
-            clothing.SetSkin(t, clothing.equippedCosmetics[0].skin);
-            clothing.SetSkin(t, clothing.equippedCosmetics[5].skin);
+            clothing.SetSkin(CosmeticType.Hair, clothing.equippedCosmetics[0].skin);
+            clothing.SetSkin(CosmeticType.Eyebrows, clothing.equippedCosmetics[5].skin);
         }
         else
         {
