@@ -134,12 +134,16 @@ public class CheddarHighlight : MonoBehaviour
             // Filters without a mesh are skipped instead of failing the combine.
             if (meshesToOutline[i].sharedMesh)
             { 
-                combineList.Add(
-                    new CombineInstance 
-                    { 
-                        mesh = meshesToOutline[i].sharedMesh, 
-                        transform = transform.worldToLocalMatrix * meshesToOutline[i].transform.localToWorldMatrix 
-                    });
+                for (int s = 0; s < meshesToOutline[i].sharedMesh.subMeshCount; s++)
+                {
+                    combineList.Add(
+                        new CombineInstance 
+                        { 
+                            mesh = meshesToOutline[i].sharedMesh, 
+                            subMeshIndex = s,
+                            transform = transform.worldToLocalMatrix * meshesToOutline[i].transform.localToWorldMatrix 
+                        });
+                }
             }
         }
         // This mesh is created here and destroyed in OnDestroy.
@@ -680,6 +684,7 @@ public class CheddarHighlight : MonoBehaviour
                     {
                         // Only the value is written; the block keeps the colour already set during
                         // fade-in.
+                        rend.GetPropertyBlock(mpb, i);
                         SetVal(fadeVal);
                         SetMPBValues(rend, i);
                     }

@@ -54,11 +54,15 @@ public class PlaceablePreviewObject : MonoBehaviour
                 Mesh mesh = meshRenderers[i].GetComponent<MeshFilter>().sharedMesh;
                 if (mesh)
                 {
-                    cInstances.Add(new CombineInstance
+                    for (int s = 0; s < mesh.subMeshCount; s++)
                     {
-                        mesh = mesh,
-                        transform = meshRenderers[i].transform.localToWorldMatrix
-                    });
+                        cInstances.Add(new CombineInstance
+                        {
+                            mesh = mesh,
+                            subMeshIndex = s,
+                            transform = meshRenderers[i].transform.localToWorldMatrix
+                        });
+                    }
                 }
 
             }
@@ -80,11 +84,15 @@ public class PlaceablePreviewObject : MonoBehaviour
         {
             if (pO.currentSkin.overrideMeshes[i])
             {
-                cInstances.Add(new CombineInstance
+                for (int s = 0; s < pO.currentSkin.overrideMeshes[i].subMeshCount; s++)
                 {
-                    mesh = pO.currentSkin.overrideMeshes[i],
-                    transform = Matrix4x4.TRS(pO.transform.localPosition, pO.transform.localRotation, pO.transform.localScale)
-                });
+                    cInstances.Add(new CombineInstance
+                    {
+                        mesh = pO.currentSkin.overrideMeshes[i],
+                        subMeshIndex = s,
+                        transform = Matrix4x4.TRS(pO.transform.localPosition, pO.transform.localRotation, pO.transform.localScale)
+                    });
+                }
             }
         }
         meshFilter.mesh = new Mesh();

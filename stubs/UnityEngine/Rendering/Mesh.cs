@@ -18,6 +18,7 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
+        public int subMeshCount { get { return 1; } }
 
         public void RecalculateBounds()
         {
@@ -73,6 +74,7 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
+        public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
     }
 
