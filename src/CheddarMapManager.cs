@@ -78,7 +78,7 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
 	void Start()
 	{
 		_player = Singleton<Player>.Instance.transform;
-        if (_player == null) return;
+        if (_player == null || _currentMapData == null) return;
 
         TranslatePlayerPosToMap();
         DefinePlayerMapPosAsMapCenter();
@@ -94,11 +94,14 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
 
 		// Saving and hiding must happen before SetUp, because SetUp replaces _currentMapData with
 		// the new level's data.
-		StoreMapAlphas();
-		UpdateMarkers(false);
+		if (_currentMapData != null)
+		{
+			StoreMapAlphas();
+			UpdateMarkers(false);
+		}
 		SetUp();
 
-		if (_player == null || _currentSceneIndex == 2) return;
+		if (_player == null || _currentMapData == null || _currentSceneIndex == 2) return;
 
 		TranslatePlayerPosToMap();
 		DefinePlayerMapPosAsMapCenter();
@@ -236,6 +239,7 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
                 FinishJob();
                 return;
             }
+            return;
         }
 
         _timeSinceLastCheck += Time.deltaTime;
