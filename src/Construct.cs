@@ -209,7 +209,7 @@ public abstract class Construct : PlaceableObject
     /// <returns></returns>
     public override bool CheckHeight()
     {
-        if(closestConstruct != null)
+        if(closestConstruct != null && closestConnectionPoint != null)
         {
             // floorAdd of 1 means the connection places the piece one floor above the target.
             bool isIncreasing = closestConnectionPoint.floorAdd == 1;
@@ -280,6 +280,7 @@ public abstract class Construct : PlaceableObject
         {
             closestConnectionPoint = buildPoint;
             closestConstruct = pointOwner;
+            ConstructionPreviewer.closestPlaceble = pointOwner;
         }
     }
 
