@@ -84,6 +84,7 @@ public class AxisInput : CustomPlayerInput
     [HideInInspector]
     public AxisInput(string inputName, string cmdName, AxisCommand c)
     {
+        this.inputName = inputName;
         this.command = c;
     }
 
