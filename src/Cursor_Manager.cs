@@ -192,7 +192,8 @@ public class Cursor_Manager : MonoBehaviour
     {
         GameInputManager.onPlayerInputChanged -= OnPlayerInputChanged;
         Unsubscribe();
-        _instance = null;
+        if (_instance == this)
+            _instance = null;
         hasUpdated = false;
     }
 
