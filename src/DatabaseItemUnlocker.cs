@@ -11,13 +11,13 @@ public class DatabaseItemUnlocker : MonoBehaviour
 
     public void UnlockConstruct()
     {
-        // Returns at the first entry already set in the database. Entries after it get no unlock
-        // event or notification.
+        // Skips entries already set in the database. Every other entry gets an unlock
+        // event and notification.
         for (int a = 0; a < unlockedConstructs.Length; a++)
         {
             if (DataBase_Manager.ConstructDataBase[unlockedConstructs[a]])
             {
-                return;
+                continue;
             }
             EventHandler.OnUnlockConstruct(unlockedConstructs[a].name);
             InventoryUI.Instance.CreateNotification(unlockedConstructs[a].constructName + " Unlocked");
