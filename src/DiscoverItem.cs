@@ -70,8 +70,8 @@ public class DiscoverItem : MonoBehaviour
     public void Selectitem()
     {
         ItemPopupMenu.selectedItem = thisItem;
-        // Indexes WeaponDataBase directly, so thisItem must be a key there.
-        if(!DataBase_Manager.WeaponDataBase[thisItem].unlocked)
+        // Items missing from WeaponDataBase have nothing to unlock here.
+        if(DataBase_Manager.WeaponDataBase.ContainsKey(thisItem) && !DataBase_Manager.WeaponDataBase[thisItem].unlocked)
         {
             (targetMenu as ItemPopupMenu).UnlockWeapon();
         }
