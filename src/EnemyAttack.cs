@@ -158,9 +158,8 @@ public class EnemyAttack
     {
         foreach (var effect in phaseEffects)
         {
-            // Fires every effect at or below the given phase, so earlier effects repeat on each
-            // later call.
-            if (effect.phase <= phase)
+            // Fires only the effects locked to the given phase, so each fires once per attack.
+            if (effect.phase == phase)
             {
                 effect.onPhase.Invoke();
             }
