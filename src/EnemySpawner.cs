@@ -19,6 +19,7 @@ public class EnemySpawner : MonoBehaviour
     public int maxActiveSpawns = 10;
     public float telegraphTime = 5;
     public List<Enemy_Navmesh> pool = new List<Enemy_Navmesh>();
+    private readonly HashSet<Enemy_Navmesh> reserved = new HashSet<Enemy_Navmesh>();
 
     public EncounterSelector encounter;
 
@@ -56,11 +57,11 @@ public class EnemySpawner : MonoBehaviour
 
     IEnumerator SpawnSequence()
     {
-        // Taken at once but activated only after the telegraph, so two sequences can grab the same
-        // inactive enemy.
+        // Taken at once but activated only after the telegraph, so it is reserved until then.
         Enemy_Navmesh e = GetEnemyFromPool();
         if(e != null)
         {
+            reserved.Add(e);
             //Get Random Spawn
             int rNum = Random.Range(0, spawnPoints.Length);
             
@@ -68,6 +69,7 @@ public class EnemySpawner : MonoBehaviour
             Instantiate(waitParticles, spawnPoints[rNum].position, Quaternion.identity, transform);
 
             yield return new WaitForSeconds(telegraphTime);
+            reserved.Remove(e);
             
             //Spawn Effect
             Instantiate(spawnParticles, spawnPoints[rNum].position, Quaternion.identity, transform);
@@ -89,7 +91,7 @@ public class EnemySpawner : MonoBehaviour
     {
         foreach(var e in pool)
         {
-            if(e.gameObject.activeSelf == false)
+            if(e.gameObject.activeSelf == false && !reserved.Contains(e))
             {
                 return e;
             }
@@ -128,6 +130,7 @@ public class EnemySpawner : MonoBehaviour
     {
         CleanUpPool();
         StopAllCoroutines();
+        reserved.Clear();
     }
 
     void CleanUpPool()
