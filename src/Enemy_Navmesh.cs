@@ -381,6 +381,9 @@ public class Enemy_Navmesh : MonoBehaviour, IKillable
 
     private float CalculateAngleToTarget()
     {
+        if (!vision || !vision.target)
+            return 0f;
+
         Vector3 targetDirection = vision.target.position;
         targetDirection.y              = 0;
         Vector3 direction      = transform.position;
@@ -1063,6 +1066,9 @@ public class CancelAttack : ActionTask<Enemy_Navmesh>
 
             if (attack.value.hitBox1)
                 attack.value.hitBox1.gameObject.SetActive(false);
+
+            if (attack.value.hitBox2)
+                attack.value.hitBox2.gameObject.SetActive(false);
 
             attack.value = null;
             isAttacking.value = false;
