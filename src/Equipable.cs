@@ -104,6 +104,7 @@ public class Equipable : MonoBehaviour
             int playerTotal = Player_ResourceManager.Instance.GetResourceAmount(resource, false);
             // The stack cannot exceed what the player holds in total.
             stack = playerTotal < stack ? playerTotal : stack;
+            stack = stack > maxStack ? maxStack : stack;
 
             // The difference is taken as an absolute value, so both growing and shrinking remove
             // resources.
