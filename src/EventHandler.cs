@@ -454,12 +454,12 @@ public static event UIDragHandler UIDrag;
     public static void OnEndDrag() => UIEndDrag?.Invoke();
 
     /// <summary>
-    /// This is a plain Action field, so any class can replace or clear it. OnCancelDrag calls it
-    /// directly, unlike the other raisers.
+    /// This is a plain Action field, so any class can replace or clear it. OnCancelDrag raises it
+    /// only when a handler is assigned, like the other raisers.
     /// </summary>
     public static Action CancelDrag;
     
-    public static void OnCancelDrag() => CancelDrag();
+    public static void OnCancelDrag() => CancelDrag?.Invoke();
 
     /// <summary>
     /// end defaults to null. A drop with no end slot reaches handlers as null, so they have to
@@ -588,9 +588,9 @@ public static event StringHandler PromptActivated;
 
     public static event IntSelectHandler WarpTo;
     /// <summary>
-    /// This raiser calls WarpTo directly, unlike the null-conditional pattern used by the others.
+    /// This raiser uses the same null-conditional pattern as the others.
     /// </summary>
-    public static void OnWarpTo(int warpNum) => WarpTo(warpNum);
+    public static void OnWarpTo(int warpNum) => WarpTo?.Invoke(warpNum);
 
     public delegate void GameObjectHandler(string objname, bool isupgraded);
 
