@@ -198,7 +198,10 @@ public class FarmPlot : MonoBehaviour
 
         var smoothness = new KeyValuePair<string, float>("_Smoothness", Mathf.Lerp(unWatered.GetFloat("_Smoothness"), watered.GetFloat("_Smoothness"), t));
 
-        // Needs soilHighlight to be set whenever soil is assigned.
+        // Material changes are applied only when soilHighlight is set.
+        if (!soilHighlight)
+            return;
+
         soilHighlight.ChangeMaterialColour(soil, ref color);
         soilHighlight.ChangeMaterialProperty(soil, ref metallic, ref smoothness);
     }
