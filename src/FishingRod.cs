@@ -209,7 +209,7 @@ public class FishingRod : Weapon
         //Determine the end point of the line and move the bobber.
         Vector3 zonePos = zoneSurface != Vector3.zero ? zoneSurface :
                           hit != Vector3.zero ? hit :
-                          ((PlayerInfo.player.transform.forward * checkDistance));
+                          (PlayerInfo.position + (PlayerInfo.player.transform.forward * checkDistance));
 
         bobberLandingPosition = zonePos;
         line.SetLineEndPoint(zonePos);
