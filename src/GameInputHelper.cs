@@ -14,7 +14,8 @@ public class GameInputHelper : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Clears the shared reference even if another helper registered later.
-        GameInputManager.playerInput = null;
+        // Clears the shared reference only if this helper's PlayerInput is still the registered one.
+        if (playerInput is not null && ReferenceEquals(GameInputManager.playerInput, playerInput))
+            GameInputManager.playerInput = null;
     }
 }
