@@ -510,8 +510,11 @@ public class GameManager : Singleton<GameManager>
 		// Input stays blocked until LevelWasLoaded clears eatInput in the next scene.
 		PlayerInfo.eatInput = true;
 
-		SaveManager.activeSave.CreateLevelDataForScene(SaveManager.activeSceneName);
-		SaveManager.activeSave.levels[SceneManager.GetActiveScene().name].timeLevelExited = TimeData.currentTime;
+		if (SaveManager.activeSave != null)
+		{
+			SaveManager.activeSave.CreateLevelDataForScene(SaveManager.activeSceneName);
+			SaveManager.activeSave.levels[SceneManager.GetActiveScene().name].timeLevelExited = TimeData.currentTime;
+		}
 
 		// Matches the one-second camera fade started in LoadScene before switching to the loading
 		// scene.
