@@ -131,9 +131,9 @@ public class GarbageManager : MonoBehaviour
         {
             // Peek is safe here because empty queues are removed as soon as they drain.
             foundobj = q.Peek();
-            // Matches by name containment, so a clone named "Rock(Clone)" matches the prefab
-            // "Rock"; a prefab whose name is contained in another's can pick up the wrong queue.
-            if (foundobj != null && foundobj.name.Contains(destructibleobj.name))
+            // Matches by name with any "(Clone)" suffix ignored, so a clone named "Rock(Clone)"
+            // matches the prefab "Rock" but not a prefab named "RockLarge".
+            if (foundobj != null && BaseName(foundobj.name) == BaseName(destructibleobj.name))
             {
                 foundqueue = q;
                 return true;
@@ -141,6 +141,13 @@ public class GarbageManager : MonoBehaviour
         }
         foundqueue = null;
         return false;
+    }
+
+    private static string BaseName(string name)
+    {
+        while (name.EndsWith("(Clone)"))
+            name = name.Substring(0, name.Length - "(Clone)".Length);
+        return name;
     }
 
     public static GameObject InstantiateDestructible(GameObject obj, Vector3 pos, Quaternion rot)
