@@ -159,6 +159,7 @@ namespace GarneZo.Audio
         bool lockZoneCount = true;
 
         int waitingTime;
+        Coroutine waitRoutine;
 
         public LocationTitleZone title;
 
@@ -328,9 +329,9 @@ namespace GarneZo.Audio
                 {
                     currentMusic.Unsubscribe(ZoneSubscription.Music);
 
-                    if (EnemyManager.instance.encounterState != EncounterState.OutOfEncounter)
+                    if (currentMusic.waitRoutine != null)
                     {
-                        currentMusic.StopCoroutine(WaitBeforePlaying(waitingTime));
+                        currentMusic.StopCoroutine(currentMusic.waitRoutine);
                     }
                     if (EnemyManager.instance.encounterState == EncounterState.OutOfEncounter)
                     {
@@ -357,7 +358,7 @@ namespace GarneZo.Audio
                         if (EnemyManager.instance.encounterState == EncounterState.OutOfEncounter)
                         {
                             if (initialDelay > 0)
-                                StartCoroutine(WaitBeforePlaying(initialDelay));
+                                waitRoutine = StartCoroutine(WaitBeforePlaying(initialDelay));
                             else
                             {
                                 PlayNextSong();
@@ -426,7 +427,7 @@ namespace GarneZo.Audio
 
         IEnumerator WaitBeforePlaying(int t)
         {
-            // Stored so SetMusic can refer to the length of the pending wait.
+            // Records the length of the pending wait.
             waitingTime = t;
             yield return new WaitForSeconds(t);
 
@@ -499,7 +500,7 @@ namespace GarneZo.Audio
             {
                 currentMusic.Subscribe(ZoneSubscription.Music);
                 // Music returns only after the zone's initialDelay, not straight after combat.
-                currentMusic.StartCoroutine(currentMusic.WaitBeforePlaying(currentMusic.initialDelay));
+                currentMusic.waitRoutine = currentMusic.StartCoroutine(currentMusic.WaitBeforePlaying(currentMusic.initialDelay));
             }
         }
 
@@ -515,7 +516,7 @@ namespace GarneZo.Audio
         {
             // During an encounter no next song is queued; EndCombat schedules it again.
             if(EnemyManager.instance.encounterState == EncounterState.OutOfEncounter)
-                StartCoroutine(WaitBeforePlaying(playingJingle ? initialDelay : timeBetweenTracks));
+                waitRoutine = StartCoroutine(WaitBeforePlaying(playingJingle ? initialDelay : timeBetweenTracks));
             playingJingle = false;
             // Once any track ends, the carried-over track is spent and later zone entries pick
             // from their own playlists.
