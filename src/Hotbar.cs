@@ -304,6 +304,10 @@ public class Hotbar : MonoBehaviour, ISlotHandler
                     secondary = slot;
                     return;
                 }
+                if (slot == -1)
+                {
+                    return;
+                }
                 secondary = slot;
                 itemSlots[slot].ActivateIcon(true);
                 itemSlots[slot].DisplayStackCount(false);
@@ -319,6 +323,10 @@ public class Hotbar : MonoBehaviour, ISlotHandler
                     itemSlots[backPack].ActivateIcon(false);
                     itemSlots[backPack].DisplayStackCount(false);
                     backPack = slot;
+                    return;
+                }
+                if (slot == -1)
+                {
                     return;
                 }
                 backPack = slot;
