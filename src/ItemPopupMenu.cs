@@ -455,11 +455,15 @@ public class ItemPopupMenu : RadialMenu_Base, ISlotHandler
 
                 if (costSlotsParent != null)
                 {
-                    // With no cost entries the cost area is hidden and the button's interactable
-                    // state is left as it was.
+                    // With no cost entries the cost area is hidden and the buttons are made
+                    // interactable.
                     if (item.craftingCost.Length < 1)
                     {
                         costSlotsParent.SetActive(false);
+                        if (craftButton != null)
+                            craftButton.interactable = true;
+                        if (buyButton != null)
+                            buyButton.interactable = true;
                         return;
                     }
 
@@ -551,7 +555,7 @@ public class ItemPopupMenu : RadialMenu_Base, ISlotHandler
                 learnButton.gameObject.SetActive(false);
 
             if (learnButton != null)
-                learnButton.interactable = CanCraft();
+                learnButton.interactable = false;
 
             costSlotsParent.SetActive(false);
         }
