@@ -313,6 +313,8 @@ public class LenState_Base : ICharacterController
         if (!PlayerInfo.stuckCheckBegun & veritcalVelocityRegistering) {
             PlayerInfo.stuckCheckBegun = veritcalVelocityRegistering;
             PlayerInfo.stuckCheckStart = Time.time;
+        } else if (!veritcalVelocityRegistering) {
+            PlayerInfo.stuckCheckBegun = false;
         }
 
         bool stuckTimed = (Time.time > PlayerInfo.stuckCheckStart + PlayerInfo.stuckCheckTime);
