@@ -156,9 +156,8 @@ public class LenState_Climbing : LenState_Base, ICharacterController
             case ClimbingState.Anchoring:
             case ClimbingState.DeAnchoring:
 
-                // Both phases end on the anchoring duration, not the de-anchoring one, so
-                // DeanchoringDuration affects only the rotation lerp.
-                if (curAnchoringTime >= AnchoringDuration)
+                // Each phase ends on its own duration, the same one the rotation lerp uses.
+                if (curAnchoringTime >= curAnchorTime)
                 {
                     if (ClimbState == ClimbingState.Anchoring)
                     {
