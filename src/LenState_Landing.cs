@@ -41,11 +41,10 @@ public class LenState_Landing : LenState_Base, ICharacterController
         endTime = Time.time + maxLandStun * landTimeCurve.Evaluate(lerp);
 
         PlayerInfo.impactLerp = fallImpact;
-        // The check samples the damage curve at lerp, but the damage itself is sampled at
-        // fallImpact.
+        // The check and the damage both sample the damage curve at lerp.
         if ((int)(fallDamageCurve.Evaluate(lerp) * 100) > 0)
         {
-            float dmg = fallDamageCurve.Evaluate(fallImpact) * 100;
+            float dmg = fallDamageCurve.Evaluate(lerp) * 100;
 
             Singleton<Player>.Instance.health.TakeFallDamage(dmg);
         }
