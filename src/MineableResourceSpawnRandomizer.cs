@@ -74,7 +74,7 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
         }
 
         // A year of 9000 or more marks a respawn time treated as "never" for catch-up spawning.
-        if (respawnTime.year >= 9000)
+        if (respawnTime.year >= 9000 || respawnTime.timeInDays <= 0)
         {
             return;
         }
@@ -84,7 +84,7 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
 
         int amountToRespawn = 0;
         // Counts whole respawn periods elapsed while the level was closed. For example, 5 days
-        // away with a 2-day period gives 2 spawns. A zero or negative period never ends the loop.
+        // away with a 2-day period gives 2 spawns. Zero or negative periods return early above.
         while (timeSinceLastExited > 0)
         {
             timeSinceLastExited -= respawnTime.timeInDays;
@@ -144,7 +144,7 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
             }
 
             // The position is taken before the pool roll. If no pool range matches the roll, the
-            // spot is still marked taken but stays empty.
+            // spot is released again and stays available.
             int posInd = Random.Range(0, availablePositions.Count);
             Transform pos = availablePositions[posInd];
             takenPositions.Add(pos);
@@ -159,6 +159,7 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
             else
             {
                 int randomNum = Random.Range(1, 100 + 1);
+                bool spawned = false;
 
                 for (int j = 0; j < resourcePool.Length; j++)
                 {
@@ -177,7 +178,14 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
                         newSpawn.controller = this;
                         newSpawn.spawnTransform = pos;
                         newSpawn.name = resourcePool[j].resourcePrefab.name;
+                        spawned = true;
                     }
+                }
+
+                if (!spawned)
+                {
+                    takenPositions.Remove(pos);
+                    continue;
                 }
             }
 
@@ -305,8 +313,8 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
                         {
                             // The load roll uses 0..100 with inclusive ranges, unlike
                             // SpawnResource, so a pooled type may differ from the one that was
-                            // saved. If nothing matches, the position stays marked taken but
-                            // empty.
+                            // saved. If nothing matches, the position is returned to the free
+                            // list.
                             int randomNum = Random.Range(0, 100 + 1);
 
                             for (int j = 0; j < resourcePool.Length; j++)
@@ -320,6 +328,8 @@ public class MineableResourceSpawnRandomizer : MonoBehaviour
 
                         if (!spawn)
                         {
+                            takenPositions.Remove(pos);
+                            availablePositions.Add(pos);
                             break;
                         }
 
