@@ -84,6 +84,7 @@ public class MineableResource_DeathObject : MonoBehaviour
         // Start particles tracked in a previous life were detached in EndDeathSequence, so they
         // are dropped here rather than detached again.
         childStartParticles.Clear();
+        spawnLock = false;
 
         DisableComponents();
         this.gameObject.SetActive(true);
@@ -227,7 +228,7 @@ public class MineableResource_DeathObject : MonoBehaviour
     public void EndDeathSequence()
     {
         // Both the coroutine and outside callers can reach this; the lock makes the ending run
-        // once. It is never cleared here, including by ResetPosition.
+        // once. It is never cleared here; ResetPosition clears it for reuse.
         if (spawnLock)
         {
             return;
