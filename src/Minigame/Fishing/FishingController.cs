@@ -440,8 +440,8 @@ namespace Minigame.Fishing
         }
         
         /// <summary>
-        /// The Win check runs after the Lose check, so if the pattern is exhausted on the same call
-        /// the state ends as Win.
+        /// The Win check runs only when the Lose check does not apply, so if the pattern is
+        /// exhausted on the same call the state ends as Lose.
         /// </summary>
         private void CheckForEndState()
         {
@@ -449,8 +449,7 @@ namespace Minigame.Fishing
             {
                 GameState = MinigameState.Lose;
             }
-
-            if (CurrentPatternStep == -1)
+            else if (CurrentPatternStep == -1)
             {
                 perfectWin = successes == spawnCrits && fails == 0;
                 GameState = MinigameState.Win;
