@@ -10,8 +10,8 @@ namespace Minigame.Fishing
     public class FishingZone : MonoBehaviour
     {
         /// <summary>
-        /// Every enabled zone receives the check. Only the zone whose GameObject owns the collider
-        /// responds, writing itself back through the ref.
+        /// Every enabled zone receives the check. Only the zone that owns the collider (on itself
+        /// or as its fishing collider) responds, writing itself back through the ref.
         /// </summary>
         public delegate void FishingZoneCheckHanlder(Collider col, ref FishingZone zone);
         public static event FishingZoneCheckHanlder FishingZoneCheck;
@@ -129,7 +129,7 @@ namespace Minigame.Fishing
 
         private void CheckIfZoneIsHit(Collider col, ref FishingZone zone)
         {
-            if(col.gameObject != gameObject)
+            if(col != fishingCollider && col.gameObject != gameObject)
                 return;
 
             // Ocean zones record themselves in the shared static rather than through the ref.
