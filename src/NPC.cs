@@ -156,7 +156,7 @@ public class NPC : MonoBehaviour
             npcUI.dialogueSentence.text = ConstructGreetingSentence();
             // The check and the trigger each roll their own random pick, so the animation played
             // may differ from the one checked.
-            if (ConstructGreetingAnim() != null)
+            if (anim && ConstructGreetingAnim() != null)
             {
                 anim.SetTrigger(ConstructGreetingAnim());
             }
@@ -164,7 +164,7 @@ public class NPC : MonoBehaviour
         else if (type == SentenceType.goodbye)
         {
             npcUI.dialogueSentence.text = ConstructGoodbyeSentence();
-            if (ConstructGoodbyeAnim() != null)
+            if (anim && ConstructGoodbyeAnim() != null)
             {
                 anim.SetTrigger(ConstructGoodbyeAnim());
             }
@@ -172,7 +172,7 @@ public class NPC : MonoBehaviour
         else if (type == SentenceType.help)
         {
             npcUI.dialogueSentence.text = ConstructHelpSentence();
-            if (ConstructHelpAnim() != null)
+            if (anim && ConstructHelpAnim() != null)
             {
                 anim.SetTrigger(ConstructHelpAnim());
             }
@@ -180,7 +180,7 @@ public class NPC : MonoBehaviour
         else if (type == SentenceType.restock)
         {
             npcUI.dialogueSentence.text = ConstructVendorRestock();
-            if (ConstructHelpAnim() != null)
+            if (anim && ConstructHelpAnim() != null)
             {
                 anim.SetTrigger(ConstructHelpAnim());
             }
@@ -214,7 +214,7 @@ public class NPC : MonoBehaviour
         // stopping the first one.
         StartCoroutine(CloseRemark());
         // Remarks play a purchase animation.
-        if(ConstructPurchaseAnim()!=null)
+        if(anim && ConstructPurchaseAnim()!=null)
         anim.SetTrigger(ConstructPurchaseAnim());
     }
 
