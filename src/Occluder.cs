@@ -231,6 +231,7 @@ public class Occluder : MonoBehaviour
             {
                 Debug.Log("Ignore Occlusion Check, removing occlude flag");
             }
+            TrackOcclusionInBuilding(false);
             RemoveFadeSource(FadeSource.Occlude);
             return;
         }
@@ -442,7 +443,7 @@ public class Occluder : MonoBehaviour
             case (int)FadeSource.Collider:
                 return Construct.opaqueValue;
             case (int)FadeSource.Occlude:
-                return Construct.opaqueValue;
+                return Construct.obstructedValue;
             // Global fade depends on this object's floor relative to the global fade level: floors
             // below stay opaque, floors above go invisible, and the fade level itself depends on
             // ceiling status, occlusion and the global fade state.
@@ -858,7 +859,7 @@ public class Occluder : MonoBehaviour
             // property-block path.
             targetAlpha = (usingHalfFadeDither && shouldExcludeHalfFade) ? Construct.opaqueValue : usingHalfFadeDither ? HalfFade : t;
 
-            if (pO && Building.globalFadeLevel >= pO.floorNum)
+            if (SourceContains(FadeSource.Global) && pO && pO.floorNum > Building.globalFadeLevel)
             {
                 targetAlpha = 1;
             }
@@ -886,14 +887,13 @@ public class Occluder : MonoBehaviour
                     }
                 }
             }
-            // Runs once per renderer, so alpha advances several steps per frame when there are
-            // several renderers.
-            alpha = Mathf.MoveTowards(alpha, t, fadeSpeed * Time.deltaTime);
-            bool fadeDownCompleted = alpha == t && targetLastFrame != t;
-            bool fadeUpCompleted = alpha != t && targetLastFrame == t;
-            changeInteractorState = fadeDownCompleted || fadeUpCompleted;
-            targetLastFrame = alpha;
         }
+        // Runs once per frame, after all renderers have been stepped.
+        alpha = Mathf.MoveTowards(alpha, t, fadeSpeed * Time.deltaTime);
+        bool fadeDownCompleted = alpha == t && targetLastFrame != t;
+        bool fadeUpCompleted = alpha != t && targetLastFrame == t;
+        changeInteractorState = fadeDownCompleted || fadeUpCompleted;
+        targetLastFrame = alpha;
     }
     public void ChangeFadeSources(FadeSource add, FadeSource remove = FadeSource.None)
     {

@@ -63,7 +63,7 @@ namespace Game.Tests.BuildingJobs
             Assert.Equal((0f, 1f), (ground.occluder.alpha, upstairs.occluder.alpha));
             ceiling.transform.position = new Vector3(10, 2.4f, 0);
             Frames();
-            Assert.Equal((0f, 0f, 0f), (ground.occluder.alpha, upstairs.occluder.alpha, ground.building.floorManagers[1].targetFade));
+            Assert.Equal((0f, Construct.obstructedValue, 0f), (ground.occluder.alpha, upstairs.occluder.alpha, ground.building.floorManagers[1].targetFade));
             Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
         }
 
