@@ -29,7 +29,7 @@ public class OceanSpawnManager : MonoBehaviour
             Destroy(gameObject);
         }
 
-        // Start runs only once, so waterPlane stays the one found in the first scene.
+        // Start runs only once, so waterPlane is looked up again when the scene changes.
         DontDestroyOnLoad(gameObject);
 
     }
@@ -64,6 +64,10 @@ public class OceanSpawnManager : MonoBehaviour
     public void SpawnEntity(GameObject spawnPrefab)
     {
 
+        if (waterPlane == null)
+        {
+            waterPlane = GameObject.Find("Water Plane");
+        }
         // Normalizing puts the spawn on the circle's edge around the world origin. With radius 50,
         // a direction of (0.6, 0.8) gives (30, y, 40).
         var spawnDirection = Random.insideUnitCircle.normalized * spawnRadius;
