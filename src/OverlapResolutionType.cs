@@ -3,7 +3,7 @@
 /// </summary>
 public enum OverlapResolutionType
 {
-    /// <summary>Always hidden when it overlaps.</summary>
+    /// <summary>The part placed first is kept; the newcomer is hidden.</summary>
     FirstToSpawn,
     /// <summary>The part placed first is hidden.</summary>
     RemoveFirst,

@@ -142,7 +142,7 @@ public class ContextualMesh : MonoBehaviour
     {
         if (resolution == OverlapResolutionType.FirstToSpawn)
         {
-            overlapping = true;
+            overlapping = !wasPlacedFirst;
         }
         else if (resolution == OverlapResolutionType.RemoveFirst)
         {
