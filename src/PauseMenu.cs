@@ -211,7 +211,10 @@ public class PauseMenu : MonoBehaviour
     public void PauseGame()
     {
         InteractionManager.RemoveManualInteraction();
-        InventoryUI.Instance.CloseInventory();
+        if(InventoryUI.Instance)
+        {
+            InventoryUI.Instance.CloseInventory();
+        }
         Time.timeScale = 0;
         pauseMenuActive = true;
         settingsGroup.SetActive(false);
