@@ -24,14 +24,19 @@ public class RangeIndicatorHandler : MonoBehaviour
     public bool destroying;
     public string currentKey;
 
-    private void Awake()
+    private void OnEnable()
     {
         Subscribe();
+        if (rangeIndicatorInstance && !destroying)
+        {
+            ConstructionPreviewer.MovePreviewObject += OnMoveRange;
+        }
     }
 
     private void OnDisable()
     {
         Unsubscribe();
+        ConstructionPreviewer.MovePreviewObject -= OnMoveRange;
     }
 
     private void Subscribe()
