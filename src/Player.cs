@@ -2120,7 +2120,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
             return start.item != end.item;
         }
 
-        EquippedItem i = new EquippedItem(items[start.SlotNumber]);   //Creates a deep copy of the existing slot [Copy by Value]
+        EquippedItem i = new EquippedItem(items[end.SlotNumber]);   //Creates a deep copy of the existing slot [Copy by Value]
         i.profile = start.Item;                                       //Sets the preview value to the new resource profile
         Scriptable_Resource resource = i.profile ? i.profile.item.resource : null; //get the scriptable object of the new resource
 
