@@ -120,8 +120,8 @@ public class Player_BuildingController : MonoBehaviour
         //foreach base item, create a list 
         for (int i = 0; i < baseBuildingItems.Length; i++)
         {
-            // Base items lacking the selected style are skipped. Farming items are indexed with
-            // the same style without that check, while crafting and decoration always use style 0.
+            // Base items lacking the selected style are skipped. Farming items get the same
+            // check, while crafting and decoration always use style 0.
             if(baseBuildingItems[i] != null && selectedStyle < baseBuildingItems[i].styleLibrary.styles.Length)
             {
                 GameObject newSlot = Instantiate(UISlotPrefab, buildListHolder);
@@ -136,7 +136,7 @@ public class Player_BuildingController : MonoBehaviour
 
         for (int i = 0; i < farmingItems.Length; i++)
         {
-            if(farmingItems[i] != null)
+            if(farmingItems[i] != null && selectedStyle < farmingItems[i].styleLibrary.styles.Length)
             {
                 GameObject newSlot = Instantiate(UISlotPrefab, farmingListHolder);
                 newSlot.GetComponent<UI_BuildingButton>().item = farmingItems[i];
