@@ -58,8 +58,9 @@ public class Radial_EditMenu : RadialMenu_Base
         Stem.SoundManager.Play3D(placeable.currentStyle.placementSound, transform.position);
         // CloseMenu clears the static placeable, so the object is held in a local first; otherwise
         // Delete would be called on null.
+        PlaceableObject target = placeable;
         CloseMenu();
-        placeable.Delete();
+        target.Delete();
     }
 
     public override void CloseMenu()
