@@ -102,7 +102,7 @@ public class RefineryController : MonoBehaviour
             float secondsAway = selectedFuel.fuelType.burnTime;
             // timeElapsed is the processing time credited to the inputs. For example, 60 units
             // times a burnTime of 10, halved, gives 300 seconds.
-            timeElapsed = amountBurned * secondsAway * 0.5f; //Halved
+            timeElapsed = realAmount * secondsAway * 0.5f; //Halved
         }
 
         else if (fuelType == PowerSource.Water)
@@ -223,6 +223,11 @@ public class RefineryController : MonoBehaviour
             // reaches zero.
             if(fuels[activeFuel].curBurnTime == fuels[activeFuel].fuelType.burnTime)
             {
+                if (fuels[activeFuel].amount <= 0)
+                {
+                    ExtinguishRefinery();
+                    return;
+                }
                 fuels[activeFuel].amount -= 1;
                 fuels[activeFuel].text.text = fuels[activeFuel].amount.ToString("n0");
             }
