@@ -23,8 +23,7 @@ public class ResetPositionButton : MonoBehaviour
 
     private void Awake()
     {
-        // Captured once, so every later frame subtracts the first frame's delta rather than its
-        // own.
+        // Initial value; Update refreshes it every frame with that frame's own delta.
         deltaTimeSpan = TimeSpan.FromSeconds(Time.deltaTime);
         enabled = false;
     }
@@ -40,6 +39,7 @@ public class ResetPositionButton : MonoBehaviour
 
     public void Update()
     {
+        deltaTimeSpan = TimeSpan.FromSeconds(Time.unscaledDeltaTime);
         coolDown = coolDown.Subtract(deltaTimeSpan);
 		coundDownText.text = coolDown.TotalSeconds > 0 ? coolDown.ToString(@"hh\:mm\:ss") : "Reset";
 		timerFill.fillAmount = coolDown.TotalSeconds > 0 ? Mathf.InverseLerp(0f, 0f, (float)coolDown.TotalSeconds) : 1f;
