@@ -163,13 +163,13 @@ public class ScreenshotMode : MonoBehaviour
         // Half a second gives the capture time to complete before the UI returns.
         yield return new WaitForSeconds(0.5f);
 
-        screenshotUIGroup.SetActive(true);
-        frameRateHolder.SetActive(true);
+        screenshotUIGroup.SetActive(screenshotModeActive);
+        frameRateHolder.SetActive(uiActive);
         Cursor_Manager.Instance.SetCursor(CursorTypes.Normal);
 
         for (int i = 0; i < hideScreenshotUI.Length; i++)
         {
-            hideScreenshotUI[i].gameObject.SetActive(true);
+            hideScreenshotUI[i].gameObject.SetActive(uiActive);
         }
     }
 
