@@ -384,6 +384,9 @@ public static class Settings
         tempResolutionIndex = resolutionIndex;
 		tempFullScreen = fullScreen;
 		tempvSync = vSync;
+		tempUIScaleIndex = uiScaleIndex;
+		tempQualityIndex = qualityIndex;
+		tempInputIndex = inputIndex;
 
 		// This copies the reference, so temp and current then point to the same QualityPreset
 		// object.
