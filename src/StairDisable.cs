@@ -3,17 +3,25 @@ using UnityEngine;
 public class StairDisable : MonoBehaviour
 {
     /// <summary>
-    /// Deactivates while a BuildStair collider overlaps, and any other overlap reactivates it.
+    /// Hides its renderers while a BuildStair collider overlaps, and any other overlap shows them again.
     /// </summary>
     void OnTriggerStay(Collider other)
     {
         if(other.gameObject.tag == "BuildStair")
         {
-            gameObject.SetActive(false);
+            SetShown(false);
         }
         else
         {
-            gameObject.SetActive(true);
+            SetShown(true);
+        }
+    }
+
+    private void SetShown(bool shown)
+    {
+        foreach (Renderer r in GetComponentsInChildren<Renderer>())
+        {
+            r.enabled = shown;
         }
     }
 

@@ -44,7 +44,7 @@ namespace Game.Tests.EconomyJobs
         }
 
         [Fact]
-        public void ArrowTurnsTowardItsBlockAndStairPieceHidesUnderABuiltStair()
+        public void ArrowTurnsTowardItsBlockAndStairPieceHidesUnderABuiltStairAndShowsAgainWithoutIt()
         {
             ItemDirectionDisplay display = Ui<ItemDirectionDisplay>("Display");
             display.block = new GameObject("Block");
@@ -52,12 +52,17 @@ namespace Game.Tests.EconomyJobs
             display.arrowPrefab = new GameObject("Arrow");
             GameObject step = Body("Step", "Untagged", new Vector3(0, 0, 20), 1, true);
             step.AddComponent<StairDisable>();
-            Body("Stair", "BuildStair", new Vector3(0, 0, 20), 1, false);
+            MeshRenderer look = step.AddComponent<MeshRenderer>();
+            GameObject stair = Body("Stair", "BuildStair", new Vector3(0, 0, 20), 1, false);
 
             Engine.Run(2f);
 
             Assert.Equal(90f, display.arrowPrefab.transform.eulerAngles.y, 1);
-            Assert.False(step.activeSelf);
+            Assert.False(look.enabled);
+            stair.transform.position = new Vector3(0, 0, 40);
+            Body("Rail", "Untagged", new Vector3(0, 0, 20), 1, false);
+            Engine.Run(1f);
+            Assert.True(look.enabled);
         }
     
         [Fact]
