@@ -384,7 +384,10 @@ public struct TimeData
             return 0;
 
         float timeExit = TimeData.currentTime.timeInDays;
-        float timeEnter = SaveManager.activeSave.levels[UnityEngine.SceneManagement.SceneManager.GetActiveScene().name].timeLevelExited.timeInDays;
+        string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        if (!SaveManager.activeSave.levels.ContainsKey(sceneName))
+            return 0;
+        float timeEnter = SaveManager.activeSave.levels[sceneName].timeLevelExited.timeInDays;
 
         float res = timeExit - timeEnter;
         int intervalsPassed = 0;
@@ -490,8 +493,20 @@ public struct TimeData
         if (ta == 0f)
             return b;
 
-        a.timeInDays = ta + tb;
+        double total = PreciseDays(a) + PreciseDays(b);
+        double whole = Math.Floor(Math.Max(0.0, total));
+        DateTime time = epoch.AddDays(whole);
+        a._year = time.Year - 1;
+        a._month = time.Month - 1;
+        a._day = time.Day - 1;
+        a._hour = (float)((total - whole) * 24.0);
         return a;
+    }
+
+    private static double PreciseDays(TimeData t)
+    {
+        DateTime start = epoch.AddYears(Mathf.Clamp(t._year, -9000, 9000)).AddMonths(t._month).AddDays(t._day).AddHours(t._hour);
+        return (start - epoch).Days + (t._hour / 24.0);
     }
 
     public static TimeData operator -(TimeData a, TimeData b)
