@@ -85,6 +85,7 @@ public class TrackManager : MonoBehaviour
     public bool transitioning;
     public float transitionEnd;
     public AudioClip levelJingle;
+    Coroutine songDelay;
 
     public static MusicPlayer MusicPlayer
     {
@@ -178,29 +179,28 @@ public class TrackManager : MonoBehaviour
 
     void OnMusicTrackEnded()
     {
-        // Reads LevelSettings.instance directly, unlike the guarded properties, so it needs a
-        // LevelSettings in the scene.
-        StartCoroutine(WaitBeforeNextSong(LevelSettings.instance.timeBetweenTracks));
+        // Uses the guarded properties, so it works without a LevelSettings in the scene.
+        songDelay = StartCoroutine(WaitBeforeNextSong(timeBetweenTracks));
     }
     void CancelAnySongDelays()
     {
         // Any track switch cancels a pending WaitBeforeNextSong, so a manual change is not
         // followed by a queued auto advance.
-        StopAllCoroutines();
+        if (songDelay != null) StopCoroutine(songDelay);
     }
     IEnumerator WaitBeforeNextSong(float delay)
     {
         // Skipped while a fade is running, so a track ending mid-transition does not trigger a
         // second advance.
         if (isTransitioning) yield break;
-        if (LevelSettings.instance.autoPlay)
+        if (autoPlay)
         {
             nextSong = Time.time + delay;
             yield return new WaitForSeconds(delay);
             PlayNextSong();
         }
-        music.PrimarySource.loop = LevelSettings.instance.repeatMusic;
-        music.SecondarySource.loop = LevelSettings.instance.repeatMusic;
+        music.PrimarySource.loop = repeatMusic;
+        music.SecondarySource.loop = repeatMusic;
     }
 
     void PlayNextSong()
