@@ -117,12 +117,12 @@ public class UIDisplayBoundControl : MonoBehaviour
                 var actionNames = actionName.Split('|');
                 foreach (var variantActionName in actionNames)
                 {
-                    var controlScheme = variantActionName.Substring(0, variantActionName.IndexOf(':'));
+                    var controlScheme = variantActionName.Substring(0, variantActionName.IndexOf(':')).Trim();
                     if (deviceLayoutName.Contains(controlScheme))
                     {
                         // This reassigns only the parameter, so the field keeps the full variant
                         // string for later calls.
-                        actionName = variantActionName.Substring(variantActionName.IndexOf(':') + 1);
+                        actionName = variantActionName.Substring(variantActionName.IndexOf(':') + 1).Trim();
                         break;
                     }
                 }
