@@ -144,6 +144,9 @@ public class UIDragDropManager : MonoBehaviour
     /// </summary>
     private void Drop()
     {
+        if (!selection)
+            return;
+
         if (destination)
         {
             Stem.SoundManager.Play(selection.item.equipSound);
