@@ -28,12 +28,15 @@ public class UI_BlueprintSlot : MonoBehaviour, IPointerDownHandler, IPointerEnte
 
     void OnEnable()
     {
-        // Subscribes on every enable, and nothing here removes the handler again.
+        // Subscribes on every enable and catches up on changes missed while disabled; OnDisable
+        // removes the handler again.
         EventHandler.UpdateUI += UpdateCraftingCost;
+        UpdateCraftingCost();
     }
 
     void OnDisable()
     {
+        EventHandler.UpdateUI -= UpdateCraftingCost;
         hoverImage.gameObject.SetActive(false);
     }
 
