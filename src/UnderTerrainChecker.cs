@@ -42,7 +42,7 @@ public class UnderTerrainChecker : MonoBehaviour
                 return transform.position.y + underPadding;
             }
 
-            return terrain.SampleHeight(transform.position);
+            return terrain.SampleHeight(transform.position) + terrain.GetPosition().y;
         }
     }
 

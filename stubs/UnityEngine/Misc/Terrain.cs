@@ -75,7 +75,8 @@ namespace UnityEngine
 
         public Vector3 GetPosition() => transform.position;
 
-        public float SampleHeight(Vector3 worldPosition) => transform.position.y;
+        /// <summary>Height at the point relative to the terrain's position, as in Unity: 0 on this flat terrain.</summary>
+        public float SampleHeight(Vector3 worldPosition) => 0f;
     }
 
     /// <summary>Wind zone: values kept.</summary>
