@@ -44,7 +44,7 @@ public class Vendor_Item : MonoBehaviour
 
     public void EquipItem()
     {
-        if (!thisItem.unlocked)
+        if (!thisItem.unlocked && thisItem.craftingCost != null)
         {
             Player_ResourceManager.Instance.Purchase(thisItem.craftingCost);
         }
@@ -150,7 +150,7 @@ public class Vendor_Item : MonoBehaviour
         }
         // Cost slots follow the same rule: costSlots needs one per crafting cost entry. Child 1 is
         // the icon, child 2 the amount text.
-        for (int i = 0; i < thisItem.craftingCost.Length; i++)
+        for (int i = 0; thisItem.craftingCost != null && i < thisItem.craftingCost.Length; i++)
         {
             costSlots[i].gameObject.SetActive(true);
             costSlots[i].transform.GetChild(1).GetComponent<Image>().sprite = thisItem.craftingCost[i].resource.icon;
