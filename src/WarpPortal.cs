@@ -17,10 +17,10 @@ public class WarpPortal : MonoBehaviour
     public UnityEvent OnExit;
 
 
-    void Awake()
+    void OnEnable()
     {
         portalsInScene.Add(this);
-        // Subscribed in Awake but removed in OnDisable, so re-enabling does not subscribe again.
+        // Subscribed in OnEnable and removed in OnDisable, so each re-enable subscribes again.
         EventHandler.WarpTo += OnWarpTo;
     }
 
