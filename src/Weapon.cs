@@ -381,7 +381,9 @@ public class Weapon : Equipable
 
 
         if (PhaseChanged()) {
+            Color newPhase = currentPhase;
             HandlePhaseChange();
+            lastPhase = newPhase;
         }
         if (isCharging) {
             HandleCharging();
@@ -489,9 +491,8 @@ public class Weapon : Equipable
         // Charging reads its phase colour from the charge curve using charge progress; all other
         // states read the attack curve using normalTime.
         currentPhase = isCharging ? currentAttack.GetChargePhase(chrgeLerp) : currentAttack.GetCurrentPhase(normalTime);   
-        // A changed colour is reported once only, because lastPhase is updated straight away.
+        // A changed colour is reported once only, because Use updates lastPhase after handling it.
         bool changed = currentPhase != lastPhase;
-        lastPhase = currentPhase;
 
 
         return changed;
