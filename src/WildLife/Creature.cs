@@ -193,6 +193,7 @@ namespace WildLife
             // skipped so their despawn is not interrupted.
             if (m_StopWhenInvisible && state != State.Hiding)
             {
+                StopCoroutine("Behaviour");
                 StartCoroutine("Behaviour");
             }
         }
@@ -379,6 +380,7 @@ namespace WildLife
         protected bool CheckForPreys() //Also tells if it can chase.
         {
             float fleeDirSqrMagnitude = m_PreyDetectionRange * m_PreyDetectionRange; //Just a comparison value.
+            _currentPrey = null;
             foreach (Creature Rabbit in AllRabbits)
             {
                 if (Rabbit.state != State.Hiding)
@@ -399,8 +401,8 @@ namespace WildLife
                     }
                 }
             }
-            // _currentPrey stays set from an earlier chase until Stop clears it, so a stale prey
-            // can start another Chase here.
+            // _currentPrey is cleared at the start of each search, so only a prey found above
+            // can start a Chase here.
             if (_currentPrey != null)
             {
                 Chase();
