@@ -56,5 +56,30 @@ namespace Game.Tests.BuildingJobs
             Assert.Equal(10, wallet.resources[0].amount);
             Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
         }
+
+        [Fact]
+        public void AStyleWhoseFirstCostIsShortStaysLockedThoughItsLaterCostIsCovered()
+        {
+            Player_ResourceManager wallet = BuildWorld.Make(20);
+            Scriptable_Resource gold = ScriptableObject.CreateInstance<Scriptable_Resource>();
+            wallet.resources = new[] { wallet.resources[0], new Cost { resource = gold, amount = 0 } };
+            Foundation piece = BuildWorld.Place(new Vector3(0, 0.7f, 0));
+            Style stone = piece.styleLibrary.styles[1];
+            Style dear = new Style { name = stone.name, skins = stone.skins, cost = new[] { new Cost { resource = gold, amount = 5 }, new Cost { resource = BuildWorld.Wood, amount = 8 } } };
+            ButtonPrefab button = null;
+            Engine.Build(() =>
+            {
+                BuildingEdit edit = new GameObject("BuildingEdit").AddComponent<BuildingEdit>();
+                edit.editUIGroup = new GameObject("EditUI");
+                edit.curObjectConstruct = piece;
+                edit.enabled = false;
+                button = ShopButton(dear, null);
+                button.costSlots = new[] { button.costSlots[0], Object.Instantiate(button.costSlots[0]) };
+            });
+            Engine.Step(0.05f);
+
+            Click(button);
+            Assert.Equal((piece.styleLibrary.styles[0].name, 20), (piece.currentStyle.name, wallet.resources[0].amount));
+        }
     }
 }
