@@ -149,6 +149,17 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
+        public void BerriesPickedPastAFullHotbarStackStayInThePouch()
+        {
+            Play();
+            Drop("BlueBerry", 15);
+            Program.Run(2f);
+            Assert.Equal(10, Player.Instance.items[0].worldItem.curStack);
+            Assert.Equal(5, Player_ResourceManager.Instance.GetResourceAmount(Resource("BlueBerry"), false));
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
         public void AnUnlockerOpensTheFarmPlotAndARewardUnlocksTheSecondHairStyle()
         {
             Play();
