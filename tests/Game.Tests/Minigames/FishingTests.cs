@@ -163,6 +163,18 @@ namespace Game.Tests.MinigamesJobs
         }
 
         [Fact]
+        public void MissingTheLastCritAtTheFailLimitLosesTheFish()
+        {
+            Pond();
+            CastAndWaitForBite();
+            With(FishingController.Instance, "maxFails", 1);
+            Play(c => c.Time < 1f);
+            Engine.Run(1f);
+            Assert.Equal(MinigameState.Lose, FishingController.GameState);
+            Assert.Equal(0, backpack.GetResourceAmount(fish) + backpack.GetResourceAmount(bigFish));
+        }
+
+        [Fact]
         public void PressingOnABadCritLosesAndLeavesTheFish()
         {
             Pond();
