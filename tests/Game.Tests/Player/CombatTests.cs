@@ -33,6 +33,20 @@ namespace Game.Tests.PlayerJobs
         }
     
         [Fact]
+        public void TheCritOfAChainedSwingEndsWithItsActivePhase()
+        {
+            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, PlayerRig.Sword()));
+            PlayerRig.Run(0.1f);
+            Weapon sword = (Weapon)rig[0];
+            rig.Press("Attack");
+            PlayerRig.StepUntil(() => sword.CurrentAttackPhase == AttackPhases.Crit);
+            rig.Press("Attack");
+
+            PlayerRig.StepUntil(() => sword.currentAttack == sword.basicAttacks[1] && sword.CurrentAttackPhase == AttackPhases.Crit);
+            Assert.False(sword.isCrit);
+        }
+
+        [Fact]
         public void ASkillUsesItsSpecialAttackIfAffordableThenWaitsOutTheCooldown()
         {
             Scriptable_Resource ore = ScriptableObject.CreateInstance<Scriptable_Resource>();
