@@ -78,5 +78,28 @@ namespace Game.Tests.PlayerJobs
             Assert.Equal(States.Rolling, PlayerInfo.playerState);
             Assert.False(rod.line.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void ACastFindsAPondWhoseWaterIsAChildOfTheZone()
+        {
+            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, Rod()));
+            FishingPatternRewardGroup group = new FishingPatternRewardGroup();
+            EngineTest.Set(group, "pattern", ScriptableObject.CreateInstance<FishingPattern>());
+            Engine.Build(() =>
+            {
+                GameObject pond = new GameObject("Pond");
+                BoxCollider water = PlayerRig.Box("Water", new Vector3(0f, 0.5f, 3f), new Vector3(4f, 1f, 4f));
+                water.gameObject.layer = 4;
+                water.transform.SetParent(pond.transform);
+                FishingZone zone = pond.AddComponent<FishingZone>();
+                EngineTest.Set(zone, "fishParticles", new ParticleSystem[0]);
+                EngineTest.Set(zone, "patternRewards", new List<FishingPatternRewardGroup> { group });
+            });
+            PlayerRig.Run(0.1f);
+            rig["Attack"].Raise(1f);
+
+            PlayerRig.StepUntil(() => FishingController.GameState != MinigameState.Setup);
+            Assert.Equal(MinigameState.Pregame, FishingController.GameState);
+        }
     }
 }
