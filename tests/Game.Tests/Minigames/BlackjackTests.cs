@@ -151,5 +151,20 @@ namespace Game.Tests.MinigamesJobs
             table.CloseUI();
             Assert.Equal(80, Gold);
         }
+
+        [Fact]
+        public void ClosingMidRoundLeavesNoStaleHitToForfeitTheNextBet()
+        {
+            Table();
+            Deal(2, 10, 10);
+            Engine.Run(1f, 0.05f);
+            table.CloseUI();
+            table.OpenUI();
+            table.IncreasePot();
+            table.hitButton.onClick.Invoke();
+            Engine.Run(1f, 0.05f);
+            table.CloseUI();
+            Assert.Equal(90, Gold);
+        }
     }
 }
