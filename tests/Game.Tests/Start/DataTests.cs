@@ -177,5 +177,20 @@ namespace Game.Tests.StartJobs
             Assert.True(DataBase_Manager.CosmeticDataBase.CosmeticIsUnlocked(CosmeticType.Hair, 1));
             Assert.Equal("", errors);
         }
+
+        [Fact]
+        public void AnUnlockerPastAnAlreadyOpenConstructStillOpensTheNextOne()
+        {
+            Play();
+            StyleLibrary fence = DataBase_Manager.ConstructDB.GetConstructByName("FenceStyles");
+            StyleLibrary farm = DataBase_Manager.ConstructDB.GetConstructByName("FarmStyles");
+            DatabaseItemUnlocker unlocker = null;
+            Engine.Build(() => (unlocker = new GameObject("Blueprint").AddComponent<DatabaseItemUnlocker>()).unlockedConstructs = new[] { fence, farm });
+
+            unlocker.UnlockAll();
+
+            Assert.True(DataBase_Manager.ConstructDataBase[farm]);
+            Assert.Equal("", errors);
+        }
     }
 }
