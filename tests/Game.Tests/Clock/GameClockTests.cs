@@ -40,5 +40,12 @@ namespace Game.Tests.ClockJobs
             Assert.Equal("12:00AM", new TimeData().GetFormatHourString());
             Assert.Equal("13:45", new TimeData(0, 0, 0, 13.75f).GetFormatHourString(true));
         }
+
+        [Fact]
+        public void AnHourAddedToA2019DateLandsOnTheNextHour()
+        {
+            TimeData later = new TimeData(2018, 3, 20, 10f) + new TimeData(0, 0, 0, 1f);
+            Assert.Equal(new TimeData(2018, 3, 20, 11f), later);
+        }
     }
 }
