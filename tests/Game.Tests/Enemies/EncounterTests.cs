@@ -111,6 +111,28 @@ namespace Game.Tests.EnemiesJobs
         }
 
         [Fact]
+        public void ASpawnStartedDuringAnotherTelegraphBringsASecondEnemy()
+        {
+            EnemyRig.FakePlayer(new Vector3(0, 0, 3));
+            var prefab = EnemyRig.Enemy(Vector3.zero);
+            prefab.transform.SetParent(EnemyRig.Prefab("Enemies").transform);
+            EnemySpawner spawner = null;
+            Engine.Build(() =>
+            {
+                var go = new GameObject("Spawner");
+                go.AddComponent<RespawnHandler>();
+                spawner = go.AddComponent<EnemySpawner>();
+                spawner.enemyPrefab = prefab;
+                spawner.activeRadius = 10;
+                spawner.spawnInterval = spawner.telegraphTime = 0.5f;
+                spawner.spawnPoints = new[] { new GameObject("Point").transform };
+                spawner.waitParticles = spawner.spawnParticles = EnemyRig.Prefab("Dust").AddComponent<ParticleSystem>();
+            });
+            Engine.Run(1.2f);
+            Assert.Equal(2, spawner.pool.FindAll(e => e.gameObject.activeSelf).Count);
+        }
+
+        [Fact]
         public void RespawnComesBackOnceAfterItsInGameTime()
         {
             Engine.Build(() =>
