@@ -80,5 +80,31 @@ namespace Game.Tests.EconomyJobs
             Engine.Run(3f, 0.05f);
             Assert.Equal(2, spawner.currentAmount);
         }
+
+        [Fact]
+        public void APooledRollThatMatchesNoEntryLeavesItsPointFree()
+        {
+            LoadIsland(8.1f, 1f);
+            GameObject shell = new GameObject("Shell");
+            shell.SetActive(false);
+            MineableResourceSpawnRandomizer spawner = null;
+            Random.InitState(1);
+            Engine.Build(() =>
+            {
+                spawner = Ui<MineableResourceSpawnRandomizer>("Beach");
+                spawner.useResourcePool = true;
+                spawner.resourcePool = new[] { new ResourcePool { resourcePrefab = shell.AddComponent<RandomlySpawnedResource>(), maxSpawnChance = 51 } };
+                spawner.spawnedObjectHolder = new GameObject("Spawned").transform;
+                spawner.spawnTransformHolder = new GameObject("Points").transform;
+                for (int i = 0; i < 4; i++)
+                {
+                    new GameObject("Point" + i).transform.SetParent(spawner.spawnTransformHolder);
+                }
+                spawner.maxAmount = 4;
+                spawner.respawnTime = new TimeData(0, 0, 0, 1f);
+            });
+            Engine.Run(1f, 0.05f);
+            Assert.Equal(spawner.spawnedObjectHolder.childCount, spawner.currentAmount);
+        }
     }
 }
