@@ -43,6 +43,20 @@ namespace Game.Tests.MinigamesJobs
         }
 
         [Fact]
+        public void ASongWaitPendingInTheOldZoneDoesNotPlayOverTheNewZone()
+        {
+            AmbienceZone meadow = Zone("Meadow", true, Clip("Birds"), null, new TrackList { new TrackSettings { track = Clip("Song", 1f), fadeType = FadeType.FadeInTo } });
+            meadow.timeBetweenTracks = 2;
+            AmbienceZone cave = Zone("Cave", false, Clip("Drips"), null, new TrackList { new TrackSettings { track = Clip("Echo", 200f), fadeType = FadeType.FadeInTo } });
+            Engine.Run(2.5f);
+            cave.PlayTracks();
+            cave.TrackActiveZones(1);
+            Engine.Run(2f);
+            Assert.Equal("Echo:1", Now(AmbienceZone.carryOverMusicPlayer.PrimarySource));
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
         public void LeavingAndReenteringAZoneDuringItsFadeStillFadesItIn()
         {
             AmbienceZone meadow = Zone("Meadow", true, Clip("Birds"), Clip("Crickets"), new TrackList());
