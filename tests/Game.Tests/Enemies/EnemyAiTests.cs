@@ -160,6 +160,17 @@ namespace Game.Tests.EnemiesJobs
             Assert.True(enemy.TauntReady);
         }
 
+        [Fact]
+        public void AnEnemyWithNoTargetYetStillDiesWhenItFallsIntoTheAbyss()
+        {
+            var enemy = EnemyRig.Enemy(Vector3.zero);
+            enemy.vision.target = null;
+            Engine.Step(1f / 30f);
+            enemy.transform.position = new Vector3(0, -150, 0);
+            Engine.Run(0.1f);
+            Assert.Equal(0, enemy.health.HP);
+        }
+
         private static HitInformation HitFrom(Vector3 from, Enemy_Navmesh victim, float force, bool crit = false)
         {
             var attacker = new GameObject("Attacker");
