@@ -149,6 +149,17 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
+        public void BerriesPickedPastAFullHotbarStackStayInThePouch()
+        {
+            Play();
+            Drop("BlueBerry", 15);
+            Program.Run(2f);
+            Assert.Equal(10, Player.Instance.items[0].worldItem.curStack);
+            Assert.Equal(5, Player_ResourceManager.Instance.GetResourceAmount(Resource("BlueBerry"), false));
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
         public void AnUnlockerOpensTheFarmPlotAndARewardUnlocksTheSecondHairStyle()
         {
             Play();
@@ -164,6 +175,21 @@ namespace Game.Tests.StartJobs
 
             Assert.True(DataBase_Manager.ConstructDataBase[farm]);
             Assert.True(DataBase_Manager.CosmeticDataBase.CosmeticIsUnlocked(CosmeticType.Hair, 1));
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void AnUnlockerPastAnAlreadyOpenConstructStillOpensTheNextOne()
+        {
+            Play();
+            StyleLibrary fence = DataBase_Manager.ConstructDB.GetConstructByName("FenceStyles");
+            StyleLibrary farm = DataBase_Manager.ConstructDB.GetConstructByName("FarmStyles");
+            DatabaseItemUnlocker unlocker = null;
+            Engine.Build(() => (unlocker = new GameObject("Blueprint").AddComponent<DatabaseItemUnlocker>()).unlockedConstructs = new[] { fence, farm });
+
+            unlocker.UnlockAll();
+
+            Assert.True(DataBase_Manager.ConstructDataBase[farm]);
             Assert.Equal("", errors);
         }
     }
