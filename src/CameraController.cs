@@ -27,7 +27,7 @@ public class CameraController : MonoBehaviour
     
     /// <summary>
     /// Multiplier for orbit and pan speed; 5 by default, dropped to 1 while
-    /// IncreaseSpeedModifier(true) is in effect.
+    /// UseSlowSpeed(true) is in effect.
     /// </summary>
     private float modifier = 5;
 
@@ -238,10 +238,10 @@ public class CameraController : MonoBehaviour
         orbitDirection.y = -direction.x;
     }
 
-    public void IncreaseSpeedModifier(bool b)
+    public void UseSlowSpeed(bool slow)
     {
         // true selects the slow rate of 1 and false the default rate of 5.
-        modifier = b ? 1 : 5;
+        modifier = slow ? 1 : 5;
     }
 
     public void Zoom()

@@ -23,7 +23,7 @@ public class CheddarHighlightManager : MonoBehaviour
 
     private static List<CheddarHighlightOutlineData> outlineData = new List<CheddarHighlightOutlineData>();
 
-    private const float TAU = .70711f;
+    private const float INV_SQRT2 = .70711f;
 
     #region OutlineDataProperties
     /// <summary>

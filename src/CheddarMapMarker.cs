@@ -73,9 +73,9 @@ public class CheddarMapMarker : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		while (true)
 		{
 			// Each tick is 0.15 s, so the default hold of 2 needs 14 ticks (2.1 s).
-			const float TENTH_OF_A_SECOND = .15f;
-			yield return new WaitForSeconds(TENTH_OF_A_SECOND);
-			_removeButtonProgress += TENTH_OF_A_SECOND;
+			const float HOLD_TICK = .15f;
+			yield return new WaitForSeconds(HOLD_TICK);
+			_removeButtonProgress += HOLD_TICK;
 			// Fill goes from 0 to 1 over the hold, as a progress indicator.
 			m_image.fillAmount = _removeButtonProgress / m_rightClickHoldTime;
 		}

@@ -88,9 +88,9 @@ public class LightningAttack : MonoBehaviour, IProjectile
     }
 
     /// <summary>
-    /// This sets the blockers mask that stops the ray, not the damage layers.
+    /// This sets the blockers mask that stops the ray.
     /// </summary>
-    public void SetTargetLayers(LayerMask mask)
+    public void SetBlockers(LayerMask mask)
     {
         blockers = mask;
     }

@@ -26,7 +26,7 @@ public class Occluder : MonoBehaviour
     [SerializeField] [Range(0, 1)] private float distanceScore;
     [SerializeField] [Range(0, 1)] private float angleScore;
     public float target = -1;
-    private float targetLastFrame = -1;
+    private float alphaLastFrame = -1;
     public Collider[] occlusionColliders;
     [SerializeField] private MeshRenderer[] _meshRenderers;
     [SerializeField] [Range(0, 1)] private float[] alphaVals;
@@ -777,12 +777,12 @@ public class Occluder : MonoBehaviour
             }
         }
         alpha = Mathf.MoveTowards(alpha, t, fadeSpeed * Time.deltaTime);
-        // targetLastFrame actually stores the previous alpha, so this detects the frame alpha
+        // alphaLastFrame stores the previous alpha, so this detects the frame alpha
         // arrives at or leaves t.
-        bool fadeDownCompleted = alpha == t && targetLastFrame != t;
-        bool fadeUpCompleted = alpha != t && targetLastFrame == t;
+        bool fadeDownCompleted = alpha == t && alphaLastFrame != t;
+        bool fadeUpCompleted = alpha != t && alphaLastFrame == t;
         changeInteractorState = fadeDownCompleted || fadeUpCompleted || hasHalfFade;
-        targetLastFrame = alpha;
+        alphaLastFrame = alpha;
         // Cleared every frame, so it reflects only the renderers examined this call.
         hasHalfFade = false;
     }
@@ -890,10 +890,10 @@ public class Occluder : MonoBehaviour
         }
         // Runs once per frame, after all renderers have been stepped.
         alpha = Mathf.MoveTowards(alpha, t, fadeSpeed * Time.deltaTime);
-        bool fadeDownCompleted = alpha == t && targetLastFrame != t;
-        bool fadeUpCompleted = alpha != t && targetLastFrame == t;
+        bool fadeDownCompleted = alpha == t && alphaLastFrame != t;
+        bool fadeUpCompleted = alpha != t && alphaLastFrame == t;
         changeInteractorState = fadeDownCompleted || fadeUpCompleted;
-        targetLastFrame = alpha;
+        alphaLastFrame = alpha;
     }
     public void ChangeFadeSources(FadeSource add, FadeSource remove = FadeSource.None)
     {

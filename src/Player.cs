@@ -1012,7 +1012,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
 
     public void ModifyCameraSpeeds(InputAction.CallbackContext value)
     {
-        CameraController.Instance.IncreaseSpeedModifier(value.performed);
+        CameraController.Instance.UseSlowSpeed(value.performed);
     }
 
     public void OnPan(InputAction.CallbackContext value)
@@ -1834,19 +1834,19 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
     {
         // The snap point comes from the item's holder type; a missing snap point makes the
         // Instantiate below throw.
-        ItemSnapPoint dam = FindSnapPoint(item.Item.holder);
+        ItemSnapPoint snapPoint = FindSnapPoint(item.Item.holder);
         Equipable equip =
                 Instantiate(
                     item.Item,
-                    dam.follower.position,
-                    dam.follower.rotation,
-                    dam.follower); //Spawn from on player based snap points
+                    snapPoint.follower.position,
+                    snapPoint.follower.rotation,
+                    snapPoint.follower); //Spawn from on player based snap points
 
         // The slot entry is replaced outright, so any previous world item here must already be
         // unequipped or it is orphaned.
         items[slot] = new EquippedItem(item, equip);
         equip.slot = slot;                      //Equips it in the item holding slot
-        equip.transform.SetParent(dam.follower);   //Sets the parent to the correct holder on the character
+        equip.transform.SetParent(snapPoint.follower);   //Sets the parent to the correct holder on the character
         equip.transform.localPosition = Vector3.zero;                     //Sets the position correctly
         equip.transform.localRotation = Quaternion.identity;              //Sets the rotation correctly
         // Spawned items start hidden; selecting them is what shows them.

@@ -20,9 +20,9 @@ public class SaveLoadMask_Helper : MonoBehaviour
         result = A | B;
     }
     
-    public void BitNAND()
+    public void BitAndNot()
     {
-        // Despite the name, this keeps the bits of A that are not set in B.
+        // Keeps the bits of A that are not set in B.
         result = A & ~B;
     }
 }

@@ -134,9 +134,9 @@ public class TradeBoat : MonoBehaviour
     public void CheckUnlockedItem(ItemProfile item)
     {
         // Only weapons shown on the boat trigger a remark; scrolls are never checked.
-        foreach (ItemProfile itemkvp in activeWeaponItems)
+        foreach (ItemProfile weapon in activeWeaponItems)
         {
-            if (itemkvp == item)
+            if (weapon == item)
             {
                 npcScript.PopulateRemark(npcScript.ConstructPurchaseSentence(item.name));
                 return;

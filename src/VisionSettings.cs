@@ -15,10 +15,10 @@ public class VisionSettings : MonoBehaviour
     public Vector3 lastKnownPosition = Vector3.zero;
 
     /// <summary>
-    /// Despite the name this is a world position: the eyes transform if set, else the offset taken
+    /// A world position: the eyes transform if set, else the offset taken
     /// into world space.
     /// </summary>
-    Vector3 localEyeOffset => eyes ? eyes.transform.position : transform.TransformPoint(eyeOffset);
+    Vector3 eyePosition => eyes ? eyes.transform.position : transform.TransformPoint(eyeOffset);
     Transform checker => eyes ? eyes : transform;
     /// <summary>
     /// Effective sight distance, e.g. 20 plus a modifier of 5 gives 25.
@@ -46,7 +46,7 @@ public class VisionSettings : MonoBehaviour
         if (target == null)
             return false;
 
-        var myPosition = localEyeOffset;
+        var myPosition = eyePosition;
         // Aims one unit above the target's pivot, and the same point is used for both the range
         // test and the line of sight.
         var otherPosition = target.position + Vector3.up;
@@ -70,8 +70,8 @@ public class VisionSettings : MonoBehaviour
     void OnDrawGizmosSelected()
     {
         Gizmos.color = new Color(1, 1, 1, 1f);
-        Gizmos.DrawSphere(localEyeOffset + transform.right * 0.05f, 0.05f);
-        Gizmos.DrawSphere(localEyeOffset + -transform.right * 0.05f, 0.05f);
+        Gizmos.DrawSphere(eyePosition + transform.right * 0.05f, 0.05f);
+        Gizmos.DrawSphere(eyePosition + -transform.right * 0.05f, 0.05f);
 
         var halfFov = FOV / 2;
         // The cone arc is drawn as 12 segments, e.g. 7.5 degrees each for a 90 degree FOV.
@@ -86,7 +86,7 @@ public class VisionSettings : MonoBehaviour
             var angle = (90f - halfFov + FOV * i) * Mathf.Deg2Rad;
             var m = new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle));
             m = checker.TransformDirection(m);
-            Gizmos.DrawRay(localEyeOffset, m * range);
+            Gizmos.DrawRay(eyePosition, m * range);
         }
 
         for (var i = 0; i < 12; i++)
@@ -99,18 +99,18 @@ public class VisionSettings : MonoBehaviour
             var outerPoint = new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle));
             outerPoint = checker.TransformDirection(outerPoint) * range;
 
-            Gizmos.DrawLine(localEyeOffset + innerPoint, localEyeOffset + outerPoint);
+            Gizmos.DrawLine(eyePosition + innerPoint, eyePosition + outerPoint);
         }
 
         if (target)
         {
             Gizmos.color = Color.blue;
-            Gizmos.DrawLine(localEyeOffset, lastKnownPosition);
+            Gizmos.DrawLine(eyePosition, lastKnownPosition);
             Gizmos.DrawSphere(lastKnownPosition, 0.25f);
 
             // Calling CheckForPlayer here also updates lastKnownPosition while the gizmo is drawn.
             Gizmos.color = CheckForPlayer() ? Color.green : Color.red;
-            Gizmos.DrawLine(localEyeOffset, target.position);
+            Gizmos.DrawLine(eyePosition, target.position);
         }
     }
 }

@@ -95,15 +95,15 @@ public class WateringCan : Weapon
 
     public override bool HasAttack(AttackType type)
     {
-        var uno = base.HasAttack(type);
+        var hasAttack = base.HasAttack(type);
 
         // The empty notice appears only when the base weapon has the attack; with water remaining,
         // the base result is returned unchanged.
-        if(currentWater == 0 & uno)
+        if(currentWater == 0 & hasAttack)
         {
             InventoryUI.Instance.CreateNotification("Watering can is empty");
             return false;
         }
-        return uno;
+        return hasAttack;
     }
 }
