@@ -18,7 +18,7 @@ using Random = UnityEngine.Random;
 public class Enemy_Navmesh : MonoBehaviour, IKillable
 {
    #region Enemy Descriptor
-   public  const  int  COMABT_SIGHT_INCREASE = 3;
+   public  const  int  COMBAT_SIGHT_INCREASE = 3;
    public string enemyType;
 
     #region Enemy Settings
@@ -650,7 +650,7 @@ public class Enemy_Navmesh : MonoBehaviour, IKillable
 
         // Combat widens sight by the fixed modifier; hunting and leaving an encounter reset it to
         // 0.
-        vision.rangeModifier = COMABT_SIGHT_INCREASE;
+        vision.rangeModifier = COMBAT_SIGHT_INCREASE;
     }
 
     public void EnterHunt()

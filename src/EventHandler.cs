@@ -258,10 +258,9 @@ public static event LoadPlantHandler LoadPlants;
     }
     public static event GenericHandler AfterBuildingLoad;
     /// <summary>
-    /// Raises AfterBuildingLoad. The raiser name is spelled OnAfterBuilingLoad, and callers must
-    /// use that spelling.
+    /// Raises AfterBuildingLoad.
     /// </summary>
-    public static void OnAfterBuilingLoad() => AfterBuildingLoad?.Invoke();
+    public static void OnAfterBuildingLoad() => AfterBuildingLoad?.Invoke();
 
     //Misc Info
     public static int SaveMiscLevelSubs
@@ -290,8 +289,8 @@ public static event LoadPlantHandler LoadPlants;
 
 #region level
 
-public delegate void PostionDirecionRequestHandler(Transform t);
-public static event PostionDirecionRequestHandler AutoInteractionCheck;
+public delegate void PositionDirectionRequestHandler(Transform t);
+public static event PositionDirectionRequestHandler AutoInteractionCheck;
     public static int AutoInteractionCheckSubs => AutoInteractionCheck == null ? 0 : AutoInteractionCheck.GetInvocationList().Length;
 
     public static void OnAutoInteractionCheck(Transform t) => AutoInteractionCheck?.Invoke(t);
@@ -323,10 +322,9 @@ public static int CursorChangeSubs => CursorChange == null ? 0 : CursorChange.Ge
     public static event GenericHandler SaveRestoredStructure;
     public static event GenericHandler LoadRestoredStructure;
     /// <summary>
-    /// Raises SaveRestoredStructure. The method name is spelled OnSaveRestoredStrucutre, and
-    /// callers must use that spelling.
+    /// Raises SaveRestoredStructure.
     /// </summary>
-    public static void OnSaveRestoredStrucutre() => SaveRestoredStructure?.Invoke();
+    public static void OnSaveRestoredStructure() => SaveRestoredStructure?.Invoke();
     public static void OnLoadRestoredStructure() => LoadRestoredStructure?.Invoke();
 
 
@@ -376,7 +374,7 @@ public static event PlantAllCropHandler PlantAllCrop;
     /// This is a plain delegate field like PrePlacedCheck, so assigning it with = drops every
     /// existing harvest handler. It is raised through OnHarvest.
     /// </summary>
-    public static PostionDirecionRequestHandler HarvestCrop;
+    public static PositionDirectionRequestHandler HarvestCrop;
 
     public static void OnHarvest(Transform t) => HarvestCrop?.Invoke(t);
 
@@ -480,8 +478,8 @@ public static event DropHandler Drop;
 
     //Hotbar Events
 
-    public delegate void EquipItemHanlder(ItemProfile item, int slot);
-public static event EquipItemHanlder EquipItem;
+    public delegate void EquipItemHandler(ItemProfile item, int slot);
+public static event EquipItemHandler EquipItem;
     public static void OnEquipItem(ItemProfile item, int slot) => EquipItem?.Invoke(item, slot);
     public delegate void AfterEquipHandler(ItemProfile prof);
 
@@ -562,10 +560,9 @@ public static void OnSecondaryAbility(bool state, ItemProfile profile, int i) =>
 public delegate void SecondaryAbilityFillHandler(float fill);
 public static event SecondaryAbilityFillHandler SecondaryAbilityFill;
 /// <summary>
-/// Raises SecondaryAbilityFill. The method name is spelled OnSecondaryAbiliyFill, and callers must
-/// use that spelling.
+/// Raises SecondaryAbilityFill.
 /// </summary>
-public static void OnSecondaryAbiliyFill(float fill) => SecondaryAbilityFill?.Invoke(fill);
+public static void OnSecondaryAbilityFill(float fill) => SecondaryAbilityFill?.Invoke(fill);
     #endregion Player
 
 public static event IntSelectHandler GlobalFadeChange;

@@ -1275,7 +1275,7 @@ public static class SaveManager
 			if ((mask & SaveLoadMask.RestoredStructures) != (SaveLoadMask)0)
 			{
 				step = "RESTORED STRUCTURES";
-				EventHandler.OnSaveRestoredStrucutre();
+				EventHandler.OnSaveRestoredStructure();
 				activeSave.levels[activeSceneName].restoredStrucures = restoredStrucures;
 			}
 		}
@@ -1720,11 +1720,11 @@ public static class SaveManager
 		}
 		try
 		{
-			EventHandler.OnAfterBuilingLoad();
+			EventHandler.OnAfterBuildingLoad();
 		}
 		catch (Exception ex4)
 		{
-			Debug.LogErrorFormat("OnAfterBuilingLoad Fails: {0}", new object[]
+			Debug.LogErrorFormat("OnAfterBuildingLoad Fails: {0}", new object[]
 			{
 				ex4
 			});

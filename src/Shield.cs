@@ -104,7 +104,7 @@ public class Shield : Equipable
     private void Update()
     {
         Recharge();
-        EventHandler.OnSecondaryAbiliyFill(SecondaryCoolDown);
+        EventHandler.OnSecondaryAbilityFill(SecondaryCoolDown);
     }
 
     public void AbsorbDamage(ref HitInformation info, bool blocking = true)

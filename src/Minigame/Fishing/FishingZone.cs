@@ -13,8 +13,8 @@ namespace Minigame.Fishing
         /// Every enabled zone receives the check. Only the zone that owns the collider (on itself
         /// or as its fishing collider) responds, writing itself back through the ref.
         /// </summary>
-        public delegate void FishingZoneCheckHanlder(Collider col, ref FishingZone zone);
-        public static event FishingZoneCheckHanlder FishingZoneCheck;
+        public delegate void FishingZoneCheckHandler(Collider col, ref FishingZone zone);
+        public static event FishingZoneCheckHandler FishingZoneCheck;
 
         public static void OnFishingZoneCheck(Collider col, ref FishingZone zone)
         {

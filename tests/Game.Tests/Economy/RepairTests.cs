@@ -40,7 +40,7 @@ namespace Game.Tests.EconomyJobs
             bridge.GetComponent<InteractableObject>().BeginInteraction();
             Assert.True(bridge.upgradeButton.interactable);
             bridge.upgradeButton.onClick.Invoke();
-            EventHandler.OnSaveRestoredStrucutre();
+            EventHandler.OnSaveRestoredStructure();
 
             Assert.Equal(5, Amount(wood));
             Assert.True(bridge.repairedObj.activeSelf);
