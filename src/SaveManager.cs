@@ -310,9 +310,9 @@ public static class SaveManager
 				}
 			}
 		}
-		catch (IOException ex2)
+		catch (IOException ex)
 		{
-			Debug.LogError("Failed to access save folder " + GetBaseSaveFolder() + ": " + ex2.Message);
+			Debug.LogError("Failed to access save folder " + GetBaseSaveFolder() + ": " + ex.Message);
 		}
 		return directories;
 	}
@@ -712,9 +712,9 @@ public static class SaveManager
 				}
 				return ReadFile(fileInfo2.FullName);
 			}
-			catch (Exception ex2)
+			catch (Exception backupError)
 			{
-				Debug.LogFormat("{1} BACKUP READ ERROR{0}", ex2, folder.Name);
+				Debug.LogFormat("{1} BACKUP READ ERROR{0}", backupError, folder.Name);
 			}
 			return null;
 		}
@@ -931,13 +931,13 @@ public static class SaveManager
 				if (InventoryUI.Instance)
 					InventoryUI.Instance.CreateNotification("Game Saved");
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Debug.LogFormat("SAVE WRITE ERROR. NO BACKUP MADE: {0}", ex2);
-				ErrorLogger.LogMessage("SAVE WRITE ERROR. NO BACKUP MADE: {0}" + ex2);
+				Debug.LogFormat("SAVE WRITE ERROR. NO BACKUP MADE: {0}", ex);
+				ErrorLogger.LogMessage("SAVE WRITE ERROR. NO BACKUP MADE: {0}" + ex);
 				Debug.LogFormat("Writing over bad save with backup", new object[0]);
 				ErrorLogger.LogMessage("Writing over bad save with backup");
-				ErrorLogger.LogMessage(string.Format("File Write: {0} | {1}", saveSource, ex2));
+				ErrorLogger.LogMessage(string.Format("File Write: {0} | {1}", saveSource, ex));
 				if (InventoryUI.Instance)
 					InventoryUI.Instance.CreateNotification("Game Save Failed");
 			}
@@ -1026,9 +1026,9 @@ public static class SaveManager
 				activeSave.playerData.equipedIndexes = playerData.equipedIndexes;
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex2));
+			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex));
 		}
 		sequence = "EQUIPMENT";
 		if ((mask & SaveLoadMask.PlayerEquipment) != (SaveLoadMask)0)
@@ -1037,57 +1037,57 @@ public static class SaveManager
 			{
 				activeSave.playerData.equipment = playerData.equipment;
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - HOTBAR | {1}", sequence, ex3));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - HOTBAR | {1}", sequence, ex));
 			}
 			try
 			{
 				activeSave.playerData.stacks = playerData.stacks;
 			}
-			catch (Exception ex4)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - STACKS | {1}", sequence, ex4));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - STACKS | {1}", sequence, ex));
 			}
 			try
 			{
 				activeSave.playerData.primary = playerData.primary;
 			}
-			catch (Exception ex5)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - PRIMARY | {1}", sequence, ex5));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - PRIMARY | {1}", sequence, ex));
 			}
 			try
 			{
 				activeSave.playerData.secondary = playerData.secondary;
 			}
-			catch (Exception ex6)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - SECONDARY | {1}", sequence, ex6));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - SECONDARY | {1}", sequence, ex));
 			}
 			try
 			{
 				activeSave.playerData.backPackItem = playerData.backPackItem;
 			}
-			catch (Exception ex7)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - BACKPACK ITEM | {1}", sequence, ex7));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - BACKPACK ITEM | {1}", sequence, ex));
 			}
 			try
 			{
 				activeSave.playerData.backPackLvl = playerData.backPackLvl;
 			}
-			catch (Exception ex8)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - BACKPACK LVL | {1}", sequence, ex8));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - BACKPACK LVL | {1}", sequence, ex));
 			}
 			try
 			{
 				activeSave.playerData.backPackLvl = playerData.backPackLvl;
 			}
-			catch (Exception ex9)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - BACKPACK LVL | {1}", sequence, ex9));
+				ErrorLogger.LogMessage(string.Format("PLAYER LOAD ERROR: {0} - BACKPACK LVL | {1}", sequence, ex));
 			}
 		}
 		sequence = "HEALTH";
@@ -1099,9 +1099,9 @@ public static class SaveManager
 				activeSave.playerData.hunger = playerData.hunger;
 			}
 		}
-		catch (Exception ex10)
+		catch (Exception ex)
 		{
-			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex10));
+			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex));
 			activeSave.playerData.health = 100f;
 			activeSave.playerData.hunger = 100f;
 		}
@@ -1113,9 +1113,9 @@ public static class SaveManager
 				activeSave.playerData.resources = playerData.resources;
 			}
 		}
-		catch (Exception ex11)
+		catch (Exception ex)
 		{
-			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex11));
+			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex));
 		}
 	}
 
@@ -1127,9 +1127,9 @@ public static class SaveManager
 			MakeDatabaseDictionaries(ref step);
 			activeSave.dataBases = dataBases;
 		}
-		catch (Exception arg)
+		catch (Exception ex)
 		{
-			string text = string.Format("DATABASE {0} SAVE ERROR: {1}", step, arg);
+			string text = string.Format("DATABASE {0} SAVE ERROR: {1}", step, ex);
 			Debug.LogFormat(text, new object[0]);
 			ErrorLogger.LogMessage(text, false);
 		}
@@ -1145,22 +1145,22 @@ public static class SaveManager
 			{
 				dataBases.savedWeapons.Add(keyValuePair.Key.ToString(), keyValuePair.Value);
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 		}
 		step = "CONST/DECO";
 		dataBases.savedConstructs.Clear();
-		foreach (KeyValuePair<StyleLibrary, bool> keyValuePair2 in DataBase_Manager.ConstructDataBase)
+		foreach (KeyValuePair<StyleLibrary, bool> construct in DataBase_Manager.ConstructDataBase)
 		{
 			try
 			{
-				dataBases.savedConstructs.Add(keyValuePair2.Key.ToString(), keyValuePair2.Value);
+				dataBases.savedConstructs.Add(construct.Key.ToString(), construct.Value);
 			}
-			catch (Exception obj2)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj2.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 		}
 		step = "COSMETICS";
@@ -1174,9 +1174,9 @@ public static class SaveManager
 			{
 				dataBases.tutorialPrompts.Add(text, DataBase_Manager.TutorialDataBase.prompts[text]);
 			}
-			catch (Exception obj3)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj3.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 		}
 	}
@@ -1197,73 +1197,73 @@ public static class SaveManager
 			{
 				EventHandler.OnSaveRefineries();
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				EventHandler.OnSaveBuilding();
 			}
-			catch (Exception obj2)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj2.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				EventHandler.OnSaveDisplayRacks();
 			}
-			catch (Exception obj3)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj3.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				playerCrops = new PlayerCrops(new List<PlantSaveData>());
 			}
-			catch (Exception obj4)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj4.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				EventHandler.OnSavePlants();
 			}
-			catch (Exception obj5)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj5.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				EventHandler.OnSaveWater();
 			}
-			catch (Exception obj6)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj6.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				activeSave.levels[activeSceneName].builtStructures = builtStructures;
 			}
-			catch (Exception obj7)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj7.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				activeSave.levels[activeSceneName].playerCrops = playerCrops;
 			}
-			catch (Exception obj8)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj8.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			try
 			{
 				activeSave.levels[activeSceneName].refineries = refineries;
 			}
-			catch (Exception obj9)
+			catch (Exception ex)
 			{
-				ErrorLogger.LogMessage(obj9.ToString(), false);
+				ErrorLogger.LogMessage(ex.ToString(), false);
 			}
 			if (playerCrops.crops == null || playerCrops.crops.Count == 0)
 			{
@@ -1292,32 +1292,32 @@ public static class SaveManager
 				activeSave.levels[activeSceneName].worldResourceData = worldResourceData;
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ErrorLogger.LogMessage(string.Format("LEVEL SAVE ERROR: {0} | {1}", step, ex2));
+			ErrorLogger.LogMessage(string.Format("LEVEL SAVE ERROR: {0} | {1}", step, ex));
 		}
 		try
 		{
 			step = "MISC INFO";
 			EventHandler.OnSaveMiscLevelInfo();
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			ErrorLogger.LogMessage(string.Format("LEVEL SAVE ERROR: {0} | {1}", step, ex3));
+			ErrorLogger.LogMessage(string.Format("LEVEL SAVE ERROR: {0} | {1}", step, ex));
 		}
 	}
 
 	private static void UpdateDroppedBackpacks()
 	{
-		string text = "";
+		string step = "";
 		try
 		{
-			text = "DROPPED BACKPACKS";
+			step = "DROPPED BACKPACKS";
 			activeSave.droppedBackpacks = DroppedBackpackManager.GetBackpacks();
 		}
 		catch (Exception ex)
 		{
-			Debug.LogFormat(string.Format("DROPPED BACKPACKS {0} SAVE ERROR: {1}", text, ex), new object[0]);
+			Debug.LogFormat(string.Format("DROPPED BACKPACKS {0} SAVE ERROR: {1}", step, ex), new object[0]);
 		}
 	}
 
@@ -1473,21 +1473,21 @@ public static class SaveManager
 
 	private static void LoadPlayerData(SaveLoadMask mask)
 	{
-		string text = "";
+		string step = "";
 		if ((mask & SaveLoadMask.PlayerPos) != (SaveLoadMask)0)
 		{
 			LoadPlayerPosition();
 		}
 		if ((mask & SaveLoadMask.PlayerClothes) != (SaveLoadMask)0)
 		{
-			text = "CLOTHES";
+			step = "CLOTHES";
 			playerData.equipedIndexes = activeSave.playerData.equipedIndexes;
 		}
 		try
 		{
 			if ((mask & SaveLoadMask.PlayerEquipment) != (SaveLoadMask)0)
 			{
-				text = "EQUIPMENT";
+				step = "EQUIPMENT";
 				playerData.equipment = activeSave.playerData.equipment;
 				playerData.stacks = activeSave.playerData.stacks;
 				playerData.primary = activeSave.playerData.primary;
@@ -1500,7 +1500,7 @@ public static class SaveManager
 		{
 			Debug.LogErrorFormat("Player Load Error: {0}", new object[]
 			{
-				text
+				step
 			});
 			Debug.LogError(ex);
 		}
@@ -1508,36 +1508,36 @@ public static class SaveManager
 		{
 			if ((mask & SaveLoadMask.PlayerHealth) != (SaveLoadMask)0)
 			{
-				text = "HEALTH";
+				step = "HEALTH";
 				playerData.health = activeSave.playerData.health;
 				playerData.hunger = activeSave.playerData.hunger;
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("Player Load Error: {0}", new object[]
 			{
-				text
+				step
 			});
-			Debug.LogError(ex2);
+			Debug.LogError(ex);
 		}
 		try
 		{
 			if ((mask & SaveLoadMask.PlayerInventory) != (SaveLoadMask)0)
 			{
-				text = "INVENTORY";
+				step = "INVENTORY";
 				playerData.resources = activeSave.playerData.resources;
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("Player Load Error: {0}", new object[]
 			{
-				text
+				step
 			});
-			Debug.LogError(ex3);
+			Debug.LogError(ex);
 		}
-		text = "EVENT CALL";
+		step = "EVENT CALL";
 		EventHandler.OnLoadPlayer();
 	}
 
@@ -1588,8 +1588,8 @@ public static class SaveManager
 
 	private static void LoadLevel(SaveLoadMask mask)
 	{
-		string text = "";
-		text = "SCENE VALIDATION";
+		string step = "";
+		step = "SCENE VALIDATION";
 		if (!activeSave.levels.ContainsKey(activeSceneName))
 		{
 			return;
@@ -1598,7 +1598,7 @@ public static class SaveManager
 		{
 			if ((mask & SaveLoadMask.BuiltStructures) != (SaveLoadMask)0)
 			{
-				text = "BUILT STRUCTURES";
+				step = "BUILT STRUCTURES";
 				builtStructures = activeSave.levels[activeSceneName].builtStructures;
 				refineries = activeSave.levels[activeSceneName].refineries;
 				playerCrops = activeSave.levels[activeSceneName].playerCrops;
@@ -1607,19 +1607,19 @@ public static class SaveManager
 				Replant();
 			}
 		}
-		catch (Exception arg)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("Error at step: {0}", new object[]
 			{
-				text
+				step
 			});
-			Debug.LogError(arg);
+			Debug.LogError(ex);
 		}
 		try
 		{
 			if ((mask & SaveLoadMask.RestoredStructures) != (SaveLoadMask)0)
 			{
-				text = "RESTORED STRUCTURES";
+				step = "RESTORED STRUCTURES";
 				restoredStrucures = activeSave.levels[activeSceneName].restoredStrucures;
 				try
 				{
@@ -1634,51 +1634,51 @@ public static class SaveManager
 				}
 			}
 		}
-		catch (Exception arg2)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("Error at step: {0}", new object[]
 			{
-				text
+				step
 			});
-			Debug.LogError(arg2);
+			Debug.LogError(ex);
 		}
 		try
 		{
 			if ((mask & SaveLoadMask.NaturalResources) != (SaveLoadMask)0)
 			{
-				text = "NATURAL RESOURCES";
+				step = "NATURAL RESOURCES";
 				worldResourceData = activeSave.levels[activeSceneName].worldResourceData;
 				try
 				{
 					EventHandler.OnLoadResources();
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
 					Debug.LogErrorFormat("OnLoadResources Fails: {0}", new object[]
 					{
-						ex2
+						ex
 					});
 				}
 			}
 		}
-		catch (Exception arg3)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("Error at step: {0}", new object[]
 			{
-				text
+				step
 			});
-			Debug.LogError(arg3);
+			Debug.LogError(ex);
 		}
-		text = "MISC LOAD EVENT";
+		step = "MISC LOAD EVENT";
 		try
 		{
 			EventHandler.OnLoadMiscLevelInfo();
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("OnLoadMiscLevelInfo Fails: {0}", new object[]
 			{
-				ex3
+				ex
 			});
 		}
 	}
@@ -1700,49 +1700,49 @@ public static class SaveManager
 		{
 			EventHandler.OnLoadDisplayRacks();
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("OnLoadDisplayRacks Fails: {0}", new object[]
 			{
-				ex2
+				ex
 			});
 		}
 		try
 		{
 			EventHandler.OnLoadRefineries();
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("OnLoadRefineries Fails: {0}", new object[]
 			{
-				ex3
+				ex
 			});
 		}
 		try
 		{
 			EventHandler.OnAfterBuildingLoad();
 		}
-		catch (Exception ex4)
+		catch (Exception ex)
 		{
 			Debug.LogErrorFormat("OnAfterBuildingLoad Fails: {0}", new object[]
 			{
-				ex4
+				ex
 			});
 		}
 	}
 
 	private static void RebuildStructuresFromData(PlayerStructures builtStrucutres)
 	{
-		string text = "";
+		string step = "";
 		string culprit = "none";
 		try
 		{
-			text = "VALIDATION";
+			step = "VALIDATION";
 			if (builtStrucutres != null)
 			{
 				if (builtStrucutres.playerBuildings.Count != 0)
 				{
-					text = "PRE CHECK";
+					step = "PRE CHECK";
 					try
 					{
 						EventHandler.OnPrePlacedCheck();
@@ -1754,17 +1754,17 @@ public static class SaveManager
 							ex
 						});
 					}
-					text = "BUILDING LOOP";
-					int num = 0;
+					step = "BUILDING LOOP";
+					int buildingIndex = 0;
 					foreach (BuildingSaveData buildingSaveData in builtStrucutres.playerBuildings)
 					{
-						culprit = "BUILDING" + num.ToString();
+						culprit = "BUILDING" + buildingIndex.ToString();
 						Building b = BuildingManager.MakeEmptyBuilding(new Vector3(buildingSaveData.x, buildingSaveData.y, buildingSaveData.z));
-						text = "FLOOR LOOP";
-						int num2 = 0;
+						step = "FLOOR LOOP";
+						int floorIndex = 0;
 						foreach (FloorSaveData floorSaveData in buildingSaveData.savedFloors)
 						{
-							text = "FLOOR" + num2.ToString();
+							step = "FLOOR" + floorIndex.ToString();
 							foreach (PlacedObjectSaveData cData in floorSaveData.savedConstructs)
 							{
 								culprit = cData.constructName;
@@ -1775,39 +1775,39 @@ public static class SaveManager
 								culprit = dData.constructName;
 								PlaceDecorations(dData, b, floorSaveData.floorNumber);
 							}
-							num2++;
+							floorIndex++;
 						}
-						num++;
+						buildingIndex++;
 					}
 					Foundation.OnFoundationCleanup();
 				}
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			Debug.LogFormat("REBUILD STRUCTURE {0} | CULPRIT: {1} | ERROR: {2}", new object[]
 			{
-				text,
+				step,
 				culprit,
-				ex2
+				ex
 			});
-			Debug.Log(ex2);
+			Debug.Log(ex);
 		}
 	}
 
 	public static void PlaceConstructs(PlacedObjectSaveData cData, Building b, int floorNumber)
 	{
-		string text = "";
+		string step = "";
 		try
 		{
-			text = "READING TRANSFORM";
+			step = "READING TRANSFORM";
 			Vector3 localPosition = new Vector3(cData.xPos, cData.yPos, cData.zPos);
 			Quaternion localRotation = Quaternion.Euler(new Vector3(cData.xRot, cData.yRot, cData.zRot));
-			text = "INSTANTIATING";
+			step = "INSTANTIATING";
 			Construct construct = Object.Instantiate<Construct>(BuildingManager.constructLibrary[cData.constructName], localPosition, localRotation);
-			text = "GETTING STYLE";
+			step = "GETTING STYLE";
 			Style style = construct.styleLibrary.GetStyle(cData.style, true);
-			text = "GETTING SKIN";
+			step = "GETTING SKIN";
 			Skin skin = style.GetSkin(cData.skin, true);
 
 			if (cData.constructName.Contains("Windmill"))
@@ -1815,19 +1815,19 @@ public static class SaveManager
 				Debug.LogFormat("C: {0} = [Style: {1} | Skin: {2}]", cData.constructName, cData.style, cData.skin);
 			}
 
-			text = "SETTING STYLE & SKIN";
+			step = "SETTING STYLE & SKIN";
 			construct.currentStyle = style;
 			construct.currentSkin = skin;
-			text = "SETTING NAME " + cData.constructName;
+			step = "SETTING NAME " + cData.constructName;
 			construct.name = cData.constructName;
-			text = "ADDING TO FLOOR " + floorNumber.ToString();
+			step = "ADDING TO FLOOR " + floorNumber.ToString();
 			b.AddToFloor(floorNumber, construct, false);
 		}
 		catch (Exception ex)
 		{
 			Debug.LogFormat("CONSTRACT SPAWN {0} ERROR: {1}", new object[]
 			{
-				text,
+				step,
 				ex
 			});
 		}
@@ -1835,22 +1835,22 @@ public static class SaveManager
 
 	public static void PlaceDecorations(PlacedObjectSaveData dData, Building b, int floorNumber)
 	{
-		string text = "";
+		string step = "";
 		try
 		{
-			text = "READING TRANSFORM";
+			step = "READING TRANSFORM";
 			Vector3 localPosition = new Vector3(dData.xPos, dData.yPos, dData.zPos);
 			Quaternion localRotation = Quaternion.Euler(new Vector3(dData.xRot, dData.yRot, dData.zRot));
-			text = "INSTANTIATING";
+			step = "INSTANTIATING";
 			Decoration decoration = Object.Instantiate<Decoration>(BuildingManager.decorationLibrary[dData.constructName], localPosition, localRotation);
-			text = "GETTING STYLE";
+			step = "GETTING STYLE";
 			Style style = decoration.styleLibrary.GetStyle(dData.style, true);
-			text = "GETTING SKIN";
+			step = "GETTING SKIN";
 			Skin skin = style.GetSkin(dData.skin, true);
-			text = "SETTING STYLE & SKIN";
+			step = "SETTING STYLE & SKIN";
 			decoration.currentStyle = style;
 			decoration.currentSkin = skin;
-			text = "SETTING NAME " + dData.constructName;
+			step = "SETTING NAME " + dData.constructName;
 			decoration.name = dData.constructName;
 
 			if (dData.constructName.Contains("Windmill"))
@@ -1858,14 +1858,14 @@ public static class SaveManager
 				Debug.LogFormat("C: {0} = [Style: {1} | Skin: {2}]", dData.constructName, dData.style, dData.skin);
 			}
 
-			text = "ADDING TO FLOOR " + floorNumber.ToString();
+			step = "ADDING TO FLOOR " + floorNumber.ToString();
 			b.AddDecorationToFloor(floorNumber, decoration, false);
 		}
 		catch (Exception ex)
 		{
 			Debug.LogFormat("DECORATION SPAWN {0} ERROR: {1}", new object[]
 			{
-				text,
+				step,
 				ex
 			});
 			throw ex;
