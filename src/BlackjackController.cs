@@ -775,8 +775,8 @@ public class BlackjackController : MonoBehaviour
     }
     private PlayingCard PickRandomCard()
     {
-        int num = Random.Range(0, cardDeck.Count);
-        return cardDeck[num];
+        int cardIndex = Random.Range(0, cardDeck.Count);
+        return cardDeck[cardIndex];
     }
 }
 [System.Serializable]

@@ -153,8 +153,8 @@ public class DayCycle_EventsController : MonoBehaviour
         {
             windOn = true;
             // The roll is 0 to 99, so a windyChance of 20 passes on rolls 0 to 19, which is 20%.
-            int num = UnityEngine.Random.Range(0, 100);
-            if (windyChance > num)
+            int roll = UnityEngine.Random.Range(0, 100);
+            if (windyChance > roll)
             {
                 if(AmbienceZone.defaultZone)
                     AmbienceZone.defaultZone.SetWindVolume(windVolume, 20);

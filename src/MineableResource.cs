@@ -51,9 +51,9 @@ public class MineableResource : MonoBehaviour, IKillable
     /// </summary>
     private bool SpawnChanceSucceed()
     {
-        int num = Random.Range(0, 100 + 1);
+        int roll = Random.Range(0, 100 + 1);
 
-        return chanceToSpawn <= num;
+        return chanceToSpawn <= roll;
     }
 
     private void OnDestroy()
