@@ -534,7 +534,7 @@ public class BlackjackController : MonoBehaviour
         gameStarted = false;
         float wonAmount = pot.amount * multiplier;
         // Winnings accumulate across rounds until TakeWinnings pays them out.
-        winnings.curAmount += (int)Mathf.RoundToInt(wonAmount);
+        winnings.curAmount += Mathf.RoundToInt(wonAmount);
         pot.text.enabled = false;
         pot.icon.color = new Color32(255, 255, 255, 10);
         winnings.icon.color = new Color32(255, 255, 255, 255);

@@ -27,7 +27,7 @@ public class ColorButton : MonoBehaviour,IPointerEnterHandler,IPointerExitHandle
     
     public void OnPointerEnter(PointerEventData eventData)
     {
-        customizer.PreviewSkin(type, (int)index);
+        customizer.PreviewSkin(type, index);
         anim.SetBool("hover", true);
         // index refers to a skin of whichever cosmetic is currently equipped for this type. The
         // cost is shown only for locked skins.
@@ -53,11 +53,11 @@ public class ColorButton : MonoBehaviour,IPointerEnterHandler,IPointerExitHandle
     public void Purchase() {
         if (DataBase_Manager.CosmeticDataBase.cosmetics[type].cosmetics[customizer.clothing.equippedCosmetics[(int)type].Item1].skins[index].unlocked)
         {
-            customizer.SetSkin(type, (int)index);
+            customizer.SetSkin(type, index);
         }
         else
         {
-           customizer.PurchaseSkin(type, (int)index);
+           customizer.PurchaseSkin(type, index);
         }
     }
 

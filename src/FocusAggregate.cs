@@ -53,7 +53,7 @@ public class FocusAggregate
         // Maps distance to 1 at zero and 0 at or beyond the limit. Example: limit 4 and distance 1
         // gives 0.75.
         distanceScore = Mathf.InverseLerp(interactDistance, 0.0f, distNow);
-        return (distNow < (float)this.interactDistance);
+        return (distNow < this.interactDistance);
     }
 
     private bool ValidAngle(Transform checker, Transform target)
@@ -71,6 +71,6 @@ public class FocusAggregate
         angleScore = Mathf.InverseLerp(interactionAngle, 0.0f, ang);
         // The `interactionAngle == 0` clause can never be reached, because of the early return
         // above.
-        return (ang < (float)this.interactionAngle || interactionAngle == 0);
+        return (ang < this.interactionAngle || interactionAngle == 0);
     }
 }

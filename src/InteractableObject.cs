@@ -305,7 +305,7 @@ public class InteractableObject : MonoBehaviour
         distance = Vector3.Distance(transform.position, Singleton<Player>.Instance.transform.position);
         distanceScore = Mathf.InverseLerp(interactDistance, 0.0f, distance);
 
-        return (distance < (float)this.interactDistance);
+        return (distance < this.interactDistance);
     }
 
     /// <summary>
@@ -338,7 +338,7 @@ public class InteractableObject : MonoBehaviour
         // Example: limit 90 and angle 45 gives 0.5.
         angleScore = Mathf.InverseLerp(interactionAngle, 0.0f, angle);
 
-        return (angle < (float)this.interactionAngle);
+        return (angle < this.interactionAngle);
     }
 
     public void BeginInteraction()

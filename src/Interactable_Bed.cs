@@ -129,7 +129,7 @@ public class Interactable_Bed : MonoBehaviour
                 toHeal = 20;
             }
 
-            Player.Instance.health.Modify((int)toHeal);
+            Player.Instance.health.Modify(toHeal);
             EventHandler.OnHPChange(Player.Instance.health.maxHP, Player.Instance.health.HP);
 
         }

@@ -42,10 +42,10 @@ public class MouseBasedScheme : ControlScheme
 
         // If the centre ray misses, playerHit stays default and its point is the origin, so mDir
         // becomes the mouse hit point itself.
-        Physics.Raycast(middleRay, out playerHit, (float)range, interactableMask);
+        Physics.Raycast(middleRay, out playerHit, range, interactableMask);
 
         // On a miss mDir keeps the value passed in.
-        if (Physics.Raycast(mousePointA, out hit, (float)range, interactableMask))
+        if (Physics.Raycast(mousePointA, out hit, range, interactableMask))
         {
             mDir = hit.point - playerHit.point; //So the player charges towards the direction their mouse is facing
             mDir.y = 0;

@@ -794,7 +794,7 @@ public abstract class PlaceableObject : MonoBehaviour
         SetLayer(isFaded || !canBuildOn ? ignoreLayer : validLayer);
 
         // Types outside the ignore mask count as obstructions for the build being checked.
-        isObstruction = Construct.CheckConstructCompatibilities(constructType, (ConstructType)~b.ignoreMask);
+        isObstruction = Construct.CheckConstructCompatibilities(constructType, ~b.ignoreMask);
         isContact = Construct.CheckConstructCompatibilities(constructType, b.contactTypes);
 
         if(DEBUG)

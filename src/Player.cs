@@ -673,8 +673,8 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
         // straight ahead gives LookY 0.5.
         relativeMoveDir = relativeMoveDir.normalized * (motor.Velocity.magnitude / currentState.maxSpeed);
 
-        animator.SetFloat(m_LookX, (float)relativeMoveDir.x);
-        animator.SetFloat(m_LookY, (float)relativeMoveDir.z);
+        animator.SetFloat(m_LookX, relativeMoveDir.x);
+        animator.SetFloat(m_LookY, relativeMoveDir.z);
 
         animator.SetBool(m_Sliding, PlayerInfo.sliding);
     }

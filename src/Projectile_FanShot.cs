@@ -29,7 +29,7 @@ public class Projectile_FanShot : Projectile
 
     private void Fire()
     {
-        spreadPerShot = (float)spreadAngle / (float)shotsInSpread;
+        spreadPerShot = (float)spreadAngle / shotsInSpread;
         // Integer division, so an odd angle rounds down; 45 degrees gives 22.
         halfSpread = spreadAngle / 2;
 
@@ -54,7 +54,7 @@ public class Projectile_FanShot : Projectile
         Gizmos.color = Color.red;
 
 
-        spreadPerShot = (float)spreadAngle / (float)shotsInSpread;
+        spreadPerShot = (float)spreadAngle / shotsInSpread;
         halfSpread = spreadAngle / 2;
 
 

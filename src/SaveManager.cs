@@ -872,32 +872,32 @@ public static class SaveManager
 		try
 		{
 			step = "GLOBAL";
-			if ((saveMask & SaveLoadMask.Global) != (SaveLoadMask)0)
+			if ((saveMask & SaveLoadMask.Global) != 0)
 			{
 				UpdateGlobalData();
 			}
 			step = "PLAYER ALL";
-			if ((saveMask & SaveLoadMask.PLAYER_ALL) != (SaveLoadMask)0)
+			if ((saveMask & SaveLoadMask.PLAYER_ALL) != 0)
 			{
 				UpdatePlayerData(saveMask);
 			}
 			step = "DATABASES";
-			if ((saveMask & SaveLoadMask.Databases) != (SaveLoadMask)0)
+			if ((saveMask & SaveLoadMask.Databases) != 0)
 			{
 				UpdateDatabases();
 			}
 			step = "LEVEL INFO";
-			if ((saveMask & SaveLoadMask.LEVEL_INFO) != (SaveLoadMask)0)
+			if ((saveMask & SaveLoadMask.LEVEL_INFO) != 0)
 			{
 				UpdateLevel(saveMask);
 			}
 			step = "QUESTS";
-			if ((saveMask & SaveLoadMask.Quests) != (SaveLoadMask)0)
+			if ((saveMask & SaveLoadMask.Quests) != 0)
 			{
 				UpdateQuestData();
 			}
 			step = "DROPPED BACKPACKS";
-			if ((saveMask & SaveLoadMask.DroppedBackpacks) != (SaveLoadMask)0)
+			if ((saveMask & SaveLoadMask.DroppedBackpacks) != 0)
 			{
 				UpdateDroppedBackpacks();
 			}
@@ -1001,7 +1001,7 @@ public static class SaveManager
 		try
 		{
 			EventHandler.OnSavePlayer();
-			if ((mask & SaveLoadMask.PlayerPos) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerPos) != 0)
 			{
 				if (!SceneIsValid(activeSceneIndex))
 				{
@@ -1021,7 +1021,7 @@ public static class SaveManager
 		sequence = "CLOTHING";
 		try
 		{
-			if ((mask & SaveLoadMask.PlayerClothes) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerClothes) != 0)
 			{
 				activeSave.playerData.equipedIndexes = playerData.equipedIndexes;
 			}
@@ -1031,7 +1031,7 @@ public static class SaveManager
 			ErrorLogger.LogMessage(string.Format("PLAYER SAVE ERROR: {0} | {1}", sequence, ex));
 		}
 		sequence = "EQUIPMENT";
-		if ((mask & SaveLoadMask.PlayerEquipment) != (SaveLoadMask)0)
+		if ((mask & SaveLoadMask.PlayerEquipment) != 0)
 		{
 			try
 			{
@@ -1093,7 +1093,7 @@ public static class SaveManager
 		sequence = "HEALTH";
 		try
 		{
-			if ((mask & SaveLoadMask.PlayerHealth) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerHealth) != 0)
 			{
 				activeSave.playerData.health = ((playerData.health > 0f) ? playerData.health : 1f);
 				activeSave.playerData.hunger = playerData.hunger;
@@ -1108,7 +1108,7 @@ public static class SaveManager
 		sequence = "INVENTORY";
 		try
 		{
-			if ((mask & SaveLoadMask.PlayerInventory) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerInventory) != 0)
 			{
 				activeSave.playerData.resources = playerData.resources;
 			}
@@ -1189,7 +1189,7 @@ public static class SaveManager
 		{
 			return;
 		}
-		if ((mask & SaveLoadMask.BuiltStructures) != (SaveLoadMask)0)
+		if ((mask & SaveLoadMask.BuiltStructures) != 0)
 		{
 			step = "BUILT STRUCTURES";
 			builtStructures.Clear();
@@ -1272,7 +1272,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.RestoredStructures) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.RestoredStructures) != 0)
 			{
 				step = "RESTORED STRUCTURES";
 				EventHandler.OnSaveRestoredStructure();
@@ -1285,7 +1285,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.NaturalResources) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.NaturalResources) != 0)
 			{
 				step = "NATURAL RESOURCES";
 				EventHandler.OnSaveResources();
@@ -1402,27 +1402,27 @@ public static class SaveManager
 		}
 		Debug.Log(("---------- LOAD ----------"));
 		currentFileIndex = targetSave;
-		if ((loadMask & SaveLoadMask.Global) != (SaveLoadMask)0)
+		if ((loadMask & SaveLoadMask.Global) != 0)
 		{
 			LoadGlobalData();
 		}
-		if ((loadMask & SaveLoadMask.PLAYER_ALL) != (SaveLoadMask)0)
+		if ((loadMask & SaveLoadMask.PLAYER_ALL) != 0)
 		{
 			LoadPlayerData(loadMask);
 		}
-		if ((loadMask & SaveLoadMask.Databases) != (SaveLoadMask)0)
+		if ((loadMask & SaveLoadMask.Databases) != 0)
 		{
 			LoadDatabases();
 		}
-		if ((loadMask & SaveLoadMask.LEVEL_INFO) != (SaveLoadMask)0)
+		if ((loadMask & SaveLoadMask.LEVEL_INFO) != 0)
 		{
 			LoadLevel(loadMask);
 		}
-		if ((loadMask & SaveLoadMask.Quests) != (SaveLoadMask)0)
+		if ((loadMask & SaveLoadMask.Quests) != 0)
 		{
 			LoadQuests();
 		}
-		if ((loadMask & SaveLoadMask.DroppedBackpacks) != (SaveLoadMask)0)
+		if ((loadMask & SaveLoadMask.DroppedBackpacks) != 0)
 		{
 			LoadDroppedBackpacks();
 		}
@@ -1474,18 +1474,18 @@ public static class SaveManager
 	private static void LoadPlayerData(SaveLoadMask mask)
 	{
 		string step = "";
-		if ((mask & SaveLoadMask.PlayerPos) != (SaveLoadMask)0)
+		if ((mask & SaveLoadMask.PlayerPos) != 0)
 		{
 			LoadPlayerPosition();
 		}
-		if ((mask & SaveLoadMask.PlayerClothes) != (SaveLoadMask)0)
+		if ((mask & SaveLoadMask.PlayerClothes) != 0)
 		{
 			step = "CLOTHES";
 			playerData.equipedIndexes = activeSave.playerData.equipedIndexes;
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.PlayerEquipment) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerEquipment) != 0)
 			{
 				step = "EQUIPMENT";
 				playerData.equipment = activeSave.playerData.equipment;
@@ -1506,7 +1506,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.PlayerHealth) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerHealth) != 0)
 			{
 				step = "HEALTH";
 				playerData.health = activeSave.playerData.health;
@@ -1523,7 +1523,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.PlayerInventory) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.PlayerInventory) != 0)
 			{
 				step = "INVENTORY";
 				playerData.resources = activeSave.playerData.resources;
@@ -1596,7 +1596,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.BuiltStructures) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.BuiltStructures) != 0)
 			{
 				step = "BUILT STRUCTURES";
 				builtStructures = activeSave.levels[activeSceneName].builtStructures;
@@ -1617,7 +1617,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.RestoredStructures) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.RestoredStructures) != 0)
 			{
 				step = "RESTORED STRUCTURES";
 				restoredStrucures = activeSave.levels[activeSceneName].restoredStrucures;
@@ -1644,7 +1644,7 @@ public static class SaveManager
 		}
 		try
 		{
-			if ((mask & SaveLoadMask.NaturalResources) != (SaveLoadMask)0)
+			if ((mask & SaveLoadMask.NaturalResources) != 0)
 			{
 				step = "NATURAL RESOURCES";
 				worldResourceData = activeSave.levels[activeSceneName].worldResourceData;

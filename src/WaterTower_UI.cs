@@ -12,7 +12,7 @@ public class WaterTower_UI : MonoBehaviour
     /// <summary>
     /// Ratio from 0 to 1; a maxWater of 0 gives a float division by zero.
     /// </summary>
-    private float targetFill { get { return (float)waterTower.waterLevel / (float)waterTower.maxWater; } }
+    private float targetFill { get { return (float)waterTower.waterLevel / waterTower.maxWater; } }
 
     private void OnEnable()
     {

@@ -280,7 +280,7 @@ namespace WildLife
         {
             // insideUnitCircle gives x and y; y is moved into z so the disc lies flat on the
             // ground around the spawn centre, at the centre's height.
-            _randomPos = (Vector2)(Random.insideUnitCircle * m_MaxDistanceToSpawn);
+            _randomPos = Random.insideUnitCircle * m_MaxDistanceToSpawn;
             _randomPos.x += Spawn._newSpawnPosition.x;
             _randomPos.z = _randomPos.y;
             _randomPos.y = Spawn._newSpawnPosition.y;

@@ -62,8 +62,8 @@ namespace GarneZo.Audio
                 // Day ambience is used by day, while sleeping, or when no night clip is set; if
                 // the day clip is missing this returns null, and callers skip ambience changes on
                 // null.
-                return TimeData.IsDay() || Interactable_Bed.isSleeping == true || (bool)!nightAmbience.track
-                    ? (bool)!dayAmbience.track
+                return TimeData.IsDay() || Interactable_Bed.isSleeping == true || !nightAmbience.track
+                    ? !dayAmbience.track
                         ? null
                         : dayAmbience
                     : nightAmbience;
