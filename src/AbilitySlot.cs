@@ -47,7 +47,6 @@ public class AbilitySlot : MonoBehaviour
         // 0.5; when start equals end InverseLerp returns 0.
         coolDownFill.fillAmount = Mathf.InverseLerp(start, end, Time.time);
         // The icon gets the active colour only once the fill reaches exactly 1.
-        Color c = coolDownFill.fillAmount == 1 ? UIColorLibrary.abilityAtiveColors[itemSet] : UIColorLibrary.weaponSetColors[itemSet];
-        icon.color = c;
+        icon.color = coolDownFill.fillAmount == 1 ? UIColorLibrary.abilityAtiveColors[itemSet] : UIColorLibrary.weaponSetColors[itemSet];
     }
 }

@@ -39,8 +39,7 @@ public class AttackAnimation : ScriptableObject
     public float chargeAnimPlaySpeed { get {
             if (!chargeClip) return 1;
             // Speed that stretches the clip to chargeDuration: a 2 s clip over 4 s plays at 0.5.
-            float res = chargeClip.length / chargeDuration;
-            return res;
+            return chargeClip.length / chargeDuration;
         } }
 
     public string attkClipName { get { if (!attackClip) return ""; return attackClip.name; } }
@@ -66,9 +65,7 @@ public class AttackAnimation : ScriptableObject
                 float endTime = phases.colorKeys[index].time;
                 float startTime = index > 0 ? phases.colorKeys[index - 1].time : 0;
                 // Keys at 0.4 and 0.6 on a 2 s clip give 0.4 s.
-                float duration = ((endTime - startTime) * attackClip.length);
-
-                return duration;
+                return (endTime - startTime) * attackClip.length;
             }
         }
 

@@ -54,9 +54,7 @@ public class BackpackVendor : MonoBehaviour
                 return null;
 
             int t3Index = nextLvL;
-            BackpackProfile b = DataBase_Manager.GetBackPackLvl(ref t3Index);
-
-            return b;
+            return DataBase_Manager.GetBackPackLvl(ref t3Index);
         }
     }
     #endregion

@@ -625,9 +625,7 @@ public class Enemy_Navmesh : MonoBehaviour, IKillable
         // then reduces to force * knockBackSpeed; hitForce 10 with knockBackSpeed 0.2 gives a
         // knockBackTime of 2.
         var coeficient = force / (knockBackSpeed * force);
-        var distance   = force / coeficient;
-
-        knockBackTime = distance;
+        knockBackTime = force / coeficient;
 
     }
 

@@ -109,9 +109,7 @@ public class ItemDrop
             return spawnPos;
         }
 
-        Vector3 adjustedPos = SpawnPosition(spawnPos);
-
-        return adjustedPos;
+        return SpawnPosition(spawnPos);
     }
 
     /// <summary>

@@ -112,7 +112,6 @@ public class HealthFX : MonoBehaviour
         colorGrading.basic.saturation = saturationAmount.Evaluate(hpTarget);
         postProcessingProfile.colorGrading.settings = colorGrading;
 
-        var color = redOverlayColor.Evaluate(hpTarget);
-        redOverlayImage.color = color;
+        redOverlayImage.color = redOverlayColor.Evaluate(hpTarget);
     }
 }

@@ -2715,8 +2715,7 @@ public class Player : Singleton<Player>, IKillable, IPlayerInfo
 
         // Particles sit 0.1 above the water volume's top at the player's horizontal position, so
         // they stay on the surface.
-        Vector3 waterPos = new Vector3(transform.position.x, water.bounds.max.y + 0.1f, transform.position.z);
-        waterParticles.transform.position = waterPos;
+        waterParticles.transform.position = new Vector3(transform.position.x, water.bounds.max.y + 0.1f, transform.position.z);
     }
 
     private void ExitWater()

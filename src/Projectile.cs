@@ -92,8 +92,7 @@ public class Projectile : MonoBehaviour
 
     protected virtual void LookAlongMovement()
     {
-        Quaternion look = Quaternion.LookRotation(RB.velocity);
-        transform.rotation = look;
+        transform.rotation = Quaternion.LookRotation(RB.velocity);
     }
 
     protected virtual void OnTriggerEnter(Collider other)

@@ -16,8 +16,7 @@ public class RandomScaleOnSpawn : MonoBehaviour
         // The float overload includes both ends, and equal bounds give a fixed size.
         float scalar = Random.Range(minScale, maxScale);
         // The same factor on every axis keeps the proportions unchanged.
-        Vector3 scale = new Vector3(scalar, scalar, scalar);
-        GetComponent<Transform>().localScale = scale;
+        GetComponent<Transform>().localScale = new Vector3(scalar, scalar, scalar);
     }
 
     #endregion

@@ -107,9 +107,7 @@ public class SaveSlot : MonoBehaviour
         // Stored day, month and year are zero-based, so each is shown plus one; day 0 shows as
         // "Day 1".
         string s2 = string.Format("Day {0}, Month {1}, Year {2}", file.time.day + 1, file.time.month + 1, file.time.year + 1);
-        string s3 = string.Format("<b>{0} \n</b><size=15>{1}", s1, s2);
-
-        saveInfo.text = s3;
+        saveInfo.text = string.Format("<b>{0} \n</b><size=15>{1}", s1, s2);
     }
 
     private void SetLevelBanner()

@@ -83,8 +83,7 @@ public class MusicPlayer
         List<TrackTOD> currentPlayList = DetermineTrackToUse();
         if (currentPlayList == null) return null;
         int curIndex = DetermineCurrentIndex(currentPlayList);
-        TrackTOD trackData = currentPlayList[curIndex];
-        return trackData;
+        return currentPlayList[curIndex];
     }
     public AudioClip GetCurrentClip()
     {

@@ -24,8 +24,7 @@ public class TOD_Animation : MonoBehaviour {
             Vector3 offset = this.transform.position * 0.0001f;
             // Scaled by 1/10000 and rotated by the inverse yaw, e.g. unrotated position (10000, 0,
             // 0) gives (1, 0, 0).
-            Vector3 offsetReversed = Quaternion.Euler(0f, -this.transform.rotation.eulerAngles.y, 0f) * offset;
-            return offsetReversed;
+            return Quaternion.Euler(0f, -this.transform.rotation.eulerAngles.y, 0f) * offset;
         }
     }
 

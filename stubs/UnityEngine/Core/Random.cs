@@ -95,8 +95,7 @@ namespace UnityEngine
 
         public static void InitState(int seed)
         {
-            uint x = (uint)seed;
-            s0 = x;
+            s0 = (uint)seed;
             s1 = s0 * 1812433253u + 1u;
             s2 = s1 * 1812433253u + 1u;
             s3 = s2 * 1812433253u + 1u;
