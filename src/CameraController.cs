@@ -29,7 +29,7 @@ public class CameraController : MonoBehaviour
     /// Multiplier for orbit and pan speed; 5 by default, dropped to 1 while
     /// UseSlowSpeed(true) is in effect.
     /// </summary>
-    private float modifier = 5;
+    private float modifier = DefaultMovementSpeed;
 
     private bool orbitUp, orbitDown, orbitLeft, orbitRight;
     private bool panUp, panDown, panLeft, panRight;
@@ -241,7 +241,7 @@ public class CameraController : MonoBehaviour
     public void UseSlowSpeed(bool slow)
     {
         // true selects the slow rate of 1 and false the default rate of 5.
-        modifier = slow ? 1 : 5;
+        modifier = slow ? SlowMovementSpeed : DefaultMovementSpeed;
     }
 
     public void Zoom()

@@ -18,7 +18,7 @@ public class CheddarHighlightManager : MonoBehaviour
     /// </summary>
     private Vector4[] offsets = new Vector4[8]
     {
-        new(0f, 1f), new(1f, 0f), new(0f, -1f), new(-1f, 0f), new(-.70711f, .70711f), new(.70711f, .70711f), new(.70711f, -.70711f), new(-.70711f, -.70711f),
+        new(0f, 1f), new(1f, 0f), new(0f, -1f), new(-1f, 0f), new(-INV_SQRT2, INV_SQRT2), new(INV_SQRT2, INV_SQRT2), new(INV_SQRT2, -INV_SQRT2), new(-INV_SQRT2, -INV_SQRT2),
     };
 
     private static List<CheddarHighlightOutlineData> outlineData = new List<CheddarHighlightOutlineData>();

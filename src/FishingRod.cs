@@ -224,7 +224,7 @@ public class FishingRod : Weapon
         Color color = type == FishingPattern.FishingCritType.Good ? Color.white : Color.red;
 
         CritIndicator instance = Instantiate(cosmetics.critIndicator, hitSpawn.position, hitSpawn.rotation, hitSpawn);
-        instance.IndicateCritWindow(0.5f, color);
+        instance.IndicateCritWindow(FishingController.CRIT_INPUT_WINDOW, color);
     }
 
     private void IndicateCritAttempt(FishingPattern.FishingCritType type)

@@ -14,7 +14,7 @@ public class MouseBasedScheme : ControlScheme
     [Header("Mouse Ray")]
     public int range = 50;
     public LayerMask interactableMask;
-    public LayerMask stopMovement = 1 << 5;
+    public LayerMask stopMovement = StringDefinitions.UI_LAYER;
     public static bool clickedOnUI;
 
     public override void AdjustMovement(ref Vector3 mDir, ref Vector3 lDir, List<ButtonInput> bI, List<AxisInput> aI)

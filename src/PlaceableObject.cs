@@ -51,7 +51,7 @@ public abstract class PlaceableObject : MonoBehaviour
     /// This mask has only bit 5 set (1 &lt;&lt; 5 = 32), so the cursor counts as blocked only by
     /// colliders or UI on layer 5.
     /// </summary>
-    public static LayerMask mouseOverBlockers = ((1 << 5) );
+    public static LayerMask mouseOverBlockers = StringDefinitions.UI_LAYER;
 
     public InteractableObject iObj;
     public int iObjLayer;

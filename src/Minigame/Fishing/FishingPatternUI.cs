@@ -89,7 +89,7 @@ namespace Minigame.Fishing
                 // The last crit is taken as the latest, so crits are expected in time order. The
                 // extra 0.5 keeps the last marker short of the right edge.
                 FishingPattern.FishingCrit latestCrit = pattern.Crits[pattern.totalCrits - 1];
-                float maxTime = latestCrit.Time + 0.5f;
+                float maxTime = latestCrit.Time + FishingController.CRIT_INPUT_WINDOW;
 
                 // Example: the last crit at 4.5 gives maxTime 5, so a crit at 2.5 maps to 0.5,
                 // half the holder width.
