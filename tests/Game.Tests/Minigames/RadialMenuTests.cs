@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.MinigamesJobs
 {
-    /// <summary>A click on a radial menu is kept from the world (issue 8): the cursor flags a press over the UI.</summary>
+    /// <summary>A click on a radial menu is kept from the world: the cursor flags a press over the UI.</summary>
     public class RadialMenuTests : MinigameTest
     {
         [Fact]

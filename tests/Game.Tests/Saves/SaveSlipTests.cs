@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.SavesJobs
 {
-    /// <summary>Issue 19: a new world's first entry, LoadLevel trips, broken and misplaced saves, the scheme at start, Interact after a menu, leaving a world.</summary>
+    /// <summary>A new world's first entry, LoadLevel trips, broken and misplaced saves, the scheme at start, Interact after a menu, leaving a world.</summary>
     public class SaveSlipTests : SavesTest
     {
         [Fact]
