@@ -26,7 +26,7 @@ namespace Game.Tests.EconomyJobs
         }
 
         [Fact]
-        public void GenderAndRaceSwapsKeepTheToneAndAHairPreviewIsUndone()
+        public void GenderAndRaceSwapsKeepTheToneAndAHairPreviewIsUndoneWithTheEyebrowsColour()
         {
             Engine.SceneBuilder = Scenes.Build;
             SceneManager.LoadScene("MainMenu");
@@ -60,32 +60,12 @@ namespace Game.Tests.EconomyJobs
             Assert.Equal(2, clothing.hair.skin);
             customizer.ResetHairColour();
             Assert.Equal(hair[3].skins[2].materials, hairRend.sharedMaterials);
-            NoExceptions();
-        }
 
-        [Fact]
-        public void LeavingAHairSwatchPutsBackTheEquippedHairAndEyebrowColours()
-        {
-            Engine.SceneBuilder = Scenes.Build;
-            SceneManager.LoadScene("MainMenu");
-            Engine.Step(0.02f);
-            CharacterCustomizer customizer = Object.FindObjectOfType<CharacterCustomizer>();
-            EventHandler.OnCharacterCreationStart();
-            PlayerClothing clothing = customizer.clothing;
-            foreach (CosmeticMeshHolder slot in clothing.cosmeticSlots)
-            {
-                GameObject part = new GameObject("Part");
-                slot.staticMeshFilter = part.AddComponent<MeshFilter>();
-                slot.staticMeshRend = part.AddComponent<MeshRenderer>();
-            }
-            Cosmetic[] hair = Styles(CosmeticType.Hair, 1), brows = Styles(CosmeticType.Eyebrows, 1);
-            clothing.SetSkin(CosmeticType.Hair, 1);
-            clothing.SetSkin(CosmeticType.Eyebrows, 2);
-
+            clothing.SetSkin(CosmeticType.Eyebrows, 1);
             customizer.PreviewSkin(CosmeticType.Hair, 0);
             customizer.ResetSkin(CosmeticType.Hair);
-            Assert.Equal(hair[0].skins[1].materials, clothing.cosmeticSlots[(int)CosmeticType.Hair].staticMeshRend.sharedMaterials);
-            Assert.Equal(brows[0].skins[2].materials, clothing.cosmeticSlots[(int)CosmeticType.Eyebrows].staticMeshRend.sharedMaterials);
+            Assert.Equal(hair[3].skins[2].materials, hairRend.sharedMaterials);
+            Assert.Equal(brows[1].skins[1].materials, clothing.cosmeticSlots[(int)CosmeticType.Eyebrows].staticMeshRend.sharedMaterials);
             NoExceptions();
         }
     }
