@@ -26,26 +26,14 @@ namespace Game.Tests.PlayerJobs
             PlayerRig.StepUntil(() => sword.currentAttack != sword.basicAttacks[0]);
             Assert.Same(sword.basicAttacks[1], sword.currentAttack);
             Assert.True(sword.primaryHitBoxes[0].OnEnter.isCrit);
+            PlayerRig.StepUntil(() => sword.CurrentAttackPhase == AttackPhases.Crit);
+            Assert.False(sword.isCrit);
 
             PlayerRig.Run(1.1f);
             Assert.Equal(States.Grounded, PlayerInfo.playerState);
             Assert.Null(sword.currentAttack);
         }
     
-        [Fact]
-        public void TheCritOfAChainedSwingEndsWithItsActivePhase()
-        {
-            PlayerRig rig = new PlayerRig(p => PlayerRig.StartItems(p, PlayerRig.Sword()));
-            PlayerRig.Run(0.1f);
-            Weapon sword = (Weapon)rig[0];
-            rig.Press("Attack");
-            PlayerRig.StepUntil(() => sword.CurrentAttackPhase == AttackPhases.Crit);
-            rig.Press("Attack");
-
-            PlayerRig.StepUntil(() => sword.currentAttack == sword.basicAttacks[1] && sword.CurrentAttackPhase == AttackPhases.Crit);
-            Assert.False(sword.isCrit);
-        }
-
         [Fact]
         public void ASkillUsesItsSpecialAttackIfAffordableThenWaitsOutTheCooldown()
         {
