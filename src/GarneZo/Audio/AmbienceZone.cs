@@ -158,7 +158,6 @@ namespace GarneZo.Audio
 
         bool lockZoneCount = true;
 
-        int waitingTime;
         Coroutine waitRoutine;
 
         public LocationTitleZone title;
@@ -427,8 +426,6 @@ namespace GarneZo.Audio
 
         IEnumerator WaitBeforePlaying(int t)
         {
-            // Records the length of the pending wait.
-            waitingTime = t;
             yield return new WaitForSeconds(t);
 
             PlayNextSong();
