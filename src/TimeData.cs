@@ -99,14 +99,20 @@ public struct TimeData
         // 1, month 0, day 0, hour 6.
         set
         {
-            float totalDays = Mathf.Floor(Mathf.Max(0, value));
-            DateTime time = epoch + new TimeSpan((int)totalDays, 0, 0, 0);
-
-            _year = time.Year - 1;
-            _month = time.Month - 1;
-            _day = time.Day - 1;
-            _hour = (value - totalDays) * 24;
+            SetDays(value);
         }
+    }
+
+    /// <summary>The timeInDays setter's work, in double precision so that a sum of large day counts keeps its hours.</summary>
+    private void SetDays(double value)
+    {
+        double totalDays = Math.Floor(Math.Max(0, value));
+        DateTime time = epoch.AddDays(totalDays);
+
+        _year = time.Year - 1;
+        _month = time.Month - 1;
+        _day = time.Day - 1;
+        _hour = (float)((value - totalDays) * 24);
     }
 
     #region Custom time Methods
@@ -486,20 +492,14 @@ public struct TimeData
         float tb = b.timeInDays;
 
         // A zero operand returns the other one unchanged, fields and all. Otherwise the sum is
-        // rebuilt through the timeInDays setter.
+        // rebuilt as the timeInDays setter does, from the operands' exact day counts.
         if (tb == 0f)
             return a;
 
         if (ta == 0f)
             return b;
 
-        double total = PreciseDays(a) + PreciseDays(b);
-        double whole = Math.Floor(Math.Max(0.0, total));
-        DateTime time = epoch.AddDays(whole);
-        a._year = time.Year - 1;
-        a._month = time.Month - 1;
-        a._day = time.Day - 1;
-        a._hour = (float)((total - whole) * 24.0);
+        a.SetDays(PreciseDays(a) + PreciseDays(b));
         return a;
     }
 
