@@ -237,7 +237,6 @@ public class CheddarMapManager : Singleton<CheddarMapManager>
             if (_jobHandle.IsCompleted)
             {
                 FinishJob();
-                return;
             }
             return;
         }
