@@ -15,7 +15,7 @@ public class GameInputHelper : MonoBehaviour
     private void OnDestroy()
     {
         // Clears the shared reference only if this helper's PlayerInput is still the registered one.
-        if (playerInput is not null && ReferenceEquals(GameInputManager.playerInput, playerInput))
+        if (ReferenceEquals(GameInputManager.playerInput, playerInput))
             GameInputManager.playerInput = null;
     }
 }
