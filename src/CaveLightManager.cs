@@ -7,10 +7,10 @@ public class CaveLightManager : MonoBehaviour
     public float fadeSpeed;
 
     /// <summary>
-    /// Only lightDefault is assigned here, so Dark and Bright start at zero intensity unless set
-    /// elsewhere.
+    /// lightDefault is read from the light; Dark and Bright are set in the inspector.
     /// </summary>
-    private float lightDefault, lightBright, lightDark;
+    private float lightDefault;
+    public float lightBright, lightDark;
 
     public float targetLight;
 
