@@ -106,14 +106,17 @@ public class Equipable : MonoBehaviour
             stack = playerTotal < stack ? playerTotal : stack;
             stack = stack > maxStack ? maxStack : stack;
 
-            // The difference is taken as an absolute value, so both growing and shrinking remove
-            // resources.
+            // The difference is taken as an absolute value: growing removes it from the
+            // resources and shrinking gives it back.
             int totalToEnd = Mathf.Abs(curStack - stack);
 
             //remove          
             if(removeResources)
             {
-                Player_ResourceManager.Instance.RemoveResource(resource, totalToEnd, false, false);
+                if (stack > curStack)
+                    Player_ResourceManager.Instance.RemoveResource(resource, totalToEnd, false, false);
+                else
+                    Player_ResourceManager.Instance.AddResource(resource, totalToEnd, false);
             }                                                                
         
             // The difference is sent first, then the final stack below.
