@@ -24,7 +24,7 @@ public class Health : MonoBehaviour
     /// </summary>
     public void SetHP(float hp, HitInformation info = null)
     {
-        if(_HP != hp)
+        if(_HP != Mathf.Clamp(hp, 0, maxHP))
         {
             _HP = Mathf.Clamp(hp, 0, maxHP);
             EventHandler.OnHPChange(maxHP, _HP);
