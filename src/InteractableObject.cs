@@ -395,9 +395,9 @@ public class InteractableObject : MonoBehaviour
 
         InteractionManager.currentInteraction = null;
 
-        // Mirrors BeginInteraction, but excludes ChangeCursor rather than OneShot, so ending a
-        // OneShot closes its menu lookup.
-        if (requestedMenu != RadialMenuType.None && requestedMenu != RadialMenuType.UseOther && requestedMenu != RadialMenuType.ChangeCursor)
+        // Mirrors BeginInteraction, and also skips ChangeCursor, whose objects only change the
+        // cursor and are ended without a menu.
+        if (requestedMenu != RadialMenuType.None && requestedMenu != RadialMenuType.UseOther && requestedMenu != RadialMenuType.OneShot && requestedMenu != RadialMenuType.ChangeCursor)
         {
             targetMenu.CloseMenu();
         }
