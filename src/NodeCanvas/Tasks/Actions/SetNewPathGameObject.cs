@@ -47,14 +47,14 @@ namespace NodeCanvas.Tasks.Actions
         protected override void OnUpdate()
         {
             timepassed += Time.deltaTime;
+            if(target.value == null)
+            {
+                EndAction(false);
+                return;
+            }
+
             if(timepassed >= delay.value)
             {
-                if(target.value == null)
-                {
-                    EndAction(false);
-                    return;
-                }
-
                 var newPosition = target.value.transform.position;
                 // Unity's Vector3 equality is approximate, so movements below its tolerance do not
                 // trigger a repath.
