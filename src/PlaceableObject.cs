@@ -659,8 +659,9 @@ public abstract class PlaceableObject : MonoBehaviour
 
         bool playerIsModifying = false;
         // "ConstructIgnore" also contains "Construct", so objects on either layer enter this
-        // branch and can switch back and forth. The Decoration branch works the same way.
-        if (LayerMask.LayerToName(gameObject.layer).Contains("Construct"))
+        // branch and can switch back and forth. The Decoration branch works the same way. An
+        // object without an occluder keeps its layers.
+        if (occluder && LayerMask.LayerToName(gameObject.layer).Contains("Construct"))
         {
             // The player counts as modifying only when every renderer is a half-fade exclusion and
             // the player is in Edit state. In that case the object stays on "Construct" even while
