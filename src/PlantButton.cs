@@ -62,7 +62,7 @@ public class PlantButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     public void OnPointerEnter(PointerEventData eventData)
     {
         mouseOver = true;
-        // canPlant here is from the previous hover until CheckIfLocked runs below.
+        canPlant = CanPlant();
         radialMenu.UpdateUI(plant, canPlant);
         anim.SetBool("hover", false);
         canPlantHover.SetActive(false);
@@ -76,8 +76,7 @@ public class PlantButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
             return;
         }
 
-        // The preview is shown before canPlant is recalculated, so it depends on the previous
-        // hover's result.
+        // canPlant was worked out for this hover before the preview is shown.
         ShowPreviewObject();
 
         // A prefab whose zone type differs from the inspected zone can never be planted there,
