@@ -475,6 +475,7 @@ public static class Quest_System
         Quest_Log_Container log = task.m_TaskQuestOwner.m_LogContainer.GetComponent<Quest_Log_Container>();
         int currenttask = task.m_TaskQuestOwner.m_QuestSteps[task.m_TaskStepOwner].m_QuestStepTasks.IndexOf(task);
 
+        bool wasCompleted = task.m_TaskCompleted;
         // m_Weapon is checked for null before the database lookup, so a task with no weapon never
         // completes through this method.
         if (task.m_WeaponState == Quest_Task.WeaponState.Unlocked &&
@@ -489,8 +490,8 @@ public static class Quest_System
             task.m_TaskCompleted = true;
         }
 
-        // A task already marked complete passes here on every call, so Reward runs again each time
-        // this method is invoked for it.
+        // A task already marked complete passes here on every call, but is rewarded only on the
+        // call that completes it.
         if (task.m_TaskCompleted)
         {
             if (currenttask == 0)
@@ -505,7 +506,7 @@ public static class Quest_System
                 log.task2Icon.sprite = Quest_Manager._instance.m_QuestLogTaskIcons.m_CompletedIcon;
             }
 
-            if (task.m_TaskRewards.Count > 0)
+            if (task.m_TaskRewards.Count > 0 && !wasCompleted)
             {
                 Reward(task);
             }
@@ -784,6 +785,7 @@ public static class Quest_System
         // This uses a substring match on names, so an interactable whose name is contained in the
         // current interaction's name also counts. For example, a task for "Lever" matches
         // "Lever_2". Nothing is current when the task is first checked at activation.
+        bool wasCompleted = task.m_TaskCompleted;
         if (InteractionManager.currentInteraction && InteractionManager.currentInteraction.name.Contains(task.m_Interactable.name))
         {
             task.m_TaskCompleted = true;
@@ -803,7 +805,7 @@ public static class Quest_System
                 log.task2Icon.sprite = Quest_Manager._instance.m_QuestLogTaskIcons.m_CompletedIcon;
             }
 
-            if (task.m_TaskRewards.Count > 0)
+            if (task.m_TaskRewards.Count > 0 && !wasCompleted)
             {
                 Reward(task);
             }
