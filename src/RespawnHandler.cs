@@ -43,6 +43,7 @@ public class RespawnHandler : MonoBehaviour
     {
         EventHandler.SaveMiscLevelInfo -= Save;
         EventHandler.LoadMiscLevelInfo -= Load;
+        StopRespawnChecks();
     }
 
 
