@@ -327,6 +327,10 @@ public static class SaveManager
 				if (fileInfo.Name.EndsWith("_MAIN.len"))
 				{
 					SaveFile saveFile = ReadFile(fileInfo.FullName);
+					if (saveFile == null)
+					{
+						return;
+					}
 
 					// Cleanup save names (remove trailing whitespace)
 					string trimmedWorldName = saveFile.worldName.Trim();
@@ -1868,7 +1872,6 @@ public static class SaveManager
 				step,
 				ex
 			});
-			throw ex;
 		}
 	}
 
