@@ -230,9 +230,8 @@ public class TrackManager : MonoBehaviour
         if (!instance) return;
         if (track == TrackType.Both)
         {
-            // Both routes to the music player only, since it is the single player that the Both
-            // branch touches.
-            instance.music.FadeOut(time, interrupt);
+            foreach (TrackPlayer player in instance.trackPlayers)
+                player.FadeOut(time, interrupt);
         }
         else
         {
@@ -264,7 +263,8 @@ public class TrackManager : MonoBehaviour
         if (!instance) return;
         if (track == TrackType.Both)
         {
-            instance.music.Resume(time, interrupt);
+            foreach (TrackPlayer player in instance.trackPlayers)
+                player.Resume(time, interrupt);
         }
         else
         {
