@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.EconomyJobs
@@ -122,6 +123,17 @@ namespace Game.Tests.EconomyJobs
 
             Assert.True(zone.plant.fullGrown);
             Assert.Equal(RadialMenuType.Harvest, zone.interactObj.requestedMenu);
+        }
+
+        [Fact]
+        public void HoveringASeedHeldInThePouchPreviewsTheCropAtTheZone()
+        {
+            MakeFarm();
+            zone.interactObj.BeginInteraction();
+            seedButton.OnPointerEnter(new PointerEventData(EventSystem.current));
+
+            Assert.NotNull(seedButton.previewObject);
+            Assert.Equal(new Vector3(5, 0, 5), seedButton.previewObject.transform.position);
         }
     }
 }
