@@ -80,6 +80,7 @@ namespace Game.Tests.MinigamesJobs
                 manager = new GameObject("Cave light").AddComponent<CaveLightManager>();
                 manager.mainDirectionalLight = lamp;
                 manager.fadeSpeed = 2f;
+                manager.lightBright = 1.2f;
             });
             manager.UpdateLighting("LightDark");
             Engine.Run(3f, 0.1f);
@@ -87,6 +88,9 @@ namespace Game.Tests.MinigamesJobs
             manager.UpdateLighting("LightDefault");
             Engine.Run(3f, 0.1f);
             Assert.True(lamp.intensity > 0.59f);
+            manager.UpdateLighting("LightBright");
+            Engine.Run(3f, 0.1f);
+            Assert.Equal(1.2f, lamp.intensity, 2);
         }
 
         [Fact]
