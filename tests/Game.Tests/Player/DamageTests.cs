@@ -59,5 +59,19 @@ namespace Game.Tests.PlayerJobs
             Assert.Equal(5f, hitbox.OnStay.DMG);
             Assert.Equal(70f, dummy.HP);
         }
+
+        [Fact]
+        public void AFurtherBlowToABodyAlreadyAtZeroDoesNotKillItAgain()
+        {
+            Health dummy = Dummy(Vector3.zero);
+            int deaths = 0;
+            dummy.onDeath.AddListener(() => deaths++);
+            dummy.TakeDamage(new HitInformation { DMG = 150f, ratios = new DamageRatios { slash = 1f } });
+            Assert.Equal(0f, dummy.HP);
+            Assert.Equal(1, deaths);
+
+            dummy.Modify(-5f);
+            Assert.Equal(1, deaths);
+        }
     }
 }
