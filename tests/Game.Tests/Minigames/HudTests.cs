@@ -21,6 +21,7 @@ namespace Game.Tests.MinigamesJobs
                 GameObject go = new GameObject("Beacon");
                 BoolSaveStateObject saved = go.AddComponent<BoolSaveStateObject>();
                 InteractableObject interact = go.AddComponent<InteractableObject>();
+                interact.requestedMenu = RadialMenuType.OneShot;
                 touch = go.AddComponent<BoxCollider>();
                 interact.interactionColliders.Add(touch);
                 beacon = go.AddComponent<LightableObject>();
