@@ -89,6 +89,24 @@ namespace Game.Tests.EnemiesJobs
         }
 
         [Fact]
+        public void ChaseSeekFailsOnTheFirstFrameAfterItsTargetIsDestroyed()
+        {
+            var target = new GameObject("Player");
+            target.transform.position = new Vector3(0, 0, 6);
+            var enemy = EnemyRig.Enemy(Vector3.zero, target.transform);
+            var seek = new SetNewPathGameObject();
+            seek.target.value = target;
+            seek.delay.value = 1f;
+            EnemyRig.Run(seek, enemy, 0.2f);
+            Assert.True(seek.isRunning);
+
+            Object.Destroy(target);
+            Engine.Step(1f / 30f);
+            seek.Update();
+            Assert.Equal(Status.Failure, seek.status);
+        }
+
+        [Fact]
         public void HuntSeesTheTargetAndRunsToIt()
         {
             PlayerJobs.PlayerRig.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), false);
