@@ -164,6 +164,28 @@ namespace Game.Tests.EnemiesJobs
         }
 
         [Fact]
+        public void ARespawnerDestroyedOnDespawnNeverComesBack()
+        {
+            Engine.Build(() =>
+            {
+                var sky = new GameObject("Sky") { tag = "SkyDome" };
+                sky.AddComponent<TOD_Time>().DayLengthInMinutes = 0.24f;
+                new GameObject("GameManager").AddComponent<GameManager>().skyDome = sky.AddComponent<TOD_Sky>();
+            });
+            var respawner = new GameObject("Crab").AddComponent<RespawnHandler>();
+            respawner.destroyOnDespawn = true;
+            EngineTest.Set(respawner, "respawnTime", new TimeData(0, 0, 0, 1f));
+            int respawns = 0;
+            respawner.OnRespawn.AddListener(() => respawns++);
+            respawner.OnDespawn.AddListener(respawner.StartRespawn);
+            Engine.Step(1f / 30f);
+
+            respawner.Despawn();
+            Engine.Run(2f, 1f / 30f);
+            Assert.Equal(0, respawns);
+        }
+
+        [Fact]
         public void BossBarShowsTheBossAndTheTrailingFillCatchesUp()
         {
             Island();
