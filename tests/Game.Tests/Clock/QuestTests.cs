@@ -78,6 +78,37 @@ namespace Game.Tests.ClockJobs
         }
 
         [Fact]
+        public void AFinishedInteractOrWeaponTaskPaysItsRewardOnceWhileItsStepWaits()
+        {
+            GameObject lever = new GameObject("Lever");
+            ItemProfile sword = ScriptableObject.CreateInstance<ItemProfile>();
+            Quest_Task pull = new Quest_Task { m_TypeOfTask = TypeOfTask.Interact, m_Interactable = lever, m_TaskTitle = "Pull the lever" };
+            Quest_Task wield = new Quest_Task { m_TypeOfTask = TypeOfTask.GatherWeapon, m_Weapon = sword };
+            Quest_Template gate = null, armoury = null;
+            QuestWorld w = QuestWorld.Load(12f, q =>
+            {
+                q.Db.weaponDB.weapons.Add(sword, new WeaponDBInfo(false, false));
+                pull.m_TaskRewards.Add(new Quest_Reward { m_TypeOfReward = TypeOfReward.Resource, m_RewardResource = q.Gold, m_RewardResAmount = 3 });
+                wield.m_TaskRewards.Add(new Quest_Reward { m_TypeOfReward = TypeOfReward.Resource, m_RewardResource = q.Gold, m_RewardResAmount = 10 });
+                Quest_Task Hoard() => new Quest_Task { m_TypeOfTask = TypeOfTask.GatherResource, m_Resource = q.Gold, m_ResAmount = 50, m_TaskTitle = "Hoard gold" };
+                gate = q.Quest("Open the gate", new[] { pull, Hoard() });
+                armoury = q.Quest("Arm yourself", new[] { wield, Hoard() });
+            });
+            InteractableObject handle = QuestObjects.Interactable("Lever_2");
+            EventHandler.OnActivateQuest(gate, 0);
+            EventHandler.OnActivateQuest(armoury, 0);
+
+            InteractionManager.manuallySetInteractable = handle;
+            InteractionManager.StartInteraction();
+            handle.EndInteraction();
+            InteractionManager.StartInteraction();
+            DataBase_Manager.UnlockWeapon(sword);
+            DataBase_Manager.UnlockWeapon(sword);
+
+            Assert.Equal((0, 0, 15), (gate.m_CurrentStep, armoury.m_CurrentStep, w.Pouch.GetResourceAmount(w.Gold)));
+        }
+
+        [Fact]
         public void WorldObjectsOfAQuestWakeWithTheirTasksAndCompleteThemUpToTheRewardWeapon()
         {
             ItemProfile sword = ScriptableObject.CreateInstance<ItemProfile>();
