@@ -30,17 +30,23 @@ namespace Game.Tests.MinigamesJobs
 
         private static void Titles() => Engine.Build(() => Scenes.LocationTitle(null));
 
-        private static void Tracks(TrackPlayer music, params TrackTOD[] day) => Engine.Build(() =>
+        /// <summary>The track manager around the given music player; returns its ambience player.</summary>
+        private static TrackPlayer Tracks(TrackPlayer music, params TrackTOD[] day)
         {
-            TrackManager manager = new GameObject("Tracks").AddComponent<TrackManager>();
-            With(manager, "trackPlayers", new[] { music, Sources("Ambience") });
-            manager.musicPlayer = new global::MusicPlayer { daytracks = new List<TrackTOD>(day), nightTracks = new List<TrackTOD>() };
-        });
+            TrackPlayer ambience = Sources("Ambience");
+            Engine.Build(() =>
+            {
+                TrackManager manager = new GameObject("Tracks").AddComponent<TrackManager>();
+                With(manager, "trackPlayers", new[] { music, ambience });
+                manager.musicPlayer = new global::MusicPlayer { daytracks = new List<TrackTOD>(day), nightTracks = new List<TrackTOD>() };
+            });
+            return ambience;
+        }
 
-        private static void Trigger(string track, FadeType fade, float time = 2f)
+        private static void Trigger(string track, FadeType fade, float time = 2f, TrackType type = TrackType.Music)
         {
             TrackTrigger t = new GameObject(track).AddComponent<TrackTrigger>();
-            t.musicTrackSettings = new TrackFadeSettings { trackName = track, track = TrackType.Music, fade = fade, fadeTime = time, volume = 0.8f };
+            t.musicTrackSettings = new TrackFadeSettings { trackName = track, track = type, fade = fade, fadeTime = time, volume = 0.8f };
             t.TriggerAudio();
         }
 
@@ -78,6 +84,25 @@ namespace Game.Tests.MinigamesJobs
             Assert.Equal("Battle:0.8", Now(music.PrimarySource));
             Engine.Run(30f, 0.1f);
             Assert.Equal("Battle:0.5", Now(music.PrimarySource));
+        }
+
+        [Fact]
+        public void StoppingBothTracksFadesOutTheAmbienceTooAndResumingBringsBothBack()
+        {
+            Titles();
+            TrackPlayer music = Sources("Music");
+            TrackPlayer ambience = Tracks(music, new TrackTOD { name = "Theme", track = Clip("Theme", 30f) });
+            Trigger("Theme", FadeType.FadeOutTo);
+            TrackManager.FadeTo(TrackType.Ambience, Clip("Surf"), 2f, 0.6f);
+            Engine.Run(2.1f);
+            Assert.Equal("Theme:0.8 Surf:0.6", Now(music.PrimarySource) + " " + Now(ambience.PrimarySource));
+
+            Trigger("Stop", FadeType.Stop, 1f, TrackType.Both);
+            Engine.Run(1.1f);
+            Assert.Equal("Theme:0 Surf:0", Now(music.PrimarySource) + " " + Now(ambience.PrimarySource));
+            Trigger("Resume", FadeType.Resume, 1f, TrackType.Both);
+            Engine.Run(1.1f);
+            Assert.Equal("Theme:0.8 Surf:0.6", Now(music.PrimarySource) + " " + Now(ambience.PrimarySource));
         }
 
         [Fact]
