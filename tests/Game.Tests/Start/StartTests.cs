@@ -83,6 +83,23 @@ namespace Game.Tests.StartJobs
         }
 
         [Fact]
+        public void ACorruptSaveInTheOriginalFolderIsLeftAsItIsByTheStartUpScan()
+        {
+            SteamManager.Initialized = true;
+            SaveManager.saveLock = false;
+            ScanSaveFolders();
+            SaveManager.CreateNewSave(0, "Keep");
+            SaveManager.Save(SaveLoadMask.NEW_GAME_SAVE, true, true, false, "test");
+            string broken = Path.Combine(Directory.CreateDirectory(Path.Combine(DataPath, "Save_Broken")).FullName, "Broken_MAIN.len");
+            File.WriteAllText(broken, "not a save");
+
+            ScanSaveFolders();
+
+            Assert.Equal(new[] { "Keep" }, SaveManager.saveFiles.ConvertAll(f => f.worldName));
+            Assert.True(File.Exists(broken));
+        }
+
+        [Fact]
         public void DeletingASlotCreatedThisSessionDeletesItsOwnFolder()
         {
             SaveManager.saveLock = false;
