@@ -101,6 +101,35 @@ namespace Game.Tests.BuildingJobs
         }
 
         [Fact]
+        public void ARooftopFarmWhoseMeshHasNoOccluderKeepsItsLayerAndTurnsItsInteractionOffWhenItsRootFades()
+        {
+            BuildWorld.Make(0);
+            PlaceableMesh fenceMesh = ((Fence)BuildingManager.constructLibrary["Fence"]).styleLibrary.styles[0].skins[0].prefab;
+            RooftopFarm farm = null;
+            Occluder roof = null;
+            Engine.Build(() =>
+            {
+                farm = Object.Instantiate((RooftopFarm)BuildingManager.constructLibrary["RooftopFarm"]);
+                roof = farm.gameObject.AddComponent<Occluder>();
+                roof.occlusionColliders = new Collider[0];
+                roof.halfFadeExclusions = new System.Collections.Generic.List<MeshRenderer>();
+                Object.Instantiate(fenceMesh, farm.transform);
+            });
+            Collider handle = Assert.Single(farm.iObj.interactionColliders);
+            Assert.True(handle.enabled);
+
+            roof.AddFadeSource(FadeSource.AboveOff);
+            for (int i = 0; i < 12; i++)
+            {
+                roof.Fade();
+                Engine.Step(0.05f);
+            }
+
+            Assert.Equal((1f, LayerMask.NameToLayer("Construct")), (roof.alpha, farm.gameObject.layer));
+            Assert.False(handle.enabled);
+        }
+
+        [Fact]
         public void HoveringAnObjectWithAFlashProfilePlaysTheHitFlashAndFadesBack()
         {
             BuildWorld.Make(0);
