@@ -24,9 +24,10 @@ public class Health : MonoBehaviour
     /// </summary>
     public void SetHP(float hp, HitInformation info = null)
     {
-        if(_HP != Mathf.Clamp(hp, 0, maxHP))
+        hp = Mathf.Clamp(hp, 0, maxHP);
+        if(_HP != hp)
         {
-            _HP = Mathf.Clamp(hp, 0, maxHP);
+            _HP = hp;
             EventHandler.OnHPChange(maxHP, _HP);
             if (_HP <= 0)
             {
