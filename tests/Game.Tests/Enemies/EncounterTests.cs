@@ -133,7 +133,7 @@ namespace Game.Tests.EnemiesJobs
         }
 
         [Fact]
-        public void RespawnComesBackOnceAfterItsInGameTime()
+        public void RespawnComesBackOnceAfterItsInGameTimeButNotForOneDestroyedOnDespawn()
         {
             Engine.Build(() =>
             {
@@ -151,9 +151,15 @@ namespace Game.Tests.EnemiesJobs
                 rock.SetActive(true);
             });
             respawner.OnDespawn.AddListener(respawner.StartRespawn);
+            var crab = new GameObject("Crab").AddComponent<RespawnHandler>();
+            crab.destroyOnDespawn = true;
+            EngineTest.Set(crab, "respawnTime", new TimeData(0, 0, 0, 1f));
+            crab.OnRespawn.AddListener(() => respawns += 10);
+            crab.OnDespawn.AddListener(crab.StartRespawn);
             Engine.Step(1f / 30f);
 
             respawner.Despawn();
+            crab.Despawn();
             Assert.False(rock.activeSelf);
             Engine.Run(0.4f, 1f / 30f);
             Assert.Equal(0, respawns);
@@ -161,28 +167,6 @@ namespace Game.Tests.EnemiesJobs
             Assert.True(rock.activeSelf);
             Engine.Run(2f, 1f / 30f);
             Assert.Equal(1, respawns);
-        }
-
-        [Fact]
-        public void ARespawnerDestroyedOnDespawnNeverComesBack()
-        {
-            Engine.Build(() =>
-            {
-                var sky = new GameObject("Sky") { tag = "SkyDome" };
-                sky.AddComponent<TOD_Time>().DayLengthInMinutes = 0.24f;
-                new GameObject("GameManager").AddComponent<GameManager>().skyDome = sky.AddComponent<TOD_Sky>();
-            });
-            var respawner = new GameObject("Crab").AddComponent<RespawnHandler>();
-            respawner.destroyOnDespawn = true;
-            EngineTest.Set(respawner, "respawnTime", new TimeData(0, 0, 0, 1f));
-            int respawns = 0;
-            respawner.OnRespawn.AddListener(() => respawns++);
-            respawner.OnDespawn.AddListener(respawner.StartRespawn);
-            Engine.Step(1f / 30f);
-
-            respawner.Despawn();
-            Engine.Run(2f, 1f / 30f);
-            Assert.Equal(0, respawns);
         }
 
         [Fact]

@@ -62,7 +62,7 @@ namespace Game.Tests.PlayerJobs
         }
     
         [Fact]
-        public void FoodDraggedFromThePantryTakesAStackFromStorageAndEatingItFeedsThePlayer()
+        public void FoodDraggedFromThePantryTakesAStackFromStorageEatingItFeedsThePlayerAndShrinkingItGivesTheRestBack()
         {
             Scriptable_Resource berry = Resources.Load<Scriptable_Resource>("BuildParts/BlueBerry");
             PantryController pantry = null;
@@ -85,27 +85,10 @@ namespace Game.Tests.PlayerJobs
             Assert.Equal(20f, rig.Player.hunger, 0);
             Assert.Equal(9, rig[2].curStack);
             Assert.Equal("9", hotbarSlot.stackCountText.text);
-        }
-
-        [Fact]
-        public void AShrunkFoodStackGivesTheDifferenceBackToThePouch()
-        {
-            Scriptable_Resource berry = Resources.Load<Scriptable_Resource>("BuildParts/BlueBerry");
-            PantryController pantry = null;
-            PlayerRig rig = new PlayerRig(p =>
-            {
-                p.playerRecources.resources = new[] { new Cost { resource = berry, amount = 15 } };
-                pantry = PlayerRig.Wire(new GameObject("Pantry").AddComponent<PantryController>());
-                pantry.slotPrefab = PlayerRig.Wire(PlayerRig.Prefab<ItemSlot>("Slot"));
-                pantry.foodItems.Add(berry);
-            });
-            PlayerRig.Run(0.1f);
-            EventHandler.OnDrop(pantry.foodList[0], Hotbar.instance.itemSlots[2]);
-            Assert.Equal(10, rig[2].curStack);
 
             rig[2].SetStack(2, 4, true, false, true);
             Assert.Equal(4, rig[2].curStack);
-            Assert.Equal(11, rig.Player.playerRecources.resources[0].amount);
+            Assert.Equal(10, rig.Player.playerRecources.resources[0].amount);
         }
     }
 }
